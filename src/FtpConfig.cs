@@ -1,0 +1,12 @@
+using System;
+using UnityEngine;
+
+
+[Serializable]
+public class FtpConfig : ScriptableObject
+{
+    public string ftpHostUrl;
+    public string ftpDirectory;
+    public string ftpUsername;
+    public string ftpPassword;
+}
