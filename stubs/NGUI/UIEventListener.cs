@@ -1,0 +1,26 @@
+// Stands in for NGUI's UIEventListener: passes the pointer messages that UICamera sends to an object on to delegates.
+using UnityEngine;
+
+public class UIEventListener : MonoBehaviour
+{
+    public delegate void VoidDelegate(GameObject go);
+    public delegate void BoolDelegate(GameObject go, bool state);
+
+    public VoidDelegate onClick;
+    public BoolDelegate onPress;
+    // Drags are not delivered by this program's pointer (Player clicks only): kept as set.
+    public VoidDelegate onDragStart;
+    public VoidDelegate onDragOver;
+
+    void OnClick() { if (onClick != null) onClick(gameObject); }
+    void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
+
+    public void AddClick(EventDelegate.Callback callback) { onClick += go => callback(); }
+
+    public static UIEventListener Get(GameObject go)
+    {
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        if (listener == null) listener = go.AddComponent<UIEventListener>();
+        return listener;
+    }
+}
