@@ -1,7 +1,7 @@
 using UnityEngine;
 using CLRSharp;
 using System;
-using SystemDelegate;
+using static SystemDelegate;
 
 /// <summary>
 /// Creates shared dialogs and tips by calling static methods by name through RefEnv, passing type

@@ -1,4 +1,3 @@
-using BJSYGameCore;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using UnityEngine;

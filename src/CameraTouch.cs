@@ -1,5 +1,4 @@
 using UnityEngine;
-using BJSYGameCore;
 
 public class CameraTouch : MonoBehaviour
 {	

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ValdeLor;
 /// <summary>
 /// Init and ToJsonValue use the same keys, so an item round-trips through the saved config list.
 /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using com.etc.gameEngine;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using com.nucleus.commons.controller;
 
 public class LoadServerStateAction : StateAction
 {

@@ -2,7 +2,6 @@
 *   @file    NavigationManager.cs
 *   @brief   New guide system  
 */
-using DragAndDrop;
 using UnityEngine;
 
 public class NavigationManager : MonoBehaviour

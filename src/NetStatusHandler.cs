@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SystemDelegate;
+using static SystemDelegate;
 
 public class NetStatusHandler
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Holoville.HOTween;
-using SystemDelegate;
+using static SystemDelegate;
 public class NormalAlphaCloseAnim : UIAniAction {
 	
 	public float duration;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using SystemDelegate;
+using static SystemDelegate;
 
 public class NormalCloseAnim : UIAniAction {
 

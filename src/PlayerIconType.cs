@@ -1,4 +1,3 @@
-using BaseUtilities.Log;
 
 /// <summary>
 /// Values 0 to 2 are chosen by where the icon comes from.

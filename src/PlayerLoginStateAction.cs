@@ -1,4 +1,3 @@
-using com.nucleus.commons.controller;
 
 /// <summary>
 /// Logs the player into the chosen server. When no role exists there, it creates one unless the

@@ -304,7 +304,7 @@ public class SysLoginManager : MonoBehaviour
 
     private void QuickLoginSeccuss(JsonValue jsonData)
     {
-        SessionManager.GetInstance().SetAccountType((int)accountType.quick);
+        SessionManager.GetInstance().SetAccountType((int)AccountType.quick);
         SessionManager.GetInstance().SetLoginId(jsonData.Get("uid").GetString());
         SessionManager.GetInstance().SetLoginName(jsonData.Get("uid").GetString());
         SessionManager.GetInstance().SetUserAccount(jsonData);

@@ -85,7 +85,7 @@ public class UserLoginController : MonoBehaviour
             command.UnAddGID();
             command.AddField("account", account);
             command.AddField("password", password);
-            command.AddField("accountType", (int)accountType.velnevia);
+            command.AddField("accountType", (int)AccountType.normal);
             SocketManager.GetInstance().SendToLoad(command);
         }
     }
@@ -94,7 +94,7 @@ public class UserLoginController : MonoBehaviour
     {
         SessionManager.GetInstance().AddData("galrotraUser", accountUIInput.value);
         SessionManager.GetInstance().AddData("galrotraPassword", passwordUIInput.value);
-        SessionManager.GetInstance().SetAccountType((int)accountType.velnevia);
+        SessionManager.GetInstance().SetAccountType((int)AccountType.normal);
         SessionManager.GetInstance().SetLoginId(jsonData.Get("uid").GetString());
         SessionManager.GetInstance().SetLoginName(accountUIInput.value);
         SessionManager.GetInstance().SetGuideEndId(-999);
@@ -163,7 +163,7 @@ public class UserLoginController : MonoBehaviour
                                    VelneViaLoginFail);
         command.UnAddGID();
         command.AddField("account", builder.GetID());
-        command.AddField("accountType", (int)accountType.quick);
+        command.AddField("accountType", (int)AccountType.quick);
         command.AddField("channelVersion", string.Empty);
         SocketManager.GetInstance().SendToLoad(command);
     }
@@ -175,7 +175,7 @@ public class UserLoginController : MonoBehaviour
 
     private void QuickLoginSeccuss(JsonValue jsonData)
     {
-        SessionManager.GetInstance().SetAccountType((int)accountType.quick);
+        SessionManager.GetInstance().SetAccountType((int)AccountType.quick);
         SessionManager.GetInstance().SetLoginId(jsonData.Get("uid").GetString());
         SessionManager.GetInstance().SetLoginName(jsonData.Get("uid").GetString());
         SessionManager.GetInstance().SetUserAccount(jsonData);

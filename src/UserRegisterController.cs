@@ -80,7 +80,7 @@ public class UserRegisterController : MonoBehaviour
             command.UnAddGID();
             command.AddField("account", account);
             command.AddField("password", password);
-            command.AddField("accountType", (int)accountType.velnevia);
+            command.AddField("accountType", (int)AccountType.normal);
             SocketManager.GetInstance().SendToLoad(command);
         }
     }
@@ -89,7 +89,7 @@ public class UserRegisterController : MonoBehaviour
     {
         SessionManager.GetInstance().AddData("galrotraUser", accountUIInput.value);
         SessionManager.GetInstance().AddData("galrotraPassword", passwordUIInput.value);
-        SessionManager.GetInstance().SetAccountType((int)accountType.velnevia);
+        SessionManager.GetInstance().SetAccountType((int)AccountType.normal);
         SessionManager.GetInstance().SetLoginId(jsonData.Get("uid").GetString());
         SessionManager.GetInstance().SetLoginName(accountUIInput.value);
         SessionManager.GetInstance().SetUserAccount(jsonData);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BJU3D;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using UnityEngine;

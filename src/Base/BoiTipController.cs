@@ -1,6 +1,5 @@
 using Holoville.HOTween;
 using System.Collections;
-using Base.Core;
 using UnityEngine;
 
 namespace Base

@@ -1,8 +1,6 @@
 using UnityEngine;
 using BJFramework;
 using Base;
-using UnityUtility;
-using UnityProtocol;
 
 namespace Base
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using BJFramework;
-using UnityUtility;
 using BJDebug=BJFramework.BJDebug;
 using NetDelegate = SystemDelegate.NetDelegate;
 namespace Base {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityUtility;
 using BJFramework;
 using BJDebug=BJFramework.BJDebug;
 namespace Base

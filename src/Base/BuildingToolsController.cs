@@ -1,17 +1,9 @@
 using System.Collections.Generic;
 using BJFramework;
-using UnityUtility;
 using UnityEngine;
 using BJDebug=BJFramework.BJDebug;
 namespace Base
 {
-    /// <summary>
-    /// A tool that can be closed when another building tool opens.
-    /// </summary>
-    public interface IBuildingTool
-    {
-        void Close();
-    }
 	public class BuildingToolsController: LMonoBehaviour
 	{
         public static BuildingToolsController Instance;

@@ -1,7 +1,6 @@
 using System;
-using BestHTTP.JSON;
-using LuaInterface;
 using UnityEngine;
+using Basic;
 
 namespace Base
 {

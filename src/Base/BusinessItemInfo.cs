@@ -1,4 +1,3 @@
-using BestHTTP.JSON;
 
 namespace Base
 {

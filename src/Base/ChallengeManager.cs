@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using BestHTTP.JSON;
 using Base;
 
 namespace Base

@@ -1,6 +1,6 @@
+using Basic;
 namespace Base
 {
-    using BestHTTP.JSON;
     using UnityEngine;
 
 

@@ -1,4 +1,3 @@
-using PCustomDataType;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using BestHTTP.JSON;
 namespace Base
 {
     /// <summary>

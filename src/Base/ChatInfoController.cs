@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PCustomDataType;
-using BestHTTP.JSON;
 
 namespace Base
 {
@@ -28,7 +26,7 @@ namespace Base
             input = mBehavior.GetUIInput("Input");
             sendBtn = mBehavior.GetBtn("SendBtn");
 
-            TextPair label = mBehavior.GetTextPair("Input_Label");
+            BJLanguageTextPair label = mBehavior.GetTextPair("Input_Label");
             label.Replace("world_chat_1");
 
             EventDelegate.Add(mBehavior.GetBtn("EmojiBtn").onClick, OnEmojiBtnClick);

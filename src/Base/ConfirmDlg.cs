@@ -1,4 +1,3 @@
-using Base.Core;
 using UnityEngine;
 
 namespace Base

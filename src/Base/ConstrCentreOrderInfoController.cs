@@ -1,6 +1,7 @@
 using System.Collections;
 using Holoville.HOTween;
 using UnityEngine;
+using Basic;
 
 namespace Base
 {

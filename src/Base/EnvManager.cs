@@ -1,4 +1,3 @@
-using BJDebug;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -91,7 +90,7 @@ namespace Base{
 	    {
 		    this.envValue = GameConfigValuesManager.Instance.GetIntValue("environmentValue");
             Productivity = CalculateProductivity();
-            BJDebug.BJDebug.LogCG(this, string.Format("Env:{0},Develop:{1}", json.Get("env").GetInt(), json.Get("dev").GetInt()));
+            BJDebug.LogCG(this, string.Format("Env:{0},Develop:{1}", json.Get("env").GetInt(), json.Get("dev").GetInt()));
 	    }
 	   
 	    public void AddEnvironment(int num)

@@ -1,6 +1,5 @@
 using System.IO;
-using BJFramwork;
-using SystemDelegate;
+using static SystemDelegate;
 using UnityEngine;
 
 namespace Base

@@ -1,5 +1,3 @@
-using BJSocketCore;
-using ClientServiceProto;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using ClientServiceProto;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using Holoville.HOTween;
 using System.Collections.Generic;
 using UnityEngine;
+using Basic;
 
 namespace Base
 {

@@ -75,7 +75,7 @@ namespace Base
             {
                 SocketNetCommand cmd = new SocketNetCommand((short)FNPType.FUNC_GAME_GETUID_BY_ACCOUNT, (json) => { GetUIDSuccess(thirdUID, json); }, GetUIDFail);
                 cmd.AddField("account", thirdUID);
-                cmd.AddField("accountType", (int)AccountType.Facebook);
+                cmd.AddField("accountType", (int)AccountType.fbAccountType);
                 SocketManager.GetInstance().SendToLoad(cmd);
             }
             

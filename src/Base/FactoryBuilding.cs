@@ -1,4 +1,3 @@
-using BJFramwork;
 using UnityEngine;
 
 namespace Base

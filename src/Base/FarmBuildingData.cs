@@ -1,4 +1,3 @@
-using Base.Atlas;
 namespace Base
 {
 public sealed class FarmBuildingData : ProductionBuildingData

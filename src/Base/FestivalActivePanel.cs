@@ -3,7 +3,6 @@ using UnityEngine;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Holoville.HOTween.Core.Extensions;
-using SimpleFramework;
 
 namespace Base
 {

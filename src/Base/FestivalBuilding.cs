@@ -1,5 +1,4 @@
 using System;
-using BJFramwork;
 using UnityEngine;
 
 namespace Base

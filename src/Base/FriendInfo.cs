@@ -1,6 +1,4 @@
-using BeiJingProtocol;
 using System;
-using wProtocol;
 
 namespace Base
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Base;
-using BeiJingProtocol;
 using UnityEngine;
-using wProtocol;
 namespace Base
 {
     /// <summary>

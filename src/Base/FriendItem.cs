@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using BeiJingProtocol;
 using UnityEngine;
-using wProtocol;
 
 namespace Base
 {

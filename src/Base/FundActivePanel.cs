@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using SystemDelegate;
+using static SystemDelegate;
 
 namespace Base
 {

@@ -1,7 +1,8 @@
 using System;
 using UnityEngine;
+using Basic;
 
-using SystemDelegate;
+using static SystemDelegate;
 
 namespace Base
 {

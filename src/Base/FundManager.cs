@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using SystemDelegate;
+using static SystemDelegate;
 
 namespace Base
 {

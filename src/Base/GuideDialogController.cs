@@ -1,8 +1,5 @@
-using Kopio.JsonContracts;
 using System;
 using UnityEngine;
-using Language_Table;
-using iGG.SDK.Unity;
 
 namespace Base
 {
@@ -78,7 +75,7 @@ namespace Base
 
 			GameObject guideObj = AssetBundleLoad.Instance.CreateGameObject(GUI_PATH);
 			guideObj.transform.parent = GuidePanelController.Instance.transform;
-			GuideDialogController guideController = GetControllerObj<GuideDialogController>(guideObj);
+			GuideDialogController guideController = BaseBehavior.GetControllerObj<GuideDialogController>(guideObj);
 			guideController.Init(stepData);
 			// Stored before the scale and position reset; End clears this field so the next Create
 			// loads a fresh object.

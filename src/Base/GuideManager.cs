@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Kopio.JsonContracts;
 
 namespace Base
 {

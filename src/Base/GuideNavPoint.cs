@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Kopio.JsonContracts;
 using UnityEngine;
 using Base;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using SystemObject = System.Object;
+using Basic;
 
 namespace Base
 {

@@ -1,5 +1,4 @@
 using System.Collections;
-using Base.Core;
 using UnityEngine;
 
 namespace Base

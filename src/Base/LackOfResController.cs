@@ -3,6 +3,7 @@ using System.Collections;
 using LitJson;
 using System.Collections.Generic;
 using System;
+using Basic;
 
 namespace Base
 {

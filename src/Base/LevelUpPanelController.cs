@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SystemObject = System.Object;
 using System.Collections;
 using System;
+using Basic;
 
 namespace Base
 {

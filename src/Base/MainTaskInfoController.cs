@@ -2,6 +2,7 @@
 
 using System;
 using UnityEngine;
+using Basic;
 
 #endregion
 
@@ -70,7 +71,7 @@ public class MainTaskInfoController : LMonoBehaviour
         }
 
         // Closes every other first-depth UI before this panel appears.
-        UIManager.GetInstance().CloseAllUI((int)renrorel.NGUIDefine.NGuiDepth.FIRST);
+        UIManager.GetInstance().CloseAllUI(1);
 		var obj = AssetBundleLoad.Instance.CreateGameObject(GUI_PATH);
 		Instance = LSharpHelper.GetLSharp<MainTaskInfoController>(obj);
         Instance.Init(info);

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using LuaInterface;
-using SystemDelegate;
+using static SystemDelegate;
 using Holoville.HOTween;
 
 namespace Base

@@ -1,4 +1,3 @@
-using BJDebug;
 using UnityEngine;
 
 namespace Base{

@@ -4,7 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using BelovedGarden;
 
 namespace Base
 {

@@ -1,7 +1,5 @@
 using BJFramework;
 using UnityEngine;
-using PDHalfAccount;
-using PDSDK;
 
 namespace Base
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using Holoville.HOTween;
+using Basic;
 
 namespace Base
 {

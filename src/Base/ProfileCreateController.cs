@@ -1,5 +1,4 @@
 using UnityEngine;
-using SBSocket;
 using System.Text.RegularExpressions;
 
 namespace Base
@@ -93,7 +92,7 @@ namespace Base
             cmd.AddField("isGuide", guideIndex);
             cmd.AddField("gpId", PlayerInfo.GetInstance().GetGpId());
             cmd.AddField("name", GetEscapeName(nameUIInput.value));
-            SBSocket.SocketManager.GetInstance().Send(cmd);
+            SocketManager.GetInstance().Send(cmd);
         }
 
         void PromptNameCannotEmpty()

@@ -1,4 +1,3 @@
-using LSharp;
 
 namespace Base
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BJFramework;
-using LuaInterface;
 using UnityEngine;
 
 namespace Base

@@ -1,5 +1,6 @@
 using Holoville.HOTween;
 using UnityEngine;
+using Basic;
 
 namespace Base
 {

@@ -51,7 +51,7 @@ namespace Base
 			for(int i = 0; i < values.GetLength(); i++)
 			{
                 TradeIslandConfig config = new TradeIslandConfig(values.Get(i));
-                if (config.Type == Base.IslandType.Trade)
+                if (config.Type == IslandType.Trade)
                 {
                     // Dictionary.Add throws if the config contains the same ID twice.
                     configDic.Add(config.ID, config);

@@ -1,3 +1,4 @@
+using Basic;
 namespace Base
 {
     public class TradeIslandResController : TradeIslandItemController

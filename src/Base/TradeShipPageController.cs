@@ -1,5 +1,6 @@
 using UnityEngine;
 using Holoville.HOTween;
+using Basic;
 
 namespace Base
 {

@@ -1,4 +1,3 @@
-using EVTEDEXGameCore;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -5,6 +5,7 @@ using Base;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using UnityEngine;
+using Basic;
 
 namespace Base
 {

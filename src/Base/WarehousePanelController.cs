@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using BJFramework;
+using Basic;
 
 namespace Base
 {

@@ -1,5 +1,4 @@
 using Base;
-using Base.Core;
 using System;
 using UnityEngine;
 

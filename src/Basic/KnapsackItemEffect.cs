@@ -1,5 +1,4 @@
 using Base;
-using Base.Core;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
