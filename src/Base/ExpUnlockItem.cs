@@ -38,7 +38,7 @@ namespace Base
             buildIcon.gameObject.SetActive(true);
             resIcon.gameObject.SetActive(false);
             buildIcon.spriteName = performId.ToString();
-            buildIcon.AdaptiveSprite();
+            UIHelper.AdaptiveSprite(buildIcon);
             string str = string.Empty;
             // The amount shows only from 2 to 998; 1 and 999 or more show no number.
             if (num > 1 && num < 999)

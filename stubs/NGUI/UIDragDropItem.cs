@@ -3,8 +3,10 @@ using UnityEngine;
 
 public class UIDragDropItem : MonoBehaviour
 {
+    public bool interactable = true;
     protected Transform mTrans;
     protected bool mPressed;
+    bool mDragging;
     Transform mParent;
 
     void Awake() { mTrans = transform; }
@@ -13,14 +15,25 @@ public class UIDragDropItem : MonoBehaviour
 
     public virtual void StartDragging()
     {
+        if (!interactable || mDragging) return;
+        mDragging = true;
         mParent = mTrans.parent;
         if (UIDragDropRoot.root != null) mTrans.parent = UIDragDropRoot.root;
     }
 
     protected virtual void OnDragDropMove(Vector2 delta) { mTrans.localPosition += (Vector3)delta; }
 
+    // Ends a drag as a drop on surface.
+    public void StopDragging(GameObject surface)
+    {
+        if (!mDragging) return;
+        mDragging = false;
+        OnDragDropRelease(surface);
+    }
+
     protected virtual void OnDragDropRelease(GameObject surface)
     {
+        mDragging = false;
         if (mParent != null) mTrans.parent = mParent;
         OnDragDropEnd();
     }

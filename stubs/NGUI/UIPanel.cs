@@ -27,6 +27,9 @@ public class UIPanel : MonoBehaviour
     public OnClippingMoved onClipMove;
     [SerializeField] Vector2 mClipOffset;
 
+    // Drawing is not modelled: there is nothing to rebuild.
+    public void Refresh() { }
+
     public Transform cachedTransform { get { return transform; } }
     public GameObject cachedGameObject { get { return gameObject; } }
 

@@ -45,8 +45,8 @@ public class UIScrollView : MonoBehaviour
         if (sp != null) sp.enabled = false;
     }
 
-    // No scroll bars are modelled.
-    public void UpdateScrollbars() { }
+    // No scroll bars are modelled: only the bounds are brought up to date.
+    public void UpdateScrollbars(bool recalculateBounds) { if (recalculateBounds) InvalidateBounds(); }
 
     // Moves the panel and its clip the other way, so the view stays put and shows other content.
     public void MoveRelative(Vector3 relative)
