@@ -45,7 +45,7 @@ public class GalrotraLoginManager {
 	/// 使用帐号登录
 	/// </summary>
 	public void LoginGalrotraAccount(string account, string name,int type){
-		SocketNetCommand command = new SocketNetCommand ((int)MsgCode.AUTO_LOGIN_BACK, new SystemDelegate.NetDelegate (LoginGalrotraAccountSuccess), new SystemDelegate.NetDelegate (LoginGalrotraAccountFail));
+		SocketNetCommand command = new SocketNetCommand ((int)NetProtocol.ON_THIRD_LOGIN, new SystemDelegate.NetDelegate (LoginGalrotraAccountSuccess), new SystemDelegate.NetDelegate (LoginGalrotraAccountFail));
         command.UnAddGID();
 		command.AddField ("account",account);
 		command.AddField ("accountType",type);
@@ -99,7 +99,7 @@ public class GalrotraLoginManager {
         SetLoginName(name);
         SetAccountType(type);
 		SetAccount (account);
-		SocketNetCommand command = new SocketNetCommand ((int)MsgCode.BINDING_GALROTRA_ACCOUNT, new SystemDelegate.NetDelegate (BindingGalrotraAccountSuccess), new SystemDelegate.NetDelegate (BindingGalrotraAccountFail));
+		SocketNetCommand command = new SocketNetCommand ((int)NetProtocol.ON_THIRD_ACCOUNT_BINDING, new SystemDelegate.NetDelegate (BindingGalrotraAccountSuccess), new SystemDelegate.NetDelegate (BindingGalrotraAccountFail));
 		command.AddField ("uid", SessionManager.GetInstance().GetLoginId());
 		command.AddField ("account",account);
         command.AddField ("accountType", 102);
@@ -130,7 +130,7 @@ public class GalrotraLoginManager {
 	/// 后台自动登陆
 	/// </summary>
 	public void LoginGalrotraAccountAsync(string account, string name,int type){
-		SocketNetCommand command = new SocketNetCommand ((int)MsgCode.AUTO_LOGIN_BACK, new SystemDelegate.NetDelegate (LoginGalrotraAccountAsyncSuccess),null);
+		SocketNetCommand command = new SocketNetCommand ((int)NetProtocol.ON_THIRD_LOGIN, new SystemDelegate.NetDelegate (LoginGalrotraAccountAsyncSuccess),null);
         command.UnAddGID();
         command.SetIsBlock(false);
         command.SetDoGlobalHandle(false);

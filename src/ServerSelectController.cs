@@ -137,7 +137,7 @@ public class ServerSelectController : MonoBehaviour
 
     private void GetMyLoginServers()
     {
-        SocketNetCommand cmd = new SocketNetCommand((int)MsgCode.GET_AREAS_OF_USER, new SystemDelegate.NetDelegate(GetMyLoginServersSuccess));
+        SocketNetCommand cmd = new SocketNetCommand((int)NetProtocol.ON_THIRD_LOAD_ROLES, new SystemDelegate.NetDelegate(GetMyLoginServersSuccess));
         cmd.UnAddGID();
         cmd.SetDoGlobalHandle(false);
         cmd.AddField("lang", LanguageManager.GetInstance().GetLanguage());
@@ -161,7 +161,7 @@ public class ServerSelectController : MonoBehaviour
 
     private void GetServerList()
     {
-        SocketNetCommand command = new SocketNetCommand((int)MsgCode.GET_AREA, GetServerSuccess, GetServerFail);
+        SocketNetCommand command = new SocketNetCommand((int)NetProtocol.ON_GET_SERVERS, GetServerSuccess, GetServerFail);
         command.UnAddGID();
 
         command.AddField("areaId", SessionManager.GetInstance().GetLastAreaId());

@@ -81,7 +81,7 @@ public class UserLoginController : MonoBehaviour
     {
         if (GalrotraLoginManager.CheckPassword(password, true))
         {
-            SocketNetCommand command = new SocketNetCommand((short)NetProto.AccountMessageType.UID_ACCOUNTTYPE_LOGIN, VelneViaLoginSuccess, VelneViaLoginFail);
+            SocketNetCommand command = new SocketNetCommand((short)NetProtocol.ON_GALROTRA_EMAIL_LOGIN, VelneViaLoginSuccess, VelneViaLoginFail);
             command.UnAddGID();
             command.AddField("account", account);
             command.AddField("password", password);
@@ -158,7 +158,7 @@ public class UserLoginController : MonoBehaviour
 
         quickAccountName_ = builder.GetTempName();
 
-        SocketNetCommand command = new SocketNetCommand((short)NetProto.AccountMessageType.UID_ACCOUNTTYPE_REGISTER,
+        SocketNetCommand command = new SocketNetCommand((short)NetProtocol.ON_GALROTRA_EMAIL_SIGN_UP,
                                    QuickLoginSeccuss,
                                    VelneViaLoginFail);
         command.UnAddGID();

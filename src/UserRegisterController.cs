@@ -73,7 +73,7 @@ public class UserRegisterController : MonoBehaviour
     {
         if (GalrotraLoginManager.CheckPassword(password, true))
         {
-            SocketNetCommand command = new SocketNetCommand(this, (short)NetProto.AccountMessageType.UID_ACCOUNTTYPE_REGISTER,
+            SocketNetCommand command = new SocketNetCommand(this, (short)NetProtocol.ON_GALROTRA_EMAIL_SIGN_UP,
                     VelneViaSignUpSuccess,
                     VelneViaSignUpFail
                                                            );

@@ -29,7 +29,7 @@ namespace Base
             EventNotificationCenter.GetInstance().AddListener("visit_info_clear", ClearPlayerInfo);
             EventNotificationCenter.GetInstance().AddListener("Manager_Clear", Clear);
 
-            MessageManager.Instance.AddListener(MessageType.GetAnimalMsg, OnGetAnimalMsg);
+            MessageManager.Instance.AddListener(MessageProtocol.ANIMAL_MESSAGE, OnGetAnimalMsg);
         }
 
         public Dictionary<string, DropAnimalInfo> animalInfoDict = new Dictionary<string, DropAnimalInfo>();
@@ -142,7 +142,7 @@ namespace Base
             EventNotificationCenter.GetInstance().RemoveListener("Manager_Init", InitConfig);
             EventNotificationCenter.GetInstance().RemoveListener("Manager_Clear", Clear);
 
-            MessageManager.Instance.RemoveListener(MessageType.GetAnimalMsg, OnGetAnimalMsg);
+            MessageManager.Instance.RemoveListener(MessageProtocol.ANIMAL_MESSAGE, OnGetAnimalMsg);
         }
 
         /// <summary>

@@ -143,8 +143,8 @@ public class ExchangeBuildingData : BuildingData
         CanelSoldDiamond = GameConfigValuesManager.Instance.GetIntValue( "canelSold" );
         BJDebug.LogCR( this, JsonUtility.ToString( info.InfoJson ) );
         Init( info.InfoJson.Get( "column" ) );
-        MessageManager.Instance.AddListener( MessageType.SellExchange, OnSoldOut );
-        MessageManager.Instance.AddListener( MessageType.SellOtherSoldOut, OnOrderSoldOut );
+        MessageManager.Instance.AddListener( MessageProtocol.EXCHANGE_SOLD, OnSoldOut );
+        MessageManager.Instance.AddListener( MessageProtocol.EXCHANGE_ORDER_SOLD, OnOrderSoldOut );
     }
 
     public IEnumerable<Cell> CellList
@@ -399,8 +399,8 @@ public class ExchangeBuildingData : BuildingData
     public override void Clear()
     {
         base.Clear();
-        MessageManager.Instance.RemoveListener( MessageType.SellExchange, OnSoldOut );
-        MessageManager.Instance.RemoveListener( MessageType.SellOtherSoldOut, OnOrderSoldOut );
+        MessageManager.Instance.RemoveListener( MessageProtocol.EXCHANGE_SOLD, OnSoldOut );
+        MessageManager.Instance.RemoveListener( MessageProtocol.EXCHANGE_ORDER_SOLD, OnOrderSoldOut );
     }
 
     public class Order

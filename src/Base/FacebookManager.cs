@@ -73,7 +73,7 @@ namespace Base
             }
             else
             {
-                SocketNetCommand cmd = new SocketNetCommand((short)FNPType.FUNC_GAME_GETUID_BY_ACCOUNT, (json) => { GetUIDSuccess(thirdUID, json); }, GetUIDFail);
+                SocketNetCommand cmd = new SocketNetCommand((short)NetProtocol.ON_GET_UID_BY_ACCOUNTTYPE, (json) => { GetUIDSuccess(thirdUID, json); }, GetUIDFail);
                 cmd.AddField("account", thirdUID);
                 cmd.AddField("accountType", (int)AccountType.Facebook);
                 SocketManager.GetInstance().SendToLoad(cmd);

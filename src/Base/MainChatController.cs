@@ -66,8 +66,8 @@ namespace Base
             isEnable = SessionManager.GetInstance().GetEnableChatTips();
             Refresh();
 
-            MessageManager.Instance.AddListener((int)MessageType.ChatNetWorldChat, OnWorldChat);
-            MessageManager.Instance.AddListener((int)MessageType.ChatNetBusiness, OnBusinessChat);
+            MessageManager.Instance.AddListener((int)MessageProtocol.WORLD_CHAT_MESSAGE, OnWorldChat);
+            MessageManager.Instance.AddListener((int)MessageProtocol.BUY_INFO, OnBusinessChat);
         }
 
         #endregion Constructors
@@ -130,8 +130,8 @@ namespace Base
             base.OnDestroy();
             Instance = null;
 
-            MessageManager.Instance.RemoveListener((int)MessageType.ChatNetBusiness, OnBusinessChat);
-            MessageManager.Instance.RemoveListener((int)MessageType.ChatNetWorldChat, OnWorldChat);
+            MessageManager.Instance.RemoveListener((int)MessageProtocol.BUY_INFO, OnBusinessChat);
+            MessageManager.Instance.RemoveListener((int)MessageProtocol.WORLD_CHAT_MESSAGE, OnWorldChat);
             SessionManager.GetInstance().Save();
         }
 

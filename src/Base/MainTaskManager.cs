@@ -307,7 +307,7 @@ namespace Base
 
 		public void CompleteTask(MainTaskInfo info, SystemDelegate.VoidDelegate onComplete = null)
 		{
-			var cmd = new SocketNetCommand((short)CommandId.sc_get_mainline_reward, (SystemDelegate.NetDelegate)(json =>
+			var cmd = new SocketNetCommand((short)NetProtocol.ON_COMPLETE_MAIN_TASK, (SystemDelegate.NetDelegate)(json =>
 			{
 				var reward = RuleInfo<RewardInfo>.Create(json);
 				// Refresh is paused while the line moves to its next group and the reward plays,
@@ -339,7 +339,7 @@ namespace Base
 			}), (SystemDelegate.NetDelegate)(json =>
 			{
 				int sc = json["sc"].GetInt();
-				if (sc == (int)ErrorCode.c_mainline_not_reach)
+				if (sc == (int)NetStatusCode.ERR_TASK_NOT_REACH)
 					WeakTipController.Create(LanguageTool.GetText("err_task_not_reach"));
 			}));
 
@@ -350,7 +350,7 @@ namespace Base
 
 		public void RequestTask(int lineId, SystemDelegate.VoidDelegate onComplete = null)
 		{
-			var cmd = new SocketNetCommand((short)CommandId.sc_accept_mainline_task, json =>
+			var cmd = new SocketNetCommand((short)NetProtocol.ON_REQUEST_MAIN_TASK, json =>
 			{
 				InitTask(lineId);
 
@@ -362,7 +362,7 @@ namespace Base
 			}, json =>
 			{
 				int sc = json["sc"].GetInt();
-				if (sc == (int)ErrorCode.c_mainline_trigger_not_reach)
+				if (sc == (int)NetStatusCode.ERR_TRIGGER_NOT_REACH)
 					WeakTipController.Create(LanguageTool.GetText("err_trigger_not_reach"));
 			});
 
@@ -394,7 +394,7 @@ namespace Base
 
 		public void SkipTask(MainTaskInfo info, MainTaskUnitConfig unit, SystemDelegate.VoidDelegate onComplete)
 		{
-			var cmd = new SocketNetCommand((short)CommandId.sc_mainline_skip, json =>
+			var cmd = new SocketNetCommand((short)NetProtocol.ON_SKIP_MAIN_TASK, json =>
 				{
 					// The cost is worked out again here from the current info when the server
 					// confirms, and the unit is then set to its full target value.

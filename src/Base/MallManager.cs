@@ -294,7 +294,7 @@ namespace Base
 
         public void SendMallCommand(int mallID, int count, SystemDelegate.VoidDelegate onComplete)
         {
-            SocketNetCommand cmd = new SocketNetCommand((short)CommandId.sc_mall_conversion, (SystemDelegate.NetDelegate)delegate(JsonValue json)
+            SocketNetCommand cmd = new SocketNetCommand((short)NetProtocol.ON_MALL_BUY, (SystemDelegate.NetDelegate)delegate(JsonValue json)
             { 
                 BuySuccess(mallID, count, json);
                 if (onComplete!=null)

@@ -339,7 +339,7 @@ namespace Base {
 		/// Uses a non-blocking send; onSucess may be null, as OnSetIcon passes it.
 		/// </summary>
 		public void SetMyIconCommand(string iconStr,SystemDelegate.NetDelegate onSucess){
-			SocketNetCommand command = new SocketNetCommand ((short)COMMANDINDEX.SET_MY_ICON, onSucess,null);
+			SocketNetCommand command = new SocketNetCommand ((short)NetProtocol.ON_UPDATE_USER_ICON, onSucess,null);
 			command.AddField("gpId", PlayerInfo.GetInstance().GetGpId());
 			command.AddField("sign", PlayerInfo.GetInstance().GetSign());
 			command.AddField("icon", iconStr );

@@ -59,7 +59,7 @@ namespace Base
 
         private void RequestGoodInfo()
         {
-            SocketNetCommand cmd = new SocketNetCommand((short)SocketProtocols.SHOP_REQ_BUY_LIST, InitConfig, null);
+            SocketNetCommand cmd = new SocketNetCommand((short)NetProtocol.ON_GET_GOODS, InitConfig, null);
             cmd.SetIsBlock(false);
             cmd.AddField("storeId", GamePlatform.GetInstance().GetStoreId());
             SocketManager.GetInstance().SendToLoad(cmd);
@@ -175,7 +175,7 @@ namespace Base
         public void GetOrderNoCommand(int goodId)
         {
             tempGoodId = goodId;
-            SocketNetCommand cmd = new SocketNetCommand((short)SocketProtocols.SHOP_GET_ORDER, GetOrderSuccess, OnGetOrderNoFail);
+            SocketNetCommand cmd = new SocketNetCommand((short)NetProtocol.ON_GET_ORDER_NO, GetOrderSuccess, OnGetOrderNoFail);
             cmd.AddField("loginId", SessionManager.GetInstance().GetLoginId());
             cmd.AddField("areaId", SessionManager.GetInstance().GetCurrentServerId());
             cmd.AddField("accountType", GamePlatform.GetInstance().GetAccountType());

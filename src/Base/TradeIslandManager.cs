@@ -132,7 +132,7 @@ namespace Base
 
         public void TradeIslandCompletedOrder(TradeIslandInfo island, TradeIslandOrderInfo order, SystemDelegate.VoidDelegate onSuccess, Transform anchor)
         {
-            SocketNetCommand request = new SocketNetCommand((short)NetMessageType.ISLAND_TRADE_FINISH, (json) =>
+            SocketNetCommand request = new SocketNetCommand((short)NetProtocol.ON_TRADE_ISLAND_ORDER_COMPLETED, (json) =>
                 {
                     // Favor is raised locally by one for each finished order, before the server's
                     // island change is applied.
@@ -163,7 +163,7 @@ namespace Base
 
         public void TradeIslandRefreshOrder(TradeIslandInfo island, TradeIslandOrderInfo order, SystemDelegate.VoidDelegate onSuccess)
         {
-            SocketNetCommand request = new SocketNetCommand((short)NetMessageType.ISLAND_TRADE_REFRECH, (json) =>
+            SocketNetCommand request = new SocketNetCommand((short)NetProtocol.ON_TRADE_ISLAND_ORDER_REFRESH, (json) =>
             {
                 island.Update(json.Get("changeIsland"));
                 if (onSuccess != null)
@@ -186,7 +186,7 @@ namespace Base
         /// </summary>
         void TradeIslandClearCD(int islandId, int sub, int type, SystemDelegate.NetDelegate onSuccess)
         {
-            SocketNetCommand request = new SocketNetCommand((short)NetMessageType.ISLAND_TRADE_CLEAR, (json) =>
+            SocketNetCommand request = new SocketNetCommand((short)NetProtocol.ON_TRADE_ISLAND_CLEAR_CD, (json) =>
                 {
                     RewardManager.Instance.ProcessCurrency(json);
                     // Assumes the island is already in infoDic; GetInfo throws otherwise.
@@ -244,7 +244,7 @@ namespace Base
 
         public void TradeIslandBuyRes(TradeIslandInfo island, TradeIslandResInfo res, SystemDelegate.VoidDelegate onSuccess, Transform anchor)
         {
-            SocketNetCommand request = new SocketNetCommand((short)NetMessageType.ISLAND_TRADE_BUY, (json) =>
+            SocketNetCommand request = new SocketNetCommand((short)NetProtocol.ON_TRADE_ISLAND_BUY, (json) =>
                 {
                     RewardInfo reward = new RewardInfo();
                     // A resource buy always grants exactly one unit of the configured item, and
@@ -266,7 +266,7 @@ namespace Base
         }
         public void TradeIslandBuyTreasure(TradeIslandInfo island, TreasureInfo trea, SystemDelegate.VoidDelegate onSuccess, Transform anchor)
         {
-            SocketNetCommand request = new SocketNetCommand((short)NetMessageType.ISLAND_TRADE_BUY, (json) =>
+            SocketNetCommand request = new SocketNetCommand((short)NetProtocol.ON_TRADE_ISLAND_BUY, (json) =>
             {
                 // The treasure's contents come from the server response, and a box also opens the
                 // reward popup with its drop quality.

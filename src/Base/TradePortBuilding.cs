@@ -202,7 +202,7 @@ namespace Base
         public void SendOpenCommand()
         {
             SocketNetCommand command = new SocketNetCommand(
-                (short)NetworkCommand.TradePortOpen,
+                (short)NetProtocol.ON_BUY_PORT,
                 delegate(JsonValue json) {
                     RewardManager.Instance.ProcessCurrency(json, null, null);
                     isBuy = true;
@@ -232,7 +232,7 @@ namespace Base
         private void SendCreateCompleteCommand()
         {
             SocketNetCommand command = new SocketNetCommand(
-                (short)NetworkCommand.TradePortCreateComplete,
+                (short)NetProtocol.ON_CREATE_SHIP_COMPLETE,
                 OnShipCompleted,
                 OnShipCompletedError);
             command.AddField("buildId", Id);
@@ -268,7 +268,7 @@ namespace Base
         public void SendDiamondCreateShip()
         {
             SocketNetCommand command = new SocketNetCommand(
-                (short)NetworkCommand.TradePortCreateDiamondComplete,
+                (short)NetProtocol.ON_CREATE_SHIP_IMME,
                 OnShipCompleted,
                 OnShipCompletedError);
             command.AddField("buildId", Id);
@@ -281,7 +281,7 @@ namespace Base
         public void ClearTradeOrder(SystemDelegate.VoidDelegate onClearSuccess = null)
         {
             SocketNetCommand command = new SocketNetCommand(
-                (short)NetworkCommand.TradePortClearAllOrder,
+                (short)NetProtocol.ON_CLEAR_ORDER,
                 json =>
                 {
                     // After clearing, the next automatic refresh is scheduled one config
@@ -336,7 +336,7 @@ namespace Base
             // server response body is ignored.
             JsonValue tradeJson = TradeShipOrderManager.Instance.NewOrderJson(this, KnapsackManager.Instance.GetExp());
             SocketNetCommand command = new SocketNetCommand(
-                (short)NetworkCommand.TradePortRefreshOrder,
+                (short)NetProtocol.ON_CREATE_ORDER,
                 json =>
                 {
                     // False keeps the RefreshTime scheduled earlier; only diamond refresh and
@@ -359,7 +359,7 @@ namespace Base
         public void SendDiamondRefreshOrderCommand()
         {
             SocketNetCommand command = new SocketNetCommand(
-                (short)NetworkCommand.TradePortRefreshDimondOrder,
+                (short)NetProtocol.ON_DIAMOND_CREATE_ORDER,
                 SendDiamondRefreshOrderCommandSuccess,
                 null);
             command.AddField("buildId", Id);

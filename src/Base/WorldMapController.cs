@@ -115,7 +115,7 @@ namespace Base
         /// </summary>
         public void OnGetFakePlayer()
         {
-            SocketNetCommand request = new SocketNetCommand((short)NetMessageType.FAKEPLAYER_INFO, OnSuccessGetInfo, null);
+            SocketNetCommand request = new SocketNetCommand((short)NetProtocol.ON_GET_FAKE_PLAYER, OnSuccessGetInfo, null);
             request.AddField("gpId", PlayerInfo.GetInstance().GetGpId());
             request.AddField("count", FakePlayerManager.Instance.fakeplayerCount);
             SocketManager.GetInstance().Send(request);

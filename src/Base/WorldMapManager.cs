@@ -207,7 +207,7 @@ namespace Base
         {
             // ShipID changes only after the server accepts the choice. The ship is rebuilt only if
             // a ShipMoveController exists at that moment.
-            SocketNetCommand command = new SocketNetCommand(NetCommandType.NewWorld_Ship_Choose, delegate (JsonValue json)
+            SocketNetCommand command = new SocketNetCommand(NetProtocol.ON_SELECT_WORLD_SHIP, delegate (JsonValue json)
             {
                 ShipID = shipId;
 
@@ -279,7 +279,7 @@ namespace Base
         /// </summary>
         void RequestWorldEvent(SystemDelegate.VoidDelegate onComplete)
         {
-            SocketNetCommand command = new SocketNetCommand(NetCommandType.NewWorld_EventInfo, delegate (JsonValue json)
+            SocketNetCommand command = new SocketNetCommand(NetProtocol.ON_REQUEST_WORLD_EXPLORE_INFO, delegate (JsonValue json)
             {
                 // Box and pirate lists are replaced, not merged, and entries whose ActiveEnable is
                 // false are dropped.
@@ -339,7 +339,7 @@ namespace Base
         /// </summary>
         public void SetShipPos(Vector3 pos, SystemDelegate.VoidDelegate onSuccess = null)
         {
-            SocketNetCommand command = new SocketNetCommand(NetCommandType.NewWorld_ShipPos, delegate (JsonValue json)
+            SocketNetCommand command = new SocketNetCommand(NetProtocol.ON_UPDATE_SHIP_POS, delegate (JsonValue json)
             {
                 // ShipPos and LastOcean change only after the server confirms, and LastOcean takes
                 // the ocean currently entered.
@@ -435,7 +435,7 @@ namespace Base
         /// </summary>
         public void RequestExplore()
         {
-            SocketNetCommand command = new SocketNetCommand(NetCommandType.NewWorld_Explore, delegate (JsonValue json)
+            SocketNetCommand command = new SocketNetCommand(NetProtocol.ON_REQUEST_EXPLORE, delegate (JsonValue json)
             {
                 // One explore energy is spent only on success, and the explore info is updated in
                 // place.
@@ -452,7 +452,7 @@ namespace Base
         {
             // onSuccess receives the raw reply. Result code 2209 also shows the box-missing tip,
             // and onFaild runs for every failure code.
-            SocketNetCommand command = new SocketNetCommand(NetCommandType.NewWorld_BoxReward, onSuccess, delegate (JsonValue json)
+            SocketNetCommand command = new SocketNetCommand(NetProtocol.ON_EXPLORE_OPEN_BOX, onSuccess, delegate (JsonValue json)
             {
                 int sc = json.Get("sc").GetInt();
                 if (sc == 2209)
@@ -475,7 +475,7 @@ namespace Base
         /// </summary>
         public void ExploreEvent(SystemDelegate.NetDelegate onSuccess = null, bool help = false)
         {
-            SocketNetCommand command = new SocketNetCommand(NetCommandType.NewWorld_ExploreEvent, delegate (JsonValue json)
+            SocketNetCommand command = new SocketNetCommand(NetProtocol.ON_START_EXPLORE_EVENT, delegate (JsonValue json)
             {
                 // The event is marked complete locally before the caller's callback runs, and task
                 // tracking is notified last.
@@ -523,7 +523,7 @@ namespace Base
         /// <param name="onFaild"></param>
         public void CrusadePirate(ExplorePirateInfo pirateInfo, List<int> roleList, SystemDelegate.VoidDelegate onSuccess, SystemDelegate.IntDelegate onFaild)
         {
-            SocketNetCommand command = new SocketNetCommand(NetCommandType.NewWorld_CrusadePirate, delegate (JsonValue json)
+            SocketNetCommand command = new SocketNetCommand(NetProtocol.ON_CRUSADE_PIRATE, delegate (JsonValue json)
             {
                 // The crew assignment and the busy list change only after the server accepts. On
                 // failure only the result code reaches onFaild.
@@ -561,7 +561,7 @@ namespace Base
             // InvalidTime 1000 and current time 400 it is 600, which is priced as a PirateCD cost.
             // At or past InvalidTime no cost is charged.
             long remaining = pirate.Info.InvalidTime - GameManager.GetInstance().GetCurrentTime();
-            SocketNetCommand command = new SocketNetCommand(NetCommandType.NewWorld_GetPirateReward, delegate (JsonValue json)
+            SocketNetCommand command = new SocketNetCommand(NetProtocol.ON_CRUSADE_PIRATE_COMPLETED, delegate (JsonValue json)
             {
                 CostInfo cost = null;
                 if (remaining > 0)

@@ -1,0 +1,297 @@
+// Stand-in for the game's servers (load balancer and area server): answers on 127.0.0.1 from the request and a small in-memory store.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+
+/// <summary>
+/// One request per connection. Request: code (Int16), flags (byte: 1 body zipped, 2 zip the reply),
+/// body length (Int32), body (UTF-8 JSON). Reply: flags (byte: 1 zipped), length (Int32), body.
+/// Integers little-endian; zipped bodies are gzip.
+/// </summary>
+public class GameServer
+{
+    public const int DefaultPort = 10716;
+    public const int AreaId = 1;
+
+    private TcpListener listener_;
+    private Thread acceptThread_;
+
+    // account -> uid, password; "uid:areaId" -> role; uid -> areas with a role
+    private readonly Dictionary<string, string[]> accounts_ = new Dictionary<string, string[]>();
+    private readonly Dictionary<string, JsonObject> roles_ = new Dictionary<string, JsonObject>();
+    private readonly Dictionary<string, List<int>> userAreas_ = new Dictionary<string, List<int>>();
+    private int nextId_ = 10000;
+
+    public int Port { get; private set; }
+
+    /// <summary>Port 0 takes any free port; Port tells which.</summary>
+    public void Start(int port)
+    {
+        listener_ = new TcpListener(IPAddress.Loopback, port);
+        listener_.Start();
+        Port = ((IPEndPoint)listener_.LocalEndpoint).Port;
+        acceptThread_ = new Thread(AcceptLoop) { IsBackground = true, Name = "GameServer" };
+        acceptThread_.Start();
+    }
+
+    public void Stop()
+    {
+        if (listener_ == null)
+        {
+            return;
+        }
+        listener_.Stop();
+        acceptThread_.Join();
+        listener_ = null;
+    }
+
+    private void AcceptLoop()
+    {
+        TcpListener listener = listener_;
+        while (true)
+        {
+            TcpClient client;
+            try
+            {
+                client = listener.AcceptTcpClient();
+            }
+            catch (SocketException)
+            {
+                return;
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
+            ThreadPool.QueueUserWorkItem(_ => Serve(client));
+        }
+    }
+
+    private void Serve(TcpClient client)
+    {
+        using (client)
+        {
+            try
+            {
+                NetworkStream stream = client.GetStream();
+                BinaryReader reader = new BinaryReader(stream);
+                short code = reader.ReadInt16();
+                byte flags = reader.ReadByte();
+                byte[] body = reader.ReadBytes(reader.ReadInt32());
+                if ((flags & 1) != 0)
+                {
+                    body = Unzip(body);
+                }
+                JsonObject reply;
+                lock (accounts_)
+                {
+                    reply = Answer(code, JsonNode.Parse(body.Length == 0 ? "{}" : Encoding.UTF8.GetString(body)).AsObject());
+                }
+                reply["tc"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                byte[] data = Encoding.UTF8.GetBytes(reply.ToJsonString());
+                bool zip = (flags & 2) != 0;
+                if (zip)
+                {
+                    data = Zip(data);
+                }
+                BinaryWriter writer = new BinaryWriter(stream);
+                writer.Write((byte)(zip ? 1 : 0));
+                writer.Write(data.Length);
+                writer.Write(data);
+                writer.Flush();
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("[GameServer] " + e.Message);
+            }
+        }
+    }
+
+    /// <summary>Codes from 0 up carry their fields in "root"; a "root" array is a batch.</summary>
+    private JsonObject Answer(short code, JsonObject body)
+    {
+        JsonNode root = code >= 0 ? body["root"] : body;
+        if (root is JsonArray batch)
+        {
+            JsonArray rsp = new JsonArray();
+            foreach (JsonNode item in batch)
+            {
+                short command = (short)Int(item.AsObject(), "command");
+                JsonObject one = Handle(command, item.AsObject());
+                one["command"] = command;
+                rsp.Add(one);
+            }
+            return new JsonObject { ["sc"] = 0, ["rsp"] = rsp };
+        }
+        return Handle(code, root as JsonObject ?? new JsonObject());
+    }
+
+    private JsonObject Handle(short code, JsonObject req)
+    {
+        JsonObject reply = new JsonObject { ["sc"] = 0 };
+        switch (code)
+        {
+            case 304: // version check: the client's own version, so no update is offered
+                reply["versionCode"] = Int(req, "versionCode");
+                reply["version"] = Int(req, "versionCode").ToString();
+                reply["openSocial"] = 0;
+                reply["force"] = 0;
+                break;
+            case 300: // server list: this server is the one area
+                reply["notices"] = new JsonArray();
+                reply["areaList"] = new JsonArray(new JsonObject
+                {
+                    ["areaId"] = AreaId, ["areaName"] = "127.0.0.1", ["status"] = 1, ["host"] = "127.0.0.1", ["port"] = Port
+                });
+                break;
+            case 460: // register (a quick account logs in again when it exists)
+            case 461: // log in
+                return Account(code == 460, Str(req, "account"), Str(req, "password"), Int(req, "accountType"));
+            case 453: // a role was created in areaId
+                AddArea(Str(req, "uid"), Int(req, "areaId"));
+                break;
+            case 454: // areas where the user has a role
+                reply["areaList"] = Areas(Str(req, "uid"));
+                break;
+            case 455: // uid of a third-party account
+                string[] found;
+                string uid = accounts_.TryGetValue(Str(req, "account"), out found) ? found[0] : string.Empty;
+                reply["uid"] = uid;
+                reply["areaList"] = Areas(uid);
+                break;
+            case 20006: // config sync: nothing newer than the bundled configs
+                reply["downloadUrl"] = "http://127.0.0.1:" + Port + "/config/";
+                reply["configs"] = new JsonArray();
+                break;
+            case 20002: // role log-in
+                JsonObject role;
+                reply["exist"] = roles_.TryGetValue(Str(req, "loginId") + ":" + Int(req, "areaId"), out role) ? 1 : 0;
+                if (role != null)
+                {
+                    reply["token"] = (string)role["token"];
+                    reply["gameProfile"] = role["gameProfile"].DeepClone();
+                }
+                break;
+            case 20003: // role creation: a plain starting profile
+                string loginId = Str(req, "loginId");
+                string gpId = (nextId_++).ToString();
+                role = new JsonObject
+                {
+                    ["token"] = Guid.NewGuid().ToString("N"),
+                    ["gameProfile"] = new JsonObject
+                    {
+                        ["gpId"] = gpId, ["name"] = "Player" + gpId, ["level"] = 1, ["vipLevel"] = 0,
+                        ["icon"] = Str(req, "icon"), ["sign"] = string.Empty, ["lang"] = Str(req, "lang")
+                    }
+                };
+                roles_[loginId + ":" + Int(req, "areaId")] = role;
+                reply["token"] = (string)role["token"];
+                reply["gameProfile"] = role["gameProfile"].DeepClone();
+                break;
+        }
+        return reply;
+    }
+
+    /// <summary>
+    /// Error codes as the client maps them: 1061 a space in the account, 1066 a password shorter
+    /// than 6, 1065 the account exists, 1062 wrong password or no such account. A quick account
+    /// (type 100, no password) registering again logs in.
+    /// </summary>
+    private JsonObject Account(bool register, string account, string password, int accountType)
+    {
+        string[] found;
+        bool exists = accounts_.TryGetValue(account, out found);
+        bool quick = accountType == 100;
+        int sc = 0;
+        if (register && account.Contains(" "))
+        {
+            sc = 1061;
+        }
+        else if (register && !quick && password.Length < 6)
+        {
+            sc = 1066;
+        }
+        else if (register && exists && !quick)
+        {
+            sc = 1065;
+        }
+        else if (!register && (!exists || found[1] != password))
+        {
+            sc = 1062;
+        }
+        else if (!exists)
+        {
+            found = new[] { (nextId_++).ToString(), password, accountType.ToString() };
+            accounts_[account] = found;
+        }
+        JsonObject reply = new JsonObject { ["sc"] = sc };
+        if (sc == 0)
+        {
+            reply["uid"] = found[0];
+            reply["loginAccounts"] = new JsonArray(new JsonObject { ["accountType"] = int.Parse(found[2]), ["account"] = account });
+        }
+        return reply;
+    }
+
+    private void AddArea(string uid, int areaId)
+    {
+        List<int> areas;
+        if (!userAreas_.TryGetValue(uid, out areas))
+        {
+            userAreas_[uid] = areas = new List<int>();
+        }
+        if (!areas.Contains(areaId))
+        {
+            areas.Add(areaId);
+        }
+    }
+
+    private JsonArray Areas(string uid)
+    {
+        JsonArray list = new JsonArray();
+        List<int> areas;
+        if (userAreas_.TryGetValue(uid, out areas))
+        {
+            areas.ForEach(a => list.Add(a));
+        }
+        return list;
+    }
+
+    private static string Str(JsonObject req, string key)
+    {
+        JsonNode v = req[key];
+        return v == null ? string.Empty : v.ToString();
+    }
+
+    private static int Int(JsonObject req, string key)
+    {
+        int v;
+        return int.TryParse(Str(req, key), out v) ? v : 0;
+    }
+
+    private static byte[] Zip(byte[] data)
+    {
+        MemoryStream output = new MemoryStream();
+        using (GZipStream gzip = new GZipStream(output, CompressionMode.Compress))
+        {
+            gzip.Write(data, 0, data.Length);
+        }
+        return output.ToArray();
+    }
+
+    private static byte[] Unzip(byte[] data)
+    {
+        MemoryStream output = new MemoryStream();
+        using (GZipStream gzip = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
+        {
+            gzip.CopyTo(output);
+        }
+        return output.ToArray();
+    }
+}
