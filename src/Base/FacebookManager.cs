@@ -75,7 +75,7 @@ namespace Base
             {
                 SocketNetCommand cmd = new SocketNetCommand((short)NetProtocol.ON_GET_UID_BY_ACCOUNTTYPE, (json) => { GetUIDSuccess(thirdUID, json); }, GetUIDFail);
                 cmd.AddField("account", thirdUID);
-                cmd.AddField("accountType", (int)AccountType.Facebook);
+                cmd.AddField("accountType", (int)AccountType.fbAccountType);
                 SocketManager.GetInstance().SendToLoad(cmd);
             }
             
