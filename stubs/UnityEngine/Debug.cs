@@ -1,0 +1,33 @@
+// Stand-in for UnityEngine.Debug: log lines to the console; scene-view line drawing draws nothing (no renderer).
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        static readonly object consoleLock = new object();
+
+        static void Write(LogType type, object message)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            lock (consoleLock)
+            {
+                switch (type)
+                {
+                    case LogType.Log: Console.WriteLine(text); break;
+                    case LogType.Warning: Console.WriteLine("Warning: " + text); break;
+                    default: Console.WriteLine(type + ": " + text); break;
+                }
+            }
+        }
+
+        public static void Log(object message) { Write(LogType.Log, message); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message); }
+        public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+    }
+}
