@@ -12,7 +12,7 @@ namespace Base
 
         public ActiveBuilding(LSharpBehavior behavior) : base(behavior)
         {
-            typeId = (int) BuildingTypeID.Active;
+            typeId = (int) BuildingType.Active;
         }
 
         public override BuildingData OnAwake(Building build, BuildingInfo info)
@@ -64,7 +64,7 @@ namespace Base
                 mat.mainTexture = snowSkin;
                 // The snow effect goes on the first Active building that BuildingManager returns,
                 // not necessarily on this one.
-                EffectHelper.Create("dashu_xiaxue", BuildingManager.Instance.GetBuildingsByType((int)BuildingTypeID.Active)[0].Model.transform);
+                EffectHelper.Create("dashu_xiaxue", BuildingManager.Instance.GetBuildingsByType((int)BuildingType.Active)[0].Model.transform);
             }
             else
             {

@@ -72,7 +72,7 @@ public class BuyPanelController : ResListPanelController
         onBtnClick = onConfirm;
 
         // A placeholder count of 1. _StartCD overwrites it with the live cost.
-        var dm = KnapsackItem.Create(KnapsackItemType.Diamond, 1);
+        var dm = KnapsackItem.Create(BaseKnapsackType.Diamond, 1);
         costInfo = new CostInfo();
         costInfo.AddItem(dm);
 

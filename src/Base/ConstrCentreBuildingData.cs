@@ -267,7 +267,7 @@ public class ConstrCentreBuildingData : BuildingData
         net.AddField( "id", info.ID );
         // Sends the experience the player will have after this order's EXP reward, so the next
         // order is generated for that amount.
-        int exp = KnapsackManager.Instance.GetExp() + info.Reward.GetItem( NumType.EXP ).GetNum();
+        int exp = KnapsackManager.Instance.GetExp() + info.Reward.GetItem( BaseKnapsackType.Exp ).GetNum();
         net.AddField( "newTaskInfo", ConstrOrderManager.Instance.NewTaskInfo( info.ID, exp, 0 ) );
         SocketDelayManager.Instance.SendDelay( net );
     }

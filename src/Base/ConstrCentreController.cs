@@ -114,11 +114,11 @@ namespace Base
 
         private void RefreshNum(int type)
         {
-            if (type == (int)KnapsackRewardType.Coin)
+            if (type == (int)BaseKnapsackType.Coin)
             {
                 coinLabel.text = KnapsackManager.Instance.GetCoin().ToString();
             }
-            else if (type == (int)KnapsackRewardType.Diamond)
+            else if (type == (int)BaseKnapsackType.Diamond)
             {
                 diamondLabel.text = KnapsackManager.Instance.GetDiamond().ToString();
             }

@@ -134,7 +134,7 @@ namespace Base
                     // The diamond price to skip the wait shrinks with the remaining time, so it is
                     // recalculated on each tick.
                     refreshCost = TimeCostManager.Instance.GetCostByTime(TimeCostType.CentreOrder, (int)OrderInfo.RemainingTime);
-                    refreshDiamondLabel.text = refreshCost.GetItem((int)KnapsackRewardType.Diamond).GetNum().ToString();
+                    refreshDiamondLabel.text = refreshCost.GetItem((int)BaseKnapsackType.Diamond).GetNum().ToString();
                 }
             }
 

@@ -123,8 +123,8 @@ namespace Base
 
             nameLabel.text = LanguageTool.GetText(string.Format("dst_{0}", orderInfo.DstId));
 
-            coinReward.Refresh(orderInfo.Reward.GetItem((int)KnapsackRewardType.Coin), false);
-            expReward.Refresh(orderInfo.Reward.GetItem((int)KnapsackRewardType.Exp), false);
+            coinReward.Refresh(orderInfo.Reward.GetItem((int)BaseKnapsackType.Coin), false);
+            expReward.Refresh(orderInfo.Reward.GetItem((int)BaseKnapsackType.Exp), false);
 
             CentreOrderDstConfig dstConfig = ConstrOrderDstManager.Instance.GetConfig(orderInfo.DstId);
 

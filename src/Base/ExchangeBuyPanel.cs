@@ -166,7 +166,7 @@ namespace Base
 
         private void OnConfirm(GameObject go)
         {
-            if (RewardManager.Instance.CostCheck(RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)KnapsackItem.ItemID.Gold, GetCostNum())), true, FastRefreshOrder))
+            if (RewardManager.Instance.CostCheck(RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)BaseKnapsackType.Diamond, GetCostNum())), true, FastRefreshOrder))
                 FastRefreshOrder();
         }
 
@@ -246,7 +246,7 @@ namespace Base
             // before any payment prompt.
             if (WarehouseManager.Instance.CheckSpace(order.Item, true))
             {
-                var cost = RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)KnapsackItem.ItemID.Coin, order.Price));
+                var cost = RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)BaseKnapsackType.Coin, order.Price));
                 // If coins are short, CostCheck is given CheckBuy to run later; on success it
                 // returns true and the confirm dialog opens now.
                 var moneyCheck = RewardManager.Instance.CostCheck(cost, true, () => CheckBuy(order));
@@ -258,7 +258,7 @@ namespace Base
         private void CheckBuy(ExchangeBuildingData.Order order)
         {
             CostInfo cost = new CostInfo();
-            cost.AddItem(KnapsackItem.Create((int)KnapsackItem.ItemID.Coin, order.Price));
+            cost.AddItem(KnapsackItem.Create((int)BaseKnapsackType.Coin, order.Price));
             BuyPanelController.Create(LanguageTool.GetText(LanguageExchangeKeys.exchange_buy_tip), cost, () =>
             {
                 master.OnBuyOrder(order.GpId, order.ColumnId, order.AddTime);

@@ -141,7 +141,7 @@ namespace Base
 
         private void OnBuy(ExchangeBuildingData.Order order)
         {
-            var cost = RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)KnapsackItem.ItemID.Coin, order.Price));
+            var cost = RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)BaseKnapsackType.Coin, order.Price));
             var moneyCheck = RewardManager.Instance.CostCheck(cost, true, ()=> CheckBuy(order));
             if(moneyCheck)
                 CheckBuy(order);
@@ -150,7 +150,7 @@ namespace Base
         private void CheckBuy(ExchangeBuildingData.Order order)
         {
             CostInfo cost = new CostInfo();
-            cost.AddItem(KnapsackItem.Create((int)KnapsackItem.ItemID.Coin, order.Price));
+            cost.AddItem(KnapsackItem.Create((int)BaseKnapsackType.Coin, order.Price));
             BuyPanelController.Create(LanguageTool.GetText(LanguageExchangeKeys.exchange_buy_tip), cost, () =>
             {
                 // NPC posts are bought through a separate command that uses the role id instead of

@@ -36,7 +36,7 @@ namespace Base {
 			
 			SetPosition(info.Pos);
 			// Boxes belonging to the player show as gold, others as silver.
-			boxCtrl.Init(info.IsSelf ? BoxQuality.Gold : BoxQuality.Silver);
+			boxCtrl.Init(info.IsSelf ? BoxQuality.Best : BoxQuality.Good);
 			transform.localEulerAngles = new Vector3(0, UnityEngine.Random.Range(-45f, 90f), 0);
 
 			boxInfo = info;

@@ -249,7 +249,7 @@ namespace Base
                 int count = friendInfoList.Count - FriendManager.Instance.GetNpcCount();
                 titleNum.text = string.Format("{0}/{1}", count, FriendManager.Instance.FriendMax);
                 flowerName.enabled = flowerNum.enabled = flowerSpr.enabled = true;
-                flowerNum.text = KnapsackManager.Instance.GetItemNum((int)ConfigItemEnum.Flower).ToString();
+                flowerNum.text = KnapsackManager.Instance.GetItemNum((int)BaseKnapsackType.Flower).ToString();
             }
             else if(mFriendType == FriendType.Attent)
             {
@@ -325,7 +325,7 @@ namespace Base
         {
             // The flower count is checked here before the request is sent. The count is read again
             // in the reply callback to show what remains.
-            if(KnapsackManager.Instance.GetItemNum((int)ConfigItemEnum.Flower) > 0)
+            if(KnapsackManager.Instance.GetItemNum((int)BaseKnapsackType.Flower) > 0)
             {
                 FriendManager.Instance.SendGiveFlower(friendId, (json) =>
                 {
@@ -352,7 +352,7 @@ namespace Base
         {
             if(mFriendType == FriendType.Friend)
             {
-                flowerNum.text = KnapsackManager.Instance.GetItemNum((int)ConfigItemEnum.Flower).ToString();
+                flowerNum.text = KnapsackManager.Instance.GetItemNum((int)BaseKnapsackType.Flower).ToString();
                 titleTable.Reposition();
                 flowerTable.Reposition();
                 infoTable.Reposition();
@@ -366,7 +366,7 @@ namespace Base
             // gate but show different tips when it fails.
             if(FriendManager.Instance.CheckAddFriend())
             {
-                FriendManager.Instance.AddFriendRequest(friendId, (int)FriendAddType.Agree);
+                FriendManager.Instance.AddFriendRequest(friendId, (int)AddType.Fans);
             }
             else
             {
@@ -378,7 +378,7 @@ namespace Base
         {
             if(FriendManager.Instance.CheckAddFriend())
             {
-                FriendManager.Instance.AddFriendRequest(friendId, (int)FriendAddType.Recommend);
+                FriendManager.Instance.AddFriendRequest(friendId, (int)AddType.Recommend);
             }
             else
             {
@@ -396,7 +396,7 @@ namespace Base
             // Empty input is ignored. Any other text is sent unchanged as the player id.
             if(!string.IsNullOrEmpty(input.value))
             {
-                FriendManager.Instance.AddFriendRequest(input.value, (int)FriendAddType.Default);
+                FriendManager.Instance.AddFriendRequest(input.value, (int)AddType.Search);
             }
         }
 

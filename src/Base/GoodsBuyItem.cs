@@ -113,7 +113,7 @@ namespace Base
                 goodsSold.priceLabel.text = goodsSold.priceRedLabel.text = order.Price.ToString();
                 // Sets the price colour from the current coin count right away, without waiting
                 // for a balance change.
-                OnChange((int)KnapsackItem.ItemID.Coin);
+                OnChange((int)BaseKnapsackType.Coin);
             }
             else if (order.State == ExchangeState.SoldOut)
             {
@@ -148,9 +148,9 @@ namespace Base
         private void OnChange(int type)
         {
 
-            if (type == (int)KnapsackItem.ItemID.Coin && exchangeOrder != null)
+            if (type == (int)BaseKnapsackType.Coin && exchangeOrder != null)
             {
-                bool enough = KnapsackManager.Instance.GetItemNum((int)KnapsackItem.ItemID.Coin) >= exchangeOrder.Price;
+                bool enough = KnapsackManager.Instance.GetItemNum((int)BaseKnapsackType.Coin) >= exchangeOrder.Price;
                 goodsSold.priceLabel.enabled = enough;
                 goodsSold.priceRedLabel.enabled = !enough;
             }

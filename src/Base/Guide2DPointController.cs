@@ -180,14 +180,14 @@ namespace Base
                     navPoint.Fetch(panelObj);
                     if (navPoint.Obj != null)
                     {
-                        if (navPoint.PointType == NavigatePointType.GameBuildNav)
+                        if (navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_build)
                         {
                             // Build targets wait one more second before the overlay is placed on
                             // them.
                             yield return new WaitForSeconds(1f);
                         }
                         //BUILD 状态检查
-                        if (navPoint.PointType == NavigatePointType.GameMainNav)
+                        if (navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_normal)
                         {
                             // While a main-screen target is inactive, the background and colliders
                             // stay hidden. If no building is registered (Reg is null), the task
@@ -511,7 +511,7 @@ namespace Base
 
             // Drag and fixation targets only hide the overlay here, because TryNextGuide finishes
             // them after the drop.
-            if (navPoint.PointType == NavigatePointType.DragNav || navPoint.PointType == NavigatePointType.FixationNav)
+            if (navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_farmseed || navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_buildproduce)
             {
                 Object.Destroy(mAnchor);
                 GuidePanelController.Instance.HideBG();
@@ -652,7 +652,7 @@ namespace Base
             {
                 // A drag target is given back to its original parent once it goes inactive. It
                 // waits at most one frame and then ends either way.
-                if (navPoint.PointType == NavigatePointType.DragNav)
+                if (navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_farmseed)
                 {
                     if (!navPoint.Obj.activeInHierarchy)
                     {
@@ -667,7 +667,7 @@ namespace Base
 
                 // A fixation target waits until it is inactive and is then placed under the found
                 // panel rather than under the original parent.
-                if (navPoint.PointType == NavigatePointType.FixationNav && GuideManager.Instance.LoopStatusCheck())
+                if (navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_buildproduce && GuideManager.Instance.LoopStatusCheck())
                 {
                     while (true)
                     {
@@ -718,7 +718,7 @@ namespace Base
 			   || type  == "mainTaskGuide" || type == "visitfuncguide"  ||type == "farmSpeed")
             {
                 // Main-screen nav points do not chain into the next step automatically.
-                return !(navPoint.PointType == NavigatePointType.GameMainNav);
+                return !(navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_normal);
             }
             return false;
 

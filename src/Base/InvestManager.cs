@@ -89,7 +89,7 @@ namespace Base
 			// state.
 			if (Tips != isTip) {
 				Tips = isTip;
-				EventNotificationCenter.GetInstance ().Broadcast ("active_tip_notify", (int)ActiveType.Invest, Tips);
+				EventNotificationCenter.GetInstance ().Broadcast ("active_tip_notify", (int)ActivePlanType.Invest, Tips);
 			}
 		}
 

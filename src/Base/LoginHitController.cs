@@ -11,7 +11,7 @@ namespace Base
 			parentGrid = mBehavior.GetComponentInParent<UIGrid> ();
 
 			// Type 1 is passed for the initial state; CheckActive ignores it unless it equals
-			// ActiveType.Login.
+			// ActivePlanType.LoginWeek.
 			CheckActive (1, LoginManager.Instance.Tips);
 			EventNotificationCenter.GetInstance ().AddListener<int, bool> ("active_tip_notify", CheckActive);
 			UIButton btn = mBehavior.GetComponent<UIButton> ();
@@ -27,7 +27,7 @@ namespace Base
 
 		private void CheckActive (int type, bool state)
 		{
-			if (type != (int)ActiveType.Login) {
+			if (type != (int)ActivePlanType.LoginWeek) {
 				return;
 			}
 

@@ -65,10 +65,10 @@ namespace Base
                 return;
             }
             // Currencies and counters have no detail popup.
-            if (rewardInfo.Type == (int)KnapsackType.Coins
-                || rewardInfo.Type == (int)KnapsackType.Gold
-                || rewardInfo.Type == (int)KnapsackType.VictoryCount
-                || rewardInfo.Type == (int)KnapsackType.Scientific)
+            if (rewardInfo.Type == (int)BaseKnapsackType.Coin
+                || rewardInfo.Type == (int)BaseKnapsackType.Diamond
+                || rewardInfo.Type == (int)BaseKnapsackType.Medal
+                || rewardInfo.Type == (int)BaseKnapsackType.Exp)
             {
                 return;
             }

@@ -116,7 +116,7 @@ public class MainTaskController : LMonoBehaviour, IMainUISingleTool
     /// </summary>
     private void ResetPos()
     {
-        OpButton btn = NotifyManager.Instance.GetOpBtn(OpenGridType.MainTaskButton);
+        OpButton btn = NotifyManager.Instance.GetOpBtn(MainTaskManager.NOTIFY_ID);
         if (btn == null)
         {
             return;

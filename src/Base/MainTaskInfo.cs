@@ -151,7 +151,7 @@ public class MainTaskInfo
         // Cost scales with the work left, rounded up. For example, SkipCost 100 with progress 3 of
         // 10 gives ceil(100 × 0.7) = 70. Progress past the goal gives 0 or less.
         int cost = Mathf.CeilToInt(unit.SkipCost * (1f - curValue * 1f / unit.Info.Value));
-        CostInfo info = RuleInfo<CostInfo>.Create(KnapsackItem.Create(KnapsackType.MGold, cost));
+        CostInfo info = RuleInfo<CostInfo>.Create(KnapsackItem.Create(BaseKnapsackType.Diamond, cost));
         return info;
     }
 }

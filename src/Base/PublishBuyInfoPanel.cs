@@ -126,7 +126,7 @@ namespace Base
                 return;
             }
 
-            CostInfo cost = RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)KnapsackType.Coins, AllPrice()));
+            CostInfo cost = RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)BaseKnapsackType.Coin, AllPrice()));
             // If CostCheck returns false it may call SendBuyCommand later, after the player
             // confirms; if it returns true the command is sent now.
             if (RewardManager.Instance.CostCheck(cost, true, SendBuyCommand))
@@ -139,7 +139,7 @@ namespace Base
         {
             // The price is recomputed here because this may run later through the CostCheck
             // callback.
-            CostInfo cost = RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)KnapsackType.Coins, AllPrice()));
+            CostInfo cost = RuleInfo<CostInfo>.Create(KnapsackItem.Create((int)BaseKnapsackType.Coin, AllPrice()));
             SocketNetCommand send = new SocketNetCommand((short)21244, (json) =>
             {
                 ChatBusinessChanel.Instance.PublishInfoActive(false);

@@ -88,7 +88,7 @@ namespace Base
 							// For a common-quality drop, the slot shows the reward item that is
 							// neither coins nor experience. For any other quality it shows only
 							// the drop icon, with no count.
-							if (dropConfg.Quality == EquipQuality.COMMON)
+							if (dropConfg.Quality == BoxQuality.None)
 							{
 								var rewardItem = roleData.GetRoleWorkInfo(config.ID).Reward.GetItems();
 								KnapsackItem item = rewardItem.Find(r => r.GetItemType() != 101 && r.GetItemType() != 100003);

@@ -69,7 +69,7 @@ namespace Base
 				else
 				{
 					DropConfig dropConfg = DropManager.Instance.GetConfig(RoleWorkManager.Instance.GetConfig(roleData.WorkID).DropID);
-					if (dropConfg.Quality == EquipQuality.COMMON)
+					if (dropConfg.Quality == BoxQuality.None)
 					{
 						var rewardItem = roleData.GetRoleWorkInfo(roleData.WorkID).Reward.GetItems();
 						KnapsackItem item = rewardItem.Find(r => r.GetItemType() != 101 && r.GetItemType() != 100003);

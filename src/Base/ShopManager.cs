@@ -257,15 +257,15 @@ namespace Base
                         // Type 0 gives diamonds and type 1 coins, both with the gift, e.g. Money
                         // 60 and MoneyGift 6 give 66; any other type gives diamonds without the
                         // gift.
-                        item = KnapsackItem.Create((int)KnapsackItemType.DIAMOND, config.Money + config.MoneyGift);
+                        item = KnapsackItem.Create((int)BaseKnapsackType.Diamond, config.Money + config.MoneyGift);
                     }
                     else if (config.GoodType == 1)
                     {
-                        item = KnapsackItem.Create((int)KnapsackItemType.COIN, config.Money + config.MoneyGift);
+                        item = KnapsackItem.Create((int)BaseKnapsackType.Coin, config.Money + config.MoneyGift);
                     }
                     else
                     {
-                        item = KnapsackItem.Create((int)KnapsackItemType.DIAMOND, config.Money);
+                        item = KnapsackItem.Create((int)BaseKnapsackType.Diamond, config.Money);
                     }
 
                     RewardInfo reward = RuleInfo<RewardInfo>.Create(item);

@@ -55,8 +55,8 @@ namespace Base
             limitGrid.Resize(giftArray.Length,true);
 
             KnapsackManager.Instance.changeNumEvent += OnSetNum;
-            OnSetNum((int)KnapsackItemType.COIN);
-            OnSetNum((int)KnapsackItemType.DIAMOND);
+            OnSetNum((int)BaseKnapsackType.Coin);
+            OnSetNum((int)BaseKnapsackType.Diamond);
 
             MallManager.Instance.dayUpdateEvent += OnDayUpdate;
         }
@@ -107,11 +107,11 @@ namespace Base
 
         private void OnSetNum(int typeId)
         {
-            if (typeId == (int)KnapsackItemType.DIAMOND)
+            if (typeId == (int)BaseKnapsackType.Diamond)
             {
                 diamondLabel.text = KnapsackManager.Instance.GetDiamond().ToString();
             }
-            else if (typeId == (int)KnapsackItemType.COIN)
+            else if (typeId == (int)BaseKnapsackType.Coin)
             {
                 coinLabel.text = KnapsackManager.Instance.GetCoin().ToString();
             }

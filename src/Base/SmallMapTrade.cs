@@ -101,10 +101,10 @@ namespace Base
         /// </summary>
         private void OnIconPress(GameObject obj, bool status)
         {
-            if (resId == (int)ResourceID.None ||
-                resId == (int)ResourceID.Coin ||
-                resId == (int)ResourceID.Golds ||
-                resId == (int)ResourceID.Reputation)
+            if (resId == (int)BaseKnapsackType.None ||
+                resId == (int)BaseKnapsackType.Coin ||
+                resId == (int)BaseKnapsackType.Diamond ||
+                resId == (int)BaseKnapsackType.Exp)
             {
                 return;
             }

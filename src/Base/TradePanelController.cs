@@ -302,7 +302,7 @@ namespace Base
             });
 
             cmd.AddField("buildId", curData.Id);
-			int exp = KnapsackManager.Instance.GetExp() + curData.TradeInfo.Reward.GetItem((int)ItemDefine.Exp).GetNum();
+			int exp = KnapsackManager.Instance.GetExp() + curData.TradeInfo.Reward.GetItem((int)BaseKnapsackType.Exp).GetNum();
 			cmd.AddField("tradeInfo", TradeShipOrderManager.Instance.NewOrderJson(curData,exp));
             SocketDelayManager.Instance.SendDelay(cmd);
         }
@@ -325,7 +325,7 @@ namespace Base
                     _refreshRemainingTime = curData.ShipInfo.RefreshTime - GameManager.GetInstance().GetCurrentTime();
                     refreshTimeLabel.text = Timer.GetFormatTime((long)Mathf.Max(0, _refreshRemainingTime), false);
                     clearCdCost.Refresh(TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeOrderRefresh,
-                                            (int)_refreshRemainingTime).GetItem((int)ItemDefine.Diamond), false);
+                                            (int)_refreshRemainingTime).GetItem((int)BaseKnapsackType.Diamond), false);
                 }
 
                 if (lastStatus != curData.CurrentState)

@@ -92,7 +92,7 @@ public class TreeServer : ServerRequestHandler
                 // diamonds for the time remaining.
                 if (mCmd.FieldMap.Get("type").GetInt() == 1)
                 {
-                    costInfo.AddItem(KnapsackItem.Create(KnapsackItemType.ProductionSpeedItem, 1));
+                    costInfo.AddItem(KnapsackItem.Create(BaseKnapsackType.Fertilizer, 1));
                 }
                 else
                 {
@@ -100,7 +100,7 @@ public class TreeServer : ServerRequestHandler
                     // priced for zero time. For example, EndTime 900 and operatorTime 1000 give 0.
                     remainTime = (int)UnityEngine.Mathf.Max(((TreeBuildingData)tree.data).EndTime - operatorTime, 0f);
                     cost = TimeCostManager.Instance.GetDiamondNumByTime(TimeCostType.Produce, remainTime);
-                    costInfo.AddItem(KnapsackItem.Create(KnapsackItemType.Diamond, cost));
+                    costInfo.AddItem(KnapsackItem.Create(BaseKnapsackType.Diamond, cost));
                 }
             }
         }
