@@ -596,6 +596,16 @@ namespace Base
 
             SocketManager.GetInstance().Send(command);
         }
+        /// <summary>
+        /// Drops a beaten pirate from both lists and frees its crew; a second call finds nothing.
+        /// </summary>
+        public void DeletePirate(ExplorePirateInfo info)
+        {
+            if (userPirateList.Remove(info) | pirateList.Remove(info))
+            {
+                info.RoleList.ForEach(role => workingRoleList.Remove(role));
+            }
+        }
         void AddRoleList(List<int> list)
         {
             workingRoleList.AddRange(list);
