@@ -508,7 +508,7 @@ namespace Base
 
 			//B宫殿建造成功弹层
 			if (CreateBuildingPanelController.Instance != null) {
-				if (!GuideController.Instance.IsGuiding () && config.Type != (int)BuildingType.T_Main) {
+				if (!GuideController.Instance.IsGuiding () && config.Type != (int)BuildingType.Active) {
 					CreateBuildingPanelController.Instance.SetActive (true);
 				} else {
 					CreateBuildingPanelController.Instance.GetComponent<UIComponent> ().End ();

@@ -62,7 +62,7 @@ namespace Base
                 Sort = (int)otherJson.Get("sort").GetInt();
             }
 
-            if (Type == (int)BuildingType.OrderBoard)
+            if (Type == (int)BuildingType.Factory)
             {                
                 JsonValue levelRes = otherJson.Get("unlock");
                 for (int i = 0, max = levelRes.GetLength(); i < max; i++)
@@ -73,7 +73,7 @@ namespace Base
                 }
                 MaxQueue = 1 + diamondCostDic.Count;                
             }
-            else if (Type == (int)BuildingType.LogisticsCenter)
+            else if (Type == (int)BuildingType.Exchange)
             {
                 int openCount = (int)otherJson.Get("columnOpenNum").GetInt();
                 JsonValue levelRes = otherJson.Get("unlock");
@@ -94,7 +94,7 @@ namespace Base
                     sellLimitDic.Add(sellLevelRes.Get(i).Get("type").GetInt(), sellLevelRes.Get(i).Get("num").GetInt());
                 }
             }
-            else if (Type == (int)BuildingType.Logistics)
+            else if (Type == (int)BuildingType.TradePort)
             {
                 MaxQueue = 1;
             }
@@ -108,7 +108,7 @@ namespace Base
                 // building itself as well as the listed Ids.
                 LinkList.Add(Id);
             }
-            else if (Type == (int)BuildingType.Oganization)
+            else if (Type == (int)BuildingType.Role)
             {
                 JsonValue roleRes = otherJson.Get("roleDec");
                 for (int i = 0, max = roleRes.GetLength(); i < max; i++)
@@ -116,7 +116,7 @@ namespace Base
                     RoleRes.Add(roleRes.Get(i).GetInt());
                 }
             }
-            else if (Type == (int)BuildingType.ConstrCentre)
+            else if (Type == (int)BuildingType.Tree)
             {
                 NormalGrowTimes = otherJson.Get("times").GetInt();
                 HelpGrowTimes = otherJson.Get("helpTimes").GetInt();
@@ -125,7 +125,7 @@ namespace Base
                 // The help reward is always item 101, with the count taken from helpCoin.
                 HelpRewardItem = KnapsackItem.Create(101, otherJson.Get("helpCoin").GetInt());
                 Environment = otherJson.Get("env").GetInt();
-                // For a construction centre, these values replace the Develop or Environment set
+                // For a tree, these values replace the Develop or Environment set
                 // from envValue above.
                 Develop = otherJson.Get("Develop").GetInt();
             }
@@ -227,7 +227,7 @@ namespace Base
         {
             get
             {
-                if (Type == (int)BuildingType.Police) return 10000;//特殊处理，当建造类型为警察局的所有表现都读取一样的Id
+                if (Type == (int)BuildingType.Centre) return 10000;//特殊处理，当建造类型为建设中心的所有表现都读取一样的Id
                 return Id;
             }
         }

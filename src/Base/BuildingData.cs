@@ -232,7 +232,7 @@ namespace Base
             }
             StarCount = count;
 
-            Current = HasNormalReward() ? AirShipState.Wait : AirShipState.Idle;
+            Current = HasNormalReward() ? AirShipState.Finish : AirShipState.Idle;
             hitData = new UIHitData(UIHitType.AirShip, ConfigId, build.gameObject, ((SystemDelegate.VoidDelegate)(() => { build.bd.KeepInScreen(build, new Vector3(300, 250, 0)); })));
             KnapsackManager.Instance.changeNumEvent += OnChange;
             // Runs once at once so the hint reflects the backpack before any change event arrives.

@@ -115,9 +115,9 @@ namespace Base
 
             JsonValue info = new JsonValue();
 
-            // The info block depends on the building type; producers, role buildings and all
+            // The info block depends on the building type; trees, role buildings and all
             // others get different fields.
-            if (conf.Type == BuildingType.Producer)
+            if (conf.Type == (int)BuildingType.Tree)
             {
                 var res = conf.AllRes;
                 // Only the first resource in the list sets the first production end time; with
@@ -137,7 +137,7 @@ namespace Base
                 info.Add("name", string.Empty);
                 info.Add("level", 0);
             }
-            else if (conf.Type == BuildingType.Role)
+            else if (conf.Type == (int)BuildingType.Role)
             {
                 // Role buildings start producing only after construction, so both durations are
                 // added.

@@ -44,8 +44,8 @@ namespace Base
 
 		private void OnBtnClick ()
 		{
-			// This takes the first EVENT_NPC building and throws if none exists.
-			Building building = BuildingManager.Instance.GetBuildingsByType (BuildingType.EVENT_NPC) [0];
+			// This takes the first Active building and throws if none exists.
+			Building building = BuildingManager.Instance.GetBuildingsByType ((int)BuildingType.Active) [0];
 			building.OnTap ((Gesture)null);
 			// This keeps the tapped building on screen with a fixed offset.
 			building.bd.KeepInScreen (building, new Vector3 (300f, 250f, 0f));

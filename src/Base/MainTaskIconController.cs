@@ -44,7 +44,7 @@ public class MainTaskIconController : LMonoBehaviour
             // Animals and landscape buildings are centered. Other buildings keep the pivot and
             // position set in the prefab.
             if (icon.IconType == MainTaskIconType.Animal
-                || (icon.IconType == MainTaskIconType.Build && config.Type == (int)BuildingType.Landscape))
+                || (icon.IconType == MainTaskIconType.Build && config.Type == (int)BuildingType.Decoration))
             {
                 buildIcon.pivot = UIWidget.Pivot.Center;
                 buildIcon.transform.localPosition = Vector3.zero;
