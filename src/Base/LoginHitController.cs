@@ -11,7 +11,7 @@ namespace Base
 			parentGrid = mBehavior.GetComponentInParent<UIGrid> ();
 
 			// Type 1 is passed for the initial state; CheckActive ignores it unless it equals
-			// ActiveType.Login.
+			// ActivePlanType.LoginWeek.
 			CheckActive (1, LoginManager.Instance.Tips);
 			EventNotificationCenter.GetInstance ().AddListener<int, bool> ("active_tip_notify", CheckActive);
 			UIButton btn = mBehavior.GetComponent<UIButton> ();
@@ -27,7 +27,7 @@ namespace Base
 
 		private void CheckActive (int type, bool state)
 		{
-			if (type != (int)ActiveType.Login) {
+			if (type != (int)ActivePlanType.LoginWeek) {
 				return;
 			}
 
@@ -44,8 +44,8 @@ namespace Base
 
 		private void OnBtnClick ()
 		{
-			// This takes the first EVENT_NPC building and throws if none exists.
-			Building building = BuildingManager.Instance.GetBuildingsByType (BuildingType.EVENT_NPC) [0];
+			// This takes the first Active building and throws if none exists.
+			Building building = BuildingManager.Instance.GetBuildingsByType ((int)BuildingType.Active) [0];
 			building.OnTap ((Gesture)null);
 			// This keeps the tapped building on screen with a fixed offset.
 			building.bd.KeepInScreen (building, new Vector3 (300f, 250f, 0f));
