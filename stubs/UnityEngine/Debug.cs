@@ -19,6 +19,7 @@ namespace UnityEngine
                     default: Console.WriteLine(type + ": " + text); break;
                 }
             }
+            Application.CallLogCallback(text, "", type);
         }
 
         public static void Log(object message) { Write(LogType.Log, message); }

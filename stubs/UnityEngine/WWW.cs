@@ -1,0 +1,56 @@
+// Stands in for UnityEngine.WWW: reads file paths, and fetches http only from 127.0.0.1.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static readonly HttpClient client = new HttpClient();
+
+        readonly Task<byte[]> fetch;
+        byte[] data;
+        string failure;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || uri.IsFile)
+            {
+                string path = uri != null && uri.IsFile ? uri.LocalPath : url;
+                if (File.Exists(path)) data = File.ReadAllBytes(path);
+                else failure = "Couldn't open file " + path;
+            }
+            else if (uri.Host != "127.0.0.1")
+                failure = "Cannot connect to destination host " + uri.Host + " (only 127.0.0.1 is reachable here)";
+            else
+                fetch = client.GetByteArrayAsync(uri);
+        }
+
+        public string url { get; private set; }
+
+        public bool isDone
+        {
+            get
+            {
+                if (fetch == null || data != null || failure != null) return true;
+                if (!fetch.IsCompleted) return false;
+                if (fetch.IsFaulted || fetch.IsCanceled)
+                    failure = fetch.Exception == null ? "canceled" : fetch.Exception.GetBaseException().Message;
+                else data = fetch.Result;
+                return true;
+            }
+        }
+
+        public override bool keepWaiting { get { return !isDone; } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public string error { get { return isDone ? failure : null; } }
+        public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
+        public string text { get { return new StreamReader(new MemoryStream(bytes), true).ReadToEnd(); } }
+
+        public void Dispose() { }
+    }
+}
