@@ -52,7 +52,6 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute
     {
     }
@@ -78,6 +77,21 @@ namespace UnityEngine
         public AddComponentMenu(string menuName)
         {
             componentMenu = menuName;
+        }
+    }
+}
+
+namespace UnityEngine.Serialization
+{
+    // The field's earlier name in saved data.
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : Attribute
+    {
+        public readonly string oldName;
+
+        public FormerlySerializedAsAttribute(string oldName)
+        {
+            this.oldName = oldName;
         }
     }
 }

@@ -31,6 +31,8 @@ namespace UnityEngine
 
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
 
+    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
+
     public enum TextAnchor
     {
         UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
