@@ -49,6 +49,7 @@ namespace UnityEngine
         public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? failure : null; } }
         public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
+        public int bytesDownloaded { get { return bytes.Length; } }
         public string text { get { return new StreamReader(new MemoryStream(bytes), true).ReadToEnd(); } }
 
         public void Dispose() { }
