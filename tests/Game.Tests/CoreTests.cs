@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using BJFramework;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The core (JSON, BJUtility's files, events) through the program's own callers.
+/// </summary>
+[Collection("Engine")]
+public class CoreTests : IDisposable
+{
+    private readonly string dir_ = Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N"));
+
+    public CoreTests()
+    {
+        Frames.Reset();
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", dir_);
+    }
+
+    public void Dispose()
+    {
+        Frames.Reset();
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", null);
+        if (Directory.Exists(dir_))
+        {
+            Directory.Delete(dir_, true);
+        }
+    }
+
+    [Fact]
+    public void SessionSavesItsUserDataAndReadsItBackAtTheNextStart()
+    {
+        SessionManager first = new GameObject("Session").AddComponent<SessionManager>();
+        Assert.Equal(-100, first.GetGuideEndId());
+        first.SetLoginId("quick_\"a\\b\"\n\u00e9\u4e2d");
+        first.SetLastAreaId(3);
+        first.SetCreateTime(1700000000123L);
+        first.SetSoundVolum(0.25f);
+        first.SetEnableChatTips(false);
+        first.AddLoginAccount("mail@127.0.0.1", 1);
+        first.AddLoginAccount("quick_x", 100);
+        first.SetNotice(JsonUtility.ToObject("{\"flag\":7,\"content\":\"line1\\nline2\"}"));
+        JsonValue nested = JsonValue.Array();
+        nested.Add(JsonUtility.CreateJsonByIntList(new System.Collections.Generic.List<int> { 1, 2 }));
+        first.AddData("grid", nested);
+        first.Save();
+        Assert.True(File.Exists(Path.Combine(dir_, "UserData.json")));
+
+        SessionManager again = new GameObject("Session").AddComponent<SessionManager>();
+        Assert.Equal("quick_\"a\\b\"\n\u00e9\u4e2d", again.GetLoginId());
+        Assert.Equal(3, again.GetLastAreaId());
+        Assert.Equal(1700000000123L, again.GetCreateTime());
+        Assert.Equal(0.25f, again.GetSoundVolume());
+        Assert.False(again.GetEnableChatTips());
+        Assert.Equal("mail@127.0.0.1", again.GetLoginAccount(1));
+        Assert.Equal("quick_x", again.GetLoginAccount(100));
+        Assert.Equal("line1\nline2", again.GetNoticeContent(7));
+        Assert.Equal(2, again.GetDataJson("grid").Get(0).Get(1).GetInt());
+        // Keys the file lacks read as null values: defaults, and no throw.
+        Assert.True(again.GetDataJson("missing").IsNull());
+        Assert.Equal(0, again.GetDataJson("missing").Get(3).Get("x").GetInt());
+        Assert.Null(again.GetDataStr("missing"));
+    }
+
+    [Fact]
+    public void AnOldSaveWithoutVolumesTakesTheReadDefaults()
+    {
+        Directory.CreateDirectory(dir_);
+        File.WriteAllText(Path.Combine(dir_, "UserData.json"), "{\"loginId\":\"u1\", \"notices\":[], \"userAccounts\":[{\"key\":1,\"value\":\"v\"}]}");
+
+        SessionManager session = new GameObject("Session").AddComponent<SessionManager>();
+        Assert.Equal("u1", session.GetLoginId());
+        Assert.Equal(0.5f, session.GetSoundVolume());
+        Assert.True(session.GetEnableChatTips());
+        Assert.Equal("v", session.GetLoginAccount(1));
+        session.AddData("k", 5);
+        Assert.Equal(5, session.GetDataInt("k"));
+    }
+}
