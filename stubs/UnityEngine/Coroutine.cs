@@ -91,7 +91,7 @@ namespace UnityEngine
                 try { more = top.MoveNext(); }
                 catch (Exception e)
                 {
-                    Debug.LogError(e.ToString());
+                    Debug.LogException(e);
                     Stop();
                     return;
                 }

@@ -206,7 +206,7 @@ namespace UnityEngine
             try { return m.Invoke(target, args); }
             catch (TargetInvocationException e)
             {
-                Debug.LogError(e.InnerException.ToString());
+                Debug.LogException(e.InnerException);
                 return null;
             }
         }
