@@ -28,11 +28,21 @@ namespace BJFramework
         }
 
         /// <summary>
-        /// Parses JSON that was written for JavaScript (its \uXXXX escapes included).
+        /// Reads a value stored as text (a config cell, a value from the web view): JSON when it
+        /// parses, else the text itself as a string value; empty text gives a null value.
         /// </summary>
         public static JsonValue ToObjectFromJS(string text)
         {
-            return ToObject(text);
+            if (string.IsNullOrEmpty(text))
+                return JsonValue.Null();
+            try
+            {
+                return JsonValue.Parse(text);
+            }
+            catch (FormatException)
+            {
+                return JsonValue.From(text);
+            }
         }
 
         public static string ToString(JsonValue json)

@@ -60,7 +60,7 @@ namespace LitJson
         /// <summary>
         /// Wraps a C# value: JsonValue as is, string, bool, enum or number; anything else as its text.
         /// </summary>
-        private static JsonValue From(object value)
+        internal static JsonValue From(object value)
         {
             if (value == null)
                 return Null();
