@@ -1,0 +1,57 @@
+// Stands in for FingerGestures' gesture types: what a recogniser passes to its listeners.
+using UnityEngine;
+
+public enum ContinuousGesturePhase
+{
+    None,
+    Started,
+    Updated,
+    Ended,
+}
+
+// What the ray from the camera through the gesture's start point hit.
+public struct ScreenRaycastData
+{
+    public GameObject GameObject;
+    public RaycastHit Hit3D;
+}
+
+public abstract class Gesture
+{
+    public delegate void EventHandler(Gesture gesture);
+
+    public ScreenRaycastData Raycast;
+
+    // The object under the gesture's start point (null when the ray hit nothing).
+    public GameObject Selection
+    {
+        get { return Raycast.GameObject; }
+    }
+}
+
+public class TapGesture : Gesture
+{
+}
+
+public class LongPressGesture : Gesture
+{
+}
+
+public class DragGesture : Gesture
+{
+    public ContinuousGesturePhase Phase;
+    // Screen pixels moved since the last event of this drag.
+    public Vector2 DeltaMove;
+}
+
+public class PinchGesture : Gesture
+{
+    // Change of the distance between the two fingers, in pixels.
+    public float Delta;
+}
+
+public class TwistGesture : Gesture
+{
+    // Degrees turned since the last event.
+    public float DeltaRotation;
+}
