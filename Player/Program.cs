@@ -15,7 +15,9 @@ class Program
     static readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>
     {
         { "quit", rest => Application.Quit() },
-        // click PATH, type PATH TEXT and screen come with the UI stand-in.
+        { "click", rest => Click(rest) },
+        { "type", rest => Type(rest) },
+        { "screen", rest => Print(GameObject.Find("UI Root"), 0) },
     };
 
     static void Main(string[] args)
@@ -64,5 +66,37 @@ class Program
         Action<string> command;
         if (Commands.TryGetValue(name, out command)) command(rest);
         else Console.WriteLine("unknown command: " + name);
+    }
+
+    // click PATH: a pointer's press, release and click on the active object at PATH (names from a scene root).
+    static void Click(string path)
+    {
+        path = path.Trim('"');
+        GameObject go = GameObject.Find("/" + path);
+        if (go == null) Console.WriteLine("no active object " + path);
+        else if (!UICamera.Click(go)) Console.WriteLine("not clickable: " + path);
+    }
+
+    // type PATH TEXT (PATH in quotes when it holds spaces): the input is selected and cleared, gets TEXT, then Enter.
+    static void Type(string rest)
+    {
+        int end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : rest.IndexOf(' ');
+        if (end < 0) end = rest.Length;
+        string path = rest.Substring(0, end).Trim('"');
+        string text = end < rest.Length ? rest.Substring(end + 1).TrimStart() : "";
+        GameObject go = GameObject.Find("/" + path);
+        UIInput input = go == null ? null : go.GetComponent<UIInput>();
+        if (input == null) { Console.WriteLine("no input at " + path); return; }
+        UICamera.Click(go);
+        UICamera.Type(new string('\b', input.value.Length) + text + "\n");
+    }
+
+    // screen: the active objects under the UI Root, one a line, indented by depth, with their labels' text.
+    static void Print(GameObject go, int depth)
+    {
+        if (go == null || !go.activeSelf) return;
+        UILabel label = go.GetComponent<UILabel>();
+        Console.WriteLine(new string(' ', depth * 2) + go.name + (label != null ? ": " + label.text : ""));
+        foreach (Transform child in go.transform) Print(child.gameObject, depth + 1);
     }
 }
