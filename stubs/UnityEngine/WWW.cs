@@ -49,6 +49,17 @@ namespace UnityEngine
         public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? failure : null; } }
         public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
+        // A new texture of the downloaded image (2x2 when the bytes are no image), as the engine gives it.
+        public Texture2D texture
+        {
+            get
+            {
+                Texture2D t = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+                t.LoadImage(bytes);
+                return t;
+            }
+        }
+
         public int bytesDownloaded { get { return bytes.Length; } }
         public string text { get { return new StreamReader(new MemoryStream(bytes), true).ReadToEnd(); } }
 
