@@ -85,6 +85,8 @@ namespace UnityEngine
 
         public Transform[] bones { get { return m_Bones; } set { m_Bones = value; } }
         public bool updateWhenOffscreen { get { return m_UpdateWhenOffscreen; } set { m_UpdateWhenOffscreen = value; } }
+        // Set by the mesh-baking plug-in stand-in from the bones' positions.
+        public Bounds localBounds { get; set; }
     }
 
     public class SpriteRenderer : Renderer
