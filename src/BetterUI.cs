@@ -36,6 +36,11 @@ public class BetterUI : BaseBehavior
         return null;
     }
 
+    public bool Contains(string name)
+    {
+        return Get(name) != null;
+    }
+
     public void Add(GameObject obj)
     {
         if (!m_lstData.Contains(obj))

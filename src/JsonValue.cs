@@ -87,6 +87,11 @@ namespace LitJson
             get { return Get(key); }
         }
 
+        public JsonValue this[int index]
+        {
+            get { return Get(index); }
+        }
+
         public JsonValue Get(string key)
         {
             JsonValue value;
@@ -120,9 +125,10 @@ namespace LitJson
         }
 
         /// <summary>
-        /// Appends; a value that is not an array becomes an empty array first.
+        /// Appends and returns this array; a value that is not an array becomes an empty array
+        /// first.
         /// </summary>
-        public void Add(object value)
+        public JsonValue Add(object value)
         {
             if (kind_ != Kind.Array)
             {
@@ -130,6 +136,7 @@ namespace LitJson
                 list_ = new List<JsonValue>();
             }
             list_.Add(From(value));
+            return this;
         }
 
         public bool IsNull()
@@ -202,6 +209,14 @@ namespace LitJson
         public float GetFloat()
         {
             return (float)GetDouble();
+        }
+
+        /// <summary>
+        /// An object {x, y, z} as a Vector3.
+        /// </summary>
+        public UnityEngine.Vector3 GetVector3()
+        {
+            return new UnityEngine.Vector3(Get("x").GetFloat(), Get("y").GetFloat(), Get("z").GetFloat());
         }
 
         public bool GetBoolean()

@@ -32,7 +32,7 @@ public static class LSharpHelper
     /// Puts a T on go (or takes the one there) and binds a className controller to it; recordUI
     /// makes go's children reachable by name.
     /// </summary>
-    public static T AddLSharp<T>(GameObject go, string className, bool recordUI = true) where T : BaseBehavior
+    public static T AddLSharp<T>(this GameObject go, string className, bool recordUI = true) where T : BaseBehavior
     {
         T beh = go.GetComponent<T>();
         if (beh == null)

@@ -72,6 +72,21 @@ namespace Base
             return mBehavior.GetComponent<T>();
         }
 
+        public T[] GetComponents<T>()
+        {
+            return mBehavior.GetComponents<T>();
+        }
+
+        public static void Destroy(Object obj)
+        {
+            Object.Destroy(obj);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            Object.DestroyImmediate(obj);
+        }
+
         public T GetComponentInChildren<T>()
             where T : Component
         {
