@@ -23,7 +23,7 @@ public static class EffectHelper
         return effect;
     }
 
-    public static GameObject Create(string name, Transform parent, float lifeTime)
+    public static GameObject Create(string name, Transform parent, float lifeTime = 0f)
     {
         if(parent == null)
         {

@@ -39,7 +39,7 @@ namespace Base
             // normal reward; any other state does nothing on tap.
             switch (data.Current)
             {
-                case AirShipState.Incomplete:
+                case AirShipState.Idle:
                     build.PlayClickAnimation(null);
                     AirShipPanelController.Create((AirShipBuildingData)build.data);
                     break;

@@ -133,7 +133,9 @@ namespace Base
 			JsonValue tree = new JsonValue();
 			tree.Add("buildId", build.ID);
 			tree.Add("operatorTime", GameManager.GetInstance().GetCurrentTime());
-			command.AddField("build", JsonValue.Array().Add(tree));
+			JsonValue treeJson = JsonValue.Array();
+			treeJson.Add(tree);
+			command.AddField("build", treeJson);
 			command.AddField("isSpeed", true);
 			command.AddField("type", fastType);
 			SocketDelayManager.Instance.SendDelay(command, false);
