@@ -62,6 +62,7 @@ namespace UnityEngine
         public void LookAt(Transform target) { LookAt(target.position); }
 
         public void Rotate(Vector3 eulers) { localRotation_ = localRotation_ * Quaternion.Euler(eulers); }
+        public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
 
         // The tree.
         public Transform parent { get { return parent_; } set { SetParent(value, true); } }
