@@ -60,6 +60,9 @@ public class UIWidget : MonoBehaviour
         return b;
     }
 
+    // Drawing is not modelled: there is nothing to redraw.
+    public void MarkAsChanged() { }
+
     // Anchors are not modelled: a view places each widget where it stays.
     public void UpdateAnchors() { }
 
