@@ -6,7 +6,7 @@ public static class ColorUtil
     /// Unlisted ColorType values return white. Some types share a value: MainTaskInfoRed matches
     /// Red, MainTaskInfoGreen matches BlueBtnOutline, and DarkGreen matches GreenTitle.
     /// </summary>
-    public static Color ColorFactory(ColorType type)
+    public static Color ColorFactory(this ColorType type)
     {
         switch (type)
         {

@@ -44,7 +44,7 @@ using System.Collections;
             }
         }
     
-        public static void ResetTransform(GameObject target, GameObject parent, bool isLayer = true)
+        public static void ResetTransform(this GameObject target, GameObject parent, bool isLayer = true)
         {
             var t = target.transform;
             // Setting parent before the locals makes the zeroed values relative to the new parent.
@@ -81,7 +81,7 @@ using System.Collections;
             source.transform.localPosition = screenPos;
         }
     
-        public static GameObject FindChildDeep(GameObject parent, string childName)
+        public static GameObject FindChildDeep(this GameObject parent, string childName)
         {
             // Includes inactive objects and the parent itself; returns the first match in
             // hierarchy order.
@@ -147,7 +147,7 @@ using System.Collections;
         /// Runs method on each match before removing it, by index from the end so earlier indices
         /// stay valid.
         /// </summary>
-        public static void RemoveElements<T>(this IList<T> source, Func<T, bool> filter, Action<T> method)
+        public static void RemoveElements<T>(this IList<T> source, Func<T, bool> filter, Action<T> method = null)
         {
             if (source.IsReadOnly)
             {

@@ -279,7 +279,7 @@ public class UIMixLabel : MonoBehaviour
         //判断消息类型，确保消息颜色和标识
         if (create is UILabel)
         {
-            if (chatType == ChatInfoType.world) //世界消息
+            if (chatType == ChatInfoType.system) //系统消息
             {
                 UIHelper.SetRedBrown(create.gameObject.GetComponent<UILabel>());
             }

@@ -76,7 +76,7 @@ namespace Base
 			boxGrid = mBehavior.GetGrid("Info_Front_Top_Box_Grid");
 			curtainTrans = mBehavior.GetCtrl("Info_Front_Top_Box_Curtain").transform;
 
-			boxInfoItem = BoxTaskInfoItem.Create(mBehavior.GetCtrl("Info_Front_BoxInfo"));
+			boxInfoItem = BoxTaskInfoItem.Create(mBehavior.GetCtrl("Info_Front_BoxInfo"), 0, 0);
 			boxInfoItem.gameObject.SetActive(false);
 			midPanel = mBehavior.GetCtrl("Info_Middle_Panel");
 			midPanel.gameObject.SetActive(false);
@@ -123,10 +123,10 @@ namespace Base
 			// is still null here.
 			mBehavior.RecordUI(newIsland.transform.parent, false);
 
-			starMax = DropManager.Instance.GetWorthMaxByType((int)DropType.AirShipSuper);
+			starMax = DropManager.Instance.GetWorthMaxByType((int)DropType.Airship);
 			GameObject progressItemTemplate = mBehavior.GetCtrl("AirShipProgressItem");
 			GameObject gO = null;
-			var configList = DropManager.Instance.GetConfigsByType((int)DropType.AirShipSuper);
+			var configList = DropManager.Instance.GetConfigsByType((int)DropType.Airship);
 			AirShipProgressItem item = null;
 			// The last config reuses the fixed marker at the bar's end instead of a clone, so its
 			// position is not computed.

@@ -129,7 +129,7 @@ namespace Base
 
         void LoadBoxSuccess(Building build, int challengeId, int boxId, JsonValue json)
         {
-            ((AirShipBuildingData)build.data).CompleteBox(challengeId, boxId);
+            ((AirShipBuildingData)build.data).CompleteBox(challengeId, boxId, false);
 
             RewardManager.Instance.ProcessCurrency(json);
 

@@ -208,7 +208,7 @@ namespace Base
 
             AirShipBuildingData.ChallengeData challengeData = data.GetChallengeDataByID(data.CurrentChallenge);
 
-            List<AirShipBuildingData.BoxData> boxList = challengeData.GetAllBox();
+            IEnumerable<AirShipBuildingData.BoxData> boxList = challengeData.GetAllBox();
             ChallengeBoxItem item;
             foreach (var box in boxList)
             {

@@ -28,7 +28,7 @@ namespace Base
         private Coroutine _Coroutine;
 
 
-        public AnimController(MonoBehaviour coroAnchor, Animation a, SystemDelegate.StringBoolDelegate animStartEvent)
+        public AnimController(MonoBehaviour coroAnchor, Animation a, SystemDelegate.StringBoolDelegate animStartEvent = null)
         {
             anchor = coroAnchor;
             anim = a;

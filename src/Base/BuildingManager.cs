@@ -436,7 +436,7 @@ namespace Base {
 		/// The server code in "sc" is cast to the error-key enum and its name is used as the
 		/// language lookup key.
 		/// </summary>
-		public void GlobalNetBuildHandle (JsonValue jsonData, SystemDelegate.NetDelegate fun)
+		public void GlobalNetBuildHandle (JsonValue jsonData, SystemDelegate.NetDelegate fun = null)
 		{
 			int errorCode = jsonData.Get("sc").GetInt();
 			WeakTipController.Create(LanguageManager.GetInstance().GetText(((LanguageBuildingErrorKey)errorCode) + string.Empty));

@@ -78,7 +78,7 @@ namespace Base
             SetTitle(LanguageManager.GetInstance().GetText("world_chat"));
 
             // Opening chat closes the single-tool panel on the main UI.
-            MainUISingleToolController.Instance.Close();
+            MainUISingleToolController.Instance.Close(null);
         }
 
         public static ChatController Create()

@@ -236,7 +236,7 @@ public class ConstrCentreBuildingData : BuildingData
 
     private void RequestTaskInfo()
     {
-        var net = new SocketNetCommand( ( short )NetCommand.operate_construction_request_task_info, InitTaskInfoList, OnSendError );
+        var net = new SocketNetCommand( ( short )NetProtocol.ON_CONSTR_CENTRE_REQUEST_TASK, InitTaskInfoList, OnSendError );
         net.AddField( "buildId", build.ID );
         net.AddField( "taskInfoList", ConstrOrderManager.Instance.TaskInfoList( InfoDic.Values.ToList(), KnapsackManager.Instance.GetExp() ) );
         SocketDelayManager.Instance.SendDelay( net );
@@ -244,7 +244,7 @@ public class ConstrCentreBuildingData : BuildingData
 
     public void TradingOrder( ConstrCentreOrderInfo info, SystemDelegate.VoidDelegate onSuccess )
     {
-        var net = new SocketNetCommand( ( short )NetCommand.operate_construction_request_finished, json =>
+        var net = new SocketNetCommand( ( short )NetProtocol.ON_CONSTR_CENTRE_COMPLETE_TASK, json =>
         {
             PlayFly( info.DstId );
             RewardManager.Instance.ProcessCurrency( info.Reward, info.Cost, build.transform, null );
@@ -364,7 +364,7 @@ public class ConstrCentreBuildingData : BuildingData
 
     private void RefreshTask( ConstrCentreOrderInfo info )
     {
-        var net = new SocketNetCommand( ( short )NetCommand.operate_construction_request_refresh_fix, json =>
+        var net = new SocketNetCommand( ( short )NetProtocol.ON_CONSTR_CENTRE_REFRESH_TASK, json =>
         {
             info.Init( json.Get( "taskInfo" ) );
             // Once refreshed, the order leaves the wait list so the coroutine does not request it
@@ -382,7 +382,7 @@ public class ConstrCentreBuildingData : BuildingData
 
     public void DiamondRefreshTask( ConstrCentreOrderInfo info, CostInfo cost, SystemDelegate.VoidDelegate onSuccess )
     {
-        var net = new SocketNetCommand( ( short )NetCommand.operate_construction_request_refresh, json =>
+        var net = new SocketNetCommand( ( short )NetProtocol.ON_CONSTR_CENTRE_DIAMOND_REFRESH_TASK, json =>
         {
             RewardManager.Instance.ProcessCurrency( null, cost );
             info.Init( json.Get( "taskInfo" ) );
@@ -401,7 +401,7 @@ public class ConstrCentreBuildingData : BuildingData
 
     public void DeleteTask( ConstrCentreOrderInfo info, SystemDelegate.VoidDelegate onSuccess )
     {
-        var net = new SocketNetCommand( ( short )NetCommand.operate_construction_delete_task, json =>
+        var net = new SocketNetCommand( ( short )NetProtocol.ON_CONSTR_CENTRE_DELETE_TASK, json =>
         {
             info.Init( json );
             if ( onSuccess != null )

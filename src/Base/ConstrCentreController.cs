@@ -197,7 +197,7 @@ namespace Base
 
         public void TradingOrder(ConstrCentreOrderInfo info)
         {
-            BuildData.TradingOrder(info);
+            BuildData.TradingOrder(info, null);
             // The panel closes after a trade.
             mBehavior.GetComponent<UIComponent>().End();
         }

@@ -175,7 +175,7 @@ namespace Base
 					data.BuySuccess (columnId, addTime);
                 }
 				else {
-					data.AlreadySold (sellGpId, columnId, addTime);
+					data.AlreadySold (sellGpId, columnId, addTime, true);
 				}
                 data.build.ShowTip (true);
 			}, json => {

@@ -38,15 +38,15 @@ namespace Base
             // Visit is always offered, and it is always the first entry.
             itemList.Add(new EnumBtnItem("friend_visit", OnVisitClick));
 
-            // Add is offered only when the player is neither a friend nor in the Apply state.
-            if (info.Type != (int)FriendType.Apply && info.Type != (int)FriendType.Friend)
+            // Add is offered only when the player is neither a friend nor followed (Attent).
+            if (info.Type != (int)FriendType.Attent && info.Type != (int)FriendType.Friend)
             {
                 itemList.Add(new EnumBtnItem("friend_add", OnAddClick));
             }
 
-            // Remove is hidden for the Blackback type and for NPCs. Chat and the icon explorer are
+            // Remove is hidden for recommended strangers and for NPCs. Chat and the icon explorer are
             // hidden for NPCs as well.
-            if (info.Type != (int)FriendType.Blackback && !FriendManager.Instance.IsNpc(info.GpId))
+            if (info.Type != (int)FriendType.Recommend && !FriendManager.Instance.IsNpc(info.GpId))
             {
                 itemList.Add(new EnumBtnItem("friend_remove", OnDeleteClick));
             }

@@ -559,16 +559,16 @@ namespace Base
         {
             // A non-empty suggestion list is reused instead of being fetched again; an empty one
             // triggers a new request.
-            if (mFriendListDict.ContainsKey((int)FriendType.RcFriend))
+            if (mFriendListDict.ContainsKey((int)FriendType.Recommend))
             {
-                if (mFriendListDict[(int)FriendType.RcFriend].Count != 0)
+                if (mFriendListDict[(int)FriendType.Recommend].Count != 0)
                 {
                     RefreshPage();
                     return;
                 }
                 else
                 {
-                    mFriendListDict[(int)FriendType.RcFriend].Clear();
+                    mFriendListDict[(int)FriendType.Recommend].Clear();
                 }
             }
             SocketNetCommand request = new SocketNetCommand(mBehavior, 21196, OnFetchRecommendSuccess,

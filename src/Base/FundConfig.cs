@@ -17,7 +17,7 @@ namespace Base
             ActiveID = json.Get("activeId").GetInt();
             Level = json.Get("level").GetInt();
             // The reward is always jade; only its amount comes from config.
-            Item = KnapsackItem.Create((int)ResourceType.Jade, json.Get("reward").GetInt());
+            Item = KnapsackItem.Create(BaseKnapsackType.Diamond, json.Get("reward").GetInt());
         }
 
         public int ActiveID { get; private set; }

@@ -262,7 +262,7 @@ namespace Base
             // While a guide panel exists, the building manager is not told that the drag ended.
             if (GuidePanelController.Instance != null)
                 return;
-            BuildingManager.Instance.OnDragBuild();
+            BuildingManager.Instance.OnDragBuild(true);
         }
 
 

@@ -124,14 +124,14 @@ namespace Base
             {
                 yield break;
             }
-            build.tipCtrl.Hide();
+            build.tipCtrl.Hide(false);
             this.NpcCycle();
         }
 
         private void HideNpc()
         { 
             this.status = RecoverBuildingStatus.Hide;
-            build.tipCtrl.Hide();
+            build.tipCtrl.Hide(false);
             if(this.seq != null)
             {
                 this.seq.Kill();

@@ -35,7 +35,7 @@ namespace Base
             ProcessCurrency(RuleInfo<RewardInfo>.Create(json), RuleInfo<CostInfo>.Create(json), anchor, detail);
         }
 
-        public void ProcessCurrency(RewardInfo reward, CostInfo cost, Transform anchor = null, string detail = null)
+        public void ProcessCurrency(RewardInfo reward, CostInfo cost = null, Transform anchor = null, string detail = null)
         {
             // The reward is applied before the cost, and each part runs only when it is present.
             if (reward != null) ProcessReward(reward, anchor);

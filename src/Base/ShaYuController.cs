@@ -37,6 +37,13 @@ namespace Base
                 .Loops(-1).OnUpdate(UpdateModelLookAt).Ease(EaseType.Linear));
 
         }
+
+        // Stops swimming for the click animation, then swims on, as SceneAnimal does.
+        private void OnTap(Gesture gesture)
+        {
+            tweener.Pause();
+            animCtrl.PlayClick(() => tweener.Play());
+        }
         //更新当前Shayu视角位置   一直在摇头的周期动作
         private void UpdateModelLookAt()
         {

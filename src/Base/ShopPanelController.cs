@@ -51,7 +51,7 @@ namespace Base
 
             limitGrid = mBehavior.GetChildComponent<UIGridEx>("Limit_Grid");
             limitGrid.onInitializeItem = OnInitializeLimitItem;
-            giftArray = MallManager.Instance.GetMallConfigByType(1);
+            giftArray = MallManager.Instance.GetMallConfigByType(1, true);
             limitGrid.Resize(giftArray.Length,true);
 
             KnapsackManager.Instance.changeNumEvent += OnSetNum;
@@ -210,7 +210,7 @@ namespace Base
         {
             // Limited gifts are re-read on the daily reset so expired packs disappear while the
             // panel stays open.
-            giftArray = MallManager.Instance.GetMallConfigByType(1);
+            giftArray = MallManager.Instance.GetMallConfigByType(1, true);
             limitGrid.Resize(giftArray.Length, true);
         }
     }

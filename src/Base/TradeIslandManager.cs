@@ -275,7 +275,7 @@ namespace Base
                 if (trea.Config.Type == TreasureType.Box)
                 {
                     RewardInfo reward = RewardInfo.Create(json);
-                    ClickRewardController ctrl = ClickRewardController.CreateMask(reward);
+                    ClickRewardController ctrl = ClickRewardController.CreateMask(reward, null);
                     DropConfig config = DropManager.Instance.GetConfig(trea.Config.ID);
                     ctrl.InitBox(config.Quality);
                 }

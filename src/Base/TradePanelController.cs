@@ -124,7 +124,7 @@ namespace Base
 
         void Init(TradePortBuildingData data)
         {
-            var buildings = BuildingManager.Instance.GetBuildingsByType(BuildingType.TradePort);
+            var buildings = BuildingManager.Instance.GetBuildingsByType((int)BuildingType.TradePort);
             for (int i = 0; i < buildings.Count; i++)
             {
                 var temp = (TradePortBuildingData)buildings[i].data;

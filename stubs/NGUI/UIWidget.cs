@@ -63,6 +63,9 @@ public class UIWidget : MonoBehaviour
     // Anchors are not modelled: a view places each widget where it stays.
     public void UpdateAnchors() { }
 
+    // Nothing is drawn, so no geometry waits for a rebuild: size and text are current as soon as they are set.
+    public void MarkAsChanged() { }
+
     // Snaps the position to whole pixels; the drawn kinds also take their content's size.
     public virtual void MakePixelPerfect()
     {

@@ -62,6 +62,7 @@ namespace UnityEngine
         public void LookAt(Transform target) { LookAt(target.position); }
 
         public void Rotate(Vector3 eulers) { localRotation_ = localRotation_ * Quaternion.Euler(eulers); }
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
         // The tree.
         public Transform parent { get { return parent_; } set { SetParent(value, true); } }
