@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Text;
+using Base;
 using BJFramework;
 using LitJson;
 using UnityEngine;
@@ -77,5 +79,40 @@ public class CoreTests : IDisposable
         Assert.Equal("v", session.GetLoginAccount(1));
         session.AddData("k", 5);
         Assert.Equal(5, session.GetDataInt("k"));
+    }
+
+    [Fact]
+    public void StartTablesComeFromTheBundledConfigUnlessADownloadedCopyExists()
+    {
+        // The language step of the start: the session's language picks GameConfigLanguageEn.
+        new GameObject("Session").AddComponent<SessionManager>().SetLang("En");
+        LanguageManager.GetInstance().FetchLanguage();
+        LanguageManager.GetInstance().Init();
+        Assert.Equal("Tip: harvest your fields often.", LanguageTool.GetText("HELP_HIT_1"));
+        Assert.Equal(2, LanguageManager.GetInstance().GetTextListByHead("help_hit_").Count);
+        Assert.Equal("no_such_key", LanguageTool.GetText("no_such_key"));
+
+        // A manager bound by class name, as the config step builds them, loads on Manager_Init.
+        GameObject host = new GameObject("Managers");
+        BaseBehavior.CreateByUpdate(host, "GameConfigValuesManager");
+        GameConfigValuesManager values = host.GetLSharp<GameConfigValuesManager>();
+        try
+        {
+            EventNotificationCenter.GetInstance().Broadcast("Manager_Init");
+            Assert.Equal(30, values.GetIntValue("WorldChatCD"));
+
+            BJUtility.SaveByteConfig("GameConfigValues", Encoding.UTF8.GetBytes("{\"root\":[{\"key\":\"WorldChatCD\",\"value\":\"[5,6]\"}]}"));
+            EventNotificationCenter.GetInstance().Broadcast("Manager_Init");
+            Assert.Equal(6, values.GetValue("WorldChatCD").Get(1).GetInt());
+
+            // A new config version wipes the downloaded copies.
+            BJUtility.RemoveConfigs();
+            EventNotificationCenter.GetInstance().Broadcast("Manager_Init");
+            Assert.Equal(30, values.GetIntValue("WorldChatCD"));
+        }
+        finally
+        {
+            EventNotificationCenter.GetInstance().Broadcast("Manager_Clear");
+        }
     }
 }
