@@ -108,11 +108,13 @@ namespace LitJson
         }
 
         /// <summary>
-        /// Sets a key; an existing key keeps its place and takes the new value. A value that is not an
-        /// object becomes an empty object first.
+        /// Sets a key; an existing key keeps its place and takes the new value. An array keeps its
+        /// elements and takes no key (a batch's command list); any other value becomes an empty object first.
         /// </summary>
         public void Add(string key, object value)
         {
+            if (kind_ == Kind.Array)
+                return;
             if (kind_ != Kind.Object)
             {
                 kind_ = Kind.Object;
