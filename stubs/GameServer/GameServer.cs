@@ -187,7 +187,8 @@ public class GameServer
                     ["gameProfile"] = new JsonObject
                     {
                         ["gpId"] = gpId, ["name"] = "Player" + gpId, ["level"] = 1, ["vipLevel"] = 0,
-                        ["icon"] = Str(req, "icon"), ["sign"] = string.Empty, ["lang"] = Str(req, "lang")
+                        ["icon"] = Str(req, "icon"), ["sign"] = string.Empty, ["lang"] = Str(req, "lang"),
+                        ["activeInfo"] = new JsonObject { ["onlineRewardInfo"] = new JsonObject { ["nextId"] = 1 } }
                     }
                 };
                 roles_[loginId + ":" + Int(req, "areaId")] = role;
