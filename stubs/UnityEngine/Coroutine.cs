@@ -69,6 +69,14 @@ namespace UnityEngine
 
         internal void Stop() { done = true; stack.Clear(); }
 
+        // The routine's method and its owner, e.g. "StartUpImpl of SystemStartup".
+        public override string ToString()
+        {
+            string n = routine.GetType().Name;
+            int a = n.IndexOf('<'), b = n.IndexOf('>');
+            return (a >= 0 && b > a ? n.Substring(a + 1, b - a - 1) : n) + " of " + owner.GetType().Name;
+        }
+
         internal bool Ready(bool endOfFrame)
         {
             if (done) return false;

@@ -27,7 +27,8 @@ namespace UnityEngine
         static readonly List<Doomed> doomed = new List<Doomed>();
         static readonly HashSet<Component> updated = new HashSet<Component>();
 
-        // Set by the host to see the lifecycle calls (Awake, OnEnable, Start, the first Update, OnDisable, OnDestroy) and scene loads.
+        // Set by the host to see the lifecycle calls (Awake, OnEnable, Start, the first Update, OnDisable, OnDestroy), coroutines
+        // starting and ending, and scene loads.
         public static Action<string> Trace;
 
         // Runs one frame of dt seconds (scaled by Time.timeScale).
@@ -111,12 +112,14 @@ namespace UnityEngine
         internal static void StartRoutine(Coroutine c)
         {
             routines.Add(c);
+            if (Trace != null) Trace("coroutine " + c + " starts");
             c.Step();
         }
 
         // A coroutine that waits on one that just ended goes on in the same frame.
         internal static void Finished(Coroutine c)
         {
+            if (Trace != null) Trace("coroutine " + c + " ends");
             foreach (Coroutine r in routines.ToArray())
                 if (r.wait == c && !r.done) r.Step();
         }
