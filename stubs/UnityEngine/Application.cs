@@ -51,7 +51,6 @@ namespace UnityEngine
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 
         public static AsyncOperation LoadLevelAsync(string name) { return Scenes.LoadAsync(name); }
-        public static void LoadLevel(string name) { Scenes.LoadAsync(name); }
 
         internal static void CallLogCallback(string condition, string stackTrace, LogType type)
         {

@@ -140,11 +140,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Exists(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-        }
-
         internal static void ScheduleDestroy(Object target, float t)
         {
             doomed.Add(new Doomed { target = target, time = Time.time + t });

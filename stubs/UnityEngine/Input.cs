@@ -3,20 +3,18 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static readonly bool[] held = new bool[3];
         static readonly bool[] down = new bool[3];
         static readonly bool[] up = new bool[3];
 
         public static Vector3 mousePosition { get; set; }
         public static int touchCount { get { return 0; } }
 
-        public static bool GetMouseButton(int button) { return held[button]; }
         public static bool GetMouseButtonDown(int button) { return down[button]; }
         public static bool GetMouseButtonUp(int button) { return up[button]; }
 
         // Host side: a press or release shows in the next frame, the Down/Up flags for that frame only.
-        public static void PressMouse(int button) { held[button] = true; down[button] = true; }
-        public static void ReleaseMouse(int button) { held[button] = false; up[button] = true; }
+        public static void PressMouse(int button) { down[button] = true; }
+        public static void ReleaseMouse(int button) { up[button] = true; }
 
         internal static void EndFrame()
         {
@@ -26,7 +24,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             EndFrame();
-            for (int i = 0; i < 3; i++) held[i] = false;
             mousePosition = Vector3.zero;
         }
     }

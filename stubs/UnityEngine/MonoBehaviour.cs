@@ -47,8 +47,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Frames.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Frames.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { Frames.CancelInvokes(this, methodName); }
-        public bool IsInvoking() { return Frames.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Frames.IsInvoking(this, methodName); }
 
         // Deactivating the object stops its coroutines, as in Unity.
         internal override void Deactivate()

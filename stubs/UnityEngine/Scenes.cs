@@ -93,7 +93,6 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName) { Scenes.LoadAsync(sceneName); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return Scenes.LoadAsync(sceneName); }
     }
 }
