@@ -10,8 +10,8 @@ public class UICamera : MonoBehaviour
     static List<UICamera> list = new List<UICamera>();
 
     public static Camera currentCamera;
-    public static GameObject hoveredObject;
-    public static GameObject selectedObject;
+    static GameObject hoveredObject;
+    static GameObject selectedObject;
     public static BoolDelegate onSelect;
 
     Camera mCam;
@@ -34,7 +34,7 @@ public class UICamera : MonoBehaviour
     }
 
     // Sends funcName to the scripts of an active object.
-    public static void Notify(GameObject go, string funcName, object obj)
+    static void Notify(GameObject go, string funcName, object obj)
     {
         if (go != null && go.activeInHierarchy) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
     }

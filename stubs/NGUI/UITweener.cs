@@ -95,8 +95,7 @@ public class TweenScale : UITweener
     public Vector3 from = Vector3.one;
     public Vector3 to = Vector3.one;
 
-    public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
-    protected override void OnUpdate(float f) { value = from * (1f - f) + to * f; }
+    protected override void OnUpdate(float f) { transform.localScale = from * (1f - f) + to * f; }
 }
 
 public class TweenRotation : UITweener
