@@ -115,4 +115,36 @@ public class CoreTests : IDisposable
             EventNotificationCenter.GetInstance().Broadcast("Manager_Clear");
         }
     }
+
+    [Fact]
+    public void ASocketReplyIsParsedSyncsTheClockAndReachesTheCommandsHandler()
+    {
+        GameManager clock = new GameObject("GameManager").AddComponent<GameManager>();
+        new GameObject("SocketManager").AddComponent<SocketManager>();
+        new GameObject("GuideController").AddComponent<GuideController>();
+        JsonValue got = null;
+        JsonValue broadcast = null;
+        EventNotificationCenter.Callback<JsonValue> onResponse = delegate(JsonValue json) { broadcast = json; };
+        EventNotificationCenter.GetInstance().AddListener<JsonValue>("RESPONSE_EVENT", onResponse);
+        try
+        {
+            SocketNetCommand command = new SocketNetCommand(21001, delegate(JsonValue json) { got = json; });
+            command.Response("{\"sc\":0, \"tc\":1700000000, \"timeZone\":8, \"dayOfWeek\":3, \"rsp\":[{\"command\":21001, \"sc\":0, "
+                + "\"cells\":[[1,2],[3,[4]]], \"name\":\"a\\\"b\\u00e9\\n\", \"none\":null}]}");
+            Assert.True(command.isDone);
+            Assert.Same(broadcast, got);
+            Assert.InRange(clock.GetCurrentTime() - 1700000000L, 0L, 5L);
+            Assert.Equal(8, clock.GetTimeZone());
+            Assert.Equal(3, clock.GetWeekDay());
+            JsonValue entry = got.Get("rsp").Get(0);
+            Assert.Equal("a\"b\u00e9\n", entry.Get("name").GetString());
+            Assert.Equal(4, entry.Get("cells").Get(1).Get(1).Get(0).GetInt());
+            Assert.True(entry.Get("none").IsNull());
+            Assert.True(entry.Get("cells").Get(9).IsNull());
+        }
+        finally
+        {
+            EventNotificationCenter.GetInstance().RemoveListener<JsonValue>("RESPONSE_EVENT", onResponse);
+        }
+    }
 }
