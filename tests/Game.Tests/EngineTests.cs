@@ -51,4 +51,29 @@ public class EngineTests
         Assert.NotNull(copy.Find("glow"));
         Assert.Equal(new Vector3(1f, 2f, 3f), copy.position);
     }
+
+    [Fact]
+    public void SystemStartupWakesOnLoadStartsOnTheFirstFrameAndWaitsForTheLoadSceneBeforeFinishingTheChange()
+    {
+        Frames.Reset();
+        Scenes.Load("SystemStartup");
+        GamePlatform platform = GamePlatform.GetInstance();
+        Assert.True(platform);
+        Assert.False(platform.IsInitSDK());
+
+        Frames.Step(0.0625f);
+        Assert.True(platform.IsInitSDK());
+        Assert.True(HTSceneManager.GetInstance().IsLoadingScene());
+        Assert.Equal("SystemStartup", Scenes.Current);
+
+        // The scene comes in on the next frame; the coroutine polls every 0.1 s, so it is still waiting.
+        Frames.Step(0.0625f);
+        Assert.Equal("LoadScene", Scenes.Current);
+        Assert.True(platform);
+        Assert.True(HTSceneManager.GetInstance().IsLoadingScene());
+
+        Frames.Step(0.0625f);
+        Assert.False(HTSceneManager.GetInstance().IsLoadingScene());
+        Assert.Equal("LoadScene", HTSceneManager.GetInstance().GetCurrentScene().GetName());
+    }
 }
