@@ -30,8 +30,10 @@ public class StartTests : IDisposable
 
     public void Dispose()
     {
-        // The managers built by the start stay subscribed to the program's events: the events go back
-        // to what they were.
+        // Requests still in flight (the managers' first ones) and the managers built by the start, which
+        // stay subscribed to the program's events, must not reach the next test.
+        ExecutionManager.GetInstance().Clear();
+        AsyncExecutionManager.GetInstance().Clear();
         Frames.Reset();
         EventNotificationCenter.GetInstance().eventTable.Clear();
         foreach (KeyValuePair<string, Delegate> pair in listeners_)
