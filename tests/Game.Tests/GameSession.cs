@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The engine's state (scenes, frames, statics) is global: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One logged-in game shared by the job tests of the "Game" collection: the server stand-in runs
+/// in-process, and the first scene is run as Player runs it, through registering a new account and
+/// Start, into MainScene with the new role's profile.
+/// </summary>
+public class GameSession : IDisposable
+{
+    public const string Anchor = "/UI Root/Camera/Anchor/";
+    public readonly GameServer Server = new GameServer();
+    private readonly string dir_ = Path.Combine(Path.GetTempPath(), "game-session-" + Guid.NewGuid().ToString("N"));
+    private readonly int slbPort_;
+    private readonly Dictionary<string, Delegate> listeners_ = new Dictionary<string, Delegate>(EventNotificationCenter.GetInstance().eventTable);
+
+    public GameSession()
+    {
+        Frames.Reset();
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", dir_);
+        Server.Start(0);
+        slbPort_ = PlatformMetaData.Instance.slbPort;
+        PlatformMetaData.Instance.slbPort = Server.Port;
+
+        Scenes.Load("SystemStartup");
+        Require(RunUntil(() => Find(Anchor + "UserLoginPanel/RegisterBtn") != null), "the log-in screen");
+        Click(Anchor + "UserLoginPanel/RegisterBtn");
+        Type(Anchor + "TestRegisterPanel/AccountInput", "player");
+        Type(Anchor + "TestRegisterPanel/PasswordInput", "secret1");
+        Type(Anchor + "TestRegisterPanel/RePasswordInput", "secret1");
+        Click(Anchor + "TestRegisterPanel/RegisterBtn");
+        Require(RunUntil(() => Find("/UI Root/LoginPanel/InfoObj/StartGameBtn") != null), "the Start button");
+        Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
+        Require(RunUntil(() => Find("/UI Root/LoginPanel") == null), "MainScene");
+    }
+
+    public void Dispose()
+    {
+        // Requests still in flight and the managers' event listeners must not reach the next tests.
+        ExecutionManager.GetInstance().Clear();
+        AsyncExecutionManager.GetInstance().Clear();
+        Frames.Reset();
+        EventNotificationCenter.GetInstance().eventTable.Clear();
+        foreach (KeyValuePair<string, Delegate> pair in listeners_)
+        {
+            EventNotificationCenter.GetInstance().eventTable.Add(pair.Key, pair.Value);
+        }
+        PlatformMetaData.Instance.slbPort = slbPort_;
+        Server.Stop();
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", null);
+        if (Directory.Exists(dir_))
+        {
+            Directory.Delete(dir_, true);
+        }
+    }
+
+    private static void Require(bool reached, string what)
+    {
+        if (!reached)
+        {
+            throw new InvalidOperationException("the start did not reach " + what);
+        }
+    }
+
+    /// <summary>Runs frames of 0.05 s, letting the server's replies arrive, until done says so.</summary>
+    public static bool RunUntil(Func<bool> done, int frames = 600)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            if (done())
+            {
+                return true;
+            }
+            Frames.Step(0.05f);
+            Thread.Sleep(5);
+        }
+        return done();
+    }
+
+    /// <summary>Runs frames of 0.05 s for the given game time.</summary>
+    public static void Run(float seconds)
+    {
+        RunUntil(() => false, (int)Math.Ceiling(seconds / 0.05f));
+    }
+
+    public static GameObject Find(string path)
+    {
+        return GameObject.Find(path);
+    }
+
+    /// <summary>As Player's click command: the active object at path is clicked through UICamera.</summary>
+    public static void Click(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no active object at " + path);
+        Assert.True(UICamera.Click(go), "the click did not reach " + path);
+        Frames.Step(0.05f);
+    }
+
+    /// <summary>As Player's type command: the input is selected, cleared and given the text, then Enter.</summary>
+    public static void Type(string path, string text)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no active object at " + path);
+        UICamera.Click(go);
+        UICamera.Type(new string('\b', go.GetComponent<UIInput>().value.Length) + text + "\n");
+        Frames.Step(0.05f);
+    }
+
+    /// <summary>The text of the label at path.</summary>
+    public static string Text(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no active object at " + path);
+        return go.GetComponent<UILabel>().text;
+    }
+}
+
+[CollectionDefinition("Game")]
+public class GameCollection : ICollectionFixture<GameSession>
+{
+}
