@@ -27,6 +27,9 @@ public class GameServer
     private readonly Dictionary<string, JsonObject> roles_ = new Dictionary<string, JsonObject>();
     private readonly Dictionary<string, List<int>> userAreas_ = new Dictionary<string, List<int>>();
     private int nextId_ = 10000;
+    // code -> fields a test gives its replies; every request's code and fields, in order
+    private readonly Dictionary<short, JsonObject> replies_ = new Dictionary<short, JsonObject>();
+    private readonly List<KeyValuePair<short, JsonObject>> received_ = new List<KeyValuePair<short, JsonObject>>();
 
     public int Port { get; private set; }
 
@@ -38,6 +41,31 @@ public class GameServer
         Port = ((IPEndPoint)listener_.LocalEndpoint).Port;
         acceptThread_ = new Thread(AcceptLoop) { IsBackground = true, Name = "GameServer" };
         acceptThread_.Start();
+    }
+
+    /// <summary>
+    /// Gives the replies to code these fields besides sc (null: none again): the data the real
+    /// server would send, for a test that drives the client past the request.
+    /// </summary>
+    public void SetReply(short code, JsonObject fields)
+    {
+        lock (accounts_)
+        {
+            replies_.Remove(code);
+            if (fields != null)
+            {
+                replies_[code] = fields;
+            }
+        }
+    }
+
+    /// <summary>The fields of the requests received with code (a batch's commands one by one), oldest first.</summary>
+    public List<JsonObject> Received(short code)
+    {
+        lock (accounts_)
+        {
+            return received_.FindAll(r => r.Key == code).ConvertAll(r => r.Value);
+        }
     }
 
     public void Stop()
@@ -134,7 +162,16 @@ public class GameServer
 
     private JsonObject Handle(short code, JsonObject req)
     {
+        received_.Add(new KeyValuePair<short, JsonObject>(code, (JsonObject)req.DeepClone()));
         JsonObject reply = new JsonObject { ["sc"] = 0 };
+        JsonObject fields;
+        if (replies_.TryGetValue(code, out fields))
+        {
+            foreach (KeyValuePair<string, JsonNode> field in fields)
+            {
+                reply[field.Key] = field.Value == null ? null : field.Value.DeepClone();
+            }
+        }
         switch (code)
         {
             case 304: // version check: the client's own version, so no update is offered
