@@ -22,7 +22,8 @@ public class BetterUI : BaseBehavior
     }
 
     /// <summary>
-    /// The first live object of that name; null when none.
+    /// The first live object of that name, recorded or (on a recorded screen) in its tree; null when
+    /// none.
     /// </summary>
     public Object Get(string name)
     {
@@ -31,6 +32,15 @@ public class BetterUI : BaseBehavior
             if (obj && obj.name == name)
             {
                 return obj;
+            }
+        }
+        // Objects added under a recorded screen later (items cloned from a template) are looked up
+        // in its tree.
+        foreach (Transform child in GetComponentsInChildren<Transform>(true))
+        {
+            if (isRecordUI && child.name == name)
+            {
+                return child.gameObject;
             }
         }
         return null;

@@ -6,7 +6,7 @@ using System.Reflection;
 /// <summary>
 /// The place of the hot-update layer: creates and calls the game's classes (the Base modules) by
 /// name through reflection. A name is a full type name ("Base.ConfirmDlg") or a short one, tried
-/// in namespace Base first.
+/// in namespace Base first, then Basic.
 /// </summary>
 public class RefEnv
 {
@@ -41,7 +41,7 @@ public class RefEnv
             LoadTypes();
         }
         Type type;
-        if (types_.TryGetValue("Base." + cls, out type) || types_.TryGetValue(cls, out type))
+        if (types_.TryGetValue("Base." + cls, out type) || types_.TryGetValue("Basic." + cls, out type) || types_.TryGetValue(cls, out type))
         {
             return type;
         }

@@ -225,7 +225,12 @@ public class GameServer
                     {
                         ["gpId"] = gpId, ["name"] = "Player" + gpId, ["level"] = 1, ["vipLevel"] = 0,
                         ["icon"] = Str(req, "icon"), ["sign"] = string.Empty, ["lang"] = Str(req, "lang"),
-                        ["activeInfo"] = new JsonObject { ["onlineRewardInfo"] = new JsonObject { ["nextId"] = 1 } }
+                        ["activeInfo"] = new JsonObject
+                        {
+                            ["onlineRewardInfo"] = new JsonObject { ["nextId"] = 1 },
+                            // the first day of the seven-day log-in rewards
+                            ["loginInfo"] = new JsonArray(new JsonObject { ["activeId"] = 1, ["weekLoginDay"] = 1, ["data"] = new JsonArray(), ["groupId"] = 1 })
+                        }
                     }
                 };
                 roles_[loginId + ":" + Int(req, "areaId")] = role;
