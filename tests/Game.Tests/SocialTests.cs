@@ -13,8 +13,11 @@ public class SocialTests
     private const string Chat = GameSession.Anchor + "ChatPanel/";
     private const string World = Chat + "WorldChatPanel/";
 
+    private readonly GameSession session_;
+
     public SocialTests(GameSession session)
     {
+        session_ = session;
         // The main screen's single-tool group, which the chat screens close, until the HUD builds it.
         if (MainUISingleToolController.Instance == null)
         {
@@ -26,6 +29,13 @@ public class SocialTests
     private static void Push(string msg)
     {
         new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[" + msg + "]}");
+    }
+
+    /// <summary>The text of the weak tip last shown.</summary>
+    private static string Tip()
+    {
+        GameObject label = GameSession.Find("weaktip_text_label");
+        return label == null ? null : label.GetComponent<UILabel>().text;
     }
 
     private static string Base64(string text)
@@ -75,5 +85,86 @@ public class SocialTests
         Assert.Equal(2, KnapsackManager.Instance.GetItemNum(102));
         KnapsackManager.Instance.Cost(102, 2);
         CloseChat();
+    }
+
+    [Fact]
+    public void PrivateChatListsAnIncomingLineUnreadThenOpensTheChatAndSendsAReply()
+    {
+        Push("{\"type\":3,\"gpId\":\"20001\",\"name\":\"Bob\",\"icon\":\"1\",\"level\":4,\"time\":1700000000000,\"message\":\"" + Base64("hi there") + "\"}");
+        Assert.False(ChatManager.Instance.IsMessageNotifyListEmpty());
+        OpenChat();
+        GameSession.Click(Chat + "ChatTabPrivateChat");
+        GameSession.Run(0.1f);
+        const string friend = Chat + "PrivateChatPanel/PC_FriendListPanel/FriendItem_Grid/00/";
+        Assert.Equal("Bob", GameSession.Text(friend + "Name"));
+        Assert.Equal("1", GameSession.Text(friend + "Count"));
+
+        GameSession.Click(friend + "BG");
+        const string box = Chat + "PrivateChatPanel/PC_PrivateChatPanel/PrivateChatInfoPanel/";
+        Assert.Equal("Chat with Bob", GameSession.Text(Chat + "ChatTitle"));
+        Assert.Equal("hi there", Row(box, 0, false));
+        GameSession.Type(box + "Input", "hello Bob");
+        GameSession.Click(box + "SendBtn");
+        GameSession.Run(0.1f);
+        Assert.Equal("hello Bob", Row(box, 1, true));
+
+        // Back to the list: the line is read.
+        GameSession.Click(Chat + "Top_CloseBtn");
+        Assert.Null(GameSession.Find(friend + "Count"));
+        CloseChat();
+    }
+
+    [Fact]
+    public void BuyOrdersListThePlayersOwnFirstAndRefusePostingBelowTheOrderLevel()
+    {
+        long later = GameManager.GetInstance().GetCurrentTime() + 3600;
+        string me = PlayerInfo.GetInstance().GetGpId();
+        session_.Server.SetReply(21248, (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse("{\"buyList\":["
+            + "{\"orderId\":\"o1\",\"gpId\":\"20002\",\"name\":\"Ann\",\"icon\":\"1\",\"level\":6,\"rewardType\":1001,\"num\":10,\"allPrice\":100,\"expiredTime\":" + later + ",\"status\":0},"
+            + "{\"orderId\":\"o2\",\"gpId\":\"20003\",\"name\":\"Cid\",\"icon\":\"1\",\"level\":6,\"rewardType\":1001,\"num\":5,\"allPrice\":50,\"expiredTime\":" + later + ",\"status\":1},"
+            + "{\"orderId\":\"o3\",\"gpId\":\"" + me + "\",\"name\":\"me\",\"icon\":\"1\",\"level\":1,\"rewardType\":2001,\"num\":5,\"allPrice\":25,\"expiredTime\":" + later + ",\"status\":1}]}"));
+        try
+        {
+            OpenChat();
+            GameSession.Click(Chat + "ChatTabWantBuy");
+            const string grid = Chat + "BusinessPanel/BusinessScrollView/Item_Grid/";
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(grid + "01") != null));
+            Assert.NotEmpty(session_.Server.Received(21248));
+            Assert.Null(GameSession.Find(grid + "02"));
+            Assert.NotNull(GameSession.Find(grid + "00/Chat_SelfItem/StatusSuccess"));
+            Assert.Equal("Ann", GameSession.Text(grid + "01/Chat_FriendItem/NameLabel"));
+            Assert.Equal("200%", GameSession.Text(grid + "01/Chat_FriendItem/RatioValue"));
+
+            GameSession.Click(Chat + "BusinessPanel/BP_PublishBuyInfo_Btn");
+            Assert.Equal("Opens at level 5", Tip());
+            Assert.Null(GameSession.Find(Chat + "BusinessPanel/BP_BuyPanelInfo"));
+            CloseChat();
+        }
+        finally
+        {
+            session_.Server.SetReply(21248, null);
+        }
+    }
+
+    [Fact]
+    public void WorldChatPushesFromOthersReachTheListAndTheMainStripButTheEchoOfOurOwnDoesNot()
+    {
+        // The main screen's chat strip, as the HUD builds it.
+        GameObject strip = MainChatController.Instance == null ? MainChatController.Create() : null;
+        GameSession.Run(0.05f);
+        int count = ChatManager.Instance.WorldChatList.Count;
+        Push("{\"type\":2,\"gpId\":\"20001\",\"name\":\"Bob\",\"icon\":\"1\",\"level\":4,\"time\":1700000000000,\"message\":\"" + Base64("hi all") + "\"}");
+        Transform tip = MainChatController.Instance.transform.Find("Info/ChatPanel/ChatItem");
+        Assert.Equal("Bob", tip.Find("NameLabel").GetComponent<UILabel>().text);
+        Push("{\"type\":2,\"gpId\":\"" + PlayerInfo.GetInstance().GetGpId() + "\",\"name\":\"me\",\"icon\":\"1\",\"level\":1,\"time\":1700000001000,\"message\":\"" + Base64("mine") + "\"}");
+        Assert.Equal(count + 1, ChatManager.Instance.WorldChatList.Count);
+
+        OpenChat();
+        Assert.Equal("hi all", Row(World + "WorldChatInfo/", count, false));
+        CloseChat();
+        if (strip != null)
+        {
+            UnityEngine.Object.Destroy(strip);
+        }
     }
 }
