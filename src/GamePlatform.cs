@@ -31,6 +31,7 @@ public class GamePlatform : MonoBehaviour
 
 	public void Init()
 	{
+		MobileSDK.Init();
 		isInitSDK_ = true;
 	}
 

@@ -32,12 +32,14 @@ public class MobileSDK
 	public static SdkDelegate onSwitchDel = null;
 
 	/// <summary>
-	/// Always picks the Android bridge; a constructor never returns null, so the dummy branch is
-	/// never taken.
+	/// Picks the Android bridge on Android and the desktop SDK (MobileDummySDK) elsewhere.
 	/// </summary>
 	public static void Init()
     {
-		sdk_ = new MobileAndroidSDK();
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			sdk_ = new MobileAndroidSDK();
+		}
 
 		if (sdk_ == null)
 		{

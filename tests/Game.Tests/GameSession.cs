@@ -28,6 +28,8 @@ public class GameSession : IDisposable
         Server.Start(0);
         slbPort_ = PlatformMetaData.Instance.slbPort;
         PlatformMetaData.Instance.slbPort = Server.Port;
+        // The load balancer's goods list, which ShopManager asks for once, on the first log-in.
+        Server.SetReply(301, (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse(Goods));
 
         Scenes.Load("SystemStartup");
         Require(RunUntil(() => Find(Anchor + "UserLoginPanel/RegisterBtn") != null), "the log-in screen");
@@ -40,6 +42,13 @@ public class GameSession : IDisposable
         Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
         Require(RunUntil(() => Find("/UI Root/LoginPanel") == null), "MainScene");
     }
+
+    /// <summary>One good of each type: diamonds (0), coins (1), the week card (2) and the month card (3).</summary>
+    public const string Goods = @"{""goods"": [
+        {""id"": 1, ""type"": 1, ""goodType"": 0, ""price"": 0.99, ""money"": 60, ""moneyGift"": 6, ""icon"": ""diamond_1"", ""name"": ""diamond_1"", ""iapId"": ""diamond_60"", ""adjustToken"": ""d60""},
+        {""id"": 2, ""type"": 1, ""goodType"": 1, ""price"": 0.99, ""money"": 1000, ""moneyGift"": 0, ""icon"": ""coin_1"", ""name"": ""coin_1"", ""iapId"": ""coin_1000"", ""adjustToken"": ""c1000""},
+        {""id"": 3, ""type"": 1, ""goodType"": 2, ""price"": 4.99, ""money"": 100, ""moneyGift"": 20, ""icon"": ""week_card"", ""name"": ""week_card"", ""iapId"": ""week_card"", ""adjustToken"": ""wc""},
+        {""id"": 4, ""type"": 1, ""goodType"": 3, ""price"": 9.99, ""money"": 300, ""moneyGift"": 30, ""icon"": ""month_card"", ""name"": ""month_card"", ""iapId"": ""month_card"", ""adjustToken"": ""mc""}]}";
 
     public void Dispose()
     {
