@@ -29,13 +29,13 @@ public static class LSharpHelper
     }
 
     /// <summary>
-    /// Puts a T on go (or takes the one there) and binds a className controller to it; recordUI
-    /// makes go's children reachable by name.
+    /// Puts a T on go (or takes the one there, unless it holds another class's controller) and
+    /// binds a className controller to it; recordUI makes go's children reachable by name.
     /// </summary>
     public static T AddLSharp<T>(this GameObject go, string className, bool recordUI = true) where T : BaseBehavior
     {
         T beh = go.GetComponent<T>();
-        if (beh == null)
+        if (beh == null || (beh.controllerInst_ != null && beh.objName != className))
         {
             beh = go.AddComponent<T>();
         }
