@@ -116,6 +116,7 @@ namespace Base
                     yield return 0;
                 }
             }
+            createTypeCoroutine = mBehavior.StartCoroutine(CreateByType());
         }
 
 

@@ -188,7 +188,13 @@ public class GameServer
                     {
                         ["gpId"] = gpId, ["name"] = "Player" + gpId, ["level"] = 1, ["vipLevel"] = 0,
                         ["icon"] = Str(req, "icon"), ["sign"] = string.Empty, ["lang"] = Str(req, "lang"),
-                        ["activeInfo"] = new JsonObject { ["onlineRewardInfo"] = new JsonObject { ["nextId"] = 1 } }
+                        ["activeInfo"] = new JsonObject { ["onlineRewardInfo"] = new JsonObject { ["nextId"] = 1 } },
+                        // a plain starting island: coins, diamonds, a factory and the crop warehouse
+                        ["bag"] = new JsonArray(Item(101, 500), Item(102, 50), Item(1001, 10)),
+                        ["buildingInfo"] = new JsonArray(
+                            Building(1, 1000, 0, 0, new JsonObject { ["queueCount"] = 1, ["queue"] = new JsonArray() }),
+                            Building(2, 8000, 4, 0, new JsonObject { ["level"] = 1 })),
+                        ["collectInfo"] = new JsonArray()
                     }
                 };
                 roles_[loginId + ":" + Int(req, "areaId")] = role;
@@ -262,6 +268,21 @@ public class GameServer
             areas.ForEach(a => list.Add(a));
         }
         return list;
+    }
+
+    private static JsonObject Item(int type, int num)
+    {
+        return new JsonObject { ["type"] = type, ["num"] = num };
+    }
+
+    /// <summary>A built building of the starting island at cell (x, z).</summary>
+    private static JsonObject Building(int id, int configId, int x, int z, JsonObject info)
+    {
+        return new JsonObject
+        {
+            ["id"] = id, ["configId"] = configId, ["position"] = new JsonObject { ["x"] = x, ["y"] = 0, ["z"] = z },
+            ["euler"] = 0, ["createFlag"] = true, ["buildEndTime"] = 0, ["info"] = info
+        };
     }
 
     private static string Str(JsonObject req, string key)
