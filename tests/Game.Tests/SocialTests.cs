@@ -67,12 +67,13 @@ public class SocialTests
         Assert.Null(GameSession.Find(World + "WorldChatInfo/Input"));
 
         // The paid skip: one diamond for the time left.
+        int diamonds = KnapsackManager.Instance.GetItemNum(102);
         KnapsackManager.Instance.Reward(102, 3);
         GameSession.Click(World + "CDPanel/CD_ClearBtn");
         GameSession.Click(GameSession.Anchor + "ChatCDClearConfirmDlg/ConfirmBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(World + "CDPanel") == null));
         Assert.NotNull(GameSession.Find(World + "WorldChatInfo/Input"));
-        Assert.Equal(2, KnapsackManager.Instance.GetItemNum(102));
+        Assert.Equal(diamonds + 2, KnapsackManager.Instance.GetItemNum(102));
         KnapsackManager.Instance.Cost(102, 2);
         CloseChat();
     }
