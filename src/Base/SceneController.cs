@@ -49,6 +49,8 @@ namespace Base
             SeaMoveLight = mBehavior.GetCtrl("boguang");
 
             BuildingDefinition.Setup();
+            EventNotificationCenter.GetInstance().AddListener("ui_init_over", new EventNotificationCenter.Callback(OnStart));
+            isAddListener = true;
             initCoroutine = mBehavior.StartCoroutine(BuildingInit());
         }
 
