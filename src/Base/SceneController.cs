@@ -118,6 +118,7 @@ namespace Base
                     yield return 0;
                 }
             }
+            createTypeCoroutine = mBehavior.StartCoroutine(CreateByType());
         }
 
 
