@@ -165,6 +165,16 @@ namespace Base
                 }
             }
 
+            // Every building is placed and started: the clouds over the island open.
+            if (GlobalConfig.isVisitModel)
+            {
+                VisitUIController.Instance.CloudAnim();
+            }
+            else
+            {
+                MainUIController.Instance.CloudAnim();
+            }
+
             // The list is cleared only after every building has started, and then listeners are
             // told that building setup is over.
             BuildingManager.Instance.WidgetInfoList.Clear();
