@@ -88,6 +88,9 @@ public class HTSceneManager
     /// </summary>
     public void Logout()
     {
+        // The log-in scene brings its own UI Root: the one kept since the last log-in goes, with
+        // the screens on it.
+        Object.DestroyImmediate(UIManager.GetInstance().gameObject);
         HTScene loadScene = new LoadScene();
         loadScene.Init();
         LoadScene(loadScene);

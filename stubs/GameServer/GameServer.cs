@@ -122,6 +122,9 @@ public class GameServer
                     reply = Answer(code, JsonNode.Parse(body.Length == 0 ? "{}" : Encoding.UTF8.GetString(body)).AsObject());
                 }
                 reply["tc"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                // The server's clock is on UTC; its weekday counts from Sunday = 1.
+                reply["timeZone"] = 0;
+                reply["dayOfWeek"] = (int)DateTime.UtcNow.DayOfWeek + 1;
                 byte[] data = Encoding.UTF8.GetBytes(reply.ToJsonString());
                 bool zip = (flags & 2) != 0;
                 if (zip)

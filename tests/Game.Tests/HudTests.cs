@@ -40,4 +40,46 @@ public class HudTests
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ShopPanel") == null));
         Assert.True(GameSession.Find(Front + "TR_Coin_Add").GetComponent<BoxCollider>().enabled);
     }
+
+    [Fact]
+    public void SettingsSetTheVolumesAndAnotherLanguageLogsOutToOneLogInScreenInThatLanguage()
+    {
+        const string Info = GameSession.Anchor + "PlayerInfoPanel/";
+        GameSession.Click(Front + "TL_Icon_Panel/IconPrefab");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Info + "Info/SystemSettingBtn") != null), "no profile");
+
+        GameSession.Click(Info + "Info/SystemSettingBtn");
+        GameSession.Run(0.1f);
+        Assert.StartsWith("Island time: ", GameSession.Text(Info + "Setting/curTime"));
+        // The server's weekday (Sunday = 1) named from Monday = week_day_1.
+        Assert.EndsWith(" " + DateTime.UtcNow.DayOfWeek, GameSession.Text(Info + "Setting/curTime"));
+        float music = AudioSourceManager.Instance.MusicVolume;
+        GameSession.Find(Info + "Setting/BGM_Slider").GetComponent<UISlider>().value = 0.25f;
+        Assert.Equal(0.25f, AudioSourceManager.Instance.MusicVolume);
+        GameSession.Find(Info + "Setting/BGM_Slider").GetComponent<UISlider>().value = music;
+        // Close goes back from the settings to the profile.
+        GameSession.Click(Info + "CloseBtn");
+        Assert.NotNull(GameSession.Find(Info + "Info/LanguageBtn"));
+        Assert.Null(GameSession.Find(Info + "Setting"));
+
+        GameSession.Click(Info + "Info/LanguageBtn");
+        GameSession.Run(0.1f);
+        Assert.Equal("English", GameSession.Text(Info + "Language/ResGrid/00/languagename_label"));
+        Assert.NotNull(GameSession.Find(Info + "Language/ResGrid/00/select"));
+        Assert.Null(GameSession.Find(Info + "Language/ResGrid/01/select"));
+        GameSession.Click(Info + "Language/ResGrid/01/item");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find("/UI Root/LoginPanel/InfoObj/StartGameBtn") != null), "no log-in screen");
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<UIRoot>());
+        Assert.Null(GameSession.Find(Main));
+        Assert.Equal("Fr", SessionManager.GetInstance().GetLang());
+        Assert.Equal("Jouer", GameSession.Text("/UI Root/LoginPanel/InfoObj/StartGameBtn/Label"));
+
+        // Back in English, into the island again.
+        SessionManager.GetInstance().SetLang("En");
+        LanguageManager.GetInstance().FetchLanguage();
+        LanguageManager.GetInstance().Init();
+        GameSession.Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find("/UI Root/LoginPanel") == null && CloudAnimationController.Instance == null), "not back in MainScene");
+        Assert.NotNull(GameSession.Find(Front + "TR_Coin_Number"));
+    }
 }
