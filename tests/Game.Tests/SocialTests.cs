@@ -168,4 +168,38 @@ public class SocialTests
             UnityEngine.Object.Destroy(strip);
         }
     }
+
+    private static string Mail(string giftId, string title, long end, string rewards)
+    {
+        long now = GameManager.GetInstance().GetCurrentTime();
+        return "{\"type\":14,\"giftId\":\"" + giftId + "\",\"title\":\"" + title + "\",\"desc\":\"Thanks for playing\",\"begin\":" + now
+            + ",\"end\":" + (now + end) + ",\"rewardInfo\":[" + rewards + "]}";
+    }
+
+    [Fact]
+    public void MailPushedIsMarkedListedReadAndItsRewardClaimed()
+    {
+        int coins = KnapsackManager.Instance.GetItemNum(101);
+        Push(Mail("g1", "Gift", 3600, "{\"type\":101,\"num\":50}"));
+        OpenChat();
+        Assert.NotNull(GameSession.Find(Chat + "MailMessageNotify"));
+        GameSession.Click(Chat + "ChatTabMail");
+        Assert.Null(GameSession.Find(Chat + "MailMessageNotify"));
+        const string list = Chat + "MailPanel/Mail/PC_MailListPanel/MailItem_Grid/";
+        string row = list + (ChatManager.Instance.GetChatMailList().Count - 1).ToString("D2") + "/";
+        Assert.StartsWith("Gift [", GameSession.Text(row + "Name"));
+        Assert.NotNull(GameSession.Find(row + "Hit"));
+
+        GameSession.Click(row + "showBtn");
+        const string info = Chat + "MailPanel/Mail/PC_MailPanel/MailInfoPanel/";
+        Assert.Equal("Gift", GameSession.Text(info + "NameLabel"));
+        Assert.Equal("Thanks for playing", GameSession.Text(info + "Content"));
+        GameSession.Click(info + "Reward/GetRewardBtn");
+        GameSession.Run(0.1f);
+        Assert.Equal(coins + 50, KnapsackManager.Instance.GetItemNum(101));
+        Assert.DoesNotContain(ChatManager.Instance.GetChatMailList(), m => m.Id == "g1");
+        Assert.NotNull(GameSession.Find(Chat + "MailPanel/Mail/PC_MailListPanel"));
+        KnapsackManager.Instance.Cost(101, 50);
+        CloseChat();
+    }
 }
