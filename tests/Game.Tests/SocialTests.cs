@@ -120,7 +120,7 @@ public class SocialTests
     {
         long later = GameManager.GetInstance().GetCurrentTime() + 3600;
         string me = PlayerInfo.GetInstance().GetGpId();
-        session_.Server.SetReply(21248, (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse("{\"buyList\":["
+        session_.Server.SetReply(21248, Json("{\"buyList\":["
             + "{\"orderId\":\"o1\",\"gpId\":\"20002\",\"name\":\"Ann\",\"icon\":\"1\",\"level\":6,\"rewardType\":1001,\"num\":10,\"allPrice\":100,\"expiredTime\":" + later + ",\"status\":0},"
             + "{\"orderId\":\"o2\",\"gpId\":\"20003\",\"name\":\"Cid\",\"icon\":\"1\",\"level\":6,\"rewardType\":1001,\"num\":5,\"allPrice\":50,\"expiredTime\":" + later + ",\"status\":1},"
             + "{\"orderId\":\"o3\",\"gpId\":\"" + me + "\",\"name\":\"me\",\"icon\":\"1\",\"level\":1,\"rewardType\":2001,\"num\":5,\"allPrice\":25,\"expiredTime\":" + later + ",\"status\":1}]}"));
@@ -201,5 +201,47 @@ public class SocialTests
         Assert.NotNull(GameSession.Find(Chat + "MailPanel/Mail/PC_MailListPanel"));
         KnapsackManager.Instance.Cost(101, 50);
         CloseChat();
+    }
+
+    private static System.Text.Json.Nodes.JsonObject Json(string json)
+    {
+        return (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse(json);
+    }
+
+    [Fact]
+    public void RankingListsTheBoardAndThePlayersPlaceAndAsksForEachBoardOnce()
+    {
+        string me = PlayerInfo.GetInstance().GetGpId();
+        session_.Server.SetReply(21911, Json("{\"rankList\":[{\"gpid\":\"20001\",\"name\":\"Top\",\"value\":30,\"icon\":\"1\"},"
+            + "{\"gpid\":\"" + me + "\",\"name\":\"me\",\"value\":1,\"icon\":\"0\"}]}"));
+        try
+        {
+            int asked = session_.Server.Received(21911).Count;
+            RankPanelController.Create();
+            const string rank = GameSession.Anchor + "RankPanel/";
+            Transform grid = null;
+            Assert.True(GameSession.RunUntil(() => (grid = GameSession.Find(rank + "RankScrollView/RankGrid").transform).childCount == 2));
+            Assert.Equal("Top", grid.GetChild(0).Find("NameLabel").GetComponent<UILabel>().text);
+            Assert.Equal("rank_1", grid.GetChild(0).Find("RankNum/RankNum_Spr").GetComponent<UISprite>().spriteName);
+            Assert.Equal("rank_2", GameSession.Find(rank + "Player_RankNum/RankNum_Spr").GetComponent<UISprite>().spriteName);
+            Assert.Equal(1, (int)session_.Server.Received(21911)[asked]["type"]);
+
+            // Another board is asked for; the first one, seen again, is not.
+            session_.Server.SetReply(21911, Json("{\"rankList\":[{\"gpid\":\"20001\",\"name\":\"Top\",\"value\":9,\"icon\":\"1\"}]}"));
+            GameSession.Click(rank + "BtnFlower");
+            Assert.True(GameSession.RunUntil(() => grid.childCount == 1));
+            Assert.NotNull(GameSession.Find(rank + "Player_RankNum/OutOfRank"));
+            Assert.Equal(5, (int)session_.Server.Received(21911)[asked + 1]["type"]);
+            GameSession.Click(rank + "BtnLevel");
+            Assert.Equal(2, grid.childCount);
+            GameSession.Run(0.2f);
+            Assert.Equal(asked + 2, session_.Server.Received(21911).Count);
+            GameSession.Click(rank + "CloseBtn");
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(rank) == null));
+        }
+        finally
+        {
+            session_.Server.SetReply(21911, null);
+        }
     }
 }
