@@ -66,6 +66,12 @@ namespace Base
                     arm.Set(false);
                     TransformColorController.Create(tf.parent.gameObject, "build");
                 }
+                // The area's land: its lock, flag and obstacles (nothing else starts an AreaController).
+                Transform land = mBehavior.GetCtrl("islandSlide").transform.Find(name);
+                if (land != null)
+                {
+                    LSharpHelper.GetLSharp<AreaController>(land.gameObject).Init(areaId);
+                }
             }
 
             yield return StartCoroutine(_CreateHighestPriority());

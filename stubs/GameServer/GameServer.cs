@@ -231,12 +231,14 @@ public class GameServer
                             // the first day of the seven-day log-in rewards
                             ["loginInfo"] = new JsonArray(new JsonObject { ["activeId"] = 1, ["weekLoginDay"] = 1, ["data"] = new JsonArray(), ["groupId"] = 1 })
                         },
-                        // a plain starting island: coins, diamonds, a factory and the crop warehouse
+                        // a plain starting island: coins, diamonds, a factory and the crop warehouse, and
+                        // beside it area 2, unlocked, with a stone still to clear
                         ["bag"] = new JsonArray(Item(101, 500), Item(102, 50), Item(1001, 10)),
                         ["buildingInfo"] = new JsonArray(
                             Building(1, 1000, 0, 0, new JsonObject { ["queueCount"] = 1, ["queue"] = new JsonArray() }),
                             Building(2, 8000, 4, 0, new JsonObject { ["level"] = 1 })),
-                        ["collectInfo"] = new JsonArray()
+                        ["collectInfo"] = new JsonArray(),
+                        ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1) })
                     }
                 };
                 roles_[loginId + ":" + Int(req, "areaId")] = role;
