@@ -49,6 +49,8 @@ namespace Base
             SeaMoveLight = mBehavior.GetCtrl("boguang");
 
             BuildingDefinition.Setup();
+            EventNotificationCenter.GetInstance().AddListener("ui_init_over", new EventNotificationCenter.Callback(OnStart));
+            isAddListener = true;
             initCoroutine = mBehavior.StartCoroutine(BuildingInit());
         }
 
@@ -167,6 +169,16 @@ namespace Base
                 {
                     yield return null;
                 }
+            }
+
+            // Every building is placed and started: the clouds over the island open.
+            if (GlobalConfig.isVisitModel)
+            {
+                VisitUIController.Instance.CloudAnim();
+            }
+            else
+            {
+                MainUIController.Instance.CloudAnim();
             }
 
             // The list is cleared only after every building has started, and then listeners are
