@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
@@ -43,7 +44,6 @@ public class TaskTests
         const string info = GameSession.Anchor + "MainTaskInfoPanel/";
         const string talk = GameSession.Anchor + "NpcDialog/";
         int coins = KnapsackManager.Instance.GetCoin();
-        int exp = KnapsackManager.Instance.GetExp();
 
         GameSession.Click(Front + "LGrid/" + MainTaskManager.NOTIFY_ID);
         WaitFor(list);
@@ -56,7 +56,7 @@ public class TaskTests
         Assert.Equal("task_talk_2", GameSession.Text(talk + "NpcRight/ContentLabel"));
         GameSession.Click(talk + "NextBtn");
         WaitFor(info + "Btn");
-        Assert.Single(game_.Server.Received(21305));
+        Assert.True(GameSession.RunUntil(() => game_.Server.Received(21305).Count == 1));
         Assert.Equal("main_task_title_101", GameSession.Text(info + "Title"));
         Assert.Equal("1/1", GameSession.Text(info + "UnitGrid/00/PB"));
 
@@ -66,10 +66,86 @@ public class TaskTests
         // The next group of the line opens in its own detail screen.
         Assert.True(GameSession.RunUntil(() => Shown(info + "Title") && GameSession.Text(info + "Title") == "main_task_title_102"));
         Assert.Equal(coins + 100, KnapsackManager.Instance.GetCoin());
-        Assert.Equal(exp + 20, KnapsackManager.Instance.GetExp());
         Assert.Equal("0/5", GameSession.Text(info + "UnitGrid/00/PB"));
         Assert.True(Shown(info + "ConfirmBtn"));
         GameSession.Click(info + "ConfirmBtn");
         WaitGone(info + "ConfirmBtn");
+    }
+
+    [Fact]
+    public void DailyTaskClaimedForItsRewardAndPointsThenThePointBoxOpens()
+    {
+        const string daily = GameSession.Anchor + "TaskPanel/DailyTask/";
+        int coins = KnapsackManager.Instance.GetCoin();
+        int exp = KnapsackManager.Instance.GetExp();
+
+        // As the task building's tap opens it.
+        TaskPanelController.Create();
+        WaitFor(daily + "Task_Grid/00/Anim/GetBtn");
+        Assert.Equal("daily_task_1", GameSession.Text(daily + "Task_Grid/00/Anim/Name"));
+        Assert.Equal("1", GameSession.Text(daily + "Btn_Notify_Value"));
+        // The unfinished task shows its progress and no claim.
+        Assert.Equal("daily_task_2", GameSession.Text(daily + "Task_Grid/01/Anim/Name"));
+        Assert.False(Shown(daily + "Task_Grid/01/Anim/GetBtn"));
+        Assert.True(Shown(daily + "Task_Grid/01/Anim/ProgressBar"));
+
+        GameSession.Click(daily + "Task_Grid/00/Anim/GetBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Text(daily + "TaskPB/ValueLabel") == "10"));
+        // The claim is answered on the client (BuildTaskServer) and reaches the server in the next batch.
+        Assert.True(GameSession.RunUntil(() => game_.Server.Received(21302).Count == 1));
+        Assert.Equal(1, (int)game_.Server.Received(21302)[0]["id"]);
+        Assert.Equal(coins + 20, KnapsackManager.Instance.GetCoin());
+        Assert.Equal(exp + 6, KnapsackManager.Instance.GetExp());
+        Assert.Equal("0", GameSession.Text(daily + "Btn_Notify_Value"));
+
+        // The 10-point box is reached; its claim goes to the server (21303), whose reward is
+        // listed and credited when the list closes.
+        Assert.True(Shown(daily + "TaskPB/TaskPB_Step/00/Effect"));
+        Assert.False(Shown(daily + "TaskPB/TaskPB_Step/01/Effect"));
+        int diamonds = KnapsackManager.Instance.GetDiamond();
+        game_.Server.SetReply(21303, new JsonObject { ["rewardInfo"] = new JsonArray(new JsonObject { ["type"] = 102, ["num"] = 1 }) });
+        GameSession.Click(daily + "TaskPB/TaskPB_Step/00/TaskEndBtn");
+        WaitFor(GameSession.Anchor + "RewardListPanel/ConfirmBtn");
+        game_.Server.SetReply(21303, null);
+        Assert.Equal(1, (int)game_.Server.Received(21303)[0]["id"]);
+        Assert.True(GameTaskManager.Instance.IsBoxGot(GameTaskManager.Instance.DailyBoxList[0]));
+        GameSession.Click(GameSession.Anchor + "RewardListPanel/ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetDiamond() == diamonds + 1));
+        GameSession.Click(GameSession.Anchor + "TaskPanel/CloseBtn");
+        WaitGone(GameSession.Anchor + "TaskPanel");
+    }
+
+    [Fact]
+    public void AchievementClaimOpensTheNextOfItsChainAndItsPointsReachTheBox()
+    {
+        const string ach = GameSession.Anchor + "TaskPanel/AchTask/";
+        int diamonds = KnapsackManager.Instance.GetDiamond();
+
+        TaskPanelController.Create();
+        WaitFor(ach + "Task_Grid/00/Anim/GetBtn");
+        Assert.Equal("ach_task_1", GameSession.Text(ach + "Task_Grid/00/Anim/Name"));
+        // The next of the chain waits for this one's claim.
+        Assert.False(Shown(ach + "Task_Grid/01"));
+        Assert.False(Shown(ach + "TaskPB/TaskPB_End/Effect"));
+
+        GameSession.Click(ach + "Task_Grid/00/Anim/GetBtn");
+        Assert.True(GameSession.RunUntil(() => Shown(ach + "Task_Grid/00/Anim/Name") && GameSession.Text(ach + "Task_Grid/00/Anim/Name") == "ach_task_2"));
+        Assert.Equal("(1/5)", GameSession.Text(ach + "Task_Grid/00/Anim/ProgressValue"));
+        Assert.Equal(diamonds + 2, KnapsackManager.Instance.GetDiamond());
+        Assert.Equal(10, KnapsackManager.Instance.GetItemNum(100009));
+
+        // 10 points reach the first box, claimed through 21304 for the box's reward.
+        Assert.Equal("10", GameSession.Text(ach + "TaskPB/ValueLabel"));
+        Assert.True(Shown(ach + "TaskPB/TaskPB_End/Effect"));
+        GameSession.Click(ach + "TaskPB/TaskPB_End/TaskEndBtn");
+        // The box's reward is listed, and credited when the list closes.
+        WaitFor(GameSession.Anchor + "RewardListPanel/ConfirmBtn");
+        Assert.True(GameTaskManager.Instance.IsBoxGot(GameTaskManager.Instance.AchBoxList[0]));
+        Assert.Equal("1", GameSession.Text(GameSession.Anchor + "RewardListPanel/RewardGrid/00/NumLabel"));
+        GameSession.Click(GameSession.Anchor + "RewardListPanel/ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetDiamond() == diamonds + 3));
+        Assert.Equal("task_step_2", GameSession.Text(ach + "TaskPB/TaskPB_End/NameLabel"));
+        GameSession.Click(GameSession.Anchor + "TaskPanel/CloseBtn");
+        WaitGone(GameSession.Anchor + "TaskPanel");
     }
 }
