@@ -104,8 +104,9 @@ namespace Base
                 AddInfo(LanguageTool.GetText(LanguageShopKeys.shop_limit_everyday), MallManager.Instance.GetTimesByID(mallConfig.ID), mallConfig.BuyLimit);
             }
 
-            // The collider is off once purchases reach BuyLimit, which blocks further clicks.
-            GetComponent<BoxCollider>().enabled = MallManager.Instance.GetTimesByID(mallConfig.ID) < mallConfig.BuyLimit;
+            // The collider is off once purchases reach a BuyLimit other than 0, which blocks further
+            // clicks.
+            GetComponent<BoxCollider>().enabled = MallManager.Instance.BuyAllow(mallConfig);
 
             infoGrid.Reposition();
         }
