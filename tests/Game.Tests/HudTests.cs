@@ -82,4 +82,35 @@ public class HudTests
         Assert.True(GameSession.RunUntil(() => GameSession.Find("/UI Root/LoginPanel") == null && CloudAnimationController.Instance == null), "not back in MainScene");
         Assert.NotNull(GameSession.Find(Front + "TR_Coin_Number"));
     }
+
+    [Fact]
+    public void EnvironmentShowsTheScoresAndTheNextTierWhichTheHudReachesWhenTheEnvironmentGetsThere()
+    {
+        const string Env = GameSession.Anchor + "EnvPanel/";
+        GameSession.Click(Front + "TL_Env");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Env + "CloseBtn") != null), "no environment panel");
+        int env = EnvManager.Instance.EnvResult;
+        Assert.Equal(env.ToString(), GameSession.Text(Env + "L_Env_Num"));
+        Assert.Equal(EnvManager.Instance.Develop.ToString(), GameSession.Text(Env + "R_Dev_Num"));
+        Assert.EndsWith("100%[-]", GameSession.Text(Env + "Productivity"));
+        Assert.EndsWith("120%[-]", GameSession.Text(Env + "NextProductivity"));
+        string upgrade = GameSession.Find(Env + "Env_Upgrade_MixLabel").GetComponent<UIMixLabel>().Text;
+        int next = int.Parse(System.Text.RegularExpressions.Regex.Match(upgrade, @"(\d+)\[-\]$").Groups[1].Value);
+        GameSession.Click(Env + "CloseBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "EnvPanel") == null));
+
+        // One short of the next tier the panel named, the HUD still shows 100%; at it, 120%.
+        EnvManager.Instance.AddEnvironment(next - 1 - env);
+        Assert.Equal(100, HudPercent());
+        EnvManager.Instance.AddEnvironment(1);
+        Assert.Equal(120, HudPercent());
+        EnvManager.Instance.AddEnvironment(env - next);
+        Assert.Equal(100, HudPercent());
+    }
+
+    // The HUD's productivity, whose float this runtime prints to the last digit (120.00001%).
+    private static double HudPercent()
+    {
+        return Math.Round(double.Parse(GameSession.Text(Front + "TL_Env/TL_Env_label").TrimEnd('%'), System.Globalization.CultureInfo.InvariantCulture), 3);
+    }
 }
