@@ -244,4 +244,52 @@ public class SocialTests
             session_.Server.SetReply(21911, null);
         }
     }
+
+    private static string Friend(int type, string gpId, string name, int friendType)
+    {
+        return "{\"type\":" + type + ",\"gpId\":\"" + gpId + "\",\"name\":\"" + name + "\",\"icon\":\"1\",\"level\":3,\"friendType\":" + friendType + "}";
+    }
+
+    [Fact]
+    public void FriendsGetAFlowerOnlyWhenThePlayerHasOneAndARecommendedPlayerIsAdded()
+    {
+        const string panel = GameSession.Anchor + "FriendTabPanel/";
+        const string friends = panel + "Window_Friend/Window_Friend_Grid/";
+        Push(Friend(1, "20011", "Dan", 1));
+        GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/BLGrid/202");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "00") != null));
+        Assert.Equal("Dan", GameSession.Text(friends + "00/FriendType1/Name"));
+        Assert.Equal("1/50", GameSession.Text(panel + "InfoTable/TitleTable/TitleNum"));
+
+        GameSession.Click(friends + "00/FriendType1/FriendType1_FlowerBtn");
+        Assert.Equal("friend_flower_not_enough", Tip());
+        KnapsackManager.Instance.Reward(BaseKnapsackType.Flower, 1);
+        GameSession.Click(friends + "00/FriendType1/FriendType1_FlowerBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "00/FriendType1/FriendType1_FlowerHasBtn") != null));
+        Assert.Equal(0, KnapsackManager.Instance.GetItemNum(BaseKnapsackType.Flower));
+        Assert.Equal("0", GameSession.Text(panel + "InfoTable/FlowerTable/FlowerNum"));
+
+        session_.Server.SetReply(21196, Json("{\"recommendList\":[" + Friend(0, "20012", "Eve", 4) + "]}"));
+        session_.Server.SetReply(21192, Json("{\"friendInfo\":" + Friend(0, "20012", "Eve", 1) + "}"));
+        try
+        {
+            GameSession.Click(panel + "TAB_Recommend");
+            const string recommended = panel + "Window_Recommend/Window_Recommend_Grid/00/FriendType4/";
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(recommended + "Name") != null));
+            Assert.Equal("Eve", GameSession.Text(recommended + "Name"));
+            GameSession.Click(recommended + "FriendType4_AddBtn");
+            Assert.True(GameSession.RunUntil(() => FriendManager.Instance.Contains(FriendType.Friend, "20012")));
+            Assert.Equal("20012", (string)session_.Server.Received(21192)[0]["friendId"]);
+            GameSession.Click(panel + "TAB_Friend");
+            Assert.Equal("2/50", GameSession.Text(panel + "InfoTable/TitleTable/TitleNum"));
+        }
+        finally
+        {
+            session_.Server.SetReply(21196, null);
+            session_.Server.SetReply(21192, null);
+            Push(Friend(4, "20011", "Dan", 1) + "," + Friend(4, "20012", "Eve", 1));
+            GameSession.Click(panel + "CloseBtn");
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(panel) == null));
+        }
+    }
 }
