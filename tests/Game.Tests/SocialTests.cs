@@ -31,7 +31,13 @@ public class SocialTests
         new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[" + msg + "]}");
     }
 
-    /// <summary>The text of the weak tip last shown.</summary>
+    /// <summary>Lets the weak tips still showing go, so the next one is the one Tip reads.</summary>
+    private static void ClearTips()
+    {
+        Assert.True(GameSession.RunUntil(() => GameSession.Find("weaktip_text_label") == null));
+    }
+
+    /// <summary>The text of the weak tip showing.</summary>
     private static string Tip()
     {
         GameObject label = GameSession.Find("weaktip_text_label");
@@ -136,6 +142,7 @@ public class SocialTests
             Assert.Equal("Ann", GameSession.Text(grid + "01/Chat_FriendItem/NameLabel"));
             Assert.Equal("200%", GameSession.Text(grid + "01/Chat_FriendItem/RatioValue"));
 
+            ClearTips();
             GameSession.Click(Chat + "BusinessPanel/BP_PublishBuyInfo_Btn");
             Assert.Equal("Opens at level 5", Tip());
             Assert.Null(GameSession.Find(Chat + "BusinessPanel/BP_BuyPanelInfo"));
@@ -261,6 +268,7 @@ public class SocialTests
         Assert.Equal("Dan", GameSession.Text(friends + "00/FriendType1/Name"));
         Assert.Equal("1/50", GameSession.Text(panel + "InfoTable/TitleTable/TitleNum"));
 
+        ClearTips();
         GameSession.Click(friends + "00/FriendType1/FriendType1_FlowerBtn");
         Assert.Equal("friend_flower_not_enough", Tip());
         KnapsackManager.Instance.Reward(BaseKnapsackType.Flower, 1);
