@@ -31,7 +31,13 @@ public class SocialTests
         new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[" + msg + "]}");
     }
 
-    /// <summary>The text of the weak tip last shown.</summary>
+    /// <summary>Lets the weak tips still showing go, so the next one is the one Tip reads.</summary>
+    private static void ClearTips()
+    {
+        Assert.True(GameSession.RunUntil(() => GameSession.Find("weaktip_text_label") == null));
+    }
+
+    /// <summary>The text of the weak tip showing.</summary>
     private static string Tip()
     {
         GameObject label = GameSession.Find("weaktip_text_label");
@@ -120,7 +126,7 @@ public class SocialTests
     {
         long later = GameManager.GetInstance().GetCurrentTime() + 3600;
         string me = PlayerInfo.GetInstance().GetGpId();
-        session_.Server.SetReply(21248, (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse("{\"buyList\":["
+        session_.Server.SetReply(21248, Json("{\"buyList\":["
             + "{\"orderId\":\"o1\",\"gpId\":\"20002\",\"name\":\"Ann\",\"icon\":\"1\",\"level\":6,\"rewardType\":1001,\"num\":10,\"allPrice\":100,\"expiredTime\":" + later + ",\"status\":0},"
             + "{\"orderId\":\"o2\",\"gpId\":\"20003\",\"name\":\"Cid\",\"icon\":\"1\",\"level\":6,\"rewardType\":1001,\"num\":5,\"allPrice\":50,\"expiredTime\":" + later + ",\"status\":1},"
             + "{\"orderId\":\"o3\",\"gpId\":\"" + me + "\",\"name\":\"me\",\"icon\":\"1\",\"level\":1,\"rewardType\":2001,\"num\":5,\"allPrice\":25,\"expiredTime\":" + later + ",\"status\":1}]}"));
@@ -136,6 +142,7 @@ public class SocialTests
             Assert.Equal("Ann", GameSession.Text(grid + "01/Chat_FriendItem/NameLabel"));
             Assert.Equal("200%", GameSession.Text(grid + "01/Chat_FriendItem/RatioValue"));
 
+            ClearTips();
             GameSession.Click(Chat + "BusinessPanel/BP_PublishBuyInfo_Btn");
             Assert.Equal("Opens at level 5", Tip());
             Assert.Null(GameSession.Find(Chat + "BusinessPanel/BP_BuyPanelInfo"));
@@ -166,6 +173,131 @@ public class SocialTests
         if (strip != null)
         {
             UnityEngine.Object.Destroy(strip);
+        }
+    }
+
+    private static string Mail(string giftId, string title, long end, string rewards)
+    {
+        long now = GameManager.GetInstance().GetCurrentTime();
+        return "{\"type\":14,\"giftId\":\"" + giftId + "\",\"title\":\"" + title + "\",\"desc\":\"Thanks for playing\",\"begin\":" + now
+            + ",\"end\":" + (now + end) + ",\"rewardInfo\":[" + rewards + "]}";
+    }
+
+    [Fact]
+    public void MailPushedIsMarkedListedReadAndItsRewardClaimed()
+    {
+        int coins = KnapsackManager.Instance.GetItemNum(101);
+        Push(Mail("g1", "Gift", 3600, "{\"type\":101,\"num\":50}"));
+        OpenChat();
+        Assert.NotNull(GameSession.Find(Chat + "MailMessageNotify"));
+        GameSession.Click(Chat + "ChatTabMail");
+        Assert.Null(GameSession.Find(Chat + "MailMessageNotify"));
+        const string list = Chat + "MailPanel/Mail/PC_MailListPanel/MailItem_Grid/";
+        string row = list + (ChatManager.Instance.GetChatMailList().Count - 1).ToString("D2") + "/";
+        Assert.StartsWith("Gift [", GameSession.Text(row + "Name"));
+        Assert.NotNull(GameSession.Find(row + "Hit"));
+
+        GameSession.Click(row + "showBtn");
+        const string info = Chat + "MailPanel/Mail/PC_MailPanel/MailInfoPanel/";
+        Assert.Equal("Gift", GameSession.Text(info + "NameLabel"));
+        Assert.Equal("Thanks for playing", GameSession.Text(info + "Content"));
+        GameSession.Click(info + "Reward/GetRewardBtn");
+        GameSession.Run(0.1f);
+        Assert.Equal(coins + 50, KnapsackManager.Instance.GetItemNum(101));
+        Assert.DoesNotContain(ChatManager.Instance.GetChatMailList(), m => m.Id == "g1");
+        Assert.NotNull(GameSession.Find(Chat + "MailPanel/Mail/PC_MailListPanel"));
+        KnapsackManager.Instance.Cost(101, 50);
+        CloseChat();
+    }
+
+    private static System.Text.Json.Nodes.JsonObject Json(string json)
+    {
+        return (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse(json);
+    }
+
+    [Fact]
+    public void RankingListsTheBoardAndThePlayersPlaceAndAsksForEachBoardOnce()
+    {
+        string me = PlayerInfo.GetInstance().GetGpId();
+        session_.Server.SetReply(21911, Json("{\"rankList\":[{\"gpid\":\"20001\",\"name\":\"Top\",\"value\":30,\"icon\":\"1\"},"
+            + "{\"gpid\":\"" + me + "\",\"name\":\"me\",\"value\":1,\"icon\":\"0\"}]}"));
+        try
+        {
+            int asked = session_.Server.Received(21911).Count;
+            RankPanelController.Create();
+            const string rank = GameSession.Anchor + "RankPanel/";
+            Transform grid = null;
+            Assert.True(GameSession.RunUntil(() => (grid = GameSession.Find(rank + "RankScrollView/RankGrid").transform).childCount == 2));
+            Assert.Equal("Top", grid.GetChild(0).Find("NameLabel").GetComponent<UILabel>().text);
+            Assert.Equal("rank_1", grid.GetChild(0).Find("RankNum/RankNum_Spr").GetComponent<UISprite>().spriteName);
+            Assert.Equal("rank_2", GameSession.Find(rank + "Player_RankNum/RankNum_Spr").GetComponent<UISprite>().spriteName);
+            Assert.Equal(1, (int)session_.Server.Received(21911)[asked]["type"]);
+
+            // Another board is asked for; the first one, seen again, is not.
+            session_.Server.SetReply(21911, Json("{\"rankList\":[{\"gpid\":\"20001\",\"name\":\"Top\",\"value\":9,\"icon\":\"1\"}]}"));
+            GameSession.Click(rank + "BtnFlower");
+            Assert.True(GameSession.RunUntil(() => grid.childCount == 1));
+            Assert.NotNull(GameSession.Find(rank + "Player_RankNum/OutOfRank"));
+            Assert.Equal(5, (int)session_.Server.Received(21911)[asked + 1]["type"]);
+            GameSession.Click(rank + "BtnLevel");
+            Assert.Equal(2, grid.childCount);
+            GameSession.Run(0.2f);
+            Assert.Equal(asked + 2, session_.Server.Received(21911).Count);
+            GameSession.Click(rank + "CloseBtn");
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(rank) == null));
+        }
+        finally
+        {
+            session_.Server.SetReply(21911, null);
+        }
+    }
+
+    private static string Friend(int type, string gpId, string name, int friendType)
+    {
+        return "{\"type\":" + type + ",\"gpId\":\"" + gpId + "\",\"name\":\"" + name + "\",\"icon\":\"1\",\"level\":3,\"friendType\":" + friendType + "}";
+    }
+
+    [Fact]
+    public void FriendsGetAFlowerOnlyWhenThePlayerHasOneAndARecommendedPlayerIsAdded()
+    {
+        const string panel = GameSession.Anchor + "FriendTabPanel/";
+        const string friends = panel + "Window_Friend/Window_Friend_Grid/";
+        Push(Friend(1, "20011", "Dan", 1));
+        GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/BLGrid/202");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "00") != null));
+        Assert.Equal("Dan", GameSession.Text(friends + "00/FriendType1/Name"));
+        Assert.Equal("1/50", GameSession.Text(panel + "InfoTable/TitleTable/TitleNum"));
+
+        ClearTips();
+        GameSession.Click(friends + "00/FriendType1/FriendType1_FlowerBtn");
+        Assert.Equal("friend_flower_not_enough", Tip());
+        KnapsackManager.Instance.Reward(BaseKnapsackType.Flower, 1);
+        GameSession.Click(friends + "00/FriendType1/FriendType1_FlowerBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "00/FriendType1/FriendType1_FlowerHasBtn") != null));
+        Assert.Equal(0, KnapsackManager.Instance.GetItemNum(BaseKnapsackType.Flower));
+        Assert.Equal("0", GameSession.Text(panel + "InfoTable/FlowerTable/FlowerNum"));
+
+        session_.Server.SetReply(21196, Json("{\"recommendList\":[" + Friend(0, "20012", "Eve", 4) + "]}"));
+        session_.Server.SetReply(21192, Json("{\"friendInfo\":" + Friend(0, "20012", "Eve", 1) + "}"));
+        try
+        {
+            GameSession.Click(panel + "TAB_Recommend");
+            const string recommended = panel + "Window_Recommend/Window_Recommend_Grid/00/FriendType4/";
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(recommended + "Name") != null));
+            Assert.Equal("Eve", GameSession.Text(recommended + "Name"));
+            GameSession.Click(recommended + "FriendType4_AddBtn");
+            Assert.True(GameSession.RunUntil(() => FriendManager.Instance.Contains(FriendType.Friend, "20012")));
+            Assert.Equal("20012", (string)session_.Server.Received(21192)[0]["friendId"]);
+            GameSession.Click(panel + "TAB_Friend");
+            Assert.Equal("2/50", GameSession.Text(panel + "InfoTable/TitleTable/TitleNum"));
+        }
+        finally
+        {
+            session_.Server.SetReply(21196, null);
+            session_.Server.SetReply(21192, null);
+            Push(Friend(4, "20011", "Dan", 1) + "," + Friend(4, "20012", "Eve", 1));
+            GameSession.Click(panel + "CloseBtn");
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(panel) == null));
         }
     }
 }
