@@ -148,4 +148,58 @@ public class TaskTests
         GameSession.Click(GameSession.Anchor + "TaskPanel/CloseBtn");
         WaitGone(GameSession.Anchor + "TaskPanel");
     }
+
+    private static RewardInfo Exp(int num)
+    {
+        RewardInfo reward = new RewardInfo();
+        reward.AddItem(KnapsackItem.Create(100003, num));
+        return reward;
+    }
+
+    [Fact]
+    public void ExperienceRewardsPayAtTheirThresholdAndTheLevelUpShowsItsRewardsAndUnlocks()
+    {
+        // A top layer: under the UI camera, over every screen.
+        const string levelUp = "/UI Root/Camera/LevelUpPanel/";
+        const string expReward = GameSession.Anchor + "ExpRewardPanel/";
+        int exp = KnapsackManager.Instance.GetExp();
+        int level = PlayerLevelManager.Instance.mCurrentLevel;
+        Assert.Equal(1, level);
+        // From 1 exp: the first reward (25 exp, 10 coins) is before level 2 (50 exp, 100 coins).
+        KnapsackManager.Instance.Cost(100003, exp);
+        RewardManager.Instance.ProcessCurrency(Exp(1));
+        int coins = KnapsackManager.Instance.GetCoin();
+        try
+        {
+            RewardManager.Instance.ProcessCurrency(Exp(23));
+            Assert.False(Shown(expReward));
+            RewardManager.Instance.ProcessCurrency(Exp(1));
+            WaitFor(expReward + "btn_confirm");
+            Assert.Equal("X10", GameSession.Text(expReward + "RewardGrid/00/NumLabel"));
+            Assert.Equal(coins + 10, KnapsackManager.Instance.GetCoin());
+            GameSession.Click(expReward + "btn_confirm");
+            WaitGone(expReward);
+
+            RewardManager.Instance.ProcessCurrency(Exp(25));
+            WaitFor(levelUp + "MaskBtn");
+            Assert.Equal("2", GameSession.Text(levelUp + "Step_1/LevelLabel"));
+            Assert.Equal("2", GameSession.Text(Front + "TL_Level_Value"));
+            Assert.Equal(coins + 110, KnapsackManager.Instance.GetCoin());
+            // Three steps: the level, its rewards, what it unlocks (a second factory).
+            GameSession.Click(levelUp + "MaskBtn");
+            Assert.Equal("X100", GameSession.Text(levelUp + "Step_2/RewardGrid/00/NumLabel"));
+            GameSession.Click(levelUp + "MaskBtn");
+            Assert.True(Shown(levelUp + "Step_3/OpenGrid/00"));
+            Assert.False(Shown(levelUp + "Step_3/OpenGrid/01"));
+            GameSession.Click(levelUp + "MaskBtn");
+            WaitGone(levelUp);
+        }
+        finally
+        {
+            // Back to the level and experience the game had.
+            KnapsackManager.Instance.Cost(100003, KnapsackManager.Instance.GetExp());
+            KnapsackManager.Instance.Reward(100003, exp);
+            PlayerLevelManager.Instance.mCurrentLevel = level;
+        }
+    }
 }
