@@ -300,4 +300,38 @@ public class SocialTests
             Assert.True(GameSession.RunUntil(() => GameSession.Find(panel) == null));
         }
     }
+
+    [Fact]
+    public void FacebookStaysUnlinkedWhileTheSignInRefusesAndARankingShareUploadsNothing()
+    {
+        const string panel = GameSession.Anchor + "FriendTabPanel/";
+        GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/BLGrid/202");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(panel + "FacebookItem") != null));
+        Assert.Equal("Link Facebook for 10 diamonds", GameSession.Text(panel + "FacebookItem/FacebookText"));
+        GameSession.Click(panel + "FacebookItem");
+        GameSession.Run(0.2f);
+        Assert.NotNull(GameSession.Find(panel + "FacebookItem/FacebookLinkBtn"));
+        Assert.Null(GameSession.Find(panel + "FacebookItem/FacebookInvitationBtn"));
+        Assert.Null(GameSession.Find(GameSession.Anchor + "FriendInvitePanel"));
+        GameSession.Click(panel + "TAB_Facebook");
+        Assert.Equal(0, GameSession.Find(panel + "Window_Facebook/Window_Facebook_Grid").transform.childCount - 1);
+        GameSession.Click(panel + "CloseBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(panel) == null));
+
+        // The ranking's broadcast: a picture of the screen to share.
+        const string rank = GameSession.Anchor + "RankPanel/";
+        const string share = GameSession.Anchor + "FriendSharePanel/";
+        RankPanelController.Create();
+        Assert.True(GameSession.RunUntil(() => RankPanelController.Instance != null));
+        GameSession.Click(rank + "BroadcastBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(share + "ShareBtn") != null));
+        Assert.Equal("My place on the island rankings", GameSession.Text(share + "Content"));
+        string[] saved = System.IO.Directory.GetFiles(Application.persistentDataPath, "*", System.IO.SearchOption.AllDirectories);
+        GameSession.Click(share + "ShareBtn");
+        GameSession.Run(1.5f);
+        Assert.Equal(saved, System.IO.Directory.GetFiles(Application.persistentDataPath, "*", System.IO.SearchOption.AllDirectories));
+        GameSession.Click(share + "CloseBtn");
+        GameSession.Click(rank + "CloseBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(rank) == null && GameSession.Find(share) == null));
+    }
 }
