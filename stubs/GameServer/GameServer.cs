@@ -183,8 +183,8 @@ public class GameServer
                 reply["openSocial"] = 0;
                 reply["force"] = 0;
                 break;
-            case 300: // server list: this server is the one area
-                reply["notices"] = new JsonArray();
+            case 300: // server list: this server is the one area, and the notices a test gave (none by default)
+                reply["notices"] = reply["notices"] ?? new JsonArray();
                 reply["areaList"] = new JsonArray(new JsonObject
                 {
                     ["areaId"] = AreaId, ["areaName"] = "127.0.0.1", ["status"] = 1, ["host"] = "127.0.0.1", ["port"] = Port

@@ -15,8 +15,11 @@ public class HudTests
     // The grids of the HUD buttons, by a GameConfigGuideItemPath row's btnGroupId.
     private static readonly string[] Grids = { "BRGrid", "BLGrid", "LGrid", "TRGrid", "TLGrid" };
 
+    private readonly GameSession game_;
+
     public HudTests(GameSession session)
     {
+        game_ = session;
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
     }
 
@@ -106,6 +109,55 @@ public class HudTests
         Assert.Equal(120, HudPercent());
         EnvManager.Instance.AddEnvironment(env - next);
         Assert.Equal(100, HudPercent());
+    }
+
+    [Fact]
+    public void ANoticeOfTheServerListOpensOnEnteringTheIslandAndIsMarkedShown()
+    {
+        const string Login = "/UI Root/LoginPanel/InfoObj/";
+        const string Notice = GameSession.Anchor + "NoticePanel/";
+        game_.Server.SetReply(300, new System.Text.Json.Nodes.JsonObject
+        {
+            ["notices"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"type\":99,\"flag\":7,\"content\":\"The harbour opens at noon.\"}]")
+        });
+        HTSceneManager.GetInstance().Logout();
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Login + "StartGameBtn") != null), "no log-in screen");
+        // The server list brings the notice; the player keeps the server and starts.
+        GameSession.Click(Login + "ServerSelectBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ServerSelectPanel/ServerGrid/00") != null), "no server list");
+        GameSession.Click(GameSession.Anchor + "ServerSelectPanel/ServerGrid/00");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ServerSelectPanel") == null));
+        GameSession.Click(Login + "StartGameBtn");
+
+        Assert.True(GameSession.RunUntil(() => NoticeController.Instance != null), "no notice");
+        Assert.Equal("Notice", GameSession.Text(Notice + "Title"));
+        Assert.Equal("The harbour opens at noon.", GameSession.Text(Notice + "Desc"));
+        Assert.Equal(7, SessionManager.GetInstance().GetHasShowNoticeId());
+        GameSession.Click(Notice + "CloseBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "NoticePanel") == null));
+        Assert.True(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
+        game_.Server.SetReply(300, null);
+    }
+
+    [Fact]
+    public void TheBagIsReloadedFromTheBagTheServerSends()
+    {
+        // The server's bag: the player's items, with 30 coins more than the client counts.
+        int coins = KnapsackManager.Instance.GetCoin();
+        System.Text.Json.Nodes.JsonArray bag = new System.Text.Json.Nodes.JsonArray();
+        foreach (KnapsackItem item in KnapsackManager.Instance.GetItems())
+        {
+            bag.Add(new System.Text.Json.Nodes.JsonObject { ["type"] = item.GetItemType(), ["num"] = item.GetNum() + (item.GetItemType() == 101 ? 30 : 0) });
+        }
+        int kinds = bag.Count;
+        game_.Server.SetReply(20008, new System.Text.Json.Nodes.JsonObject { ["bag"] = bag });
+        int sent = game_.Server.Received(20008).Count;
+        RewardManager.Instance.ResetFromServer();
+        Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins + 30), "the bag was not reloaded");
+        Assert.Equal(sent + 1, game_.Server.Received(20008).Count);
+        Assert.Equal(kinds, KnapsackManager.Instance.GetItems().Count);
+        game_.Server.SetReply(20008, null);
+        KnapsackManager.Instance.Cost(101, 30);
     }
 
     // The HUD's productivity, whose float this runtime prints to the last digit (120.00001%).
