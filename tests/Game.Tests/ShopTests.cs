@@ -270,6 +270,14 @@ public class ShopTests
             Assert.False(week.FindChildDeep("GetBtn").activeSelf);
             Assert.True(GameSession.RunUntil(() => session_.Server.Received(21801).Count > claims), "the claim was not sent");
             Assert.Equal("week-1", (string)session_.Server.Received(21801)[claims]["giftIds"][0]);
+
+            // The month card is bought as a shop good: an order for it, unpaid here.
+            int orders = session_.Server.Received(302).Count;
+            Assert.True(UICamera.Click(month.FindChildDeep("BuyBtn")));
+            Assert.True(GameSession.RunUntil(() => session_.Server.Received(302).Count > orders), "no order");
+            Assert.Equal(4, (int)session_.Server.Received(302)[orders]["goodId"]);
+            Assert.True(GameSession.RunUntil(() => !ShopManager.Instance.isPaying), "the order did not end");
+            Assert.True(month.FindChildDeep("BuyBtn").activeSelf);
         }
         finally
         {
