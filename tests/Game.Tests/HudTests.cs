@@ -15,8 +15,11 @@ public class HudTests
     // The grids of the HUD buttons, by a GameConfigGuideItemPath row's btnGroupId.
     private static readonly string[] Grids = { "BRGrid", "BLGrid", "LGrid", "TRGrid", "TLGrid" };
 
+    private readonly GameSession game_;
+
     public HudTests(GameSession session)
     {
+        game_ = session;
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
     }
 
@@ -81,5 +84,85 @@ public class HudTests
         GameSession.Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find("/UI Root/LoginPanel") == null && CloudAnimationController.Instance == null), "not back in MainScene");
         Assert.NotNull(GameSession.Find(Front + "TR_Coin_Number"));
+    }
+
+    [Fact]
+    public void EnvironmentShowsTheScoresAndTheNextTierWhichTheHudReachesWhenTheEnvironmentGetsThere()
+    {
+        const string Env = GameSession.Anchor + "EnvPanel/";
+        GameSession.Click(Front + "TL_Env");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Env + "CloseBtn") != null), "no environment panel");
+        int env = EnvManager.Instance.EnvResult;
+        Assert.Equal(env.ToString(), GameSession.Text(Env + "L_Env_Num"));
+        Assert.Equal(EnvManager.Instance.Develop.ToString(), GameSession.Text(Env + "R_Dev_Num"));
+        Assert.EndsWith("100%[-]", GameSession.Text(Env + "Productivity"));
+        Assert.EndsWith("120%[-]", GameSession.Text(Env + "NextProductivity"));
+        string upgrade = GameSession.Find(Env + "Env_Upgrade_MixLabel").GetComponent<UIMixLabel>().Text;
+        int next = int.Parse(System.Text.RegularExpressions.Regex.Match(upgrade, @"(\d+)\[-\]$").Groups[1].Value);
+        GameSession.Click(Env + "CloseBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "EnvPanel") == null));
+
+        // One short of the next tier the panel named, the HUD still shows 100%; at it, 120%.
+        EnvManager.Instance.AddEnvironment(next - 1 - env);
+        Assert.Equal(100, HudPercent());
+        EnvManager.Instance.AddEnvironment(1);
+        Assert.Equal(120, HudPercent());
+        EnvManager.Instance.AddEnvironment(env - next);
+        Assert.Equal(100, HudPercent());
+    }
+
+    [Fact]
+    public void ANoticeOfTheServerListOpensOnEnteringTheIslandAndIsMarkedShown()
+    {
+        const string Login = "/UI Root/LoginPanel/InfoObj/";
+        const string Notice = GameSession.Anchor + "NoticePanel/";
+        game_.Server.SetReply(300, new System.Text.Json.Nodes.JsonObject
+        {
+            ["notices"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"type\":99,\"flag\":7,\"content\":\"The harbour opens at noon.\"}]")
+        });
+        HTSceneManager.GetInstance().Logout();
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Login + "StartGameBtn") != null), "no log-in screen");
+        // The server list brings the notice; the player keeps the server and starts.
+        GameSession.Click(Login + "ServerSelectBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ServerSelectPanel/ServerGrid/00") != null), "no server list");
+        GameSession.Click(GameSession.Anchor + "ServerSelectPanel/ServerGrid/00");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ServerSelectPanel") == null));
+        GameSession.Click(Login + "StartGameBtn");
+
+        Assert.True(GameSession.RunUntil(() => NoticeController.Instance != null), "no notice");
+        Assert.Equal("Notice", GameSession.Text(Notice + "Title"));
+        Assert.Equal("The harbour opens at noon.", GameSession.Text(Notice + "Desc"));
+        Assert.Equal(7, SessionManager.GetInstance().GetHasShowNoticeId());
+        GameSession.Click(Notice + "CloseBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "NoticePanel") == null));
+        Assert.True(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
+        game_.Server.SetReply(300, null);
+    }
+
+    [Fact]
+    public void TheBagIsReloadedFromTheBagTheServerSends()
+    {
+        // The server's bag: the player's items, with 30 coins more than the client counts.
+        int coins = KnapsackManager.Instance.GetCoin();
+        System.Text.Json.Nodes.JsonArray bag = new System.Text.Json.Nodes.JsonArray();
+        foreach (KnapsackItem item in KnapsackManager.Instance.GetItems())
+        {
+            bag.Add(new System.Text.Json.Nodes.JsonObject { ["type"] = item.GetItemType(), ["num"] = item.GetNum() + (item.GetItemType() == 101 ? 30 : 0) });
+        }
+        int kinds = bag.Count;
+        game_.Server.SetReply(20008, new System.Text.Json.Nodes.JsonObject { ["bag"] = bag });
+        int sent = game_.Server.Received(20008).Count;
+        RewardManager.Instance.ResetFromServer();
+        Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins + 30), "the bag was not reloaded");
+        Assert.Equal(sent + 1, game_.Server.Received(20008).Count);
+        Assert.Equal(kinds, KnapsackManager.Instance.GetItems().Count);
+        game_.Server.SetReply(20008, null);
+        KnapsackManager.Instance.Cost(101, 30);
+    }
+
+    // The HUD's productivity, whose float this runtime prints to the last digit (120.00001%).
+    private static double HudPercent()
+    {
+        return Math.Round(double.Parse(GameSession.Text(Front + "TL_Env/TL_Env_label").TrimEnd('%'), System.Globalization.CultureInfo.InvariantCulture), 3);
     }
 }
