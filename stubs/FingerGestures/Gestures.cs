@@ -9,7 +9,7 @@ public enum ContinuousGesturePhase
     Ended,
 }
 
-// What the ray from the camera through the gesture's start point hit.
+// What the ray from the camera through a point of the gesture hit.
 public struct ScreenRaycastData
 {
     public GameObject GameObject;
@@ -20,12 +20,15 @@ public abstract class Gesture
 {
     public delegate void EventHandler(Gesture gesture);
 
+    // The ray through the gesture's current point (a drag's moves it on).
     public ScreenRaycastData Raycast;
+
+    internal GameObject StartObject;
 
     // The object under the gesture's start point (null when the ray hit nothing).
     public GameObject Selection
     {
-        get { return Raycast.GameObject; }
+        get { return StartObject; }
     }
 }
 

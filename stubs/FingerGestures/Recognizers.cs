@@ -45,9 +45,10 @@ public abstract class GestureRecognizer : MonoBehaviour
         return Vector2.Distance(position, startPosition) > MoveTolerance;
     }
 
-    protected void Send(Gesture gesture)
+    protected void Send(Gesture gesture, Vector2 position)
     {
-        gesture.Raycast = raycast;
+        gesture.StartObject = raycast.GameObject;
+        gesture.Raycast = position == startPosition ? raycast : FingerGestures.Raycast(position);
         FingerGestures.Raise(gesture);
         gameObject.SendMessage(EventMessageName, gesture, SendMessageOptions.DontRequireReceiver);
     }
@@ -83,7 +84,7 @@ public class TapRecognizer : GestureRecognizer
     {
         if (!moved && Time.time - startTime < LongPressTime)
         {
-            Send(new TapGesture());
+            Send(new TapGesture(), position);
         }
     }
 }
@@ -109,7 +110,7 @@ public class LongPressRecognizer : GestureRecognizer
         if (!done && Time.time - startTime >= LongPressTime)
         {
             done = true;
-            Send(new LongPressGesture());
+            Send(new LongPressGesture(), position);
         }
     }
 
@@ -138,11 +139,11 @@ public class DragRecognizer : GestureRecognizer
         if (!dragging && Moved(position))
         {
             dragging = true;
-            Send(new DragGesture { Phase = ContinuousGesturePhase.Started, DeltaMove = position - startPosition });
+            Send(new DragGesture { Phase = ContinuousGesturePhase.Started, DeltaMove = position - startPosition }, position);
         }
         else if (dragging && position != lastPosition)
         {
-            Send(new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = position - lastPosition });
+            Send(new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = position - lastPosition }, position);
         }
     }
 
@@ -151,7 +152,7 @@ public class DragRecognizer : GestureRecognizer
         if (dragging)
         {
             dragging = false;
-            Send(new DragGesture { Phase = ContinuousGesturePhase.Ended });
+            Send(new DragGesture { Phase = ContinuousGesturePhase.Ended }, position);
         }
     }
 }
