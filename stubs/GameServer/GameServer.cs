@@ -234,12 +234,22 @@ public class GameServer
                             // the first day of the seven-day log-in rewards
                             ["loginInfo"] = new JsonArray(new JsonObject { ["activeId"] = 1, ["weekLoginDay"] = 1, ["data"] = new JsonArray(), ["groupId"] = 1 })
                         },
-                        // a plain starting island: coins, diamonds, a factory and the crop warehouse, and
-                        // beside it area 2, unlocked, with a stone still to clear
+                        // a plain starting island: coins, diamonds, a factory, the crop warehouse, a trade
+                        // port still to buy, another with a ship of three trips and an order of two
+                        // crops, the exchange with two open columns, and beside it area 2,
+                        // unlocked, with a stone still to clear
                         ["bag"] = new JsonArray(Item(101, 500), Item(102, 50), Item(1001, 10)),
                         ["buildingInfo"] = new JsonArray(
                             Building(1, 1000, 0, 0, new JsonObject { ["queueCount"] = 1, ["queue"] = new JsonArray() }),
-                            Building(2, 8000, 4, 0, new JsonObject { ["level"] = 1 })),
+                            Building(2, 8000, 4, 0, new JsonObject { ["level"] = 1 }),
+                            Building(10, 10000, 12, 4, new JsonObject { ["isBuy"] = 0 }),
+                            Building(12, 10000, 12, 12, new JsonObject { ["isBuy"] = 1, ["shipInfo"] = new JsonObject
+                            {
+                                ["shipId"] = 1, ["isCreate"] = 1, ["count"] = 3, ["buildEndTime"] = 0,
+                                ["refreshTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600,
+                                ["tradeInfo"] = new JsonObject { ["resources"] = new JsonArray(Item(1001, 2)), ["gainMoney"] = 6, ["gainExp"] = 3, ["gainTool"] = 102, ["gainToolNum"] = 1 }
+                            } }),
+                            Building(11, 12000, 2, 4, new JsonObject { ["column"] = new JsonArray(Column(1), Column(2)) })),
                         ["collectInfo"] = new JsonArray(),
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1) })
                     }
@@ -330,6 +340,12 @@ public class GameServer
             ["id"] = id, ["configId"] = configId, ["position"] = new JsonObject { ["x"] = x, ["y"] = 0, ["z"] = z },
             ["euler"] = 0, ["createFlag"] = true, ["buildEndTime"] = 0, ["info"] = info
         };
+    }
+
+    /// <summary>An open, empty sale column of the exchange.</summary>
+    private static JsonObject Column(int id)
+    {
+        return new JsonObject { ["id"] = id, ["waitSellInfo"] = new JsonObject() };
     }
 
     private static string Str(JsonObject req, string key)
