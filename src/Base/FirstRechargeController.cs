@@ -131,7 +131,7 @@ namespace Base
             
             rewardGrid.Resize(config.Reward.GetItems().Count + config.Reward.GetBuildItems().Count, false, false);
 
-            if (RechargeRewardManager.Instance.IsGot(index))
+            if (RechargeRewardManager.Instance.IsGot(config.ID))
             {
                 btnLabel.text = LanguageTool.GetText("first_recharge_is_got");
             }

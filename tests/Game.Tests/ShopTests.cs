@@ -157,6 +157,37 @@ public class ShopTests
     }
 
     [Fact]
+    public void RechargeRewards_AReachedTierIsClaimedAndShowsClaimedOnTheFirstRechargePageToo()
+    {
+        const string First = GameSession.Anchor + "FirstRechargePanel/";
+        string row = Shop + "RechargeReward/RechargeReward_ScrollView/RechargeReward_Grid/01/";
+        int sent = session_.Server.Received(22002).Count;
+        try
+        {
+            RechargeRewardManager.Instance.AddRecharge(10);
+            OpenShop();
+            GameSession.Click(Shop + "BtnGrid/02");
+            GameSession.Click(row + "GetBtn");
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(row + "Completed") != null), "the tier was not claimed");
+            Assert.Equal(2, (int)session_.Server.Received(22002)[sent]["rewardId"]);
+            Close(Shop);
+
+            FirstRechargeController.Create();
+            GameSession.Run(0.1f);
+            GameSession.Click(First + "R_Btn");
+            Assert.Equal("Claimed", GameSession.Text(First + "1/GoBtn/Btn_Label"));
+        }
+        finally
+        {
+            Close(Shop);
+            Close(First);
+            // As the log-in's profile had it: nothing spent, nothing claimed.
+            RechargeRewardManager.Instance.FirstRechargeList.Clear();
+            RechargeRewardManager.Instance.LoadNetInfo(BJFramework.JsonUtility.ToObject("{\"mallInfo\": {\"rechargeTotalMoney\": 0, \"rechargeReward\": []}}"));
+        }
+    }
+
+    [Fact]
     public void DiscountMall_APackIsBoughtWithDiamondsUpToItsLimit()
     {
         const string List = GameSession.Anchor + "RewardListPanel/";
