@@ -66,7 +66,7 @@ namespace Base
             {
                 int bid = reward[0].GetItemType();
                 BuildingConfig bconf = BuildingManager.Instance.GetBuildingConfigByID(bid);
-                mResult.Add("costInfo", bconf.costJson);
+                mResult.Add("costInfo", bconf.GetCostInfoByNum(1).ToJson());
 
                 KnapsackItem item = KnapsackItem.Create(bid, reward[0].GetNum());
                 JsonValue updateInfo = JsonValue.Array();
