@@ -10,7 +10,7 @@ public class MultiTouch : MonoBehaviour {
 
 
     public EventNotificationCenter.Callback<Vector3> onFixUISize;
-    public EventNotificationCenter.Callback onLODEvent;
+    public EventNotificationCenter.Callback onLODEvent = delegate { };
     public SystemDelegate.FloatDelegate OnCameraViewSizeEvent;
 
     private float mCameraSize;
@@ -202,8 +202,6 @@ public class MultiTouch : MonoBehaviour {
                     rot.x = CameraRotateX.x + (CameraRotateX.y - CameraRotateX.x) *  (cameraMove.CurViewSize - ViewSizeMin) /  (ViewSizeMax - ViewSizeMin);
                     transform.rotation = Quaternion.Euler(rot);
 
-                    // Invoked without a null check, so onLODEvent must be assigned before any 3D
-                    // pinch.
                     Instance.onLODEvent();
                 }
             }
@@ -229,6 +227,7 @@ public class MultiTouch : MonoBehaviour {
     public void ExcuteCameraViewSizeEvent()
     {
         cameraMove.RefreshDragSensitive();
+        if (OnCameraViewSizeEvent != null) OnCameraViewSizeEvent((cameraMove.CurViewSize - ViewSizeMin) / (ViewSizeMax - ViewSizeMin));
     }
 
     public void FixUISize()

@@ -160,6 +160,76 @@ public class HudTests
         KnapsackManager.Instance.Cost(101, 30);
     }
 
+    [Fact]
+    public void ADragOnTheIslandMovesTheCameraAgainstThePointer()
+    {
+        Transform camera = Camera.main.transform;
+        Vector3 start = camera.position;
+        float sensitive = MultiTouch.Instance.cameraMove.DragSensitive;
+        // Pressed, then 10 px a frame: the drag starts past its tolerance, at the first move.
+        Drag(new Vector3(400, 500, 0), new Vector3(10, 0, 0), 10);
+        Assert.Equal(start.x - 90 / sensitive, camera.position.x, 3);
+        Assert.Equal(start.z, camera.position.z, 3);
+        Drag(new Vector3(400, 500, 0), new Vector3(0, -10, 0), 10);
+        Assert.Equal(start.z + 90 / sensitive, camera.position.z, 3);
+        Drag(new Vector3(400, 500, 0), new Vector3(-10, 10, 0), 10);
+        Assert.Equal(start.x, camera.position.x, 3);
+        Assert.Equal(start.z, camera.position.z, 3);
+    }
+
+    [Fact]
+    public void TheCameraStopsAtTheEdgeOfTheMap()
+    {
+        Transform plane = MultiTouch.Instance.cameraMove.planeTrans;
+        Vector3 start = plane.localPosition;
+        Drag(new Vector3(100, 500, 0), new Vector3(100, 0, 0), 40);
+        Assert.Equal(MultiTouch.Instance.Width.x, plane.localPosition.x);
+        Assert.Equal(start.z, plane.localPosition.z);
+        plane.localPosition = start;
+    }
+
+    [Fact]
+    public void APinchZoomsTheCameraWithinItsRangeAndTheDragAndTheIslandMarksFollowTheZoom()
+    {
+        MultiTouch touch = MultiTouch.Instance;
+        Transform view = touch.cameraMove.viewSizeTrans;
+        Transform mid = GameSession.Find(Main + "MidPanel").transform;
+        Quaternion tilt = touch.transform.rotation;
+        float start = view.localPosition.z;
+        // 4 cm apart moves the view 2 units nearer; the drag slows with it and the marks grow.
+        touch.OnPinch1(new PinchGesture { Delta = 4 / 2.54f * 96 });
+        Assert.Equal(start + 2, view.localPosition.z, 3);
+        Assert.Equal(35 + 2.75f * (30 - start - 2), touch.cameraMove.DragSensitive, 3);
+        Assert.Equal(0.8f + 0.4f * (start + 2 - 10) / 20, mid.localScale.x, 3);
+        touch.OnPinch1(new PinchGesture { Delta = 100 / 2.54f * 96 });
+        Assert.Equal(touch.ViewSizeMax, view.localPosition.z);
+        Assert.Equal(1.2f, mid.localScale.x, 3);
+        touch.OnPinch1(new PinchGesture { Delta = (start - touch.ViewSizeMax) * 2 / 2.54f * 96 });
+        Assert.Equal(start, view.localPosition.z, 3);
+        touch.transform.rotation = tilt;
+        touch.cameraMove.IsPinch = false;
+    }
+
+    /// <summary>A press at from, moves of step each frame, and a release after the last; none raises an error.</summary>
+    private static void Drag(Vector3 from, Vector3 step, int moves)
+    {
+        System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+        Application.LogCallback count = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + stack); };
+        Application.logMessageReceived += count;
+        Input.mousePosition = from;
+        Input.PressMouse(0);
+        GameSession.Run(0.05f);
+        for (int i = 0; i < moves; i++)
+        {
+            Input.mousePosition += step;
+            GameSession.Run(0.05f);
+        }
+        Input.ReleaseMouse(0);
+        GameSession.Run(0.05f);
+        Application.logMessageReceived -= count;
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
     // The HUD's productivity, whose float this runtime prints to the last digit (120.00001%).
     private static double HudPercent()
     {
