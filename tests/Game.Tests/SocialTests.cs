@@ -334,4 +334,32 @@ public class SocialTests
         GameSession.Click(rank + "CloseBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(rank) == null && GameSession.Find(share) == null));
     }
+
+    [Fact]
+    public void ProfileShowsThePlayerAndABuiltInIconChosenIsSentAndShownOnceTheServerTakesIt()
+    {
+        const string info = GameSession.Anchor + "PlayerInfoPanel/Info/";
+        const string icons = GameSession.Anchor + "SystemIconPanel/";
+        string icon = PlayerInfo.GetInstance().GetIcon();
+        GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/TL_Icon_Panel/IconPrefab");
+        Assert.True(GameSession.RunUntil(() => PlayerInfoController.Instance != null && GameSession.Find(info + "Name_Label") != null));
+        Assert.Equal(PlayerInfo.GetInstance().GetName(), GameSession.Text(info + "Name_Label"));
+        Assert.Equal(PlayerInfo.GetInstance().GetGpId(), GameSession.Text(info + "ID_Label"));
+
+        GameSession.Click(info + "IconSetting");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "BtnGridPanel/Point/BtnGrid/00") != null));
+        GameSession.Click(GameSession.Anchor + "BtnGridPanel/Point/BtnGrid/00");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(icons + "ResGrid/02/Icon") != null));
+        Assert.Null(GameSession.Find(GameSession.Anchor + "BtnGridPanel"));
+        int sent = session_.Server.Received(20010).Count;
+        GameSession.Click(icons + "ResGrid/02/Icon");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "SystemIconPanel") == null));
+        Assert.Equal("2", (string)session_.Server.Received(20010)[sent]["icon"]);
+        Assert.Equal("2", PlayerInfo.GetInstance().GetIcon());
+        Assert.Equal("2", GameSession.Find(info + "Icon_Point/IconPrefab/Icon_Sprite").GetComponent<UISprite>().spriteName);
+
+        PlayerInfo.GetInstance().SetIcon(icon);
+        GameSession.Click(GameSession.Anchor + "PlayerInfoPanel/CloseBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "PlayerInfoPanel") == null));
+    }
 }
