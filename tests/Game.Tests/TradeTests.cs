@@ -1,4 +1,5 @@
 using System;
+using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
@@ -14,6 +15,8 @@ public class TradeTests
     private const string Trade = GameSession.Anchor + "TradePanel/";
     private const string Ships = GameSession.Anchor + "TradeShipPanel/";
     private const string Dlg = "/UI Root/Camera/InfoDlg/";
+    private const string Exchange = GameSession.Anchor + "ExchangePanel/";
+    private const string Putaway = GameSession.Anchor + "PutawayPanel/";
     private readonly GameSession game_;
 
     public TradeTests(GameSession game)
@@ -39,6 +42,13 @@ public class TradeTests
         Input.PressMouse(0);
         GameSession.Run(0.05f);
         Input.ReleaseMouse(0);
+        GameSession.Run(0.1f);
+    }
+
+    /// <summary>As GameSession.Click, for an object found under a list rather than by its path.</summary>
+    private static void Click(Transform t)
+    {
+        Assert.True(UICamera.Click(t.gameObject), "the click did not reach " + t.name);
         GameSession.Run(0.1f);
     }
 
@@ -72,6 +82,43 @@ public class TradeTests
         {
             KnapsackManager.Instance.Reward(Kept[i], bag[i] - KnapsackManager.Instance.GetItemNum(Kept[i]));
         }
+    }
+
+    private static ExchangeBuildingData Market(out Building b)
+    {
+        b = BuildingManager.Instance.GetBuildingByID(11);
+        return (ExchangeBuildingData)b.data;
+    }
+
+    private static int FreeColumn(ExchangeBuildingData market)
+    {
+        foreach (ExchangeBuildingData.Cell cell in market.CellList)
+        {
+            if (cell.State == ExchangeState.Free)
+            {
+                return cell.ColumnId;
+            }
+        }
+        throw new InvalidOperationException("no free column");
+    }
+
+    /// <summary>The sell tab's slot of the column: three slots to a shelf, in column order.</summary>
+    private static Transform Slot(int column)
+    {
+        Transform shelves = GameSession.Find(Exchange + "Info_Sell/Info_Sell_Grid").transform;
+        return shelves.GetChild((column - 1) / 3).Find("Grid").GetChild((column - 1) % 3);
+    }
+
+    private static string SlotText(int column, string label)
+    {
+        return Slot(column).Find(label).GetComponent<UILabel>().text;
+    }
+
+    /// <summary>A server push, delivered in a reply's "msg" list as the program's receive path gets it.</summary>
+    private static void Push(string msg)
+    {
+        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[" + msg + "]}");
+        GameSession.Run(0.1f);
     }
 
     /// <summary>The page of the ship panel that shows the ship, once its flip has ended.</summary>
@@ -109,7 +156,7 @@ public class TradeTests
             // The shipyard: ship 1 is built for 100 coins.
             Tap(b);
             WaitFor(Ships + "Pages");
-            UICamera.Click(ShipPage(1).Find("BuildBtn").gameObject);
+            Click(ShipPage(1).Find("BuildBtn"));
             Assert.True(GameSession.RunUntil(() => port.CurrentState == TradePortState.CreateShip), "the ship was not laid down");
             WaitGone(Ships + "Pages");
             Assert.Equal(coins - 300, KnapsackManager.Instance.GetCoin());
@@ -240,7 +287,7 @@ public class TradeTests
         Assert.Null(GameSession.Find(Ships + "R_Btn"));
 
         GameSession.Click(Ships + "L_Btn");
-        UICamera.Click(ShipPage(1).Find("BuildBtn").gameObject);
+        Click(ShipPage(1).Find("BuildBtn"));
         WaitFor(Dlg + "info_content_label");
         Assert.Equal("build_ship_cover", GameSession.Text(Dlg + "info_content_label"));
         GameSession.Click(Dlg + "info_close_btn");
@@ -250,5 +297,278 @@ public class TradeTests
         Assert.Equal(coins, KnapsackManager.Instance.GetCoin());
         Assert.Equal(3, port.ShipInfo.Count);
         Assert.Equal(TradePortState.Standby, port.CurrentState);
+    }
+
+    [Fact]
+    public void ExchangeGoodsPutOnSaleAreSoldAndTheirCoinsTaken()
+    {
+        Building b;
+        ExchangeBuildingData market = Market(out b);
+        int[] bag = Bag();
+        KnapsackManager.Instance.Reward(1001, 10 - KnapsackManager.Instance.GetItemNum(1001));
+        int coins = KnapsackManager.Instance.GetCoin();
+        int column = FreeColumn(market);
+        try
+        {
+            Tap(b);
+            WaitFor(Exchange + "Info_Sell");
+            Assert.Equal("exchange_free", SlotText(column, "Info_Free/Info_Free_Label"));
+            Click(Slot(column).Find("Info_Btn"));
+            WaitFor(Putaway + "Info_PutBtn");
+            // The crops' tab lists the ten crops held; half of them are offered at the middle price.
+            Click(GameSession.Find(Putaway + "ResBtnGrid").transform.GetChild(0));
+            Transform item = GameSession.Find(Putaway + "Info_ScrollView/Info_Grid").transform.GetChild(0);
+            Assert.Equal("x10", item.Find("Num").GetComponent<UILabel>().text);
+            Click(item);
+            Assert.Equal("5", GameSession.Text(Putaway + "Info_Res_Num_Label"));
+            Assert.Equal("15", GameSession.Text(Putaway + "Info_Res_Price_Label"));
+            GameSession.Click(Putaway + "Info_PutBtn");
+            WaitGone(Putaway + "Info_PutBtn");
+            Assert.True(GameSession.RunUntil(() => market.GetCell(column).State == ExchangeState.OnSale), "not on sale");
+            Assert.Equal(5, KnapsackManager.Instance.GetItemNum(1001));
+            Assert.Equal("X5", SlotText(column, "Info_Sold/Info_Sold_Num"));
+            Assert.Equal("15", SlotText(column, "Info_Sold/Info_Sold_Price"));
+
+            // The server tells of the sale; the slot offers its coins.
+            Push("{\"type\":6,\"columnId\":" + column + "}");
+            Assert.Equal("15", SlotText(column, "Info_Collect/Info_Collect_Label"));
+            Click(Slot(column).Find("Info_Btn"));
+            Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins + 15), "the coins were not taken");
+            Assert.Equal(ExchangeState.Free, market.GetCell(column).State);
+            Assert.True(Slot(column).Find("Info_Free").gameObject.activeSelf);
+            GameSession.Click(Exchange + "CloseBtn");
+            WaitGone(Exchange + "CloseBtn");
+        }
+        finally
+        {
+            GiveBack(bag);
+        }
+    }
+
+    [Fact]
+    public void Exchange_TheCountStaysWithinTheGoodsHeldAndThePriceWithinItsRange()
+    {
+        Building b;
+        ExchangeBuildingData market = Market(out b);
+        int[] bag = Bag();
+        KnapsackManager.Instance.Reward(1001, 10 - KnapsackManager.Instance.GetItemNum(1001));
+        int column = FreeColumn(market);
+        try
+        {
+            Tap(b);
+            WaitFor(Exchange + "Info_Sell");
+            Click(Slot(column).Find("Info_Btn"));
+            WaitFor(Putaway + "Info_PutBtn");
+            // Nothing chosen: nothing is put on sale.
+            GameSession.Click(Putaway + "Info_PutBtn");
+            Assert.NotNull(GameSession.Find(Putaway + "Info_PutBtn"));
+            Click(GameSession.Find(Putaway + "ResBtnGrid").transform.GetChild(0));
+            Click(GameSession.Find(Putaway + "Info_ScrollView/Info_Grid").transform.GetChild(0));
+
+            // Up to the ten held, at the same unit price, then no further.
+            for (int i = 0; i < 5; i++)
+            {
+                GameSession.Click(Putaway + "Info_Res_Num_AddBtn");
+            }
+            Assert.Equal("10", GameSession.Text(Putaway + "Info_Res_Num_Label"));
+            Assert.Equal("30", GameSession.Text(Putaway + "Info_Res_Price_Label"));
+            Assert.False(UICamera.Click(GameSession.Find(Putaway + "Info_Res_Num_AddBtn")));
+            for (int i = 0; i < 9; i++)
+            {
+                GameSession.Click(Putaway + "Info_Res_Num_ReduceBtn");
+            }
+            Assert.Equal("1", GameSession.Text(Putaway + "Info_Res_Num_Label"));
+            Assert.Equal("3", GameSession.Text(Putaway + "Info_Res_Price_Label"));
+            Assert.False(UICamera.Click(GameSession.Find(Putaway + "Info_Res_Num_ReduceBtn")));
+
+            // One crop sells for 1 to 5 coins.
+            GameSession.Click(Putaway + "Info_Res_Price_AddBtn");
+            GameSession.Click(Putaway + "Info_Res_Price_AddBtn");
+            Assert.Equal("5", GameSession.Text(Putaway + "Info_Res_Price_Label"));
+            Assert.False(UICamera.Click(GameSession.Find(Putaway + "Info_Res_Price_AddBtn")));
+            for (int i = 0; i < 4; i++)
+            {
+                GameSession.Click(Putaway + "Info_Res_Price_ReduceBtn");
+            }
+            Assert.Equal("1", GameSession.Text(Putaway + "Info_Res_Price_Label"));
+            Assert.False(UICamera.Click(GameSession.Find(Putaway + "Info_Res_Price_ReduceBtn")));
+
+            GameSession.Click(Putaway + "CloseBtn");
+            WaitGone(Putaway + "Info_PutBtn");
+            Assert.Equal(ExchangeState.Free, market.GetCell(column).State);
+            Assert.Equal(10, KnapsackManager.Instance.GetItemNum(1001));
+            GameSession.Click(Exchange + "CloseBtn");
+            WaitGone(Exchange + "CloseBtn");
+        }
+        finally
+        {
+            GiveBack(bag);
+        }
+    }
+
+    [Fact]
+    public void Exchange_ASaleCancelledForADiamondGivesTheGoodsBackUnlessTheyHaveSold()
+    {
+        Building b;
+        ExchangeBuildingData market = Market(out b);
+        int[] bag = Bag();
+        KnapsackManager.Instance.Reward(1001, 10 - KnapsackManager.Instance.GetItemNum(1001));
+        int column = FreeColumn(market), diamonds = KnapsackManager.Instance.GetDiamond();
+        ExchangeBuilding exchange = (ExchangeBuilding)b.bd;
+        exchange.SendSellCommand(market, column, 1001, 2, 4);
+        Assert.True(GameSession.RunUntil(() => market.GetCell(column).State == ExchangeState.OnSale), "not on sale");
+        game_.Server.SetReply(21094, new JsonObject
+        {
+            ["rewardInfo"] = new JsonArray(new JsonObject { ["type"] = 1001, ["num"] = 2 }),
+            ["costInfo"] = new JsonArray(new JsonObject { ["type"] = 102, ["num"] = 1 })
+        });
+        try
+        {
+            Tap(b);
+            WaitFor(Exchange + "Info_Sell");
+            Click(Slot(column).Find("Info_Btn"));
+            WaitFor(Buy + "ConfirmBtn");
+            Assert.Equal("exchange_cancel_tip", GameSession.Text(Buy + "Title"));
+            Assert.Equal("1", GameSession.Text(Buy + "ResGrid/00/NumLabel"));
+            int sent = game_.Server.Received(21094).Count;
+            GameSession.Click(Buy + "ConfirmBtn");
+            Assert.True(GameSession.RunUntil(() => market.GetCell(column).State == ExchangeState.Free), "the sale was not cancelled");
+            Assert.Equal(column, (int)game_.Server.Received(21094)[sent]["columnId"]);
+            Assert.Equal(10, KnapsackManager.Instance.GetItemNum(1001));
+            Assert.Equal(diamonds - 1, KnapsackManager.Instance.GetDiamond());
+            Assert.True(Slot(column).Find("Info_Free").gameObject.activeSelf);
+
+            // Sold before the cancel reached the server: the slot offers the coins instead.
+            exchange.SendSellCommand(market, column, 1001, 2, 4);
+            Assert.True(GameSession.RunUntil(() => market.GetCell(column).State == ExchangeState.OnSale), "not on sale again");
+            game_.Server.SetReply(21094, new JsonObject { ["sc"] = 1405 });
+            Click(Slot(column).Find("Info_Btn"));
+            WaitFor(Buy + "ConfirmBtn");
+            GameSession.Click(Buy + "ConfirmBtn");
+            WaitFor(Dlg + "info_content_label");
+            Assert.Equal("exchange_buy_sold_out", GameSession.Text(Dlg + "info_content_label"));
+            Assert.Equal(ExchangeState.SoldOut, market.GetCell(column).State);
+            Assert.Equal("4", SlotText(column, "Info_Collect/Info_Collect_Label"));
+            Assert.Equal(8, KnapsackManager.Instance.GetItemNum(1001));
+            GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
+            WaitGone(Dlg + "info_content_label");
+            Click(Slot(column).Find("Info_Btn"));
+            Assert.True(GameSession.RunUntil(() => market.GetCell(column).State == ExchangeState.Free), "the coins were not taken");
+            GameSession.Click(Exchange + "CloseBtn");
+            WaitGone(Exchange + "CloseBtn");
+        }
+        finally
+        {
+            game_.Server.SetReply(21094, null);
+            GiveBack(bag);
+        }
+    }
+
+    [Fact]
+    public void Exchange_ALockedColumnIsRefusedShortOfDiamondsThenUnlockedAndTheNextOffered()
+    {
+        Building b;
+        ExchangeBuildingData market = Market(out b);
+        int[] bag = Bag();
+        Assert.Equal(ExchangeState.Lock, market.GetCell(3).State);
+        KnapsackManager.Instance.Cost(102, KnapsackManager.Instance.GetDiamond() - 4);
+        try
+        {
+            Tap(b);
+            WaitFor(Exchange + "Info_Sell");
+            Assert.Equal("5", SlotText(3, "Info_Unlock/Info_Unlock_Label"));
+            Assert.False(Slot(4).gameObject.activeSelf);
+            Click(Slot(3).Find("Info_Btn"));
+            GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
+            // Four diamonds: the lack of one is offered, and the column stays locked.
+            WaitFor(Buy + "ConfirmBtn");
+            Assert.Equal("no_enough_money", GameSession.Text(Buy + "Title"));
+            Assert.Equal("1", GameSession.Text(Buy + "ResGrid/00/NumLabel"));
+            GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+            WaitGone(Buy + "ConfirmBtn");
+            Assert.Equal(ExchangeState.Lock, market.GetCell(3).State);
+            Assert.Equal(4, KnapsackManager.Instance.GetDiamond());
+
+            KnapsackManager.Instance.Reward(102, 1);
+            Click(Slot(3).Find("Info_Btn"));
+            GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
+            Assert.True(GameSession.RunUntil(() => market.GetCell(3).State == ExchangeState.Free), "not unlocked");
+            Assert.Equal(0, KnapsackManager.Instance.GetDiamond());
+            Assert.True(Slot(3).Find("Info_Free").gameObject.activeSelf);
+            Assert.True(Slot(4).gameObject.activeSelf);
+            Assert.Equal("10", SlotText(4, "Info_Unlock/Info_Unlock_Label"));
+            GameSession.Click(Exchange + "CloseBtn");
+            WaitGone(Exchange + "CloseBtn");
+        }
+        finally
+        {
+            GiveBack(bag);
+        }
+    }
+
+    [Fact]
+    public void Exchange_OrdersOfOthersAreBoughtForCoinsUnlessSoldFirst()
+    {
+        Building b;
+        ExchangeBuildingData market = Market(out b);
+        int[] bag = Bag();
+        long now = GameManager.GetInstance().GetCurrentTime();
+        Func<string, int, JsonObject> order = (gpId, column) => new JsonObject
+        {
+            ["gpId"] = gpId, ["allPrice"] = 8, ["columnId"] = column, ["resourceId"] = 1001, ["num"] = 2,
+            ["expiredTime"] = now + 600, ["sellFlag"] = false
+        };
+        game_.Server.SetReply(21098, new JsonObject { ["nextRefreshTime"] = now + 3600, ["orderInfo"] = new JsonArray(order("seller-1", 1), order("seller-2", 2)) });
+        game_.Server.SetReply(21097, new JsonObject
+        {
+            ["rewardInfo"] = new JsonArray(new JsonObject { ["type"] = 1001, ["num"] = 2 }),
+            ["costInfo"] = new JsonArray(new JsonObject { ["type"] = 101, ["num"] = 8 })
+        });
+        int coins = KnapsackManager.Instance.GetCoin(), crops = KnapsackManager.Instance.GetItemNum(1001);
+        try
+        {
+            Tap(b);
+            WaitFor(Exchange + "Info_Btn_Buy");
+            GameSession.Click(Exchange + "Info_Btn_Buy");
+            Assert.True(GameSession.RunUntil(() => market.orderList.Count == 2), "no orders");
+            GameSession.Run(1);
+            Transform shelf = GameSession.Find(Exchange + "Info_Buy/Info_Buy_ScrollView/Info_Buy_Grid").transform.GetChild(0).Find("Grid");
+            Transform first = shelf.GetChild(0), second = shelf.GetChild(1);
+            Assert.Equal("X2", first.Find("Info_Sold/Info_Sold_ResLabel").GetComponent<UILabel>().text);
+            Assert.Equal("8", first.Find("Info_Sold/Info_Sold_Price").GetComponent<UILabel>().text);
+
+            Click(first.Find("Info_Btn"));
+            WaitFor(Buy + "ConfirmBtn");
+            Assert.Equal("exchange_buy_tip", GameSession.Text(Buy + "Title"));
+            int sent = game_.Server.Received(21097).Count;
+            GameSession.Click(Buy + "ConfirmBtn");
+            Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins - 8), "not bought");
+            JsonObject buy = game_.Server.Received(21097)[sent];
+            Assert.Equal("seller-1", (string)buy["sellGpId"]);
+            Assert.Equal(1, (int)buy["columnId"]);
+            Assert.Equal(crops + 2, KnapsackManager.Instance.GetItemNum(1001));
+            Assert.True(first.Find("Info_SoldOut").gameObject.activeSelf);
+            Assert.False(UICamera.Click(first.Find("Info_Btn").gameObject));
+
+            // Another buyer was first: the order shows sold out and nothing is paid.
+            game_.Server.SetReply(21097, new JsonObject { ["sc"] = 1409 });
+            Click(second.Find("Info_Btn"));
+            WaitFor(Buy + "ConfirmBtn");
+            GameSession.Click(Buy + "ConfirmBtn");
+            WaitFor(Dlg + "info_content_label");
+            Assert.Equal("exchange_buy_sold_out", GameSession.Text(Dlg + "info_content_label"));
+            Assert.True(second.Find("Info_SoldOut").gameObject.activeSelf);
+            Assert.Equal(coins - 8, KnapsackManager.Instance.GetCoin());
+            GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
+            WaitGone(Dlg + "info_content_label");
+            GameSession.Click(Exchange + "CloseBtn");
+            WaitGone(Exchange + "CloseBtn");
+        }
+        finally
+        {
+            game_.Server.SetReply(21098, null);
+            game_.Server.SetReply(21097, null);
+            GiveBack(bag);
+        }
     }
 }
