@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using Base;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The island's land: locked areas unlocked for their cost, obstacles cleared, animals and
+/// balloons, driven in the logged-in game as the player drives them (taps on the island).
+/// </summary>
+[Collection("Game")]
+public class LandTests
+{
+    private const string Unlock = GameSession.Anchor + "MainPanel/MidPanel/LandUnlockPanel/";
+    private readonly GameSession game_;
+
+    public LandTests(GameSession game)
+    {
+        game_ = game;
+        Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
+    }
+
+    /// <summary>The pointer pressed on the world point and let go.</summary>
+    private static void Tap(Vector3 world)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+        Input.PressMouse(0);
+        GameSession.Run(0.05f);
+        Input.ReleaseMouse(0);
+        GameSession.Run(0.1f);
+    }
+
+    private static void TapArea(int areaId)
+    {
+        Tap(GameSession.Find("/Scene/islandSlide/area" + areaId + "/Land").transform.position);
+        GameSession.Run(0.4f);
+    }
+
+    /// <summary>The commands of the code that reached the server, once the batch of queued commands is sent.</summary>
+    private List<JsonObject> Sent(short code)
+    {
+        GameSession.Run(9);
+        return game_.Server.Received(code);
+    }
+
+    private static int Coins()
+    {
+        return KnapsackManager.Instance.GetItemNum(101);
+    }
+
+    [Fact]
+    public void LockedLandIsUnlockedForItsCost()
+    {
+        int coins = Coins();
+        int develop = EnvManager.Instance.Develop;
+        TapArea(1);
+        Assert.Equal("Development +3", GameSession.Text(Unlock + "Unlock/Unlock_Table/Unlock_Desc"));
+        Assert.Equal(coins + "/200", GameSession.Text(Unlock + "Unlock/Unlock_Table/CostGrid/00/NumLabel"));
+        Assert.Null(GameSession.Find(Unlock + "Lock"));
+
+        GameSession.Click(Unlock + "Unlock/Unlock_Btn");
+        Assert.Null(GameSession.Find(Unlock));
+        Assert.True(LandUnlockManager.Instance.IsUnlock(1));
+        Assert.Equal(coins - 200, Coins());
+        Assert.Equal(develop + 3, EnvManager.Instance.Develop);
+        GameSession.Run(0.1f);
+        Assert.Null(GameSession.Find("/Scene/islandSlide/area1"));
+        Assert.Equal(1, (int)Sent(21122)[0]["areaId"]);
+
+        KnapsackManager.Instance.Reward(101, 200);
+        EnvManager.Instance.AddDevelop(-3);
+    }
+
+    [Fact]
+    public void LandBeyondTheLevelOrTheCoinsStaysLocked()
+    {
+        // Area 4 opens at level 2: the tap tells the level and offers no unlock.
+        TapArea(4);
+        Assert.Equal("Reach level 2 to unlock this land.", GameSession.Text(Unlock + "Lock/Content"));
+        Assert.Null(GameSession.Find(Unlock + "Unlock"));
+
+        // Area 3 costs more coins than the player has: the shortfall in diamonds shows, and the
+        // confirmation offers to buy what is missing instead of unlocking.
+        int coins = Coins();
+        TapArea(3);
+        Assert.Null(GameSession.Find(Unlock + "Lock"));
+        Assert.Equal(((100000 - coins + 9) / 10).ToString(), GameSession.Text(Unlock + "Unlock/Unlock_Btn/LackNumLabel"));
+        GameSession.Click(Unlock + "Unlock/Unlock_Btn");
+        Assert.NotNull(LackOfResController.Instance);
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        Assert.True(GameSession.RunUntil(() => LackOfResController.Instance == null));
+        Assert.False(LandUnlockManager.Instance.IsUnlock(3));
+        Assert.Equal(coins, Coins());
+        Assert.DoesNotContain(Sent(21122), c => (int)c["areaId"] != 1);
+    }
+}
