@@ -11,26 +11,8 @@ using Xunit;
 /// The core (JSON, BJUtility's files, events) through the program's own callers.
 /// </summary>
 [Collection("Engine")]
-public class CoreTests : IDisposable
+public class CoreTests : Sandbox
 {
-    private readonly string dir_ = Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N"));
-
-    public CoreTests()
-    {
-        Frames.Reset();
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", dir_);
-    }
-
-    public void Dispose()
-    {
-        Frames.Reset();
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", null);
-        if (Directory.Exists(dir_))
-        {
-            Directory.Delete(dir_, true);
-        }
-    }
-
     [Fact]
     public void SessionSavesItsUserDataAndReadsItBackAtTheNextStart()
     {
@@ -48,7 +30,7 @@ public class CoreTests : IDisposable
         nested.Add(JsonUtility.CreateJsonByIntList(new System.Collections.Generic.List<int> { 1, 2 }));
         first.AddData("grid", nested);
         first.Save();
-        Assert.True(File.Exists(Path.Combine(dir_, "UserData.json")));
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "UserData.json")));
 
         SessionManager again = new GameObject("Session").AddComponent<SessionManager>();
         Assert.Equal("quick_\"a\\b\"\n\u00e9\u4e2d", again.GetLoginId());
@@ -69,8 +51,7 @@ public class CoreTests : IDisposable
     [Fact]
     public void AnOldSaveWithoutVolumesTakesTheReadDefaults()
     {
-        Directory.CreateDirectory(dir_);
-        File.WriteAllText(Path.Combine(dir_, "UserData.json"), "{\"loginId\":\"u1\", \"notices\":[], \"userAccounts\":[{\"key\":1,\"value\":\"v\"}]}");
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "UserData.json"), "{\"loginId\":\"u1\", \"notices\":[], \"userAccounts\":[{\"key\":1,\"value\":\"v\"}]}");
 
         SessionManager session = new GameObject("Session").AddComponent<SessionManager>();
         Assert.Equal("u1", session.GetLoginId());

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -13,21 +11,12 @@ using Xunit;
 /// in-process, and the first scene is run as Player runs it, through registering a new account and
 /// Start, into MainScene with the new role's profile.
 /// </summary>
-public class GameSession : IDisposable
+public class GameSession : Sandbox
 {
     public const string Anchor = "/UI Root/Camera/Anchor/";
-    public readonly GameServer Server = new GameServer();
-    private readonly string dir_ = Path.Combine(Path.GetTempPath(), "game-session-" + Guid.NewGuid().ToString("N"));
-    private readonly int slbPort_;
-    private readonly Dictionary<string, Delegate> listeners_ = new Dictionary<string, Delegate>(EventNotificationCenter.GetInstance().eventTable);
 
     public GameSession()
     {
-        Frames.Reset();
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", dir_);
-        Server.Start(0);
-        slbPort_ = PlatformMetaData.Instance.slbPort;
-        PlatformMetaData.Instance.slbPort = Server.Port;
         // The load balancer's goods list, which ShopManager asks for once, on the first log-in.
         Server.SetReply(301, (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse(Goods));
 
@@ -49,26 +38,6 @@ public class GameSession : IDisposable
         {""id"": 2, ""type"": 1, ""goodType"": 1, ""price"": 0.99, ""money"": 1000, ""moneyGift"": 0, ""icon"": ""coin_1"", ""name"": ""coin_1"", ""iapId"": ""coin_1000"", ""adjustToken"": ""c1000""},
         {""id"": 3, ""type"": 1, ""goodType"": 2, ""price"": 4.99, ""money"": 100, ""moneyGift"": 20, ""icon"": ""week_card"", ""name"": ""week_card"", ""iapId"": ""week_card"", ""adjustToken"": ""wc""},
         {""id"": 4, ""type"": 1, ""goodType"": 3, ""price"": 9.99, ""money"": 300, ""moneyGift"": 30, ""icon"": ""month_card"", ""name"": ""month_card"", ""iapId"": ""month_card"", ""adjustToken"": ""mc""}]}";
-
-    public void Dispose()
-    {
-        // Requests still in flight and the managers' event listeners must not reach the next tests.
-        ExecutionManager.GetInstance().Clear();
-        AsyncExecutionManager.GetInstance().Clear();
-        Frames.Reset();
-        EventNotificationCenter.GetInstance().eventTable.Clear();
-        foreach (KeyValuePair<string, Delegate> pair in listeners_)
-        {
-            EventNotificationCenter.GetInstance().eventTable.Add(pair.Key, pair.Value);
-        }
-        PlatformMetaData.Instance.slbPort = slbPort_;
-        Server.Stop();
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", null);
-        if (Directory.Exists(dir_))
-        {
-            Directory.Delete(dir_, true);
-        }
-    }
 
     private static void Require(bool reached, string what)
     {
