@@ -146,4 +146,118 @@ public class ActivityTests
             PushFestival(-7200, -3600);
         }
     }
+
+    [Fact]
+    public void FundBoughtPaysEachReachedLevelOnce()
+    {
+        const string Fund = Active + "Info/Info_Panel_2/";
+        const string Rows = Fund + "Info_Panel_2_SV/Info_Panel_2_Grid/";
+        int diamonds = KnapsackManager.Instance.GetDiamond();
+        int orders = game_.Server.Received(302).Count;
+        bool loaded = false;
+        Assert.True(GameSession.RunUntil(() => { ShopManager.Instance.GetGoodInfo(4, goods => loaded = true); return loaded; }), "no goods");
+        try
+        {
+            ActivePanelController.Create(1);
+            GameSession.Click(Active + "Info/Info_BtnGrid/2");
+            WaitFor(Rows + "5/FundGetGrayBtn");
+            Assert.Equal("30 diamonds back in all", GameSession.Text(Fund + "Info_Panel_2_Title2"));
+            // Not bought: no level pays.
+            Assert.False(Shown(Rows + "1/FundGetBtn"));
+            Assert.True(Shown(Rows + "1/FundGetGrayBtn"));
+
+            // The fund is a shop good: its order is sent, and billing answers unpaid.
+            GameSession.Click(Fund + "Info_Panel_2_BuyBtn");
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(302).Count > orders), "no order");
+            Assert.Equal(5, (int)game_.Server.Received(302)[orders]["goodId"]);
+            Assert.True(GameSession.RunUntil(() => !ShopManager.Instance.isPaying), "the order did not end");
+            Assert.True(Shown(Fund + "Info_Panel_2_BuyBtn"));
+
+            // As a paid order's success records it: the reached level pays once, the next waits.
+            FundManager.Instance.BuySucess(2);
+            GameSession.Click(Rows + "1/FundGetBtn");
+            Assert.Equal(diamonds + 10, KnapsackManager.Instance.GetDiamond());
+            Assert.False(Shown(Rows + "1/FundGetBtn"));
+            Assert.True(GameSession.Find(Rows + "1/FundGetFinish").GetComponent<UISprite>().enabled);
+            Assert.True(Shown(Rows + "5/FundGetGrayBtn"));
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(21966).Count == 1), "the claim did not reach the server");
+            Assert.Equal(1, (int)game_.Server.Received(21966)[0]["level"]);
+        }
+        finally
+        {
+            KnapsackManager.Instance.Cost(102, KnapsackManager.Instance.GetDiamond() - diamonds);
+            Close(Active);
+        }
+    }
+
+    [Fact]
+    public void LoginRewardOfTheDayIsClaimedOnceAndLaterDaysWait()
+    {
+        const string Rows = Active + "Info/Info_Panel_1/Info_Panel_1_SV/Info_Panel_1_Grid";
+        const string Tip = GameSession.Anchor + "MainPanel/FrontPanel/TLGrid/1";
+        int coins = KnapsackManager.Instance.GetCoin();
+        Assert.True(Shown(Tip));
+        try
+        {
+            // The log-in week is the screen's first page.
+            ActivePanelController.Create(1);
+            WaitFor(Rows);
+            Transform rows = GameSession.Find(Rows).transform;
+            Assert.Equal("Log in 3 days for rewards", GameSession.Text(Active + "Info/Info_Panel_1/Info_Panel_1_Title"));
+            GameObject day1 = rows.GetChild(0).gameObject, day2 = rows.GetChild(1).gameObject;
+            Assert.Equal("Day 1", day1.FindChildDeep("LoginLabel").GetComponent<UILabel>().text);
+            Assert.False(day2.FindChildDeep("LoginGetBtn").activeSelf);
+            Assert.Equal("1 days left", day2.FindChildDeep("TimeLabel").GetComponent<UILabel>().text);
+
+            Assert.True(UICamera.Click(day1.FindChildDeep("LoginGetBtn")));
+            Assert.Equal(coins + 50, KnapsackManager.Instance.GetCoin());
+            Assert.False(day1.FindChildDeep("LoginGetBtn").activeSelf);
+            Assert.True(day1.FindChildDeep("LoginGetFinish").GetComponent<UISprite>().enabled);
+            // Nothing left to claim today: the main screen's log-in tip goes.
+            Assert.False(Shown(Tip));
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(21962).Count == 1), "the claim did not reach the server");
+            Assert.Equal(1, (int)game_.Server.Received(21962)[0]["id"]);
+        }
+        finally
+        {
+            KnapsackManager.Instance.Cost(101, KnapsackManager.Instance.GetCoin() - coins);
+            Close(Active);
+        }
+    }
+
+    [Fact]
+    public void OnlineGiftWaitsItsTimeThenPaysAndTheNextStarts()
+    {
+        const string Tip = GameSession.Anchor + "MainPanel/FrontPanel/TLGrid/0/";
+        const string Gift = GameSession.Anchor + "OnlineGiftPanel/";
+        int coins = KnapsackManager.Instance.GetCoin();
+        try
+        {
+            GameSession.Click(Tip.TrimEnd('/'));
+            WaitFor(Gift + "noRewardBtn");
+            Assert.False(Shown(Gift + "hasRewardBtn"));
+            Assert.StartsWith("00:0", GameSession.Text(Gift + "CountTime"));
+            Assert.Equal("X20", GameSession.Text(Gift + "RewardGrid/00/NumLabel"));
+
+            // Five minutes on, the gift is ready on the screen and on the main screen's tip.
+            GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 300);
+            WaitFor(Gift + "hasRewardBtn");
+            Assert.True(GameSession.RunUntil(() => Shown(Tip + "Effect")));
+            GameSession.Click(Gift + "hasRewardBtn");
+            Assert.Equal(coins + 20, KnapsackManager.Instance.GetCoin());
+            Assert.True(GameSession.RunUntil(() => !Shown(Gift.TrimEnd('/'))), "the gift screen did not close");
+            // The next gift counts its fifteen minutes.
+            Assert.Equal(2, OnlineGiftManager.Instance.GetOnlineGiftData().nextId);
+            Assert.True(GameSession.RunUntil(() => Shown(Tip + "TimeLabel")));
+            Assert.StartsWith("00:1", GameSession.Text(Tip + "TimeLabel"));
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(22004).Count == 1), "the claim did not reach the server");
+            Assert.Equal(1, (int)game_.Server.Received(22004)[0]["id"]);
+        }
+        finally
+        {
+            GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            KnapsackManager.Instance.Cost(101, KnapsackManager.Instance.GetCoin() - coins);
+            Close(Gift);
+        }
+    }
 }

@@ -43,12 +43,13 @@ public class GameSession : IDisposable
         Require(RunUntil(() => Find("/UI Root/LoginPanel") == null), "MainScene");
     }
 
-    /// <summary>One good of each type: diamonds (0), coins (1), the week card (2) and the month card (3).</summary>
+    /// <summary>One good of each type: diamonds (0), coins (1), the week card (2), the month card (3) and the fund (4).</summary>
     public const string Goods = @"{""goods"": [
         {""id"": 1, ""type"": 1, ""goodType"": 0, ""price"": 0.99, ""money"": 60, ""moneyGift"": 6, ""icon"": ""diamond_1"", ""name"": ""diamond_1"", ""iapId"": ""diamond_60"", ""adjustToken"": ""d60""},
         {""id"": 2, ""type"": 1, ""goodType"": 1, ""price"": 0.99, ""money"": 1000, ""moneyGift"": 0, ""icon"": ""coin_1"", ""name"": ""coin_1"", ""iapId"": ""coin_1000"", ""adjustToken"": ""c1000""},
         {""id"": 3, ""type"": 1, ""goodType"": 2, ""price"": 4.99, ""money"": 100, ""moneyGift"": 20, ""icon"": ""week_card"", ""name"": ""week_card"", ""iapId"": ""week_card"", ""adjustToken"": ""wc""},
-        {""id"": 4, ""type"": 1, ""goodType"": 3, ""price"": 9.99, ""money"": 300, ""moneyGift"": 30, ""icon"": ""month_card"", ""name"": ""month_card"", ""iapId"": ""month_card"", ""adjustToken"": ""mc""}]}";
+        {""id"": 4, ""type"": 1, ""goodType"": 3, ""price"": 9.99, ""money"": 300, ""moneyGift"": 30, ""icon"": ""month_card"", ""name"": ""month_card"", ""iapId"": ""month_card"", ""adjustToken"": ""mc""},
+        {""id"": 5, ""type"": 1, ""goodType"": 4, ""price"": 4.99, ""money"": 0, ""moneyGift"": 0, ""icon"": ""fund"", ""name"": ""fund"", ""iapId"": ""fund"", ""adjustToken"": ""fd""}]}";
 
     public void Dispose()
     {
