@@ -230,8 +230,13 @@ namespace LitJson
             return GetDouble() != 0;
         }
 
+        /// <summary>
+        /// The JSON text; empty for a missing value, which callers test with IsNullOrEmpty.
+        /// </summary>
         public override string ToString()
         {
+            if (kind_ == Kind.Null)
+                return string.Empty;
             StringBuilder sb = new StringBuilder();
             Write(sb, false);
             return sb.ToString();

@@ -1,4 +1,5 @@
 using System;
+using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
@@ -210,24 +211,90 @@ public class HudTests
         touch.cameraMove.IsPinch = false;
     }
 
+    [Fact]
+    public void ANewRolesFirstGuideWaitsForItsStartThenAsksForTheNameAndTheConfirmRecordsBoth()
+    {
+        const string Login = "/UI Root/LoginPanel/InfoObj/";
+        const string Profile = "/UI Root/Camera/TestProfileCreatePanel";
+        const string Confirm = "RoundWrapper/ConfirmBtn";
+        string name = PlayerInfo.GetInstance().GetName();
+        HTSceneManager.GetInstance().Logout();
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Login + "StartGameBtn") != null), "no log-in screen");
+        GuideController.Instance.isGuide = true;
+        try
+        {
+            // The server's profile records no guide done: on the island the first guide opens,
+            // hidden, and waits for its start.
+            GameSession.Click(Login + "StartGameBtn");
+            Assert.True(GameSession.RunUntil(() => GuidePanelController.Instance != null && CloudAnimationController.Instance == null), "no guide");
+            GameSession.Run(0.5f);
+            Assert.Null(GameObject.Find("GuideController/BG"));
+            Assert.Null(GameSession.Find(Profile));
+            int ends = game_.Server.Received(20011).Count;
+            Assert.Equal(string.Empty, ErrorsDuring(() =>
+            {
+                GuideManager.Instance.StartGuide();
+                // The name panel opens under the shade, its confirm lifted above it with the step's text.
+                Assert.True(GameSession.RunUntil(() => GameObject.Find(Confirm) != null), "no guide step");
+                Assert.NotNull(GameObject.Find("GuideController/BG"));
+                Assert.Equal("Name your captain, then confirm.", GameObject.Find("Guide2DPoint/Content/ContentDown").GetComponent<UILabel>().text);
+                Assert.False(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
+                GameSession.Type(Profile + "/BG_Name", "Anna");
+                Assert.True(UICamera.Click(GameObject.Find(Confirm)));
+                Assert.True(GameSession.RunUntil(() => GuidePanelController.Instance == null), "the guide did not end");
+            }));
+            JsonObject named = game_.Server.Received(20012)[^1];
+            Assert.Equal("Anna", (string)named["name"]);
+            Assert.Equal(1, (int)named["isGuide"]);
+            Assert.Equal("Anna", PlayerInfo.GetInstance().GetName());
+            Assert.Equal(ends + 1, game_.Server.Received(20011).Count);
+            Assert.Equal(1, (int)game_.Server.Received(20011)[^1]["guideId"]);
+            Assert.Equal(1, (int)game_.Server.Received(20011)[^1]["guideIsEnd"]);
+            Assert.Equal(1, SessionManager.GetInstance().GetGuideEndId());
+            Assert.Null(GameSession.Find(Profile));
+            Assert.False(GuideController.Instance.IsGuiding());
+            Assert.True(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
+        }
+        finally
+        {
+            GuideController.Instance.isGuide = false;
+            PlayerInfo.GetInstance().SetName(name);
+        }
+    }
+
     /// <summary>A press at from, moves of step each frame, and a release after the last; none raises an error.</summary>
     private static void Drag(Vector3 from, Vector3 step, int moves)
     {
-        System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
-        Application.LogCallback count = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + stack); };
-        Application.logMessageReceived += count;
-        Input.mousePosition = from;
-        Input.PressMouse(0);
-        GameSession.Run(0.05f);
-        for (int i = 0; i < moves; i++)
+        Assert.Equal(string.Empty, ErrorsDuring(() =>
         {
-            Input.mousePosition += step;
+            Input.mousePosition = from;
+            Input.PressMouse(0);
             GameSession.Run(0.05f);
+            for (int i = 0; i < moves; i++)
+            {
+                Input.mousePosition += step;
+                GameSession.Run(0.05f);
+            }
+            Input.ReleaseMouse(0);
+            GameSession.Run(0.05f);
+        }));
+    }
+
+    /// <summary>The errors and exceptions the game logs while act runs.</summary>
+    private static string ErrorsDuring(Action act)
+    {
+        System.Text.StringBuilder errors = new System.Text.StringBuilder();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.AppendLine(text + stack); };
+        Application.logMessageReceived += log;
+        try
+        {
+            act();
         }
-        Input.ReleaseMouse(0);
-        GameSession.Run(0.05f);
-        Application.logMessageReceived -= count;
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+        return errors.ToString();
     }
 
     // The HUD's productivity, whose float this runtime prints to the last digit (120.00001%).
