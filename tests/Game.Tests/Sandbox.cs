@@ -34,6 +34,8 @@ public class Sandbox : IDisposable
         {
             EventNotificationCenter.GetInstance().eventTable.Add(pair.Key, pair.Value);
         }
+        // The guide's event hook, which subscribes once per process, goes with its listeners.
+        typeof(Base.GuideEventHandler).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         PlatformMetaData.Instance.slbPort = slbPort_;
         Server.Stop();
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", null);
