@@ -281,13 +281,14 @@ public class SocialTests
         session_.Server.SetReply(21192, Json("{\"friendInfo\":" + Friend(0, "20012", "Eve", 1) + "}"));
         try
         {
+            int added = session_.Server.Received(21192).Count;
             GameSession.Click(panel + "TAB_Recommend");
             const string recommended = panel + "Window_Recommend/Window_Recommend_Grid/00/FriendType4/";
             Assert.True(GameSession.RunUntil(() => GameSession.Find(recommended + "Name") != null));
             Assert.Equal("Eve", GameSession.Text(recommended + "Name"));
             GameSession.Click(recommended + "FriendType4_AddBtn");
             Assert.True(GameSession.RunUntil(() => FriendManager.Instance.Contains(FriendType.Friend, "20012")));
-            Assert.Equal("20012", (string)session_.Server.Received(21192)[0]["friendId"]);
+            Assert.Equal("20012", (string)session_.Server.Received(21192)[added]["friendId"]);
             GameSession.Click(panel + "TAB_Friend");
             Assert.Equal("2/50", GameSession.Text(panel + "InfoTable/TitleTable/TitleNum"));
         }
@@ -361,5 +362,74 @@ public class SocialTests
         PlayerInfo.GetInstance().SetIcon(icon);
         GameSession.Click(GameSession.Anchor + "PlayerInfoPanel/CloseBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "PlayerInfoPanel") == null));
+    }
+
+    [Fact]
+    public void AFriendsIslandIsVisitedFromTheFriendListAndTheGoHomeButtonBringsThePlayerBack()
+    {
+        const string panel = GameSession.Anchor + "FriendTabPanel/";
+        const string visit = GameSession.Anchor + "VisitPanel/FrontPanel/";
+        Push(Friend(1, "20021", "Fay", 1));
+        session_.Server.SetReply(20009, Json("{\"userInfo\":{\"gpId\":\"20021\",\"name\":\"Fay\",\"icon\":\"1\",\"playerLevel\":7,\"areaInfo\":[],\"collectInfo\":[],"
+            + "\"buildingInfo\":[{\"id\":9,\"configId\":2000,\"position\":{\"x\":2,\"y\":0,\"z\":2},\"euler\":0,\"createFlag\":true,\"buildEndTime\":0,\"info\":{}}]}}"));
+        // The player's island, all placed.
+        Assert.True(GameSession.RunUntil(() => BuildingManager.Instance.WidgetInfoList.Count == 0 && CloudAnimationController.Instance == null));
+        var own = new System.Collections.Generic.List<int>(BuildingManager.Instance.GetBuildingDict().Keys);
+        int sent = session_.Server.Received(20009).Count;
+        try
+        {
+            GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/BLGrid/202");
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(panel + "Window_Friend/Window_Friend_Grid/00/IconPrefab") != null));
+            GameSession.Click(panel + "Window_Friend/Window_Friend_Grid/00/IconPrefab");
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "BtnGridPanel/Point/BtnGrid/00") != null));
+            GameSession.Click(GameSession.Anchor + "BtnGridPanel/Point/BtnGrid/00");
+            Assert.True(GameSession.RunUntil(() => VisitUIController.Instance != null && CloudAnimationController.Instance == null), "no visit");
+            Assert.Equal("20021", (string)session_.Server.Received(20009)[sent]["friendId"]);
+            Assert.True(GlobalConfig.isVisitModel);
+            Assert.Equal("Fay's island", GameSession.Text(visit + "TL_Name"));
+            Assert.Equal("7", GameSession.Text(visit + "TL_Level_Value"));
+            Assert.NotNull(GameSession.Find(visit + "TL_FlowerBtn"));
+            Assert.Null(GameSession.Find(visit + "TL_AddBtn"));
+            Assert.Equal(new[] { 9 }, BuildingManager.Instance.GetBuildingDict().Keys);
+            Assert.Null(GameSession.Find(GameSession.Anchor + "MainPanel"));
+
+            GameSession.Click(visit + "BLGrid/1000");
+            Assert.True(GameSession.RunUntil(() => MainUIController.Instance != null && CloudAnimationController.Instance == null), "not back home");
+            Assert.False(GlobalConfig.isVisitModel);
+            // The clouds of the way back open and go; none is left over the island.
+            Assert.Null(GameSession.Find("/UI Root/CloudAnimation"));
+            Assert.Null(GameSession.Find(GameSession.Anchor + "VisitPanel"));
+            Assert.Equal(own, new System.Collections.Generic.List<int>(BuildingManager.Instance.GetBuildingDict().Keys));
+        }
+        finally
+        {
+            session_.Server.SetReply(20009, null);
+            Push(Friend(4, "20021", "Fay", 1));
+        }
+    }
+
+    [Fact]
+    public void ARivalsPortPanelOffersAFollowToAStrangerAndOnlyAVisitToAPlayerFollowed()
+    {
+        const string panel = GameSession.Anchor + "FakePlayerPanel/";
+        FakePlayerController.Create(new FakePlayerInfo(BJFramework.JsonUtility.ToObjectFromJS("{\"gpId\":\"20031\",\"name\":\"Gil\",\"icon\":\"1\",\"level\":5}")));
+        GameSession.Run(0.1f);
+        Assert.Equal("Gil", GameSession.Text(panel + "Name_Label"));
+        Assert.Null(GameSession.Find(panel + "IsFriend"));
+        Assert.Equal("Visit", GameSession.Text(panel + "IsnotFriend/VisitBtn2/VisitBtn_Label2"));
+        int sent = session_.Server.Received(21192).Count;
+        GameSession.Click(panel + "IsnotFriend/AddFriendBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "FakePlayerPanel") == null && session_.Server.Received(21192).Count > sent));
+        Assert.Equal("20031", (string)session_.Server.Received(21192)[sent]["friendId"]);
+        Assert.Equal(1, (int)session_.Server.Received(21192)[sent]["type"]);
+
+        Push(Friend(1, "20031", "Gil", 2));
+        FakePlayerController.Create(new FakePlayerInfo(BJFramework.JsonUtility.ToObjectFromJS("{\"gpId\":\"20031\",\"name\":\"Gil\",\"icon\":\"1\",\"level\":5}")));
+        GameSession.Run(0.1f);
+        Assert.NotNull(GameSession.Find(panel + "IsFriend/VisitBtn1"));
+        Assert.Null(GameSession.Find(panel + "IsnotFriend"));
+        FakePlayerController.Instance.GetComponent<UIComponent>().End();
+        Push(Friend(4, "20031", "Gil", 2));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "FakePlayerPanel") == null));
     }
 }
