@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using Base;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The activities in the logged-in game: the festival, the fund, the log-in rewards and the online
+/// gift. The activity screen opens as the activity building's tap opens it.
+/// </summary>
+[Collection("Game")]
+public class ActivityTests
+{
+    private const string Active = GameSession.Anchor + "ActivePanel/";
+    private const string Festival = Active + "Info/Info_Panel_5/";
+    private const string Exchange = GameSession.Anchor + "FestivalExchangePanel/";
+    private readonly GameSession game_;
+
+    public ActivityTests(GameSession game)
+    {
+        game_ = game;
+        Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
+    }
+
+    private static bool Shown(string path)
+    {
+        return GameSession.Find(path) != null;
+    }
+
+    private static void WaitFor(string path)
+    {
+        Assert.True(GameSession.RunUntil(() => Shown(path)), "not shown: " + path);
+    }
+
+    private static void Close(string panel)
+    {
+        if (Shown(panel + "CloseBtn"))
+        {
+            GameSession.Click(panel + "CloseBtn");
+        }
+        Assert.True(GameSession.RunUntil(() => !Shown(panel.TrimEnd('/'))), "still shown: " + panel);
+    }
+
+    /// <summary>The festival's times as the server pushes them (message 15), from now.</summary>
+    private static void PushFestival(long begin, long end)
+    {
+        long now = GameManager.GetInstance().GetCurrentTime();
+        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[{\"type\":15,\"eventId\":101,\"beginTime\":"
+            + (now + begin) + ",\"endTime\":" + (now + end) + "}]}");
+    }
+
+    /// <summary>A child of the festival's index-th good.</summary>
+    private static GameObject Good(int index, string child)
+    {
+        return GameSession.Find(Festival + "Info_Panel_left/Info_Panel_5_Grid").transform.GetChild(index).gameObject.FindChildDeep(child);
+    }
+
+    [Fact]
+    public void FestivalGoodsBoughtWithExchangedTokensWinTheFestivalHouse()
+    {
+        int lanterns = KnapsackManager.Instance.GetItemNum(7001);
+        KnapsackManager.Instance.Reward(7001, 25);
+        // Three hours and four minutes (and a little) left.
+        PushFestival(-3600, 3 * 3600 + 4 * 60 + 30);
+        try
+        {
+            ActivePanelController.Create(1);
+            GameSession.Click(Active + "Info/Info_BtnGrid/101");
+            WaitFor(Festival + "Info_Panel_right/Info_Panel_5_GetBtn");
+            Assert.Equal("Ribbon", Good(0, "ResName").GetComponent<UILabel>().text);
+            Assert.Equal("3", Good(1, "CostNum").GetComponent<UILabel>().text);
+            Assert.Equal("0", GameSession.Text(Festival + "Info_Panel_left/Info_Panel_5_ResNum"));
+            Assert.Equal("03", GameSession.Text(Festival + "Info_Panel_right/Info_Panel_5_H"));
+            Assert.Equal("04", GameSession.Text(Festival + "Info_Panel_right/Info_Panel_5_M"));
+            Assert.False(GameSession.Find(Festival + "Info_Panel_right/Info_Panel_5_GetBtn").GetComponent<UIButton>().isEnabled);
+
+            // Five lanterns make a token: five exchanges take all 25.
+            GameSession.Click(Festival + "Info_Panel_left/Info_Panel_5_ExchangeBtn");
+            WaitFor(Exchange + "AddBtn");
+            Assert.Equal("25", GameSession.Text(Exchange + "Knap_Top_Num"));
+            for (int i = 0; i < 4; i++)
+            {
+                GameSession.Click(Exchange + "AddBtn");
+            }
+            Assert.Equal("25", GameSession.Text(Exchange + "Knap_L_Num"));
+            Assert.False(GameSession.Find(Exchange + "AddBtn").GetComponent<UIButton>().isEnabled);
+            GameSession.Click(Exchange + "ExchangeBtn");
+            Assert.Equal(5, KnapsackManager.Instance.GetItemNum(7002));
+            Assert.Equal(lanterns, KnapsackManager.Instance.GetItemNum(7001));
+            Assert.Equal("0", GameSession.Text(Exchange + "Knap_Top_Num"));
+            Close(Exchange);
+            Assert.Equal("5", GameSession.Text(Festival + "Info_Panel_left/Info_Panel_5_ResNum"));
+
+            // Each good is bought for tokens; the house is then claimed for the goods.
+            Assert.True(UICamera.Click(Good(0, "Btn")));
+            Assert.True(UICamera.Click(Good(1, "Btn")));
+            Assert.Equal(0, KnapsackManager.Instance.GetItemNum(7002));
+            Assert.False(Good(0, "Btn").activeSelf);
+            Assert.True(GameSession.Find(Festival + "Info_Panel_right/Info_Panel_5_GetBtn").GetComponent<UIButton>().isEnabled);
+            GameSession.Click(Festival + "Info_Panel_right/Info_Panel_5_GetBtn");
+            Assert.Equal(1, BuildingManager.Instance.GetCollectNumByConfigId(7000));
+            Assert.Equal(0, KnapsackManager.Instance.GetItemNum(7003));
+            Assert.Equal(0, KnapsackManager.Instance.GetItemNum(7004));
+            WaitFor(Festival + "Info_Panel_final/Info_final_Panel_5_Build_Desc2");
+            Assert.Equal("Festival house claimed", GameSession.Text(Festival + "Info_Panel_final/Info_final_Panel_5_Build_Desc2"));
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(23102).Count == 1));
+        }
+        finally
+        {
+            BuildingManager.Instance.ChangeCollectDict(7000, -BuildingManager.Instance.GetCollectNumByConfigId(7000));
+            Close(Active);
+            PushFestival(-7200, -3600);
+        }
+    }
+
+    [Fact]
+    public void FestivalShowsOnlyInItsTimeAndAGoodIsRefusedWithTooFewTokens()
+    {
+        try
+        {
+            // Not begun: no festival tab.
+            PushFestival(3600, 7200);
+            ActivePanelController.Create(1);
+            WaitFor(Active + "Info/Info_BtnGrid/1");
+            Assert.False(Shown(Active + "Info/Info_BtnGrid/101"));
+            Close(Active);
+
+            // Running, with one token where the bell costs three: the shortfall is offered, no bell bought.
+            PushFestival(-60, 3600);
+            KnapsackManager.Instance.Reward(7002, 1);
+            ActivePanelController.Create(1);
+            GameSession.Click(Active + "Info/Info_BtnGrid/101");
+            WaitFor(Festival + "Info_Panel_right/Info_Panel_5_GetBtn");
+            Assert.True(UICamera.Click(Good(1, "Btn")));
+            WaitFor(GameSession.Anchor + "ResListPanel/ConfirmBtn");
+            Assert.Equal(0, KnapsackManager.Instance.GetItemNum(7004));
+            Assert.Equal(1, KnapsackManager.Instance.GetItemNum(7002));
+            GameSession.Find(GameSession.Anchor + "ResListPanel").GetComponent<UIComponent>().End();
+        }
+        finally
+        {
+            KnapsackManager.Instance.Cost(7002, KnapsackManager.Instance.GetItemNum(7002));
+            Close(GameSession.Anchor + "ResListPanel/");
+            Close(Active);
+            PushFestival(-7200, -3600);
+        }
+    }
+
+    [Fact]
+    public void FundBoughtPaysEachReachedLevelOnce()
+    {
+        const string Fund = Active + "Info/Info_Panel_2/";
+        const string Rows = Fund + "Info_Panel_2_SV/Info_Panel_2_Grid/";
+        int diamonds = KnapsackManager.Instance.GetDiamond();
+        int orders = game_.Server.Received(302).Count;
+        bool loaded = false;
+        Assert.True(GameSession.RunUntil(() => { ShopManager.Instance.GetGoodInfo(4, goods => loaded = true); return loaded; }), "no goods");
+        try
+        {
+            ActivePanelController.Create(1);
+            GameSession.Click(Active + "Info/Info_BtnGrid/2");
+            WaitFor(Rows + "5/FundGetGrayBtn");
+            Assert.Equal("30 diamonds back in all", GameSession.Text(Fund + "Info_Panel_2_Title2"));
+            // Not bought: no level pays.
+            Assert.False(Shown(Rows + "1/FundGetBtn"));
+            Assert.True(Shown(Rows + "1/FundGetGrayBtn"));
+
+            // The fund is a shop good: its order is sent, and billing answers unpaid.
+            GameSession.Click(Fund + "Info_Panel_2_BuyBtn");
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(302).Count > orders), "no order");
+            Assert.Equal(5, (int)game_.Server.Received(302)[orders]["goodId"]);
+            Assert.True(GameSession.RunUntil(() => !ShopManager.Instance.isPaying), "the order did not end");
+            Assert.True(Shown(Fund + "Info_Panel_2_BuyBtn"));
+
+            // As a paid order's success records it: the reached level pays once, the next waits.
+            FundManager.Instance.BuySucess(2);
+            GameSession.Click(Rows + "1/FundGetBtn");
+            Assert.Equal(diamonds + 10, KnapsackManager.Instance.GetDiamond());
+            Assert.False(Shown(Rows + "1/FundGetBtn"));
+            Assert.True(GameSession.Find(Rows + "1/FundGetFinish").GetComponent<UISprite>().enabled);
+            Assert.True(Shown(Rows + "5/FundGetGrayBtn"));
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(21966).Count == 1), "the claim did not reach the server");
+            Assert.Equal(1, (int)game_.Server.Received(21966)[0]["level"]);
+        }
+        finally
+        {
+            KnapsackManager.Instance.Cost(102, KnapsackManager.Instance.GetDiamond() - diamonds);
+            Close(Active);
+        }
+    }
+
+    [Fact]
+    public void LoginRewardOfTheDayIsClaimedOnceAndLaterDaysWait()
+    {
+        const string Rows = Active + "Info/Info_Panel_1/Info_Panel_1_SV/Info_Panel_1_Grid";
+        const string Tip = GameSession.Anchor + "MainPanel/FrontPanel/TLGrid/1";
+        int coins = KnapsackManager.Instance.GetCoin();
+        Assert.True(Shown(Tip));
+        try
+        {
+            // The log-in week is the screen's first page.
+            ActivePanelController.Create(1);
+            WaitFor(Rows);
+            Transform rows = GameSession.Find(Rows).transform;
+            Assert.Equal("Log in 3 days for rewards", GameSession.Text(Active + "Info/Info_Panel_1/Info_Panel_1_Title"));
+            GameObject day1 = rows.GetChild(0).gameObject, day2 = rows.GetChild(1).gameObject;
+            Assert.Equal("Day 1", day1.FindChildDeep("LoginLabel").GetComponent<UILabel>().text);
+            Assert.False(day2.FindChildDeep("LoginGetBtn").activeSelf);
+            Assert.Equal("1 days left", day2.FindChildDeep("TimeLabel").GetComponent<UILabel>().text);
+
+            Assert.True(UICamera.Click(day1.FindChildDeep("LoginGetBtn")));
+            Assert.Equal(coins + 50, KnapsackManager.Instance.GetCoin());
+            Assert.False(day1.FindChildDeep("LoginGetBtn").activeSelf);
+            Assert.True(day1.FindChildDeep("LoginGetFinish").GetComponent<UISprite>().enabled);
+            // Nothing left to claim today: the main screen's log-in tip goes.
+            Assert.False(Shown(Tip));
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(21962).Count == 1), "the claim did not reach the server");
+            Assert.Equal(1, (int)game_.Server.Received(21962)[0]["id"]);
+        }
+        finally
+        {
+            KnapsackManager.Instance.Cost(101, KnapsackManager.Instance.GetCoin() - coins);
+            Close(Active);
+        }
+    }
+
+    [Fact]
+    public void OnlineGiftWaitsItsTimeThenPaysAndTheNextStarts()
+    {
+        const string Tip = GameSession.Anchor + "MainPanel/FrontPanel/TLGrid/0/";
+        const string Gift = GameSession.Anchor + "OnlineGiftPanel/";
+        int coins = KnapsackManager.Instance.GetCoin();
+        try
+        {
+            GameSession.Click(Tip.TrimEnd('/'));
+            WaitFor(Gift + "noRewardBtn");
+            Assert.False(Shown(Gift + "hasRewardBtn"));
+            Assert.StartsWith("00:0", GameSession.Text(Gift + "CountTime"));
+            Assert.Equal("X20", GameSession.Text(Gift + "RewardGrid/00/NumLabel"));
+
+            // Five minutes on, the gift is ready on the screen and on the main screen's tip.
+            GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 300);
+            WaitFor(Gift + "hasRewardBtn");
+            Assert.True(GameSession.RunUntil(() => Shown(Tip + "Effect")));
+            GameSession.Click(Gift + "hasRewardBtn");
+            Assert.Equal(coins + 20, KnapsackManager.Instance.GetCoin());
+            Assert.True(GameSession.RunUntil(() => !Shown(Gift.TrimEnd('/'))), "the gift screen did not close");
+            // The next gift counts its fifteen minutes.
+            Assert.Equal(2, OnlineGiftManager.Instance.GetOnlineGiftData().nextId);
+            Assert.True(GameSession.RunUntil(() => Shown(Tip + "TimeLabel")));
+            Assert.StartsWith("00:1", GameSession.Text(Tip + "TimeLabel"));
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(22004).Count == 1), "the claim did not reach the server");
+            Assert.Equal(1, (int)game_.Server.Received(22004)[0]["id"]);
+        }
+        finally
+        {
+            GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            KnapsackManager.Instance.Cost(101, KnapsackManager.Instance.GetCoin() - coins);
+            Close(Gift);
+        }
+    }
+}
