@@ -237,7 +237,7 @@ public class GameServer
                         // a plain starting island: coins, diamonds, a factory, the crop warehouse, a trade
                         // port still to buy, another with a ship of three trips and an order of two
                         // crops, the exchange with two open columns, and beside it area 2,
-                        // unlocked, with a stone still to clear
+                        // unlocked, with two stones still to clear
                         ["bag"] = new JsonArray(Item(101, 500), Item(102, 50), Item(1001, 10)),
                         ["buildingInfo"] = new JsonArray(
                             Building(1, 1000, 0, 0, new JsonObject { ["queueCount"] = 1, ["queue"] = new JsonArray() }),
@@ -251,7 +251,7 @@ public class GameServer
                             } }),
                             Building(11, 12000, 2, 4, new JsonObject { ["column"] = new JsonArray(Column(1), Column(2)) })),
                         ["collectInfo"] = new JsonArray(),
-                        ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1) })
+                        ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1, 2) })
                     }
                 };
                 roles_[loginId + ":" + Int(req, "areaId")] = role;

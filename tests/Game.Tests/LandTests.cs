@@ -13,6 +13,7 @@ using Xunit;
 public class LandTests
 {
     private const string Unlock = GameSession.Anchor + "MainPanel/MidPanel/LandUnlockPanel/";
+    private const string Clear = GameSession.Anchor + "MainPanel/MidPanel/ClearObstaclePanel/";
     private readonly GameSession game_;
 
     public LandTests(GameSession game)
@@ -93,5 +94,74 @@ public class LandTests
         Assert.False(LandUnlockManager.Instance.IsUnlock(3));
         Assert.Equal(coins, Coins());
         Assert.DoesNotContain(Sent(21122), c => (int)c["areaId"] != 1);
+    }
+
+    /// <summary>The obstacle of the area with the id (the obstacles of area 2 lie at z 8).</summary>
+    private static Obstacle FindObstacle(int id)
+    {
+        foreach (Transform t in GameSession.Find("/Scene/Obstacle").transform)
+        {
+            Obstacle o = BaseBehavior.GetControllerObj<Obstacle>(t.gameObject);
+            if (o.data.Id == id && t.position.z > 5)
+            {
+                return o;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>The obstacle tapped, its tool's cost shown, and the tool's coin dragged onto it.</summary>
+    private static string TapAndDragOnto(Obstacle o)
+    {
+        Tap(o.transform.position);
+        string cost = GameSession.Text(Clear + "ClearObstacle_Res/NumLabel");
+        Input.mousePosition = Camera.main.WorldToScreenPoint(o.transform.position);
+        Input.PressMouse(0);
+        GameSession.Run(0.05f);
+        for (int i = 0; i < 5; i++)
+        {
+            Input.mousePosition += new Vector3(3, 0, 0);
+            Frames.Step(0.05f);
+        }
+        Input.ReleaseMouse(0);
+        GameSession.Run(0.2f);
+        return cost;
+    }
+
+    [Fact]
+    public void ObstacleIsClearedForItsCost()
+    {
+        int coins = Coins();
+        int exp = KnapsackManager.Instance.GetItemNum(100003);
+        Assert.Equal("10", TapAndDragOnto(FindObstacle(1)));
+        Assert.Null(GameSession.Find(Clear));
+        Assert.Null(FindObstacle(1));
+        Assert.DoesNotContain(1, LandUnlockManager.Instance.GetAreaInfo(2).ObstacleList);
+        Assert.Equal(coins - 10, Coins());
+        Assert.Equal(exp + 2, KnapsackManager.Instance.GetItemNum(100003));
+        JsonObject sent = game_.Server.Received(21123)[0];
+        Assert.Equal(2, (int)sent["areaId"]);
+        Assert.Equal(1, (int)sent["id"]);
+
+        KnapsackManager.Instance.Reward(101, 10);
+        KnapsackManager.Instance.Cost(100003, 2);
+    }
+
+    [Fact]
+    public void ObstacleIsNotClearedWithoutItsCoins()
+    {
+        int coins = Coins();
+        KnapsackManager.Instance.Cost(101, coins - 5);
+        TapAndDragOnto(FindObstacle(2));
+        // The coins missing are offered for diamonds; the obstacle stays.
+        Assert.NotNull(LackOfResController.Instance);
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        Assert.True(GameSession.RunUntil(() => LackOfResController.Instance == null));
+        Assert.NotNull(FindObstacle(2));
+        Assert.Contains(2, LandUnlockManager.Instance.GetAreaInfo(2).ObstacleList);
+        Assert.Equal(5, Coins());
+        Assert.DoesNotContain(game_.Server.Received(21123), c => (int)c["id"] == 2);
+
+        KnapsackManager.Instance.Reward(101, coins - 5);
     }
 }
