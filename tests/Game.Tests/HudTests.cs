@@ -30,9 +30,13 @@ public class HudTests
         Assert.Equal(KnapsackManager.Instance.GetDiamond().ToString(), GameSession.Text(Front + "TR_Diamond_Number"));
         Assert.Equal(PlayerLevelManager.Instance.GetCurrentLevel().ToString(), GameSession.Text(Front + "TL_Level_Value"));
         Assert.Equal("100%", GameSession.Text(Front + "TL_Env/TL_Env_label"));
+        // Rows of other groups (the visit screen's go-home button) have no grid here.
         foreach (NavigationStepData row in NavigationDataManager.Instance.GetNavPathList().Values)
         {
-            Assert.NotNull(GameSession.Find(Front + Grids[row.btnGroupId] + "/" + row.id));
+            if (row.btnGroupId < Grids.Length)
+            {
+                Assert.NotNull(GameSession.Find(Front + Grids[row.btnGroupId] + "/" + row.id));
+            }
         }
 
         GameSession.Click(Front + "TR_Diamond_Add");
