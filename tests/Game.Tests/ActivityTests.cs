@@ -42,6 +42,29 @@ public class ActivityTests
         Assert.True(GameSession.RunUntil(() => !Shown(panel.TrimEnd('/'))), "still shown: " + panel);
     }
 
+    /// <summary>
+    /// Runs frames with the game's clock the given seconds ahead, as if that time had passed; set
+    /// again each frame, since every server reply sets the clock back to the server's time.
+    /// </summary>
+    private static bool Ahead(long seconds, Func<bool> done, int frames = 600)
+    {
+        return GameSession.RunUntil(() =>
+        {
+            GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + seconds);
+            return done();
+        }, frames);
+    }
+
+    /// <summary>The pointer pressed on the building and let go, the clock the given seconds ahead.</summary>
+    private static void Tap(Building b, long ahead = 0)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(b.GetComponent<Collider>().bounds.center);
+        Input.PressMouse(0);
+        Ahead(ahead, () => false, 1);
+        Input.ReleaseMouse(0);
+        Ahead(ahead, () => false, 2);
+    }
+
     /// <summary>The festival's times as the server pushes them (message 15), from now.</summary>
     private static void PushFestival(long begin, long end)
     {
@@ -99,7 +122,7 @@ public class ActivityTests
             Assert.False(Good(0, "Btn").activeSelf);
             Assert.True(GameSession.Find(Festival + "Info_Panel_right/Info_Panel_5_GetBtn").GetComponent<UIButton>().isEnabled);
             GameSession.Click(Festival + "Info_Panel_right/Info_Panel_5_GetBtn");
-            Assert.Equal(1, BuildingManager.Instance.GetCollectNumByConfigId(7000));
+            Assert.Equal(1, BuildingManager.Instance.GetCollectNumByConfigId(3019));
             Assert.Equal(0, KnapsackManager.Instance.GetItemNum(7003));
             Assert.Equal(0, KnapsackManager.Instance.GetItemNum(7004));
             WaitFor(Festival + "Info_Panel_final/Info_final_Panel_5_Build_Desc2");
@@ -108,7 +131,7 @@ public class ActivityTests
         }
         finally
         {
-            BuildingManager.Instance.ChangeCollectDict(7000, -BuildingManager.Instance.GetCollectNumByConfigId(7000));
+            BuildingManager.Instance.ChangeCollectDict(3019, -BuildingManager.Instance.GetCollectNumByConfigId(3019));
             Close(Active);
             PushFestival(-7200, -3600);
         }
@@ -240,9 +263,7 @@ public class ActivityTests
             Assert.Equal("X20", GameSession.Text(Gift + "RewardGrid/00/NumLabel"));
 
             // Five minutes on, the gift is ready on the screen and on the main screen's tip.
-            GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 300);
-            WaitFor(Gift + "hasRewardBtn");
-            Assert.True(GameSession.RunUntil(() => Shown(Tip + "Effect")));
+            Assert.True(Ahead(300, () => Shown(Gift + "hasRewardBtn") && Shown(Tip + "Effect")), "the gift is not ready");
             GameSession.Click(Gift + "hasRewardBtn");
             Assert.Equal(coins + 20, KnapsackManager.Instance.GetCoin());
             Assert.True(GameSession.RunUntil(() => !Shown(Gift.TrimEnd('/'))), "the gift screen did not close");
@@ -258,6 +279,60 @@ public class ActivityTests
             GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             KnapsackManager.Instance.Cost(101, KnapsackManager.Instance.GetCoin() - coins);
             Close(Gift);
+        }
+    }
+
+    [Fact]
+    public void FestivalHousePaysItsRewardThenWaitsItsHour()
+    {
+        const string Build = GameSession.Anchor + "CreateBuildingPanel/";
+        const string Tools = GameSession.Anchor + "MainPanel/CheckTools/CheckGrid/";
+        const string Tip = GameSession.Anchor + "MainPanel/HudItem/building_3019/building_3019_FestivalTip/";
+        int coins = KnapsackManager.Instance.GetCoin();
+        // The house in store, as the festival's claim leaves it; placed from the build screen's decorations.
+        BuildingManager.Instance.ChangeCollectDict(3019, 1);
+        GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/BRGrid/101");
+        GameSession.Click(Build + "Info_Btn3");
+        GameSession.Click(Build + "Info_CardScrollView/Info_CardScrollView_Grid/3019");
+        WaitFor(Tools + "CheckToolsCheck");
+        GameSession.Click(Tools + "CheckToolsCheck");
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        Assert.True(GameSession.RunUntil(() => CreateBuildingPanelController.Instance == null), "the build screen did not close");
+        Building house = BuildingManager.Instance.GetBuildingsByConfigId(3019)[0];
+        try
+        {
+            Assert.Equal(0, BuildingManager.Instance.GetCollectNumByConfigId(3019));
+            // A new house has its reward ready on its tip (a tap within 50 ms of placing counts as a long press).
+            WaitFor(Tip + "MidPanel_Res");
+            GameSession.Run(1f);
+            GameSession.Click(Tip + "MidPanel_Res");
+            Assert.Equal(coins + 30, KnapsackManager.Instance.GetCoin());
+            Assert.True(GameSession.RunUntil(() => Shown(Tip + "Time")));
+            Assert.Equal("1:00:00", GameSession.Text(Tip + "Time"));
+
+            // Within the hour a tap pays nothing; an hour on it pays again.
+            Tap(house, 1800);
+            Assert.Equal(coins + 30, KnapsackManager.Instance.GetCoin());
+            Tap(house, 3600);
+            Assert.Equal(coins + 60, KnapsackManager.Instance.GetCoin());
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(23104).Count == 2), "the claims did not reach the server");
+            Assert.Equal(house.ID, (int)game_.Server.Received(23104)[0]["buildId"]);
+        }
+        finally
+        {
+            GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            // Back to store: a long press, the edit tool, then the store button.
+            Input.mousePosition = Camera.main.WorldToScreenPoint(house.GetComponent<Collider>().bounds.center);
+            Input.PressMouse(0);
+            GameSession.Run(1.3f);
+            Input.ReleaseMouse(0);
+            GameSession.Run(0.1f);
+            GameSession.Click(GameSession.Anchor + "MainPanel/EditorTool/EditorToolX");
+            WaitFor(Tools + "CheckToolsRollback");
+            GameSession.Click(Tools + "CheckToolsRollback");
+            Assert.True(GameSession.RunUntil(() => BuildingManager.Instance.GetCollectNumByConfigId(3019) == 1), "the house did not go back to store");
+            BuildingManager.Instance.ChangeCollectDict(3019, -1);
+            KnapsackManager.Instance.Cost(101, KnapsackManager.Instance.GetCoin() - coins);
         }
     }
 }
