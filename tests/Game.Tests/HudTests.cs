@@ -222,6 +222,7 @@ public class HudTests
         const string Profile = "/UI Root/Camera/TestProfileCreatePanel";
         const string Confirm = "RoundWrapper/ConfirmBtn";
         string name = PlayerInfo.GetInstance().GetName();
+        Vector3 view = MultiTouch.Instance.cameraMove.planeTrans.localPosition;
         HTSceneManager.GetInstance().Logout();
         Assert.True(GameSession.RunUntil(() => GameSession.Find(Login + "StartGameBtn") != null), "no log-in screen");
         GuideController.Instance.isGuide = true;
@@ -240,6 +241,9 @@ public class HudTests
                 GuideManager.Instance.StartGuide();
                 // The name panel opens under the shade, its confirm lifted above it with the step's text.
                 Assert.True(GameSession.RunUntil(() => GameObject.Find(Confirm) != null), "no guide step");
+                // The step's camera glides to the task's building, to the middle of the screen.
+                Transform factory = BuildingManager.Instance.GetBuildingsByConfigId(1000)[0].transform;
+                Assert.True(GameSession.RunUntil(() => Vector2.Distance(Camera.main.WorldToScreenPoint(factory.position), new Vector2(Screen.width, Screen.height) / 2) < 1), "the camera did not reach the building");
                 Assert.NotNull(GameObject.Find("GuideController/BG"));
                 Assert.Equal("Name your captain, then confirm.", GameObject.Find("Guide2DPoint/Content/ContentDown").GetComponent<UILabel>().text);
                 Assert.False(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
@@ -263,7 +267,44 @@ public class HudTests
         {
             GuideController.Instance.isGuide = false;
             PlayerInfo.GetInstance().SetName(name);
+            MultiTouch.Instance.cameraMove.planeTrans.localPosition = view;
         }
+    }
+
+    [Fact]
+    public void TheNamePanelRefusesABadNameHereAndANameTheServerRefusedWithoutAskingAgain()
+    {
+        const string Profile = "/UI Root/Camera/TestProfileCreatePanel/";
+        const string Tip = "/UI Root/Camera/WeakTipPanel/weaktip_text_label";
+        string name = PlayerInfo.GetInstance().GetName();
+        int sent = game_.Server.Received(20012).Count;
+        int ends = game_.Server.Received(20011).Count;
+        ProfileCreateController.Create();
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Profile + "ConfirmBtn") != null), "no name panel");
+        GameSession.Type(Profile + "BG_Name", "Anna B");
+        GameSession.Click(Profile + "ConfirmBtn");
+        GameSession.Run(0.1f);
+        Assert.Equal("Letters and digits only.", GameSession.Text(Tip));
+        Assert.Equal(sent, game_.Server.Received(20012).Count);
+
+        game_.Server.SetReply(20012, new JsonObject { ["sc"] = 1020 });
+        GameSession.Type(Profile + "BG_Name", "Anna");
+        GameSession.Click(Profile + "ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Tip) != null && GameSession.Text(Tip) == "That name is taken."), "no refusal");
+        Assert.Equal(0, (int)game_.Server.Received(20012)[^1]["isGuide"]);
+        GameSession.Click(Profile + "ConfirmBtn");
+        GameSession.Run(0.5f);
+        Assert.Equal(sent + 1, game_.Server.Received(20012).Count);
+
+        // Another name is the player's; with no guide running, none is ended.
+        game_.Server.SetReply(20012, null);
+        GameSession.Type(Profile + "BG_Name", "Bella");
+        GameSession.Click(Profile + "ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Profile) == null), "the name panel stayed");
+        Assert.Equal("Bella", PlayerInfo.GetInstance().GetName());
+        Assert.Equal(ends, game_.Server.Received(20011).Count);
+        Assert.Null(GameSession.Find("/UI Root/Camera/InfoDlg"));
+        PlayerInfo.GetInstance().SetName(name);
     }
 
     /// <summary>A press at from, moves of step each frame, and a release after the last; none raises an error.</summary>
