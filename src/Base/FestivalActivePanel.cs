@@ -261,13 +261,13 @@ namespace Base
             // Seconds left, clamped at 0 so an ended festival shows zeros.
             long value = data.EndTime - GameManager.GetInstance().GetCurrentTime();
             value = value < 0 ? 0 : value;
-            var dt = Timer.ConvertIntDateTime(value);
+            var dt = System.TimeSpan.FromSeconds(value);
             BJDebug.LogCG(this, dt.ToString());
             // "D2" pads to two digits, so 5 shows as "05".
-            dayLabel.text = string.Format("{0:D2}", dt.Day);
-            hourLabel.text = string.Format("{0:D2}", dt.Hour);
-            minuteLabel.text = string.Format("{0:D2}", dt.Minute);
-            secondLabel.text = string.Format("{0:D2}", dt.Second);
+            dayLabel.text = string.Format("{0:D2}", dt.Days);
+            hourLabel.text = string.Format("{0:D2}", dt.Hours);
+            minuteLabel.text = string.Format("{0:D2}", dt.Minutes);
+            secondLabel.text = string.Format("{0:D2}", dt.Seconds);
             // False once time is up.
             return value > 0;
         }

@@ -84,8 +84,8 @@ public class ActivityTests
     {
         int lanterns = KnapsackManager.Instance.GetItemNum(7001);
         KnapsackManager.Instance.Reward(7001, 25);
-        // Three hours and four minutes (and a little) left.
-        PushFestival(-3600, 3 * 3600 + 4 * 60 + 30);
+        // A day, three hours and four minutes (and a little) left.
+        PushFestival(-3600, 86400 + 3 * 3600 + 4 * 60 + 30);
         try
         {
             ActivePanelController.Create(1);
@@ -94,6 +94,7 @@ public class ActivityTests
             Assert.Equal("Ribbon", Good(0, "ResName").GetComponent<UILabel>().text);
             Assert.Equal("3", Good(1, "CostNum").GetComponent<UILabel>().text);
             Assert.Equal("0", GameSession.Text(Festival + "Info_Panel_left/Info_Panel_5_ResNum"));
+            Assert.Equal("01", GameSession.Text(Festival + "Info_Panel_right/Info_Panel_5_D"));
             Assert.Equal("03", GameSession.Text(Festival + "Info_Panel_right/Info_Panel_5_H"));
             Assert.Equal("04", GameSession.Text(Festival + "Info_Panel_right/Info_Panel_5_M"));
             Assert.False(GameSession.Find(Festival + "Info_Panel_right/Info_Panel_5_GetBtn").GetComponent<UIButton>().isEnabled);
