@@ -164,4 +164,75 @@ public class LandTests
 
         KnapsackManager.Instance.Reward(101, coins - 5);
     }
+
+    /// <summary>The server's push of an animal due at the time, at cell (x, 9).</summary>
+    private static void PushAnimal(string id, long time, int x)
+    {
+        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[{\"type\":5,\"id\":\"" + id + "\",\"time\":" + time
+            + ",\"configId\":1,\"positionX\":" + x + ",\"positionY\":0,\"positionZ\":9}]}");
+        GameSession.Run(0.3f);
+    }
+
+    /// <summary>The animal of the id on the island, if any.</summary>
+    private static Animal FindAnimal(string id)
+    {
+        foreach (Transform t in GameSession.Find("/Scene/Animal").transform)
+        {
+            Animal a = BaseBehavior.GetControllerObj<Animal>(t.gameObject);
+            if (a.info.StrID == id)
+            {
+                return a;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>The animal tapped, the server answering with the fields.</summary>
+    private void Catch(Animal a, string reply)
+    {
+        game_.Server.SetReply(21902, (JsonObject)JsonNode.Parse(reply));
+        Tap(a.transform.position);
+        GameSession.Run(0.3f);
+        game_.Server.SetReply(21902, null);
+    }
+
+    [Fact]
+    public void AnimalIsCaughtForItsReward()
+    {
+        PushAnimal("a1", GameManager.GetInstance().GetCurrentTime(), 4);
+        Animal a = FindAnimal("a1");
+        Assert.NotNull(a);
+
+        int coins = Coins();
+        Catch(a, "{\"rewardInfo\": [{\"type\": 101, \"num\": 20}], \"animalInfo\": {}}");
+        Assert.Null(FindAnimal("a1"));
+        Assert.False(DropAnimalManager.Instance.animalInfoDict.ContainsKey("a1"));
+        Assert.Equal(coins + 20, Coins());
+        JsonObject sent = game_.Server.Received(21902).Find(c => (string)c["id"] == "a1");
+        Assert.Equal(1, (int)sent["configId"]);
+        KnapsackManager.Instance.Cost(101, 20);
+    }
+
+    [Fact]
+    public void AnimalComesAtItsTimeAndOneTheServerLostIsLeft()
+    {
+        // An animal due in half a minute is not there before its time, and comes when it is due.
+        PushAnimal("a2", GameManager.GetInstance().GetCurrentTime() + 30, 6);
+        Assert.Null(FindAnimal("a2"));
+        GameManager.GetInstance().SetCurrentTime(GameManager.GetInstance().GetCurrentTime() + 31);
+        for (int i = 0; i < 31; i++)
+        {
+            Frames.Step(1);
+        }
+        GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        Animal a = FindAnimal("a2");
+        Assert.NotNull(a);
+
+        // The server no longer has it: the player is told, and it stays to be caught again.
+        Catch(a, "{\"sc\": 2501}");
+        Assert.Equal("The animal has gone.", GameSession.Text("/UI Root/Camera/WeakTipPanel/weaktip_text_label"));
+        Assert.NotNull(FindAnimal("a2"));
+        Catch(a, "{\"animalInfo\": {}}");
+        Assert.Null(FindAnimal("a2"));
+    }
 }
