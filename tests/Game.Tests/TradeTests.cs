@@ -71,9 +71,18 @@ public class TradeTests
     /// <summary>The counts of the player's coins, diamonds, crops and experience, to give back.</summary>
     private static readonly int[] Kept = { 101, 102, 1001, 2001, 100003 };
 
+    /// <summary>The diamonds spent count toward the tasks: the count is given back with them.</summary>
+    private static readonly int Spent = TaskEventManager.GetTrueKey(TaskRequestType.CostDiamond, 0);
+
     private static int[] Bag()
     {
-        return Array.ConvertAll(Kept, t => KnapsackManager.Instance.GetItemNum(t));
+        int[] bag = new int[Kept.Length + 1];
+        for (int i = 0; i < Kept.Length; i++)
+        {
+            bag[i] = KnapsackManager.Instance.GetItemNum(Kept[i]);
+        }
+        bag[Kept.Length] = GameTaskManager.Instance.GetDailyDataValue(Spent);
+        return bag;
     }
 
     private static void GiveBack(int[] bag)
@@ -82,6 +91,7 @@ public class TradeTests
         {
             KnapsackManager.Instance.Reward(Kept[i], bag[i] - KnapsackManager.Instance.GetItemNum(Kept[i]));
         }
+        EventNotificationCenter.GetInstance().Broadcast("add_task_info_value", Spent, bag[Kept.Length] - GameTaskManager.Instance.GetDailyDataValue(Spent));
     }
 
     private static ExchangeBuildingData Market(out Building b)
