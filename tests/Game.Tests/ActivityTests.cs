@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
