@@ -581,4 +581,24 @@ public class TradeTests
             GiveBack(bag);
         }
     }
+
+    [Fact]
+    public void WorldMapButtonOffersTheOceansWhichStayClosedBelowTheirLevel()
+    {
+        const string Select = GameSession.Anchor + "WorldMapSelectPanel/";
+        GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/LGrid/203");
+        WaitFor(Select + "ClipPanel/PacificBtn");
+        Assert.Equal("pacific", GameSession.Text(Select + "ClipPanel/PacificBtn/PacificLabel"));
+        WaitFor(Select + "CloseBtn");
+        GameSession.Click(Select + "ClipPanel/PacificBtn");
+        WaitFor(Dlg + "info_content_label");
+        Assert.Equal("The world map opens at level 5.", GameSession.Text(Dlg + "info_content_label"));
+        GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
+        WaitGone(Dlg + "info_content_label");
+        // Nothing is entered: the choice stays open until closed.
+        Assert.Null(CloudAnimationController.Instance);
+        GameSession.Click(Select + "CloseBtn");
+        WaitGone(Select + "CloseBtn");
+        Assert.False(WorldMapManager.Instance.InWorldMap);
+    }
 }
