@@ -221,6 +221,7 @@ public class HudTests
         const string Login = "/UI Root/LoginPanel/InfoObj/";
         const string Profile = "/UI Root/Camera/TestProfileCreatePanel";
         const string Confirm = "RoundWrapper/ConfirmBtn";
+        const string Greeting = "GuideDialog/NPCLeft/NPCLeftDialog";
         string name = PlayerInfo.GetInstance().GetName();
         Vector3 view = MultiTouch.Instance.cameraMove.planeTrans.localPosition;
         HTSceneManager.GetInstance().Logout();
@@ -239,6 +240,14 @@ public class HudTests
             Assert.Equal(string.Empty, ErrorsDuring(() =>
             {
                 GuideManager.Instance.StartGuide();
+                // A guide hand greets the captain; the first click shows the whole line, the next goes on.
+                Assert.True(GameSession.RunUntil(() => GameObject.Find(Greeting) != null), "no greeting");
+                Assert.True(GameSession.Find(Front).GetComponent<UIPanel>().alpha < 0.1f);
+                GameSession.Click(Greeting);
+                Assert.Equal("Welcome to your island, captain!", GameObject.Find(Greeting + "/NPCLeftDialogContent").GetComponent<UILabel>().text);
+                GameSession.Run(0.5f);
+                Assert.Null(GameSession.Find(Profile));
+                GameSession.Click(Greeting);
                 // The name panel opens under the shade, its confirm lifted above it with the step's text.
                 Assert.True(GameSession.RunUntil(() => GameObject.Find(Confirm) != null), "no guide step");
                 // The step's camera glides to the task's building, to the middle of the screen.
@@ -262,11 +271,20 @@ public class HudTests
             Assert.Null(GameSession.Find(Profile));
             Assert.False(GuideController.Instance.IsGuiding());
             Assert.True(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
+            Assert.Equal(1f, GameSession.Find(Front).GetComponent<UIPanel>().alpha);
         }
         finally
         {
+            if (GuidePanelController.Instance != null)
+            {
+                GuidePanelController.Instance.EndGuide();
+                MainUIController.Instance.SetPanelActive(true);
+                GameSession.Run(0.1f);
+            }
             GuideController.Instance.isGuide = false;
             PlayerInfo.GetInstance().SetName(name);
+            // As a drag would, the glide stops; the camera goes back.
+            MultiTouch.Instance.cameraMove.ExecuteDragEventHandler();
             MultiTouch.Instance.cameraMove.planeTrans.localPosition = view;
         }
     }
