@@ -67,8 +67,8 @@ namespace Base
 
             if (!ballInfoDic.ContainsKey(ballId))
             {
-                // The pushed balloon is spawned without being added to ballInfoDic.
-                SceneController.Instance.ballPlace.Create(new FriendBallInfo(gpid, name, icon, ballId));
+                ballInfoDic.Add(ballId, new FriendBallInfo(gpid, name, icon, ballId));
+                SceneController.Instance.ballPlace.Create(ballInfoDic[ballId]);
             }
         }
 

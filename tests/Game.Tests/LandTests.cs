@@ -235,4 +235,32 @@ public class LandTests
         Catch(a, "{\"animalInfo\": {}}");
         Assert.Null(FindAnimal("a2"));
     }
+
+    /// <summary>A friend's balloon pushed by the server (push 7).</summary>
+    private static void PushBalloon(string id)
+    {
+        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[{\"type\":7,\"id\":\"" + id
+            + "\",\"gpId\":\"20001\",\"name\":\"Ann\",\"icon\":\"1\"}]}");
+        GameSession.Run(0.1f);
+    }
+
+    [Fact]
+    public void BalloonOfAFriendIsCollectedForItsReward()
+    {
+        PushBalloon("b1");
+        // A balloon already on the island is not placed twice.
+        PushBalloon("b1");
+        Assert.Equal(1, GameSession.Find("/Scene/BallPlace").transform.childCount - 1);
+
+        int coins = Coins();
+        GameSession.Click(GameSession.Anchor + "MainPanel/HudItem/BallPlace/BallPlace_BallTip");
+        GameSession.Run(0.1f);
+        Assert.Equal(coins + 5, Coins());
+        Assert.Equal("Ann", GameSession.Text("/UI Root/Camera/WeakTipPanel/weaktip_text_label"));
+        Assert.Equal(0, GameSession.Find("/Scene/BallPlace").transform.childCount - 1);
+        Assert.Null(GameSession.Find(GameSession.Anchor + "MainPanel/HudItem/BallPlace/BallPlace_BallTip"));
+        Assert.Null(BallManager.Instance.GetBallInfo("b1"));
+        Assert.Equal("b1", (string)Sent(21200)[0]["id"]);
+        KnapsackManager.Instance.Cost(101, 5);
+    }
 }
