@@ -45,6 +45,20 @@ public class LandTests
         return game_.Server.Received(code);
     }
 
+    /// <summary>The text of the newest weak tip.</summary>
+    private static string LastTip()
+    {
+        string text = null;
+        foreach (Transform t in GameSession.Find("/UI Root/Camera").transform)
+        {
+            if (t.name == "WeakTipPanel")
+            {
+                text = t.Find("weaktip_text_label").GetComponent<UILabel>().text;
+            }
+        }
+        return text;
+    }
+
     private static int Coins()
     {
         return KnapsackManager.Instance.GetItemNum(101);
@@ -230,7 +244,7 @@ public class LandTests
 
         // The server no longer has it: the player is told, and it stays to be caught again.
         Catch(a, "{\"sc\": 2501}");
-        Assert.Equal("The animal has gone.", GameSession.Text("/UI Root/Camera/WeakTipPanel/weaktip_text_label"));
+        Assert.Equal("The animal has gone.", LastTip());
         Assert.NotNull(FindAnimal("a2"));
         Catch(a, "{\"animalInfo\": {}}");
         Assert.Null(FindAnimal("a2"));
@@ -256,7 +270,7 @@ public class LandTests
         GameSession.Click(GameSession.Anchor + "MainPanel/HudItem/BallPlace/BallPlace_BallTip");
         GameSession.Run(0.1f);
         Assert.Equal(coins + 5, Coins());
-        Assert.Equal("Ann", GameSession.Text("/UI Root/Camera/WeakTipPanel/weaktip_text_label"));
+        Assert.Equal("Ann", LastTip());
         Assert.Equal(0, GameSession.Find("/Scene/BallPlace").transform.childCount - 1);
         Assert.Null(GameSession.Find(GameSession.Anchor + "MainPanel/HudItem/BallPlace/BallPlace_BallTip"));
         Assert.Null(BallManager.Instance.GetBallInfo("b1"));
