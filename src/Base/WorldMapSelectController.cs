@@ -131,7 +131,7 @@ namespace Base
             CloudAnimationController ctrl = CloudAnimationController.Create();
             ctrl.PlayReverse(delegate
             {
-                UnityEngine.Object.Destroy(gameObject);
+                mBehavior.GetComponent<UIComponent>().End();
             });
         }
 

@@ -250,6 +250,15 @@ public class GameServer
                                 ["tradeInfo"] = new JsonObject { ["resources"] = new JsonArray(Item(1001, 2)), ["gainMoney"] = 6, ["gainExp"] = 3, ["gainTool"] = 102, ["gainToolNum"] = 1 }
                             } }),
                             Building(11, 12000, 2, 4, new JsonObject { ["column"] = new JsonArray(Column(1), Column(2)) })),
+                        // the world map's ship in the Pacific, no exploration under way, and the trade
+                        // island 1 with an order of two crops for 30 coins and 4 experience
+                        ["shipInfo"] = new JsonObject { ["shipId"] = 1, ["shipPosX"] = 0, ["shipPosY"] = 0, ["shipMapType"] = 1 },
+                        ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject { ["eventType"] = 0 }, ["pirateInfo"] = new JsonArray() },
+                        ["islandTradeInfo"] = new JsonArray(new JsonObject
+                        {
+                            ["id"] = 1, ["favorExp"] = 0, ["resCdList"] = new JsonArray(), ["treasureCdList"] = new JsonArray(),
+                            ["taskInfo"] = new JsonArray(new JsonObject { ["coin"] = 30, ["exp"] = 4, ["refreshTime"] = 0, ["costInfo"] = new JsonArray(Item(1001, 2)) })
+                        }),
                         ["collectInfo"] = new JsonArray(),
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1, 2) })
                     }

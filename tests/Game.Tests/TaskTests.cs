@@ -47,6 +47,8 @@ public class TaskTests
 
         GameSession.Click(Front + "LGrid/" + MainTaskManager.NOTIFY_ID);
         WaitFor(list);
+        // A line new to the list grows in (0.35 s), and a click meanwhile is ignored.
+        GameSession.Run(0.5f);
         Assert.Equal("main_task_new", GameSession.Find(list + "/Anim/Status").GetComponent<UISprite>().spriteName);
         GameSession.Click(list);
         // The line's talk, two lines, then the line is taken.

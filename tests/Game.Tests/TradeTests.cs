@@ -68,6 +68,11 @@ public class TradeTests
         }
     }
 
+    private static JsonObject Item(int type, int num)
+    {
+        return new JsonObject { ["type"] = type, ["num"] = num };
+    }
+
     /// <summary>The counts of the player's coins, diamonds, crops and experience, to give back.</summary>
     private static readonly int[] Kept = { 101, 102, 1001, 2001, 100003 };
 
@@ -582,23 +587,161 @@ public class TradeTests
         }
     }
 
+    private const string WorldMap = GameSession.Anchor + "WorldMapPanel/FrontPanel/";
+    private const string Island = GameSession.Anchor + "TradeIslandPanel/";
+    private const string Order = Island + "OrderList/00/";
+
+    /// <summary>The HUD's world-map button, then the Pacific: the sea is loaded with the ship and the islands.</summary>
+    private void EnterThePacific()
+    {
+        game_.Server.SetReply(21615, new JsonObject { ["boxInfo"] = new JsonArray(), ["pirateInfo"] = new JsonArray() });
+        game_.Server.SetReply(21617, new JsonObject { ["fakePlayerInfo"] = new JsonArray() });
+        GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/LGrid/203");
+        WaitFor(GameSession.Anchor + "WorldMapSelectPanel/CloseBtn");
+        GameSession.Click(GameSession.Anchor + "WorldMapSelectPanel/ClipPanel/PacificBtn");
+        Assert.True(GameSession.RunUntil(() => OceanController.Instance != null && CloudAnimationController.Instance == null), "not at sea");
+    }
+
+    /// <summary>The world map's back button: home again, the island reloaded.</summary>
+    private void GoHome()
+    {
+        game_.Server.SetReply(21615, null);
+        game_.Server.SetReply(21617, null);
+        if (OceanController.Instance == null)
+        {
+            return;
+        }
+        foreach (Transform t in GameSession.Find(GameSession.Anchor).transform)
+        {
+            if (t.name != "WorldMapPanel")
+            {
+                t.GetComponent<UIComponent>().End();
+            }
+        }
+        GameSession.Click(WorldMap + "BackBtn");
+        Assert.True(GameSession.RunUntil(() => MainUIController.Instance != null && CloudAnimationController.Instance == null), "not back home");
+    }
+
+    private static string LastTip()
+    {
+        string text = null;
+        foreach (Transform t in GameSession.Find("/UI Root/Camera").transform)
+        {
+            if (t.name == "WeakTipPanel")
+            {
+                text = t.Find("weaktip_text_label").GetComponent<UILabel>().text;
+            }
+        }
+        return text;
+    }
+
     [Fact]
-    public void WorldMapButtonOffersTheOceansWhichStayClosedBelowTheirLevel()
+    public void WorldMapEnteredFromTheHudWithTheShipInThePacificAndLeftForHome()
+    {
+        try
+        {
+            EnterThePacific();
+            Assert.True(WorldMapManager.Instance.InWorldMap);
+            Assert.Null(GameSession.Find(GameSession.Anchor + "MainPanel"));
+            Assert.Equal(KnapsackManager.Instance.GetCoin().ToString(), GameSession.Text(WorldMap + "TR_Coin_Number"));
+            Assert.Equal(PlayerLevelManager.Instance.GetCurrentLevel().ToString(), GameSession.Text(WorldMap + "TL_Level_Value"));
+            // The ship of the profile, where it was left, among the ocean's islands.
+            Assert.NotNull(GameSession.Find("/Ship/ModelPos/ship_model/model_anchor/ship_1"));
+            Assert.Equal(Vector3.zero, ShipMoveController.Instance.transform.position);
+            Assert.NotNull(GameSession.Find("/OceanPoint/Ocean_Pacific/Island/Island_Trade_1"));
+
+            int sent = game_.Server.Received(21601).Count;
+            GameSession.Click(WorldMap + "BackBtn");
+            Assert.True(GameSession.RunUntil(() => MainUIController.Instance != null && CloudAnimationController.Instance == null), "not back home");
+            // The ship's place is kept for the next time.
+            JsonObject pos = game_.Server.Received(21601)[sent];
+            Assert.Equal(1, (int)pos["shipMapType"]);
+            Assert.False(WorldMapManager.Instance.InWorldMap);
+            Assert.Null(GameSession.Find(GameSession.Anchor + "WorldMapPanel"));
+            Assert.NotNull(GameSession.Find(GameSession.Anchor + "MainPanel/FrontPanel/LGrid/203"));
+        }
+        finally
+        {
+            GoHome();
+        }
+    }
+
+    [Fact]
+    public void WorldMap_OnlyThePacificIsOpenAndItIsTheOceanAlreadyShown()
     {
         const string Select = GameSession.Anchor + "WorldMapSelectPanel/";
-        GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/LGrid/203");
-        WaitFor(Select + "ClipPanel/PacificBtn");
-        Assert.Equal("pacific", GameSession.Text(Select + "ClipPanel/PacificBtn/PacificLabel"));
-        WaitFor(Select + "CloseBtn");
-        GameSession.Click(Select + "ClipPanel/PacificBtn");
-        WaitFor(Dlg + "info_content_label");
-        Assert.Equal("The world map opens at level 5.", GameSession.Text(Dlg + "info_content_label"));
-        GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
-        WaitGone(Dlg + "info_content_label");
-        // Nothing is entered: the choice stays open until closed.
-        Assert.Null(CloudAnimationController.Instance);
-        GameSession.Click(Select + "CloseBtn");
-        WaitGone(Select + "CloseBtn");
-        Assert.False(WorldMapManager.Instance.InWorldMap);
+        try
+        {
+            EnterThePacific();
+            GameSession.Click(WorldMap + "WorldMapSelectBtn");
+            WaitFor(Select + "CloseBtn");
+            GameSession.Click(Select + "ClipPanel/AtlanticBtn");
+            Assert.Equal("ocean_not_open", LastTip());
+            GameSession.Click(Select + "ClipPanel/PacificBtn");
+            Assert.Equal("is_cur_open", LastTip());
+            GameSession.Click(Select + "CloseBtn");
+            WaitGone(Select + "CloseBtn");
+            Assert.NotNull(OceanController.Instance);
+            Assert.Null(CloudAnimationController.Instance);
+        }
+        finally
+        {
+            GoHome();
+        }
+    }
+
+    /// <summary>The pointer on the ocean's trade island: its panel opens.</summary>
+    private static void TapIsland()
+    {
+        GameObject island = GameSession.Find("/OceanPoint/Ocean_Pacific/Island/Island_Trade_1");
+        Input.mousePosition = Camera.main.WorldToScreenPoint(island.GetComponent<Collider>().bounds.center);
+        Input.PressMouse(0);
+        GameSession.Run(0.05f);
+        Input.ReleaseMouse(0);
+        WaitFor(Order + "NormalPanel/GetBtn");
+    }
+
+    [Fact]
+    public void TradeIslandOrderDeliveredForItsCoinsExperienceAndFavourThenCoolsDown()
+    {
+        int[] bag = Bag();
+        long now = GameManager.GetInstance().GetCurrentTime();
+        game_.Server.SetReply(21608, new JsonObject
+        {
+            ["changeIsland"] = new JsonObject
+            {
+                ["id"] = 1, ["favorExp"] = 1, ["resCdList"] = new JsonArray(), ["treasureCdList"] = new JsonArray(),
+                ["taskInfo"] = new JsonArray(new JsonObject { ["coin"] = 40, ["exp"] = 5, ["refreshTime"] = now + 3600, ["costInfo"] = new JsonArray(Item(1001, 3)) })
+            }
+        });
+        try
+        {
+            EnterThePacific();
+            KnapsackManager.Instance.Reward(1001, 2 - KnapsackManager.Instance.GetItemNum(1001));
+            int coins = KnapsackManager.Instance.GetCoin(), exp = KnapsackManager.Instance.GetExp();
+            TapIsland();
+            Assert.Equal("2/2", GameSession.Text(Order + "NormalPanel/CostList/00/NumLabel"));
+            int sent = game_.Server.Received(21608).Count;
+            GameSession.Click(Order + "NormalPanel/GetBtn");
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(21608).Count > sent), "not delivered");
+            JsonObject done = game_.Server.Received(21608)[sent];
+            Assert.Equal(1, (int)done["nodeId"]);
+            Assert.Equal(0, (int)done["sub"]);
+            Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins + 30), "no coins");
+            Assert.Equal(0, KnapsackManager.Instance.GetItemNum(1001));
+            Assert.Equal(exp + 4, KnapsackManager.Instance.GetExp());
+            Assert.Equal(1, TradeIslandManager.Instance.GetInfo(1).FavorExp);
+            // The next order comes after its cool-down.
+            WaitFor(Order + "CdPanel/CD_Label");
+            Assert.Null(GameSession.Find(Order + "NormalPanel"));
+            GameSession.Click(Island + "CloseBtn");
+            WaitGone(Island + "CloseBtn");
+        }
+        finally
+        {
+            game_.Server.SetReply(21608, null);
+            GoHome();
+            GiveBack(bag);
+        }
     }
 }
