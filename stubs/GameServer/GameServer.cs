@@ -234,12 +234,14 @@ public class GameServer
                             // the first day of the seven-day log-in rewards
                             ["loginInfo"] = new JsonArray(new JsonObject { ["activeId"] = 1, ["weekLoginDay"] = 1, ["data"] = new JsonArray(), ["groupId"] = 1 })
                         },
-                        // a plain starting island: coins, diamonds, a factory and the crop warehouse, and
-                        // beside it area 2, unlocked, with a stone still to clear
+                        // a plain starting island: coins, diamonds, a factory, the crop warehouse and a
+                        // factory an hour from built, and beside it area 2, unlocked, with a stone still to clear
                         ["bag"] = new JsonArray(Item(101, 500), Item(102, 50), Item(1001, 10)),
                         ["buildingInfo"] = new JsonArray(
                             Building(1, 1000, 0, 0, new JsonObject { ["queueCount"] = 1, ["queue"] = new JsonArray() }),
-                            Building(2, 8000, 4, 0, new JsonObject { ["level"] = 1 })),
+                            Building(2, 8000, 4, 0, new JsonObject { ["level"] = 1 }),
+                            Building(3, 1000, 2, 6, new JsonObject { ["queueCount"] = 1, ["queue"] = new JsonArray() },
+                                DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600)),
                         ["collectInfo"] = new JsonArray(),
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1) })
                     }
@@ -322,13 +324,13 @@ public class GameServer
         return new JsonObject { ["type"] = type, ["num"] = num };
     }
 
-    /// <summary>A built building of the starting island at cell (x, z).</summary>
-    private static JsonObject Building(int id, int configId, int x, int z, JsonObject info)
+    /// <summary>A building of the starting island at cell (x, z), built or being built until endTime.</summary>
+    private static JsonObject Building(int id, int configId, int x, int z, JsonObject info, long endTime = 0)
     {
         return new JsonObject
         {
             ["id"] = id, ["configId"] = configId, ["position"] = new JsonObject { ["x"] = x, ["y"] = 0, ["z"] = z },
-            ["euler"] = 0, ["createFlag"] = true, ["buildEndTime"] = 0, ["info"] = info
+            ["euler"] = 0, ["createFlag"] = endTime == 0, ["buildEndTime"] = endTime, ["info"] = info
         };
     }
 
