@@ -23,6 +23,8 @@ public class BuildingTests
     {
         game_ = game;
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
+        // The view back over the start of the island (a close-up of a building leaves it there).
+        GameSession.Find("/CameraRig").transform.localPosition = new Vector3(3.75f, 0, -0.15f);
     }
 
     /// <summary>The pointer pressed on the world point, held for the seconds, then let go.</summary>
@@ -35,6 +37,12 @@ public class BuildingTests
         GameSession.Run(0.1f);
     }
 
+    /// <summary>The middle of the building's collider, where the pointer aims to press it.</summary>
+    private static Vector3 Middle(Building b)
+    {
+        return b.transform.TransformPoint(b.GetComponent<BoxCollider>().center);
+    }
+
     /// <summary>The island's ground under a cell (the pointer aims at the ground there).</summary>
     private static Vector3 Ground(int x, int z)
     {
@@ -44,7 +52,7 @@ public class BuildingTests
     /// <summary>The pointer pressed on the building (held for a long press first when asked), dragged to the cell and let go.</summary>
     private static void Drag(Building b, int x, int z, bool longPress = false)
     {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(b.transform.position);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(b));
         Input.PressMouse(0);
         GameSession.Run(longPress ? 1.6f : 0.05f);
         Vector3 from = Input.mousePosition, to = Camera.main.WorldToScreenPoint(Ground(x, z));
@@ -73,9 +81,10 @@ public class BuildingTests
         Assert.True(GameSession.RunUntil(() => CreateBuildingPanelController.Instance == null));
     }
 
-    /// <summary>Time on the island passes (the clock the server's replies keep in step).</summary>
+    /// <summary>Time on the island passes (the clock the server's replies set: the queued commands are sent first).</summary>
     private static void Later(int seconds)
     {
+        GameSession.Run(9);
         GameManager.GetInstance().SetCurrentTime(GameManager.GetInstance().GetCurrentTime() + seconds);
     }
 
@@ -113,7 +122,7 @@ public class BuildingTests
 
         // An hour later a tap finishes it.
         Later(61);
-        Tap(b.transform.position);
+        Tap(Middle(b));
         ClockNow();
         Assert.True(GameSession.RunUntil(() => b.Model.activeSelf));
         Assert.True(b.data.CreateFlag);
@@ -131,5 +140,76 @@ public class BuildingTests
         List<JsonObject> sent = Sent(21001);
         Assert.Equal(new[] { 1, 4, 2, 5 }, sent.FindAll(c => (int)c["id"] == b.ID).ConvertAll(c => (int)c["operType"]).ToArray());
         KnapsackManager.Instance.Reward(101, 100);
+    }
+
+    [Fact]
+    public void BuildingStoredBackIsPlacedAgainFree()
+    {
+        int coins = Num(101);
+        Building b = Card(3, 3000);
+        Drag(b, 0, 4);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        Assert.Equal(coins - 20, Num(101));
+
+        // A long press lifts it; the store button sends it back to the warehouse.
+        Tap(Middle(b), 1.6f);
+        Assert.True(b.editorStatus);
+        int id = b.ID;
+        GameSession.Click(Check + "CheckToolsRollback");
+        Assert.True(GameSession.RunUntil(() => b.Behavior == null));
+        Assert.Null(BuildingManager.Instance.GetBuildingByID(id));
+        Assert.Equal(1, BuildingManager.Instance.GetCollectNumByConfigId(3000));
+
+        // Its card shows the stored copy, and placing it costs nothing.
+        b = Card(3, 3000);
+        Drag(b, 0, 4);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        Assert.Equal(coins - 20, Num(101));
+        Assert.Equal(0, BuildingManager.Instance.GetCollectNumByConfigId(3000));
+        Assert.Contains(Sent(21008), c => (int)c["buildId"] == id);
+        KnapsackManager.Instance.Reward(101, 20);
+    }
+
+    /// <summary>The material dragged from the production screen and dropped on the queue's box.</summary>
+    private static void DropMaterial(int box)
+    {
+        UIDragDropItemListener material = GameSession.Find(Production + "Info_MaterialGrid/MaterialItem/ResSpr").GetComponent<UIDragDropItemListener>();
+        material.StartDragging();
+        material.StopDragging(GameSession.Find(Production + "Info_QueueGrid/Touch_Box" + box));
+        GameSession.Run(0.2f);
+    }
+
+    private static void CloseProduction()
+    {
+        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Production) == null));
+    }
+
+    [Fact]
+    public void FactoryProducesFromItsMaterialsAndIsHarvested()
+    {
+        Building factory = BuildingManager.Instance.GetBuildingByID(1);
+        int wheat = Num(1001), goods = Num(2001);
+        Tap(Middle(factory));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Production) != null));
+        GameSession.Run(1.6f);
+        DropMaterial(0);
+        Assert.Equal(wheat - 2, Num(1001));
+        Assert.Equal(1, ((ProductionBuildingData)factory.data).ProduceQueue.Count);
+        CloseProduction();
+        Assert.Contains(Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["resource"] == 2001);
+
+        // Two minutes later the goods are ready, and a tap harvests them.
+        Later(121);
+        GameSession.Run(1.1f);
+        Tap(Middle(factory));
+        ClockNow();
+        Assert.True(GameSession.RunUntil(() => Num(2001) == goods + 1));
+        Assert.Empty(((ProductionBuildingData)factory.data).ProduceQueue);
+        KnapsackManager.Instance.Reward(1001, 2);
     }
 }
