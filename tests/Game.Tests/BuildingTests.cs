@@ -110,12 +110,12 @@ public class BuildingTests
     {
         int coins = Num(101);
         Building b = Card(1, 1000);
-        Drag(b, 2, 3);
+        Drag(b, 6, 3);
         GameSession.Click(Check + "CheckToolsCheck");
         GameSession.Run(0.2f);
         Assert.NotEqual(0, b.ID);
         Assert.Equal(coins - 100, Num(101));
-        Assert.Equal(new Vector3(2, 0, 3), b.data.Position);
+        Assert.Equal(new Vector3(6, 0, 3), b.data.Position);
         Assert.False(b.data.CreateFlag);
         Assert.False(b.Model.activeSelf);
         CloseCreatePanel();
@@ -128,13 +128,13 @@ public class BuildingTests
         Assert.True(b.data.CreateFlag);
 
         // A long press lifts it to be moved; the drag and a turn are sent when it is put down.
-        Drag(b, 6, 3, true);
+        Drag(b, 6, 0, true);
         Assert.True(b.editorStatus);
         GameSession.Click(Check + "CheckToolsRotate");
         GameSession.Click(Check + "CheckToolsCheck");
         GameSession.Run(0.2f);
         Assert.False(b.editorStatus);
-        Assert.Equal(new Vector3(6, 0, 3), b.data.Position);
+        Assert.Equal(new Vector3(6, 0, 0), b.data.Position);
         Assert.Equal(90, b.Euler);
 
         List<JsonObject> sent = Sent(21001);
