@@ -256,6 +256,10 @@ public class HudTests
                 Assert.NotNull(GameObject.Find("GuideController/BG"));
                 Assert.Equal("Name your captain, then confirm.", GameObject.Find("Guide2DPoint/Content/ContentDown").GetComponent<UILabel>().text);
                 Assert.False(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
+                // While a guide runs, a pinch leaves the zoom.
+                float zoom = MultiTouch.Instance.cameraMove.CurViewSize;
+                MultiTouch.Instance.OnPinch1(new PinchGesture { Delta = 100 });
+                Assert.Equal(zoom, MultiTouch.Instance.cameraMove.CurViewSize);
                 GameSession.Type(Profile + "/BG_Name", "Anna");
                 Assert.True(UICamera.Click(GameObject.Find(Confirm)));
                 Assert.True(GameSession.RunUntil(() => GuidePanelController.Instance == null), "the guide did not end");
