@@ -212,4 +212,37 @@ public class BuildingTests
         Assert.Empty(((ProductionBuildingData)factory.data).ProduceQueue);
         KnapsackManager.Instance.Reward(1001, 2);
     }
+
+    [Fact]
+    public void DiamondsFinishAConstructionAndSpeedUpProduction()
+    {
+        // The factory still being built: a tap shows its countdown, whose diamond finishes it.
+        Building site = BuildingManager.Instance.GetBuildingByID(3);
+        int diamonds = Num(102), goods = Num(2001);
+        Tap(Middle(site));
+        Assert.Equal("1", GameSession.Text(Main + "HudItem/Flash/FlashItem/Info_Diamond"));
+        GameSession.Click(Main + "HudItem/Flash/FlashItem");
+        GameSession.Run(0.2f);
+        Assert.Equal(diamonds - 1, Num(102));
+        Assert.Equal(0, site.data.BuildEndTime);
+        Tap(Middle(site));
+        Assert.True(GameSession.RunUntil(() => site.Model.activeSelf));
+        Assert.Contains(Sent(20005), c => (int)c["type"] == (int)DiamondFinishType.FinishBuilding && (int)c["id"] == 3);
+
+        // Its first goods are bought out of their two minutes by a diamond on the queue's first box.
+        Tap(Middle(site));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Production) != null));
+        GameSession.Run(1.6f);
+        DropMaterial(0);
+        GameSession.Run(1.1f);
+        Assert.Equal("1", GameSession.Text(Production + "Info_QueueGrid/Touch_Box0/CostBtn/CostNum"));
+        GameSession.Click(Production + "Info_QueueGrid/Touch_Box0/CostBtn");
+        Assert.True(GameSession.RunUntil(() => Num(2001) == goods + 1));
+        Assert.Equal(diamonds - 2, Num(102));
+        Assert.Empty(((ProductionBuildingData)site.data).ProduceQueue);
+        CloseProduction();
+        Assert.Contains(Sent(21006), c => (int)c["buildId"] == 3 && (int)c["type"] == 0);
+        KnapsackManager.Instance.Reward(102, 2);
+        KnapsackManager.Instance.Reward(1001, 2);
+    }
 }
