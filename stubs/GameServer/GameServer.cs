@@ -236,7 +236,8 @@ public class GameServer
                         },
                         // a plain starting island: coins, diamonds, a factory, the crop warehouse, a trade
                         // port still to buy, another with a ship of three trips and an order of two
-                        // crops, the exchange with two open columns, and beside it area 2,
+                        // crops, the exchange with two open columns, the construction centre with an order of
+                        // two crops, and beside it area 2,
                         // unlocked, with two stones still to clear
                         ["bag"] = new JsonArray(Item(101, 500), Item(102, 50), Item(1001, 10)),
                         ["buildingInfo"] = new JsonArray(
@@ -249,7 +250,12 @@ public class GameServer
                                 ["refreshTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600,
                                 ["tradeInfo"] = new JsonObject { ["resources"] = new JsonArray(Item(1001, 2)), ["gainMoney"] = 6, ["gainExp"] = 3, ["gainTool"] = 102, ["gainToolNum"] = 1 }
                             } }),
-                            Building(11, 12000, 2, 4, new JsonObject { ["column"] = new JsonArray(Column(1), Column(2)) })),
+                            Building(11, 12000, 2, 4, new JsonObject { ["column"] = new JsonArray(Column(1), Column(2)) }),
+                            Building(14, 10001, 6, 8, new JsonObject { ["addEnv"] = 0, ["taskInfo"] = new JsonArray(new JsonObject
+                            {
+                                ["id"] = 1, ["dstId"] = 1, ["addEnv"] = 0, ["times"] = 0, ["refreshTime"] = 0,
+                                ["costInfo"] = new JsonArray(Item(1001, 2)), ["rewardInfo"] = new JsonArray(Item(101, 20), Item(100003, 5))
+                            }) })),
                         ["collectInfo"] = new JsonArray(),
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1, 2) })
                     }
