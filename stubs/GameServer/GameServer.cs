@@ -251,7 +251,7 @@ public class GameServer
                                 ["tradeInfo"] = new JsonObject { ["resources"] = new JsonArray(Item(1001, 2)), ["gainMoney"] = 6, ["gainExp"] = 3, ["gainTool"] = 102, ["gainToolNum"] = 1 }
                             } }),
                             Building(11, 12000, 2, 4, new JsonObject { ["column"] = new JsonArray(Column(1), Column(2)) }),
-                            Building(14, 10001, 6, 8, new JsonObject { ["addEnv"] = 0, ["taskInfo"] = new JsonArray(new JsonObject
+                            Building(14, 10001, 0, 16, new JsonObject { ["addEnv"] = 0, ["taskInfo"] = new JsonArray(new JsonObject
                             {
                                 ["id"] = 1, ["dstId"] = 1, ["addEnv"] = 0, ["times"] = 0, ["refreshTime"] = 0,
                                 ["costInfo"] = new JsonArray(Item(1001, 2)), ["rewardInfo"] = new JsonArray(Item(101, 20), Item(100003, 5))

@@ -38,11 +38,27 @@ public class IslandTests
         return had;
     }
 
-    private static ConstrCentreBuildingData OpenCentre()
+    private static float ViewSize()
     {
+        return MultiTouch.Instance.cameraMove.viewSizeTrans.localPosition.z;
+    }
+
+    /// <summary>The camera's zoom before a screen closed up on a building.</summary>
+    private float view_;
+
+    /// <summary>The screen at path has gone, and the camera has come back from its close-up.</summary>
+    private void Closed(string path)
+    {
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(path) == null && Mathf.Abs(ViewSize() - view_) < 0.01f), "not closed: " + path);
+    }
+
+    private ConstrCentreBuildingData OpenCentre()
+    {
+        view_ = ViewSize();
         Building b = BuildingManager.Instance.GetBuildingByID(14);
         Tap(b);
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(Order + "OrderInfo/TradingBtn") != null), "no construction centre");
+        // The camera closes up on the centre while the panel opens.
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Order + "OrderInfo/TradingBtn") != null && Mathf.Abs(ViewSize() - MultiTouch.Instance.ViewSizeMax) < 0.01f), "no construction centre");
         return (ConstrCentreBuildingData)b.data;
     }
 
@@ -62,7 +78,7 @@ public class IslandTests
 
         int sent = game_.Server.Received(21942).Count;
         GameSession.Click(Order + "OrderInfo/TradingBtn");
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ConstrCentrePanel") == null));
+        Closed(GameSession.Anchor + "ConstrCentrePanel");
         Assert.Equal(0, KnapsackManager.Instance.GetItemNum(1001));
         Assert.Equal(coins + reward, KnapsackManager.Instance.GetCoin());
         // The next order, made for the experience after this one, is what the centre now holds.
@@ -108,7 +124,7 @@ public class IslandTests
         Assert.True(GameSession.RunUntil(() => !order.IsEmpty && GameSession.Find(Order + "OrderInfo/TradingBtn") != null));
         Assert.Equal(diamonds - 1, KnapsackManager.Instance.GetDiamond());
         GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ConstrCentrePanel") == null));
+        Closed(GameSession.Anchor + "ConstrCentrePanel");
         KnapsackManager.Instance.Reward(102, 1);
         Hold(1001, crops);
     }
