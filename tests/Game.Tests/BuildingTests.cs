@@ -11,7 +11,7 @@ using Xunit;
 /// the logged-in game as the player drives them (the HUD's buttons, taps and drags on the island).
 /// </summary>
 [Collection("Game")]
-public class BuildingTests
+public class BuildingTests : IDisposable
 {
     private const string Main = GameSession.Anchor + "MainPanel/";
     private const string Check = Main + "CheckTools/CheckGrid/";
@@ -23,7 +23,17 @@ public class BuildingTests
     {
         game_ = game;
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
-        // The view back over the start of the island (a close-up of a building leaves it there).
+        ViewBack();
+    }
+
+    public void Dispose()
+    {
+        ViewBack();
+    }
+
+    /// <summary>The view back over the start of the island (a close-up of a building leaves it there).</summary>
+    private static void ViewBack()
+    {
         GameSession.Find("/CameraRig").transform.localPosition = new Vector3(3.75f, 0, -0.15f);
     }
 
