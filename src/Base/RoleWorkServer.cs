@@ -70,7 +70,8 @@ namespace Base
             // Uses the work the building already holds, not a job id from the request.
             RoleWorkInfo info = data.GetRoleWorkInfo(data.WorkID);
 
-            mResult.Add("costInfo", info.Cost.ToJson());
+            // The job's cost was paid when it was taken; a finish for diamonds (21505) pays for the time left.
+            mResult.Add("costInfo", mCode == 21505 ? TimeCostManager.Instance.GetCostByTime(TimeCostType.RoleTask, (int)(data.EndTime - mCmd.FieldMap.Get("operaTime").GetLong())).ToJson() : JsonValue.Array());
 
             mResult.Add("rewardInfo", info.Reward.ToJson());
 

@@ -12,6 +12,8 @@ public class IslandTests
 {
     private const string Centre = GameSession.Anchor + "ConstrCentrePanel/";
     private const string Order = Centre + "Order/";
+    private const string Role = GameSession.Anchor + "RolePanel/";
+    private const string Work = GameSession.Anchor + "RoleTaskPanel/";
     private readonly GameSession game_;
 
     public IslandTests(GameSession game)
@@ -127,5 +129,103 @@ public class IslandTests
         Closed(GameSession.Anchor + "ConstrCentrePanel");
         KnapsackManager.Instance.Reward(102, 1);
         Hold(1001, crops);
+    }
+
+    /// <summary>The chef's house, tapped until its panel shows (the first tap asks for its jobs).</summary>
+    private RoleBuildingData Open(string panel)
+    {
+        view_ = ViewSize();
+        Building b = BuildingManager.Instance.GetBuildingByID(15);
+        Tap(b);
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(panel) != null && Mathf.Abs(ViewSize() - MultiTouch.Instance.ViewSizeMax) < 0.01f), "not shown: " + panel);
+        return (RoleBuildingData)b.data;
+    }
+
+    /// <summary>The row of the panel's job list for a job.</summary>
+    private static Transform Job(int index)
+    {
+        return GameSession.Find(Role + "Info_Task/Info_Task_Grid").transform.GetChild(index);
+    }
+
+    [Fact]
+    public void AWorkerTakesAJobForItsCropAndFinishedForDiamondsGivesItsReward()
+    {
+        int[] bag = { Hold(1001, 1), KnapsackManager.Instance.GetCoin(), KnapsackManager.Instance.GetDiamond(), KnapsackManager.Instance.GetExp() };
+        RoleBuildingData chef = Open(Role);
+        Assert.True(Job(0).Find("ActionBtn").gameObject.activeInHierarchy);
+        RoleWorkInfo job = chef.GetRoleWorkInfo(40051);
+        int coins = job.Reward.GetItem(101).GetNum();
+        Assert.Equal(coins.ToString(), Job(0).Find("KnapGrid").GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
+
+        Assert.True(UICamera.Click(Job(0).Find("ActionBtn").gameObject));
+        Closed(GameSession.Anchor + "RolePanel");
+        Assert.Equal(RoleState.Work, chef.Current);
+        Assert.Equal(40051, chef.WorkID);
+        Assert.Equal(0, KnapsackManager.Instance.GetItemNum(1001));
+
+        // Working, the house shows the time left and its price in diamonds.
+        Open(Work);
+        Assert.Equal("1", GameSession.Text(Work + "Info_CostBtn/Info_Cost_Num"));
+        GameSession.Click(Work + "Info_CostBtn");
+        Closed(GameSession.Anchor + "RoleTaskPanel");
+        Assert.Equal(RoleState.Idle, chef.Current);
+        Assert.Equal(bag[1] + coins, KnapsackManager.Instance.GetCoin());
+        Assert.Equal(bag[2] - 1, KnapsackManager.Instance.GetDiamond());
+        // The job done is offered again, rolled anew.
+        Assert.NotSame(job, chef.GetRoleWorkInfo(40051));
+
+        Hold(1001, bag[0]);
+        Hold(101, bag[1]);
+        Hold(102, bag[2]);
+        Hold(100003, bag[3]);
+    }
+
+    [Fact]
+    public void AWorkerIsRaisedALevelOnlyForItsCostAndGetsTwiceTheLevelsRewardAndItsNextJob()
+    {
+        int[] bag = { KnapsackManager.Instance.GetCoin(), KnapsackManager.Instance.GetExp() };
+        int env = EnvManager.Instance.EnvResult;
+        RoleBuildingData chef = Open(Role);
+        Assert.Equal(1, chef.Level);
+        Assert.True(Job(1).Find("UpgradeBtn").gameObject.activeInHierarchy);
+        Assert.False(Job(1).Find("ActionBtn").gameObject.activeInHierarchy);
+        GameSession.Click(Role + "Info_UpgradeBtn");
+        Assert.Equal("2", GameSession.Text(Role + "Info_Upgrade/Info_Upgrade_NextLevel"));
+        Assert.Equal("100", GameSession.Find(Role + "Info_Upgrade/Info_UpgradeGrid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
+
+        // One coin short, the level is not bought.
+        Hold(101, 99);
+        GameSession.Click(Role + "Info_Upgrade/Info_Upgrade_Btn");
+        Assert.True(GameSession.RunUntil(() => LackOfResController.Instance != null), "no offer of the missing coins");
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        Assert.True(GameSession.RunUntil(() => LackOfResController.Instance == null));
+        Assert.Equal(1, chef.Level);
+
+        // With the coins: level 2, a step of environment, twice the level's 30 coins, and the
+        // panel of the reward.
+        Hold(101, 100);
+        GameSession.Click(Role + "Info_Upgrade/Info_Upgrade_Btn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "RolePanel") == null));
+        Assert.Equal(2, chef.Level);
+        Assert.Equal(60, KnapsackManager.Instance.GetCoin());
+        Assert.Equal(env + 1, EnvManager.Instance.EnvResult);
+        const string Up = GameSession.Anchor + "RoleUpgradePanel/";
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
+        Assert.Equal("2", GameSession.Text(Up + "Level"));
+        Assert.Equal("60", GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "RoleUpgradePanel") == null));
+        // The upgrade closes the role's panel without its close-up's way back: the camera is taken
+        // back as that would have.
+        MultiTouch.Instance.cameraMove.CloseUpEnd(0.75f, 0);
+        Closed(GameSession.Anchor + "RoleUpgradePanel");
+
+        Open(Role);
+        Assert.True(Job(1).Find("ActionBtn").gameObject.activeInHierarchy);
+        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
+        Closed(GameSession.Anchor + "RolePanel");
+        Hold(101, bag[0]);
+        Hold(100003, bag[1]);
+        EnvManager.Instance.AddEnvironment(-1);
     }
 }

@@ -261,19 +261,20 @@ public class SocialTests
     public void FriendsGetAFlowerOnlyWhenThePlayerHasOneAndARecommendedPlayerIsAdded()
     {
         const string panel = GameSession.Anchor + "FriendTabPanel/";
-        const string friends = panel + "Window_Friend/Window_Friend_Grid/";
         Push(Friend(1, "20011", "Dan", 1));
+        // The island's characters are listed first.
+        string friends = panel + "Window_Friend/Window_Friend_Grid/" + FriendManager.Instance.GetNpcCount().ToString("D2") + "/";
         GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/BLGrid/202");
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "00") != null));
-        Assert.Equal("Dan", GameSession.Text(friends + "00/FriendType1/Name"));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "FriendType1/Name") != null));
+        Assert.Equal("Dan", GameSession.Text(friends + "FriendType1/Name"));
         Assert.Equal("1/50", GameSession.Text(panel + "InfoTable/TitleTable/TitleNum"));
 
         ClearTips();
-        GameSession.Click(friends + "00/FriendType1/FriendType1_FlowerBtn");
+        GameSession.Click(friends + "FriendType1/FriendType1_FlowerBtn");
         Assert.Equal("friend_flower_not_enough", Tip());
         KnapsackManager.Instance.Reward(BaseKnapsackType.Flower, 1);
-        GameSession.Click(friends + "00/FriendType1/FriendType1_FlowerBtn");
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "00/FriendType1/FriendType1_FlowerHasBtn") != null));
+        GameSession.Click(friends + "FriendType1/FriendType1_FlowerBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "FriendType1/FriendType1_FlowerHasBtn") != null));
         Assert.Equal(0, KnapsackManager.Instance.GetItemNum(BaseKnapsackType.Flower));
         Assert.Equal("0", GameSession.Text(panel + "InfoTable/FlowerTable/FlowerNum"));
 
@@ -378,9 +379,10 @@ public class SocialTests
         int sent = session_.Server.Received(20009).Count;
         try
         {
+            string fay = panel + "Window_Friend/Window_Friend_Grid/" + FriendManager.Instance.GetNpcCount().ToString("D2") + "/IconPrefab";
             GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/BLGrid/202");
-            Assert.True(GameSession.RunUntil(() => GameSession.Find(panel + "Window_Friend/Window_Friend_Grid/00/IconPrefab") != null));
-            GameSession.Click(panel + "Window_Friend/Window_Friend_Grid/00/IconPrefab");
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(fay) != null));
+            GameSession.Click(fay);
             Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "BtnGridPanel/Point/BtnGrid/00") != null));
             GameSession.Click(GameSession.Anchor + "BtnGridPanel/Point/BtnGrid/00");
             Assert.True(GameSession.RunUntil(() => VisitUIController.Instance != null && CloudAnimationController.Instance == null), "no visit");
