@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using Base;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The island's jobs: building, moving, turning and storing buildings, speed-ups, production,
+/// trees, the warehouse, buying what is missing, land, obstacles, animals and balloons, driven in
+/// the logged-in game as the player drives them (the HUD's buttons, taps and drags on the island).
+/// </summary>
+[Collection("Game")]
+public class BuildingTests : IDisposable
+{
+    private const string Main = GameSession.Anchor + "MainPanel/";
+    private const string Check = Main + "CheckTools/CheckGrid/";
+    private const string Create = GameSession.Anchor + "CreateBuildingPanel/";
+    private const string Production = GameSession.Anchor + "ProductionPanel/";
+    private readonly GameSession game_;
+
+    public BuildingTests(GameSession game)
+    {
+        game_ = game;
+        Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
+        ViewBack();
+    }
+
+    public void Dispose()
+    {
+        ViewBack();
+    }
+
+    /// <summary>The view back over the start of the island (a close-up of a building leaves it there).</summary>
+    private static void ViewBack()
+    {
+        GameSession.Find("/CameraRig").transform.localPosition = new Vector3(3.75f, 0, -0.15f);
+    }
+
+    /// <summary>The pointer pressed on the world point, held for the seconds, then let go.</summary>
+    private static void Tap(Vector3 world, float hold = 0.05f)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+        Input.PressMouse(0);
+        GameSession.Run(hold);
+        Input.ReleaseMouse(0);
+        GameSession.Run(0.1f);
+    }
+
+    /// <summary>The middle of the building's collider, where the pointer aims to press it.</summary>
+    private static Vector3 Middle(Building b)
+    {
+        return b.transform.TransformPoint(b.GetComponent<BoxCollider>().center);
+    }
+
+    /// <summary>The island's ground under a cell (the pointer aims at the ground there).</summary>
+    private static Vector3 Ground(int x, int z)
+    {
+        return new Vector3(x * 0.75f + 0.3f, -1f, z * 0.75f + 0.3f);
+    }
+
+    /// <summary>The pointer pressed on the building (held for a long press first when asked), dragged to the cell and let go.</summary>
+    private static void Drag(Building b, int x, int z, bool longPress = false)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(b));
+        Input.PressMouse(0);
+        GameSession.Run(longPress ? 1.6f : 0.05f);
+        Vector3 from = Input.mousePosition, to = Camera.main.WorldToScreenPoint(Ground(x, z));
+        for (int i = 1; i <= 5; i++)
+        {
+            Input.mousePosition = Vector3.Lerp(from, to, i / 5f);
+            Frames.Step(0.05f);
+        }
+        Input.ReleaseMouse(0);
+        GameSession.Run(0.1f);
+    }
+
+    /// <summary>The HUD's build button, the tab and the card: the new building waits in the middle of the view to be placed.</summary>
+    private static Building Card(int tab, int configId)
+    {
+        GameSession.Click(Main + "FrontPanel/BRGrid/101");
+        GameSession.Click(Create + "Info_Btn" + tab);
+        GameSession.Click(Create + "Info_CardScrollView/Info_CardScrollView_Grid/" + configId);
+        GameSession.Run(0.2f);
+        return BaseBehavior.GetControllerObj<Building>(MultiTouch.Instance.Reg);
+    }
+
+    private static void CloseCreatePanel()
+    {
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        Assert.True(GameSession.RunUntil(() => CreateBuildingPanelController.Instance == null));
+    }
+
+    /// <summary>Time on the island passes (the clock the server's replies set: the queued commands are sent first).</summary>
+    private static void Later(int seconds)
+    {
+        GameSession.Run(9);
+        GameManager.GetInstance().SetCurrentTime(GameManager.GetInstance().GetCurrentTime() + seconds);
+    }
+
+    private static void ClockNow()
+    {
+        GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+    }
+
+    /// <summary>The commands of the code that reached the server, once the batch of queued commands is sent.</summary>
+    private List<JsonObject> Sent(short code)
+    {
+        GameSession.Run(9);
+        return game_.Server.Received(code);
+    }
+
+    private static int Num(int type)
+    {
+        return KnapsackManager.Instance.GetItemNum(type);
+    }
+
+    [Fact]
+    public void BuildingIsPaidPlacedBuiltMovedAndTurned()
+    {
+        int coins = Num(101);
+        Building b = Card(1, 1000);
+        Drag(b, 6, 3);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        Assert.NotEqual(0, b.ID);
+        Assert.Equal(coins - 100, Num(101));
+        Assert.Equal(new Vector3(6, 0, 3), b.data.Position);
+        Assert.False(b.data.CreateFlag);
+        Assert.False(b.Model.activeSelf);
+        CloseCreatePanel();
+
+        // An hour later a tap finishes it.
+        Later(61);
+        Tap(Middle(b));
+        ClockNow();
+        Assert.True(GameSession.RunUntil(() => b.Model.activeSelf));
+        Assert.True(b.data.CreateFlag);
+
+        // A long press lifts it to be moved; the drag and a turn are sent when it is put down.
+        Drag(b, 6, 0, true);
+        Assert.True(b.editorStatus);
+        GameSession.Click(Check + "CheckToolsRotate");
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        Assert.False(b.editorStatus);
+        Assert.Equal(new Vector3(6, 0, 0), b.data.Position);
+        Assert.Equal(90, b.Euler);
+
+        List<JsonObject> sent = Sent(21001);
+        Assert.Equal(new[] { 1, 4, 2, 5 }, sent.FindAll(c => (int)c["id"] == b.ID).ConvertAll(c => (int)c["operType"]).ToArray());
+        KnapsackManager.Instance.Reward(101, 100);
+    }
+
+    [Fact]
+    public void BuildingStoredBackIsPlacedAgainFree()
+    {
+        int coins = Num(101);
+        Building b = Card(3, 3000);
+        Drag(b, 0, 4);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        Assert.Equal(coins - 20, Num(101));
+
+        // A long press lifts it; the store button sends it back to the warehouse.
+        Tap(Middle(b), 1.6f);
+        Assert.True(b.editorStatus);
+        int id = b.ID;
+        GameSession.Click(Check + "CheckToolsRollback");
+        Assert.True(GameSession.RunUntil(() => b.Behavior == null));
+        Assert.Null(BuildingManager.Instance.GetBuildingByID(id));
+        Assert.Equal(1, BuildingManager.Instance.GetCollectNumByConfigId(3000));
+
+        // Its card shows the stored copy, and placing it costs nothing.
+        b = Card(3, 3000);
+        Drag(b, 0, 4);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        Assert.Equal(coins - 20, Num(101));
+        Assert.Equal(0, BuildingManager.Instance.GetCollectNumByConfigId(3000));
+        Assert.Contains(Sent(21008), c => (int)c["buildId"] == id);
+        KnapsackManager.Instance.Reward(101, 20);
+    }
+
+    /// <summary>The material dragged from the production screen and dropped on the queue's box.</summary>
+    private static void DropMaterial(int box)
+    {
+        UIDragDropItemListener material = GameSession.Find(Production + "Info_MaterialGrid/MaterialItem/ResSpr").GetComponent<UIDragDropItemListener>();
+        material.StartDragging();
+        material.StopDragging(GameSession.Find(Production + "Info_QueueGrid/Touch_Box" + box));
+        GameSession.Run(0.2f);
+    }
+
+    private static void CloseProduction()
+    {
+        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Production) == null));
+    }
+
+    [Fact]
+    public void FactoryProducesFromItsMaterialsAndIsHarvested()
+    {
+        Building factory = BuildingManager.Instance.GetBuildingByID(1);
+        int wheat = Num(1001), goods = Num(2001);
+        Tap(Middle(factory));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Production) != null));
+        GameSession.Run(1.6f);
+        DropMaterial(0);
+        Assert.Equal(wheat - 2, Num(1001));
+        Assert.Equal(1, ((ProductionBuildingData)factory.data).ProduceQueue.Count);
+        CloseProduction();
+        Assert.Contains(Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["resource"] == 2001);
+
+        // Two minutes later the goods are ready, and a tap harvests them.
+        Later(121);
+        GameSession.Run(1.1f);
+        Tap(Middle(factory));
+        ClockNow();
+        Assert.True(GameSession.RunUntil(() => Num(2001) == goods + 1));
+        Assert.Empty(((ProductionBuildingData)factory.data).ProduceQueue);
+        KnapsackManager.Instance.Reward(1001, 2);
+    }
+
+    [Fact]
+    public void DiamondsFinishAConstructionAndSpeedUpProduction()
+    {
+        // The factory still being built: a tap shows its countdown, whose diamond finishes it.
+        Building site = BuildingManager.Instance.GetBuildingByID(3);
+        int diamonds = Num(102), goods = Num(2001);
+        Tap(Middle(site));
+        Assert.Equal("1", GameSession.Text(Main + "HudItem/Flash/FlashItem/Info_Diamond"));
+        GameSession.Click(Main + "HudItem/Flash/FlashItem");
+        GameSession.Run(0.2f);
+        Assert.Equal(diamonds - 1, Num(102));
+        Assert.Equal(0, site.data.BuildEndTime);
+        Tap(Middle(site));
+        Assert.True(GameSession.RunUntil(() => site.Model.activeSelf));
+        Assert.Contains(Sent(20005), c => (int)c["type"] == (int)DiamondFinishType.FinishBuilding && (int)c["id"] == 3);
+
+        // Its first goods are bought out of their two minutes by a diamond on the queue's first box.
+        Tap(Middle(site));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Production) != null));
+        GameSession.Run(1.6f);
+        DropMaterial(0);
+        GameSession.Run(1.1f);
+        Assert.Equal("1", GameSession.Text(Production + "Info_QueueGrid/Touch_Box0/CostBtn/CostNum"));
+        GameSession.Click(Production + "Info_QueueGrid/Touch_Box0/CostBtn");
+        Assert.True(GameSession.RunUntil(() => Num(2001) == goods + 1));
+        Assert.Equal(diamonds - 2, Num(102));
+        Assert.Empty(((ProductionBuildingData)site.data).ProduceQueue);
+        CloseProduction();
+        Assert.Contains(Sent(21006), c => (int)c["buildId"] == 3 && (int)c["type"] == 0);
+        KnapsackManager.Instance.Reward(102, 2);
+        KnapsackManager.Instance.Reward(1001, 2);
+    }
+}
