@@ -744,4 +744,44 @@ public class TradeTests
             GiveBack(bag);
         }
     }
+
+    [Fact]
+    public void TradeIsland_AnOrderShortOfCropsIsNotSentAndAResourceBoughtCoolsDown()
+    {
+        const string Res = Island + "ResList/00/";
+        int[] bag = Bag();
+        try
+        {
+            EnterThePacific();
+            KnapsackManager.Instance.Reward(1001, 1 - KnapsackManager.Instance.GetItemNum(1001));
+            int coins = KnapsackManager.Instance.GetCoin(), sent = game_.Server.Received(21608).Count;
+            TapIsland();
+            GameSession.Click(Order + "NormalPanel/GetBtn");
+            WaitFor(Buy + "ConfirmBtn");
+            Assert.Equal("1", GameSession.Text(Buy + "ResGrid/00/NumLabel"));
+            GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+            WaitGone(Buy + "ConfirmBtn");
+            GameSession.Run(1);
+            Assert.Equal(sent, game_.Server.Received(21608).Count);
+            Assert.Equal(1, KnapsackManager.Instance.GetItemNum(1001));
+
+            // A crop for 20 coins, then the stall waits for the next one.
+            Assert.Equal("20", GameSession.Text(Res + "NormalPanel/Cost/NumLabel"));
+            int bought = game_.Server.Received(21611).Count;
+            GameSession.Click(Res + "NormalPanel/BuyBtn");
+            Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetItemNum(1001) == 2), "not bought");
+            Assert.Equal(coins - 20, KnapsackManager.Instance.GetCoin());
+            JsonObject buy = game_.Server.Received(21611)[bought];
+            Assert.Equal(1, (int)buy["type"]);
+            WaitFor(Res + "CdPanel/CD_Label");
+            Assert.Matches("^00:0[01]:[0-9][0-9]$", GameSession.Text(Res + "CdPanel/CD_Label"));
+            GameSession.Click(Island + "CloseBtn");
+            WaitGone(Island + "CloseBtn");
+        }
+        finally
+        {
+            GoHome();
+            GiveBack(bag);
+        }
+    }
 }
