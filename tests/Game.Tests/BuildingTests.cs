@@ -255,4 +255,32 @@ public class BuildingTests : IDisposable
         KnapsackManager.Instance.Reward(102, 2);
         KnapsackManager.Instance.Reward(1001, 2);
     }
+
+    [Fact]
+    public void WarehouseIsUpgradedForItsCostUpToItsLastLevel()
+    {
+        const string Panel = GameSession.Anchor + "WarehousePanel/";
+        Building warehouse = BuildingManager.Instance.GetBuildingByID(2);
+        int coins = Num(101);
+        Tap(Middle(warehouse));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Panel) != null));
+        GameSession.Run(1.6f);
+        GameSession.Click(Panel + "UpPanelBtn");
+        Assert.Equal("50", GameSession.Text(Panel + "Up/Up_Desc/Up_Desc_From_Num"));
+        Assert.Equal("100", GameSession.Text(Panel + "Up/Up_Desc/Up_Desc_To_Num"));
+        GameSession.Click(Panel + "Up/Up_Btn");
+        Assert.True(GameSession.RunUntil(() => ((WarehouseBuildingData)warehouse.data).CurrentLevel == 2));
+        Assert.Equal(coins - 100, Num(101));
+        Assert.Equal(100, WarehouseManager.Instance.GetCurrentCapacity(8000));
+
+        // At the last level the upgrade tab says so, and its button spends nothing.
+        GameSession.Click(Panel + "UpPanelBtn");
+        Assert.Null(GameSession.Find(Panel + "Up/Up_Desc"));
+        GameSession.Click(Panel + "Up/Up_Btn");
+        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Panel) == null));
+        Assert.Equal(coins - 100, Num(101));
+        Assert.Single(Sent(21002));
+        KnapsackManager.Instance.Reward(101, 100);
+    }
 }
