@@ -259,6 +259,15 @@ public class GameServer
                                 ["costInfo"] = new JsonArray(Item(1001, 2)), ["rewardInfo"] = new JsonArray(Item(101, 20), Item(100003, 5))
                             }) }),
                             Building(15, 4005, 10, 20, new JsonObject { ["roleLevel"] = 1, ["taskInfo"] = new JsonArray() })),
+                        // the world map's ship in the Pacific, no exploration under way, and the trade
+                        // island 1 with an order of two crops for 30 coins and 4 experience
+                        ["shipInfo"] = new JsonObject { ["shipId"] = 1, ["shipPosX"] = 0, ["shipPosY"] = 0, ["shipMapType"] = 1 },
+                        ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject { ["eventType"] = 0 }, ["pirateInfo"] = new JsonArray() },
+                        ["islandTradeInfo"] = new JsonArray(new JsonObject
+                        {
+                            ["id"] = 1, ["favorExp"] = 0, ["resCdList"] = new JsonArray(), ["treasureCdList"] = new JsonArray(),
+                            ["taskInfo"] = new JsonArray(new JsonObject { ["coin"] = 30, ["exp"] = 4, ["refreshTime"] = 0, ["costInfo"] = new JsonArray(Item(1001, 2)) })
+                        }),
                         ["collectInfo"] = new JsonArray(),
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1, 2) })
                     }
