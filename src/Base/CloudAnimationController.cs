@@ -98,7 +98,11 @@ namespace Base
 
         public override void OnDestroy()
         {
-            Instance = null;
+            // A cloud that goes after a newer one came leaves the newer one as the instance.
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
     }
 }
