@@ -283,4 +283,28 @@ public class BuildingTests : IDisposable
         Assert.Single(Sent(21002));
         KnapsackManager.Instance.Reward(101, 100);
     }
+
+    [Fact]
+    public void MissingCoinsAreBoughtWithDiamondsAndTheBuildingGoesAhead()
+    {
+        const string Lack = GameSession.Anchor + "ResListPanel/";
+        int coins = Num(101), diamonds = Num(102);
+        KnapsackManager.Instance.Cost(101, coins - 15);
+        Building b = Card(3, 3000);
+        Drag(b, 0, 2);
+        GameSession.Click(Check + "CheckToolsCheck");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Lack) != null));
+        Assert.Equal(0, b.ID);
+        // Five coins short, at a tenth of a diamond each.
+        Assert.Equal("1", GameSession.Text(Lack + "ConfirmBtn/CostTable/Cost_Num"));
+        GameSession.Click(Lack + "ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => b.ID != 0));
+        Assert.Null(GameSession.Find(Lack));
+        Assert.Equal(0, Num(101));
+        Assert.Equal(diamonds - 1, Num(102));
+        CloseCreatePanel();
+        Assert.Contains(Sent(21003), c => (int)c["buyInfo"][0]["type"] == 101 && (int)c["buyInfo"][0]["num"] == 5);
+        KnapsackManager.Instance.Reward(101, coins);
+        KnapsackManager.Instance.Reward(102, 1);
+    }
 }
