@@ -2,6 +2,7 @@ using System;
 using Base;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 /// <summary>
 /// The activities in the logged-in game: the festival, the fund, the log-in rewards and the online
@@ -19,16 +20,6 @@ public class ActivityTests
     {
         game_ = game;
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
-    }
-
-    private static bool Shown(string path)
-    {
-        return GameSession.Find(path) != null;
-    }
-
-    private static void WaitFor(string path)
-    {
-        Assert.True(GameSession.RunUntil(() => Shown(path)), "not shown: " + path);
     }
 
     private static void Close(string panel)

@@ -93,6 +93,24 @@ public class GameSession : Sandbox
         Frames.Step(0.05f);
     }
 
+    /// <summary>Whether an active object stands at path.</summary>
+    public static bool Shown(string path)
+    {
+        return Find(path) != null;
+    }
+
+    /// <summary>Runs frames until an active object stands at path.</summary>
+    public static void WaitFor(string path)
+    {
+        Assert.True(RunUntil(() => Shown(path)), "not shown: " + path);
+    }
+
+    /// <summary>Runs frames until no active object stands at path.</summary>
+    public static void WaitGone(string path)
+    {
+        Assert.True(RunUntil(() => !Shown(path)), "still shown: " + path);
+    }
+
     /// <summary>The text of the label at path.</summary>
     public static string Text(string path)
     {

@@ -4,6 +4,7 @@ using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 /// <summary>
 /// Main tasks, daily tasks and achievements, the guide, level and experience rewards, and the
@@ -20,21 +21,6 @@ public class TaskTests
     {
         game_ = game;
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
-    }
-
-    private static bool Shown(string path)
-    {
-        return GameSession.Find(path) != null;
-    }
-
-    private static void WaitFor(string path)
-    {
-        Assert.True(GameSession.RunUntil(() => Shown(path)), "not shown: " + path);
-    }
-
-    private static void WaitGone(string path)
-    {
-        Assert.True(GameSession.RunUntil(() => !Shown(path)), "still shown: " + path);
     }
 
     [Fact]
