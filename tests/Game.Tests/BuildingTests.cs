@@ -307,4 +307,42 @@ public class BuildingTests : IDisposable
         KnapsackManager.Instance.Reward(101, coins);
         KnapsackManager.Instance.Reward(102, 1);
     }
+
+    [Fact]
+    public void AFullQueueRefusesMoreUntilAPlaceIsBoughtWithDiamonds()
+    {
+        Building factory = BuildingManager.Instance.GetBuildingByID(1);
+        ProductionBuildingData data = (ProductionBuildingData)factory.data;
+        int wheat = Num(1001), goods = Num(2001), diamonds = Num(102);
+        Tap(Middle(factory));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Production) != null));
+        GameSession.Run(1.6f);
+        DropMaterial(0);
+        DropMaterial(1);
+        Assert.Equal(wheat - 2, Num(1001));
+        Assert.Single(data.ProduceQueue);
+
+        // The next place costs 5 diamonds; bought, it takes the second goods.
+        GameSession.Click(Production + "Info_QueueGrid/Touch_Box1");
+        GameSession.Click(GameSession.Anchor + "ResListPanel/ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => data.QueueCount == 2));
+        Assert.Equal(diamonds - 5, Num(102));
+        DropMaterial(1);
+        Assert.Equal(wheat - 4, Num(1001));
+        Assert.Equal(2, data.ProduceQueue.Count);
+        CloseProduction();
+        Assert.Contains(Sent(21005), c => (int)c["buildId"] == 1);
+
+        // Both are harvested once their time is up.
+        Later(241);
+        GameSession.Run(1.1f);
+        Tap(Middle(factory));
+        Assert.True(GameSession.RunUntil(() => Num(2001) == goods + 1));
+        GameSession.Run(1.1f);
+        Tap(Middle(factory));
+        ClockNow();
+        Assert.True(GameSession.RunUntil(() => Num(2001) == goods + 2));
+        KnapsackManager.Instance.Reward(1001, 4);
+        KnapsackManager.Instance.Reward(102, 5);
+    }
 }
