@@ -237,8 +237,9 @@ public class GameServer
                         // a plain starting island: coins, diamonds, a factory, the crop warehouse, a factory
                         // an hour from built, a trade port still to buy, another with a ship of three trips
                         // and an order of two crops, the exchange with two open columns, the construction
-                        // centre with an order of two crops, the chef with no job yet, and beside it area 2,
-                        // unlocked, with two stones still to clear
+                        // centre with an order of two crops, the chef with no job yet, the salvage trader
+                        // offering coins for three crops, and beside it area 2, unlocked, with two stones
+                        // still to clear
                         ["bag"] = new JsonArray(Item(101, 500), Item(102, 50), Item(1001, 10)),
                         ["buildingInfo"] = new JsonArray(
                             Building(1, 1000, 0, 0, new JsonObject { ["queueCount"] = 1, ["queue"] = new JsonArray() }),
@@ -258,7 +259,12 @@ public class GameServer
                                 ["id"] = 1, ["dstId"] = 1, ["addEnv"] = 0, ["times"] = 0, ["refreshTime"] = 0,
                                 ["costInfo"] = new JsonArray(Item(1001, 2)), ["rewardInfo"] = new JsonArray(Item(101, 20), Item(100003, 5))
                             }) }),
-                            Building(15, 4005, 10, 20, new JsonObject { ["roleLevel"] = 1, ["taskInfo"] = new JsonArray() })),
+                            Building(15, 4005, 10, 20, new JsonObject { ["roleLevel"] = 1, ["taskInfo"] = new JsonArray() }),
+                            Building(16, 4008, 18, 20, new JsonObject())),
+                        ["recoverInfo"] = new JsonObject
+                        {
+                            ["nextTime"] = 0, ["status"] = 1, ["costInfo"] = new JsonArray(Item(1001, 3)), ["rewardInfo"] = new JsonArray(Item(101, 6))
+                        },
                         ["collectInfo"] = new JsonArray(),
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1, 2) })
                     }

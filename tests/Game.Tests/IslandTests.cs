@@ -14,6 +14,7 @@ public class IslandTests
     private const string Order = Centre + "Order/";
     private const string Role = GameSession.Anchor + "RolePanel/";
     private const string Work = GameSession.Anchor + "RoleTaskPanel/";
+    private const string Salvage = GameSession.Anchor + "RecoverPanel/";
     private readonly GameSession game_;
 
     public IslandTests(GameSession game)
@@ -227,5 +228,79 @@ public class IslandTests
         Hold(101, bag[0]);
         Hold(100003, bag[1]);
         EnvManager.Instance.AddEnvironment(-1);
+    }
+
+    /// <summary>
+    /// The salvage trader with an offer, come ashore and waiting: the offer of the player's
+    /// profile, or the next one, asked for as the end of the wait between offers does.
+    /// </summary>
+    private static RecoverBuildingData Trader()
+    {
+        RecoverBuildingData trader = (RecoverBuildingData)BuildingManager.Instance.GetBuildingByID(16).data;
+        if (RecoverManager.Instance.IsNull)
+        {
+            RecoverManager.Instance.RequestRecover();
+        }
+        Assert.True(GameSession.RunUntil(() => trader.status == RecoverBuildingStatus.Idle), "the trader did not come");
+        return trader;
+    }
+
+    private static void OpenSalvage()
+    {
+        Tap(BuildingManager.Instance.GetBuildingByID(16));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Salvage + "ConfirmBtn") != null), "no salvage offer");
+    }
+
+    [Fact]
+    public void TheSalvageTraderTakesTheCropsHeAsksForHisCoinsAndLeavesUntilHisNextVisit()
+    {
+        RecoverBuildingData trader = Trader();
+        KnapsackItem cost = RecoverManager.Instance.Cost.GetItems()[0];
+        int coins = RecoverManager.Instance.Reward.GetItem(101).GetNum();
+        int[] bag = { Hold(cost.GetItemType(), cost.GetNum()), KnapsackManager.Instance.GetCoin() };
+        Transform tip = BuildingManager.Instance.GetBuildingByID(16).tipCtrl.transform;
+        Assert.Equal(cost.GetNum().ToString(), tip.Find("Bg/NumLabel").GetComponent<UILabel>().text);
+
+        OpenSalvage();
+        Assert.Equal(coins.ToString(), GameSession.Text(Salvage + "RewardItem/NumLabel"));
+        GameSession.Click(Salvage + "ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "RecoverPanel") == null && RecoverManager.Instance.IsNull));
+        Assert.Equal(0, KnapsackManager.Instance.GetItemNum(cost.GetItemType()));
+        Assert.Equal(bag[1] + coins, KnapsackManager.Instance.GetCoin());
+        // He walks off; the next offer is 5 to 10 minutes away.
+        Assert.Equal(RecoverBuildingStatus.Hide, trader.status);
+        Assert.InRange(RecoverManager.Instance.NextTime - GameManager.GetInstance().GetCurrentTime(), 295, 600);
+        Assert.True(GameSession.RunUntil(() => !trader.ModelTrans.gameObject.activeSelf), "the trader did not leave");
+
+        Hold(cost.GetItemType(), bag[0]);
+        Hold(101, bag[1]);
+    }
+
+    [Fact]
+    public void ASalvageOfferShortOfItsCropsIsRefusedAndOneTurnedDownSendsTheTraderAway()
+    {
+        RecoverBuildingData trader = Trader();
+        KnapsackItem cost = RecoverManager.Instance.Cost.GetItems()[0];
+        int had = Hold(cost.GetItemType(), cost.GetNum() - 1);
+        int coins = KnapsackManager.Instance.GetCoin();
+        OpenSalvage();
+        GameSession.Click(Salvage + "ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => LackOfResController.Instance != null), "no offer of the missing crops");
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        Assert.True(GameSession.RunUntil(() => LackOfResController.Instance == null));
+        Assert.False(RecoverManager.Instance.IsNull);
+        Assert.Equal(cost.GetNum() - 1, KnapsackManager.Instance.GetItemNum(cost.GetItemType()));
+
+        // Closed, the offer stays; turned down, it goes with nothing traded.
+        GameSession.Click(Salvage + "CloseBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "RecoverPanel") == null));
+        Assert.False(RecoverManager.Instance.IsNull);
+        OpenSalvage();
+        GameSession.Click(Salvage + "CancelBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "RecoverPanel") == null && RecoverManager.Instance.IsNull));
+        Assert.Equal(RecoverBuildingStatus.Hide, trader.status);
+        Assert.Equal(cost.GetNum() - 1, KnapsackManager.Instance.GetItemNum(cost.GetItemType()));
+        Assert.Equal(coins, KnapsackManager.Instance.GetCoin());
+        Hold(cost.GetItemType(), had);
     }
 }
