@@ -265,6 +265,15 @@ public class GameServer
                         {
                             ["nextTime"] = 0, ["status"] = 1, ["costInfo"] = new JsonArray(Item(1001, 3)), ["rewardInfo"] = new JsonArray(Item(101, 6))
                         },
+                        // the world map's ship in the Pacific, no exploration under way, and the trade
+                        // island 1 with an order of two crops for 30 coins and 4 experience
+                        ["shipInfo"] = new JsonObject { ["shipId"] = 1, ["shipPosX"] = 0, ["shipPosY"] = 0, ["shipMapType"] = 1 },
+                        ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject { ["eventType"] = 0 }, ["pirateInfo"] = new JsonArray() },
+                        ["islandTradeInfo"] = new JsonArray(new JsonObject
+                        {
+                            ["id"] = 1, ["favorExp"] = 0, ["resCdList"] = new JsonArray(), ["treasureCdList"] = new JsonArray(),
+                            ["taskInfo"] = new JsonArray(new JsonObject { ["coin"] = 30, ["exp"] = 4, ["refreshTime"] = 0, ["costInfo"] = new JsonArray(Item(1001, 2)) })
+                        }),
                         ["collectInfo"] = new JsonArray(),
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1, 2) })
                     }
