@@ -283,4 +283,66 @@ public class BuildingTests : IDisposable
         Assert.Single(Sent(21002));
         KnapsackManager.Instance.Reward(101, 100);
     }
+
+    [Fact]
+    public void MissingCoinsAreBoughtWithDiamondsAndTheBuildingGoesAhead()
+    {
+        const string Lack = GameSession.Anchor + "ResListPanel/";
+        int coins = Num(101), diamonds = Num(102);
+        KnapsackManager.Instance.Cost(101, coins - 15);
+        Building b = Card(3, 3000);
+        Drag(b, 0, 2);
+        GameSession.Click(Check + "CheckToolsCheck");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Lack) != null));
+        Assert.Equal(0, b.ID);
+        // Five coins short, at a tenth of a diamond each.
+        Assert.Equal("1", GameSession.Text(Lack + "ConfirmBtn/CostTable/Cost_Num"));
+        GameSession.Click(Lack + "ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => b.ID != 0));
+        Assert.Null(GameSession.Find(Lack));
+        Assert.Equal(0, Num(101));
+        Assert.Equal(diamonds - 1, Num(102));
+        CloseCreatePanel();
+        Assert.Contains(Sent(21003), c => (int)c["buyInfo"][0]["type"] == 101 && (int)c["buyInfo"][0]["num"] == 5);
+        KnapsackManager.Instance.Reward(101, coins);
+        KnapsackManager.Instance.Reward(102, 1);
+    }
+
+    [Fact]
+    public void AFullQueueRefusesMoreUntilAPlaceIsBoughtWithDiamonds()
+    {
+        Building factory = BuildingManager.Instance.GetBuildingByID(1);
+        ProductionBuildingData data = (ProductionBuildingData)factory.data;
+        int wheat = Num(1001), goods = Num(2001), diamonds = Num(102);
+        Tap(Middle(factory));
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Production) != null));
+        GameSession.Run(1.6f);
+        DropMaterial(0);
+        DropMaterial(1);
+        Assert.Equal(wheat - 2, Num(1001));
+        Assert.Single(data.ProduceQueue);
+
+        // The next place costs 5 diamonds; bought, it takes the second goods.
+        GameSession.Click(Production + "Info_QueueGrid/Touch_Box1");
+        GameSession.Click(GameSession.Anchor + "ResListPanel/ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => data.QueueCount == 2));
+        Assert.Equal(diamonds - 5, Num(102));
+        DropMaterial(1);
+        Assert.Equal(wheat - 4, Num(1001));
+        Assert.Equal(2, data.ProduceQueue.Count);
+        CloseProduction();
+        Assert.Contains(Sent(21005), c => (int)c["buildId"] == 1);
+
+        // Both are harvested once their time is up.
+        Later(241);
+        GameSession.Run(1.1f);
+        Tap(Middle(factory));
+        Assert.True(GameSession.RunUntil(() => Num(2001) == goods + 1));
+        GameSession.Run(1.1f);
+        Tap(Middle(factory));
+        ClockNow();
+        Assert.True(GameSession.RunUntil(() => Num(2001) == goods + 2));
+        KnapsackManager.Instance.Reward(1001, 4);
+        KnapsackManager.Instance.Reward(102, 5);
+    }
 }
