@@ -260,7 +260,10 @@ public class GameServer
                                 ["costInfo"] = new JsonArray(Item(1001, 2)), ["rewardInfo"] = new JsonArray(Item(101, 20), Item(100003, 5))
                             }) }),
                             Building(15, 4005, 10, 20, new JsonObject { ["roleLevel"] = 1, ["taskInfo"] = new JsonArray() }),
-                            Building(16, 4008, 18, 20, new JsonObject())),
+                            Building(16, 4008, 18, 20, new JsonObject()),
+                            // two airships, no challenge started, three restarts left
+                            Building(17, 13000, 16, 4, new JsonObject { ["resumeTimes"] = 3, ["superReward"] = new JsonArray(), ["challenge"] = new JsonArray() }),
+                            Building(18, 13000, 16, 8, new JsonObject { ["resumeTimes"] = 3, ["superReward"] = new JsonArray(), ["challenge"] = new JsonArray() })),
                         ["recoverInfo"] = new JsonObject
                         {
                             ["nextTime"] = 0, ["status"] = 1, ["costInfo"] = new JsonArray(Item(1001, 3)), ["rewardInfo"] = new JsonArray(Item(101, 6))

@@ -784,4 +784,125 @@ public class TradeTests
             GiveBack(bag);
         }
     }
+
+    private const string Air = GameSession.Anchor + "AirShipPanel/";
+    private const string AirFront = Air + "Info_Front_Panel/";
+    private const string BoxInfo = AirFront + "Info_Front_BoxInfo/BoxTaskInfoItem/";
+
+    /// <summary>The server's first challenge: one box of two crops, worth 10 coins and 2 experience.</summary>
+    private void FirstChallenge()
+    {
+        JsonObject box = new JsonObject
+        {
+            ["orderId"] = 1, ["type"] = 1001, ["num"] = 2, ["isLoad"] = 0, ["isNeedHelp"] = 0,
+            ["rewardInfo"] = new JsonArray(Item(101, 10), Item(100003, 2))
+        };
+        JsonObject challenge = new JsonObject
+        {
+            ["barrierId"] = 1, ["startTime"] = GameManager.GetInstance().GetCurrentTime(), ["isComplete"] = 0, ["starLevel"] = 0,
+            ["headId"] = 4005, ["pos"] = 1, ["boxSet"] = new JsonArray(box)
+        };
+        game_.Server.SetReply(21452, new JsonObject { ["changeBuilding"] = new JsonObject { ["info"] = new JsonObject { ["challenge"] = new JsonArray(challenge) } } });
+    }
+
+    /// <summary>The airship tapped, and its first challenge started from the start panel.</summary>
+    private AirShipBuildingData StartAirShip(int id)
+    {
+        Building b = BuildingManager.Instance.GetBuildingByID(id);
+        AirShipBuildingData ship = (AirShipBuildingData)b.data;
+        FirstChallenge();
+        int sent = game_.Server.Received(21452).Count;
+        Tap(b);
+        WaitFor(GameSession.Anchor + "AirShipStartPanel/Info_StartBtn");
+        GameSession.Click(GameSession.Anchor + "AirShipStartPanel/Info_StartBtn");
+        Assert.True(GameSession.RunUntil(() => ship.CurrentChallenge == 1), "no challenge");
+        JsonObject start = game_.Server.Received(21452)[sent];
+        Assert.Equal(id, (int)start["buildId"]);
+        Assert.Equal(1, (int)start["barrierId"]);
+        WaitGone(GameSession.Anchor + "AirShipStartPanel/Info_StartBtn");
+        return ship;
+    }
+
+    [Fact]
+    public void AirShipChallengeStartedItsBoxLoadedAndTheGoodsDeliveredForStars()
+    {
+        int[] bag = Bag();
+        game_.Server.SetReply(21453, new JsonObject { ["rewardInfo"] = new JsonArray(Item(101, 10), Item(100003, 2)), ["costInfo"] = new JsonArray(Item(1001, 2)) });
+        game_.Server.SetReply(21454, new JsonObject { ["starLevel"] = 3 });
+        try
+        {
+            KnapsackManager.Instance.Reward(1001, 2 - KnapsackManager.Instance.GetItemNum(1001));
+            int coins = KnapsackManager.Instance.GetCoin();
+            AirShipBuildingData ship = StartAirShip(17);
+            Transform box = GameSession.Find(AirFront + "Info_Front_Top_Box_Grid").transform.GetChild(0);
+            Assert.Equal("3", GameSession.Text(Air + "Info_Middle_Panel/Info_Middle_RemainTable/Info_Middle_RemainLabel"));
+            Assert.False(GameSession.Find(AirFront + "Info_Front_DeliverBtn").GetComponent<Collider>().enabled);
+
+            // The box shows what it pays and takes the crops.
+            Click(box);
+            WaitFor(BoxInfo + "PutBtn");
+            Assert.Equal("10", GameSession.Text(BoxInfo + "CoinLabel"));
+            Assert.Equal("2", GameSession.Text(BoxInfo + "ExpLabel"));
+            int sent = game_.Server.Received(21453).Count;
+            GameSession.Click(BoxInfo + "PutBtn");
+            Assert.True(GameSession.RunUntil(() => ship.GetBoxById(1).IsLoad), "not loaded");
+            Assert.Equal(1, (int)game_.Server.Received(21453)[sent]["orderId"]);
+            Assert.Equal(0, KnapsackManager.Instance.GetItemNum(1001));
+            Assert.Equal(coins + 10, KnapsackManager.Instance.GetCoin());
+
+            // All boxes loaded: the goods go, for the stars the server gives, and the ship flies.
+            GameSession.Click(AirFront + "Info_Front_DeliverBtn");
+            Assert.True(GameSession.RunUntil(() => ship.Current == AirShipState.Fly), "not flying");
+            Assert.Equal(3, ship.StarCount);
+            Assert.Equal(1, (int)game_.Server.Received(21454)[game_.Server.Received(21454).Count - 1]["barrierId"]);
+            WaitGone(Air + "CloseBtn");
+        }
+        finally
+        {
+            game_.Server.SetReply(21452, null);
+            game_.Server.SetReply(21453, null);
+            game_.Server.SetReply(21454, null);
+            GiveBack(bag);
+        }
+    }
+
+    [Fact]
+    public void AirShip_ABoxShortOfGoodsIsNotLoadedAndARestartSpendsOneAndOffersTheStartAgain()
+    {
+        int[] bag = Bag();
+        try
+        {
+            KnapsackManager.Instance.Reward(1001, 1 - KnapsackManager.Instance.GetItemNum(1001));
+            AirShipBuildingData ship = StartAirShip(18);
+            Click(GameSession.Find(AirFront + "Info_Front_Top_Box_Grid").transform.GetChild(0));
+            WaitFor(BoxInfo + "PutBtn");
+            int sent = game_.Server.Received(21453).Count;
+            GameSession.Click(BoxInfo + "PutBtn");
+            WaitFor(Buy + "ConfirmBtn");
+            Assert.Equal("1", GameSession.Text(Buy + "ResGrid/00/NumLabel"));
+            GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+            WaitGone(Buy + "ConfirmBtn");
+            GameSession.Run(1);
+            Assert.Equal(sent, game_.Server.Received(21453).Count);
+            Assert.False(ship.GetBoxById(1).IsLoad);
+
+            int restarts = game_.Server.Received(21455).Count;
+            GameSession.Click(Air + "Info_Middle_Panel/Info_Middle_RestartBtn");
+            WaitFor(Dlg + "info_content_label");
+            Assert.Equal("airship_tips_restart", GameSession.Text(Dlg + "info_content_label"));
+            GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
+            WaitFor(GameSession.Anchor + "AirShipStartPanel/Info_StartBtn");
+            Assert.Equal(restarts + 1, game_.Server.Received(21455).Count);
+            Assert.Equal(0, ship.CurrentChallenge);
+            Assert.Equal(2, ship.ResumeTimes);
+            // Leaving the start closes the airship.
+            GameSession.Click(GameSession.Anchor + "AirShipStartPanel/CloseBtn");
+            WaitGone(Air + "CloseBtn");
+        }
+        finally
+        {
+            game_.Server.SetReply(21452, null);
+            GiveBack(bag);
+        }
+    }
 }
