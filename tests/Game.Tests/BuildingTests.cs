@@ -345,4 +345,50 @@ public class BuildingTests : IDisposable
         KnapsackManager.Instance.Reward(1001, 4);
         KnapsackManager.Instance.Reward(102, 5);
     }
+
+    [Fact]
+    public void TreeIsSpedUpWithDiamondsThenReapedByDraggingItsIconOverIt()
+    {
+        const string Tool = Main + "BuildingTools/TreeTool/";
+        int coins = Num(101), diamonds = Num(102), fruit = Num(1002);
+        Building tree = Card(5, 6000);
+        Drag(tree, 6, 5);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        TreeBuildingData data = (TreeBuildingData)tree.data;
+        Assert.Equal(coins - 10, Num(101));
+        Assert.Equal(Base.TreesState.Growing, data.Current);
+
+        // A tap opens its tool with the countdown (a tap within 50 ms of placing would count as a long
+        // press); a diamond ends it.
+        GameSession.Run(1);
+        Tap(Middle(tree));
+        GameSession.Run(1.1f);
+        Assert.Equal("1", GameSession.Text(Tool + "FieldFlashItem/Info_Diamond/Info_Diamond_Label"));
+        GameSession.Click(Tool + "FieldFlashItem/Info_Diamond");
+        Assert.True(GameSession.RunUntil(() => data.Current == Base.TreesState.Reap));
+        Assert.Equal(diamonds - 1, Num(102));
+
+        // Ripe, its tool offers the reap icon; dragged over the tree, the fruit is picked.
+        Tap(Middle(tree));
+        UIDragDropItemListener icon = GameSession.Find(Tool + "DragContainer/ArcGrid").transform.GetChild(0).Find("Icon").GetComponent<UIDragDropItemListener>();
+        icon.StartDragging();
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(tree));
+        Input.PressMouse(0);
+        for (int i = 1; i <= 3; i++)
+        {
+            GameSession.Run(0.05f);
+            Input.mousePosition += new Vector3(4, 4, 0);
+        }
+        Input.ReleaseMouse(0);
+        icon.StopDragging(null);
+        Assert.True(GameSession.RunUntil(() => Num(1002) == fruit + 1));
+        Assert.Equal(Base.TreesState.Growing, data.Current);
+        List<JsonObject> sent = Sent(21015);
+        Assert.Contains(sent, c => (bool)c["isSpeed"] && (int)c["type"] == 0);
+        Assert.Contains(sent, c => !(bool)c["isSpeed"] && (int)c["build"][0]["buildId"] == tree.ID);
+        KnapsackManager.Instance.Reward(101, 10);
+        KnapsackManager.Instance.Reward(102, 1);
+    }
 }
