@@ -268,10 +268,10 @@ public class GameServer
                         {
                             ["nextTime"] = 0, ["status"] = 1, ["costInfo"] = new JsonArray(Item(1001, 3)), ["rewardInfo"] = new JsonArray(Item(101, 6))
                         },
-                        // the world map's ship in the Pacific, no exploration under way, and the trade
+                        // the world map's ship in the Pacific, three explorations and none under way, and the trade
                         // island 1 with an order of two crops for 30 coins and 4 experience
                         ["shipInfo"] = new JsonObject { ["shipId"] = 1, ["shipPosX"] = 0, ["shipPosY"] = 0, ["shipMapType"] = 1 },
-                        ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject { ["eventType"] = 0 }, ["pirateInfo"] = new JsonArray() },
+                        ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject { ["eventType"] = 0 }, ["pirateInfo"] = new JsonArray(), ["remainExploreTimes"] = 3, ["lastRecoverExploreTime"] = 0 },
                         ["islandTradeInfo"] = new JsonArray(new JsonObject
                         {
                             ["id"] = 1, ["favorExp"] = 0, ["resCdList"] = new JsonArray(), ["treasureCdList"] = new JsonArray(),

@@ -905,4 +905,47 @@ public class TradeTests
             GiveBack(bag);
         }
     }
+
+    [Fact]
+    public void WorldMap_AnExplorationSpendsACountAndItsFindIsPickedUpForItsReward()
+    {
+        int[] bag = Bag();
+        long now = GameManager.GetInstance().GetCurrentTime();
+        game_.Server.SetReply(21606, new JsonObject
+        {
+            ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject { ["eventType"] = 1, ["mapType"] = 1, ["posX"] = 40, ["posY"] = 40 } }
+        });
+        game_.Server.SetReply(21607, new JsonObject { ["rewardInfo"] = new JsonArray(Item(100003, 7)) });
+        try
+        {
+            EnterThePacific();
+            int exp = KnapsackManager.Instance.GetExp();
+            Assert.Equal(3, TimesManager.Instance.GetEnergyTimes(EnergyTimesType.Explore).CurTimes());
+            GameSession.Click(WorldMap + "ExploreBtn");
+            Assert.True(GameSession.RunUntil(() => WorldMapManager.Instance.Explore.Entity != null), "nothing found");
+            Assert.Equal(ExploreType.Exp, WorldMapManager.Instance.Explore.Type);
+            Assert.Equal(2, TimesManager.Instance.GetEnergyTimes(EnergyTimesType.Explore).CurTimes());
+            // Another exploration waits for this find.
+            GameManager.GetInstance().SetCurrentTime(GameManager.GetInstance().GetCurrentTime() + 3);
+            GameSession.Click(WorldMap + "ExploreBtn");
+            Assert.Equal("explore_is_working", LastTip());
+
+            GameObject find = WorldMapManager.Instance.Explore.Entity;
+            Assert.Equal(new Vector3(10, 0, 10), find.transform.localPosition);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(find.GetComponent<Collider>().bounds.center);
+            Input.PressMouse(0);
+            GameSession.Run(0.05f);
+            Input.ReleaseMouse(0);
+            Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetExp() == exp + 7), "no reward");
+            Assert.True(WorldMapManager.Instance.Explore.IsNull);
+            Assert.True(GameSession.RunUntil(() => find == null), "the find stayed");
+        }
+        finally
+        {
+            game_.Server.SetReply(21606, null);
+            game_.Server.SetReply(21607, null);
+            GoHome();
+            GiveBack(bag);
+        }
+    }
 }
