@@ -230,8 +230,8 @@ public class BuildingTests : IDisposable
         Building site = BuildingManager.Instance.GetBuildingByID(3);
         int diamonds = Num(102), goods = Num(2001);
         Tap(Middle(site));
-        Assert.Equal("1", GameSession.Text(Main + "HudItem/Flash/FlashItem/Info_Diamond"));
-        GameSession.Click(Main + "HudItem/Flash/FlashItem");
+        Assert.Equal("1", ShownFlash().transform.Find("Info_Diamond").GetComponent<UILabel>().text);
+        UICamera.Click(ShownFlash());
         GameSession.Run(0.2f);
         Assert.Equal(diamonds - 1, Num(102));
         Assert.Equal(0, site.data.BuildEndTime);
@@ -390,5 +390,52 @@ public class BuildingTests : IDisposable
         Assert.Contains(sent, c => !(bool)c["isSpeed"] && (int)c["build"][0]["buildId"] == tree.ID);
         KnapsackManager.Instance.Reward(101, 10);
         KnapsackManager.Instance.Reward(102, 1);
+    }
+
+    /// <summary>The countdown shown over a construction (the one tapped: the others are hidden).</summary>
+    private static GameObject ShownFlash()
+    {
+        Transform hud = GameSession.Find(Main + "HudItem").transform;
+        for (int i = 0; i < hud.childCount; i++)
+        {
+            Transform item = hud.GetChild(i).Find("FlashItem");
+            if (hud.GetChild(i).name == "Flash" && item != null && item.gameObject.activeInHierarchy)
+            {
+                return item.gameObject;
+            }
+        }
+        return null;
+    }
+
+    [Fact]
+    public void AConstructionTappedBeforeItsTimeShowsItsCountdownAndWithoutDiamondsOnlyOffersToBuySome()
+    {
+        int coins = Num(101), diamonds = Num(102);
+        Building b = Card(1, 1000);
+        Drag(b, 2, 2);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+
+        // Tapped before its minute is up (and over 50 ms after placing, which would count as a long
+        // press), it shows its countdown; without diamonds the speed-up only offers to buy some.
+        GameSession.Run(1);
+        KnapsackManager.Instance.Cost(102, diamonds);
+        Tap(Middle(b));
+        Assert.NotNull(ShownFlash());
+        UICamera.Click(ShownFlash());
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ResListPanel") != null));
+        Assert.Equal(LanguageTool.GetText("no_enough_money"), GameSession.Text(GameSession.Anchor + "ResListPanel/Title"));
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ResListPanel") == null));
+        KnapsackManager.Instance.Reward(102, diamonds);
+        // A tap elsewhere puts the countdown away.
+        Tap(Ground(5, 4));
+        Assert.Null(ShownFlash());
+        Assert.False(b.data.CreateFlag);
+        Assert.DoesNotContain(Sent(21001), c => (int)c["id"] == b.ID && (int)c["operType"] == 4);
+        Assert.DoesNotContain(game_.Server.Received(20005), c => (int)c["id"] == b.ID);
+        Assert.Equal(coins - 100, Num(101));
+        KnapsackManager.Instance.Reward(101, 100);
     }
 }
