@@ -79,7 +79,8 @@ public class SocialTests
         GameSession.Run(0.2f);
 
         Assert.Equal("helloall", Row(World + "WorldChatInfo/", rows, true));
-        Assert.Equal("00:00:30", GameSession.Text(World + "CDPanel/CD_Label"));
+        // 30 s of cooldown, read on the clock a moment later.
+        Assert.Matches("^00:00:(30|29)$", GameSession.Text(World + "CDPanel/CD_Label"));
         Assert.Null(GameSession.Find(World + "WorldChatInfo/Input"));
 
         // The paid skip: one diamond for the time left.
