@@ -533,7 +533,7 @@ public class TradeTests
             ["gpId"] = gpId, ["allPrice"] = 8, ["columnId"] = column, ["resourceId"] = 1001, ["num"] = 2,
             ["expiredTime"] = now + 600, ["sellFlag"] = false
         };
-        game_.Server.SetReply(21098, new JsonObject { ["nextRefreshTime"] = now + 3600, ["orderInfo"] = new JsonArray(order("seller-1", 1), order("seller-2", 2)) });
+        game_.Server.SetReply(21098, new JsonObject { ["nextRefreshTime"] = now + 3600, ["orderInfo"] = new JsonArray(order("seller-1", 1), order("seller-2", 2), order("seller-3", 3)) });
         game_.Server.SetReply(21097, new JsonObject
         {
             ["rewardInfo"] = new JsonArray(new JsonObject { ["type"] = 1001, ["num"] = 2 }),
@@ -545,10 +545,10 @@ public class TradeTests
             Tap(b);
             WaitFor(Exchange + "Info_Btn_Buy");
             GameSession.Click(Exchange + "Info_Btn_Buy");
-            Assert.True(GameSession.RunUntil(() => market.orderList.Count == 2), "no orders");
+            Assert.True(GameSession.RunUntil(() => market.orderList.Count == 3), "no orders");
             GameSession.Run(1);
             Transform shelf = GameSession.Find(Exchange + "Info_Buy/Info_Buy_ScrollView/Info_Buy_Grid").transform.GetChild(0).Find("Grid");
-            Transform first = shelf.GetChild(0), second = shelf.GetChild(1);
+            Transform first = shelf.GetChild(0), second = shelf.GetChild(1), third = shelf.GetChild(2);
             Assert.Equal("X2", first.Find("Info_Sold/Info_Sold_ResLabel").GetComponent<UILabel>().text);
             Assert.Equal("8", first.Find("Info_Sold/Info_Sold_Price").GetComponent<UILabel>().text);
 
@@ -564,6 +564,11 @@ public class TradeTests
             Assert.Equal(crops + 2, KnapsackManager.Instance.GetItemNum(1001));
             Assert.True(first.Find("Info_SoldOut").gameObject.activeSelf);
             Assert.False(UICamera.Click(first.Find("Info_Btn").gameObject));
+
+            // The server tells of an order sold to someone else (push 8): it shows sold out.
+            Push("{\"type\":8,\"gpId\":\"seller-3\",\"columnId\":3,\"time\":" + (now + 600) + "}");
+            Assert.True(third.Find("Info_SoldOut").gameObject.activeSelf);
+            Assert.False(UICamera.Click(third.Find("Info_Btn").gameObject));
 
             // Another buyer was first: the order shows sold out and nothing is paid.
             game_.Server.SetReply(21097, new JsonObject { ["sc"] = 1409 });
