@@ -953,4 +953,57 @@ public class TradeTests
             GiveBack(bag);
         }
     }
+
+    [Fact]
+    public void WorldMap_AChestFoundIsOpenedAndItsRouletteSpunForTheDrawnReward()
+    {
+        const string Wheel = GameSession.Anchor + "RoulettePanel/";
+        int[] bag = Bag();
+        long now = GameManager.GetInstance().GetCurrentTime();
+        game_.Server.SetReply(21606, new JsonObject
+        {
+            ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject
+            {
+                ["eventType"] = 2, ["mapType"] = 1, ["posX"] = -40, ["posY"] = 40,
+                ["exploreInfo"] = new JsonObject { ["id"] = "box-1", ["x"] = -40, ["y"] = 40, ["invalidTime"] = now + 3600, ["gpIds"] = new JsonArray() }
+            } }
+        });
+        JsonArray prizes = new JsonArray();
+        for (int i = 0; i < 6; i++)
+        {
+            prizes.Add(Item(101, 10 * (i + 1)));
+        }
+        game_.Server.SetReply(21607, new JsonObject { ["boxInfo"] = prizes, ["rewardSub"] = 2 });
+        try
+        {
+            EnterThePacific();
+            int coins = KnapsackManager.Instance.GetCoin();
+            GameSession.Click(WorldMap + "ExploreBtn");
+            Assert.True(GameSession.RunUntil(() => WorldMapManager.Instance.Explore.Entity != null), "nothing found");
+            Assert.Equal(ExploreType.Box, WorldMapManager.Instance.Explore.Type);
+            GameObject chest = WorldMapManager.Instance.Explore.Entity;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(chest.GetComponent<Collider>().bounds.center);
+            Input.PressMouse(0);
+            GameSession.Run(0.05f);
+            Input.ReleaseMouse(0);
+            WaitFor(Wheel + "Roulette");
+            Assert.True(WorldMapManager.Instance.Explore.IsNull);
+            // Eight cells: the six prizes, a chest and a pirate.
+            Assert.Equal(8, GameSession.Find(Wheel + "Roulette_Out/RewardGrid").GetComponent<UIArcGrid>().transform.childCount - 1);
+            GameSession.Click(Wheel + "Roulette");
+            // The wheel stops on the third prize, 30 coins.
+            WaitFor(GameSession.Anchor + "RewardListPanel/ConfirmBtn");
+            Assert.Null(GameSession.Find(Wheel + "Roulette"));
+            Assert.Equal("30", GameSession.Text(GameSession.Anchor + "RewardListPanel/RewardGrid/00/NumLabel"));
+            GameSession.Click(GameSession.Anchor + "RewardListPanel/ConfirmBtn");
+            Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins + 30), "the prize was not paid");
+        }
+        finally
+        {
+            game_.Server.SetReply(21606, null);
+            game_.Server.SetReply(21607, null);
+            GoHome();
+            GiveBack(bag);
+        }
+    }
 }
