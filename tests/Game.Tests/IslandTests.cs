@@ -230,6 +230,42 @@ public class IslandTests
         EnvManager.Instance.AddEnvironment(-1);
     }
 
+    /// <summary>The clock moved on by seconds, as the server's time sets it.</summary>
+    private static void Later(long seconds)
+    {
+        GameManager.GetInstance().SetCurrentTime(GameManager.GetInstance().GetCurrentTime() + seconds);
+    }
+
+    [Fact]
+    public void AWorkersJobRunsOutOfTimeShowsFinishedAndATapTakesOnlyItsReward()
+    {
+        int[] bag = { Hold(1001, 2), KnapsackManager.Instance.GetCoin(), KnapsackManager.Instance.GetExp() };
+        RoleBuildingData chef = Open(Role);
+        Assert.True(UICamera.Click(Job(0).Find("ActionBtn").gameObject));
+        Closed(GameSession.Anchor + "RolePanel");
+        Assert.Equal(1, KnapsackManager.Instance.GetItemNum(1001));
+        int coins = chef.GetRoleWorkInfo(40051).Reward.GetItem(101).GetNum();
+        try
+        {
+            Later(chef.WorkConfig.LimitTime);
+            Assert.True(GameSession.RunUntil(() => chef.Current == RoleState.Finish), "the job did not finish");
+            Assert.True(BuildingManager.Instance.GetBuildingByID(15).tipCtrl.gameObject.activeSelf);
+            Tap(BuildingManager.Instance.GetBuildingByID(15));
+            Assert.True(GameSession.RunUntil(() => chef.Current == RoleState.Idle));
+            Assert.Equal(bag[1] + coins, KnapsackManager.Instance.GetCoin());
+            // The crop was paid when the job was taken, not again now.
+            Assert.Equal(1, KnapsackManager.Instance.GetItemNum(1001));
+            Assert.Null(GameSession.Find(GameSession.Anchor + "RolePanel"));
+        }
+        finally
+        {
+            GameManager.GetInstance().SetCurrentTime(System.DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            Hold(1001, bag[0]);
+            Hold(101, bag[1]);
+            Hold(100003, bag[2]);
+        }
+    }
+
     /// <summary>
     /// The salvage trader with an offer, come ashore and waiting: the offer of the player's
     /// profile, or the next one, asked for as the end of the wait between offers does.
@@ -272,8 +308,19 @@ public class IslandTests
         Assert.InRange(RecoverManager.Instance.NextTime - GameManager.GetInstance().GetCurrentTime(), 295, 600);
         Assert.True(GameSession.RunUntil(() => !trader.ModelTrans.gameObject.activeSelf), "the trader did not leave");
 
+        // Once his time has come, he is back with a new offer.
         Hold(cost.GetItemType(), bag[0]);
         Hold(101, bag[1]);
+        try
+        {
+            Later(600);
+            Assert.True(GameSession.RunUntil(() => trader.status == RecoverBuildingStatus.Idle, 800), "the trader did not come back");
+            Assert.False(RecoverManager.Instance.IsNull);
+        }
+        finally
+        {
+            GameManager.GetInstance().SetCurrentTime(System.DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        }
     }
 
     [Fact]
