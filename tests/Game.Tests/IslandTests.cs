@@ -303,9 +303,9 @@ public class IslandTests
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "RecoverPanel") == null && RecoverManager.Instance.IsNull));
         Assert.Equal(0, KnapsackManager.Instance.GetItemNum(cost.GetItemType()));
         Assert.Equal(bag[1] + coins, KnapsackManager.Instance.GetCoin());
-        // He walks off; the next offer is 5 to 10 minutes away.
+        // He walks off; the next offer is half a minute to a minute away.
         Assert.Equal(RecoverBuildingStatus.Hide, trader.status);
-        Assert.InRange(RecoverManager.Instance.NextTime - GameManager.GetInstance().GetCurrentTime(), 295, 600);
+        Assert.InRange(RecoverManager.Instance.NextTime - GameManager.GetInstance().GetCurrentTime(), 25, 60);
         Assert.True(GameSession.RunUntil(() => !trader.ModelTrans.gameObject.activeSelf), "the trader did not leave");
 
         // Once his time has come, he is back with a new offer.
@@ -313,7 +313,7 @@ public class IslandTests
         Hold(101, bag[1]);
         try
         {
-            Later(600);
+            Later(60);
             Assert.True(GameSession.RunUntil(() => trader.status == RecoverBuildingStatus.Idle, 800), "the trader did not come back");
             Assert.False(RecoverManager.Instance.IsNull);
         }
