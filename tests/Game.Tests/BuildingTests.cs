@@ -346,6 +346,22 @@ public class BuildingTests : IDisposable
         KnapsackManager.Instance.Reward(102, 5);
     }
 
+    /// <summary>The tool's icon at the index dragged out and over the building, then dropped.</summary>
+    private static void DragOver(string grid, int index, Building b)
+    {
+        UIDragDropItemListener icon = GameSession.Find(grid).transform.GetChild(index).GetComponentInChildren<UIDragDropItemListener>();
+        icon.StartDragging();
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(b));
+        Input.PressMouse(0);
+        for (int i = 1; i <= 3; i++)
+        {
+            GameSession.Run(0.05f);
+            Input.mousePosition += new Vector3(4, 4, 0);
+        }
+        Input.ReleaseMouse(0);
+        icon.StopDragging(null);
+    }
+
     [Fact]
     public void TreeIsSpedUpWithDiamondsThenReapedByDraggingItsIconOverIt()
     {
@@ -372,17 +388,7 @@ public class BuildingTests : IDisposable
 
         // Ripe, its tool offers the reap icon; dragged over the tree, the fruit is picked.
         Tap(Middle(tree));
-        UIDragDropItemListener icon = GameSession.Find(Tool + "DragContainer/ArcGrid").transform.GetChild(0).Find("Icon").GetComponent<UIDragDropItemListener>();
-        icon.StartDragging();
-        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(tree));
-        Input.PressMouse(0);
-        for (int i = 1; i <= 3; i++)
-        {
-            GameSession.Run(0.05f);
-            Input.mousePosition += new Vector3(4, 4, 0);
-        }
-        Input.ReleaseMouse(0);
-        icon.StopDragging(null);
+        DragOver(Tool + "DragContainer/ArcGrid", 0, tree);
         Assert.True(GameSession.RunUntil(() => Num(1002) == fruit + 1));
         Assert.Equal(Base.TreesState.Growing, data.Current);
         List<JsonObject> sent = Sent(21015);
@@ -437,5 +443,37 @@ public class BuildingTests : IDisposable
         Assert.DoesNotContain(game_.Server.Received(20005), c => (int)c["id"] == b.ID);
         Assert.Equal(coins - 100, Num(101));
         KnapsackManager.Instance.Reward(101, 100);
+    }
+
+    [Fact]
+    public void AFieldIsSownByDraggingSeedOverItAndReapedWhenRipe()
+    {
+        const string Tool = Main + "BuildingTools/FarmNewTool/";
+        int coins = Num(101), wheat = Num(1001);
+        Building field = Card(5, 2000);
+        Drag(field, 4, 5);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        ProductionBuildingData data = (ProductionBuildingData)field.data;
+        Assert.Equal(coins - 10, Num(101));
+
+        // A tap offers the seeds it can grow; one dragged over it sows it.
+        GameSession.Run(1);
+        Tap(Middle(field));
+        DragOver(Tool + "DragContainer/ArcGrid", 0, field);
+        Assert.Single(data.ProduceQueue);
+        Assert.Contains(Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["buildId"] == field.ID);
+
+        // A minute later its reap icon dragged over it brings the crop in.
+        Later(61);
+        GameSession.Run(1.1f);
+        Tap(Middle(field));
+        DragOver(Tool + "DragContainer/ArcGrid", 0, field);
+        ClockNow();
+        Assert.True(GameSession.RunUntil(() => Num(1001) == wheat + 2));
+        Assert.Equal(ProductionState.Idle, data.CurrentState);
+        KnapsackManager.Instance.Reward(101, 10);
+        KnapsackManager.Instance.Cost(1001, 2);
     }
 }
