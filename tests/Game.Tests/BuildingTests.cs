@@ -476,4 +476,43 @@ public class BuildingTests : IDisposable
         KnapsackManager.Instance.Reward(101, 10);
         KnapsackManager.Instance.Cost(1001, 2);
     }
+
+    [Fact]
+    public void AReapTheWarehouseHasNoRoomForIsRefusedAndItsTipLeadsToTheWarehouseUpgrade()
+    {
+        const string Tool = Main + "BuildingTools/FarmNewTool/";
+        const string Tip = GameSession.Anchor + "ResListPanel/";
+        Building field = Card(5, 2000);
+        Drag(field, 5, 5);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        GameSession.Run(1);
+        Tap(Middle(field));
+        DragOver(Tool + "DragContainer/ArcGrid", 0, field);
+        Later(61);
+        GameSession.Run(1.1f);
+
+        // The crops' warehouse full to the brim: the ripe crop stays in the field.
+        int room = WarehouseManager.Instance.GetCurrentCapacity(8000) - WarehouseManager.Instance.GetResCount(8000);
+        KnapsackManager.Instance.Reward(1001, room);
+        int wheat = Num(1001);
+        Tap(Middle(field));
+        DragOver(Tool + "DragContainer/ArcGrid", 0, field);
+        ClockNow();
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Tip) != null));
+        Assert.Equal(string.Format(LanguageTool.GetText("warehouse_tip_title"), LanguageTool.GetText("warehouse_title_8000")), GameSession.Text(Tip + "Title"));
+        Assert.Equal(wheat, Num(1001));
+        Assert.Equal(ProductionState.Finish, ((ProductionBuildingData)field.data).CurrentState);
+        Assert.DoesNotContain(Sent(21004), c => (int)c["type"] == 2 && (int)c["buildIdList"][0] == field.ID);
+
+        // Its button leads to the warehouse's upgrade.
+        GameSession.Click(Tip + "ConfirmBtn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "WarehousePanel/Up") != null));
+        GameSession.Run(1.6f);
+        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "WarehousePanel") == null));
+        KnapsackManager.Instance.Cost(1001, room);
+        KnapsackManager.Instance.Reward(101, 10);
+    }
 }
