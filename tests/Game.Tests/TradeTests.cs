@@ -1006,4 +1006,50 @@ public class TradeTests
             GiveBack(bag);
         }
     }
+
+    [Fact]
+    public void WorldMap_ASailorInNeedIsHelpedWithCropsForCoins()
+    {
+        const string Panel = GameSession.Anchor + "ExploreHelpPanel/";
+        int[] bag = Bag();
+        game_.Server.SetReply(21606, new JsonObject
+        {
+            ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject
+            {
+                ["eventType"] = 3, ["mapType"] = 1, ["posX"] = 40, ["posY"] = -40,
+                ["exploreInfo"] = new JsonObject { ["exploreHelpId"] = 1, ["exploreHelpCost"] = new JsonArray(Item(1001, 2)), ["exploreHelpReward"] = new JsonArray(Item(101, 20)) }
+            } }
+        });
+        try
+        {
+            EnterThePacific();
+            KnapsackManager.Instance.Reward(1001, 2 - KnapsackManager.Instance.GetItemNum(1001));
+            int coins = KnapsackManager.Instance.GetCoin();
+            GameSession.Click(WorldMap + "ExploreBtn");
+            Assert.True(GameSession.RunUntil(() => WorldMapManager.Instance.Explore.Entity != null), "nothing found");
+            GameObject sailor = WorldMapManager.Instance.Explore.Entity;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(sailor.GetComponent<Collider>().bounds.center);
+            Input.PressMouse(0);
+            GameSession.Run(0.05f);
+            Input.ReleaseMouse(0);
+            WaitFor(Panel + "HelpBtn");
+            Assert.True(GameSession.RunUntil(() => GameSession.Text(Panel + "TalkCtrl/Talk_Label") == "explore_help_1"), "the sailor says nothing");
+            Assert.Equal("2/2", GameSession.Text(Panel + "Demand_Grid/00/NumLabel"));
+            Assert.Equal("X20", GameSession.Text(Panel + "Reward_Grid/00/NumLabel"));
+            int sent = game_.Server.Received(21607).Count;
+            GameSession.Click(Panel + "HelpBtn");
+            Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins + 20), "not paid");
+            Assert.True((bool)game_.Server.Received(21607)[sent]["isHelp"]);
+            Assert.Equal(0, KnapsackManager.Instance.GetItemNum(1001));
+            WaitGone(Panel + "HelpBtn");
+            Assert.True(WorldMapManager.Instance.Explore.IsNull);
+            Assert.True(GameSession.RunUntil(() => sailor == null), "the sailor stayed");
+        }
+        finally
+        {
+            game_.Server.SetReply(21606, null);
+            GoHome();
+            GiveBack(bag);
+        }
+    }
 }
