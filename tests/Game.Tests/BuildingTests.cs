@@ -515,4 +515,50 @@ public class BuildingTests : IDisposable
         KnapsackManager.Instance.Cost(1001, room);
         KnapsackManager.Instance.Reward(101, 10);
     }
+
+    [Fact]
+    public void ATreeFeignsDeathAfterItsHarvestsThenHelpIsAskedAndItIsUprootedForItsClearingItem()
+    {
+        const string Tool = Main + "BuildingTools/TreeTool/";
+        int coins = Num(101), diamonds = Num(102), fruit = Num(1002), wheat = Num(1001);
+        Building tree = Card(5, 6000);
+        Drag(tree, 7, 6);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        TreeBuildingData data = (TreeBuildingData)tree.data;
+        GameSession.Run(1);
+        // Its two harvests, each bought out of its growing time.
+        for (int i = 1; i <= 2; i++)
+        {
+            Tap(Middle(tree));
+            GameSession.Run(1.1f);
+            GameSession.Click(Tool + "FieldFlashItem/Info_Diamond");
+            Assert.True(GameSession.RunUntil(() => data.Current == Base.TreesState.Reap));
+            Tap(Middle(tree));
+            DragOver(Tool + "DragContainer/ArcGrid", 0, tree);
+            Assert.True(GameSession.RunUntil(() => Num(1002) == fruit + i));
+        }
+        Assert.Equal(Base.TreesState.FeignDeath, data.Current);
+
+        // Its tool offers the uproot item and help; help is asked for it.
+        Tap(Middle(tree));
+        Assert.Equal(2, GameSession.Find(Tool + "DragContainer/ArcGrid").transform.childCount);
+        DragOver(Tool + "DragContainer/ArcGrid", 1, tree);
+        Assert.True(data.IsHelp);
+        Assert.Contains(Sent(21019), c => (int)c["buildIdList"][0] == tree.ID);
+
+        // Then only uprooting is offered: it takes the clearing item and the tree.
+        Tap(Middle(tree));
+        Assert.Equal(1, GameSession.Find(Tool + "DragContainer/ArcGrid").transform.childCount);
+        DragOver(Tool + "DragContainer/ArcGrid", 0, tree);
+        Assert.True(GameSession.RunUntil(() => tree.Behavior == null));
+        Assert.Null(BuildingManager.Instance.GetBuildingByID(data.Id));
+        Assert.Equal(wheat - 1, Num(1001));
+        Assert.Single(game_.Server.Received(21017));
+        KnapsackManager.Instance.Reward(101, coins - Num(101));
+        KnapsackManager.Instance.Reward(102, diamonds - Num(102));
+        KnapsackManager.Instance.Reward(1001, 1);
+        KnapsackManager.Instance.Cost(1002, 2);
+    }
 }
