@@ -751,7 +751,7 @@ public class TradeTests
     }
 
     [Fact]
-    public void TradeIsland_AnOrderShortOfCropsIsNotSentAndAResourceBoughtCoolsDown()
+    public void TradeIsland_AnOrderShortOfCropsIsNotSentAndAResourceBoughtCoolsDownOnTheSmallMapToo()
     {
         const string Res = Island + "ResList/00/";
         int[] bag = Bag();
@@ -782,6 +782,16 @@ public class TradeTests
             Assert.Matches("^00:0[01]:[0-9][0-9]$", GameSession.Text(Res + "CdPanel/CD_Label"));
             GameSession.Click(Island + "CloseBtn");
             WaitGone(Island + "CloseBtn");
+
+            // The sea's small map marks the island with its stall, now cooling down, and the ship.
+            const string Small = GameSession.Anchor + "SmallMapPanel/Pacific/";
+            GameSession.Click(WorldMap + "SmallMapBtn");
+            WaitFor(Small + "Trade_1_TL/Trade_TL/NameLabel");
+            Assert.Equal("trade_island_1", GameSession.Text(Small + "Trade_1_TL/Trade_TL/NameLabel"));
+            Assert.True(GameSession.Find(Small + "Trade_1_TL/Trade_TL/ResList/00/CD").GetComponent<UISprite>().fillAmount > 0.9f);
+            Assert.NotNull(GameSession.Find(Small + "Ship"));
+            GameSession.Click(GameSession.Anchor + "SmallMapPanel/CloseBtn");
+            WaitGone(GameSession.Anchor + "SmallMapPanel/CloseBtn");
         }
         finally
         {
