@@ -6,9 +6,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The island's jobs: building, moving, turning and storing buildings, speed-ups, production,
-/// trees, the warehouse, buying what is missing, land, obstacles, animals and balloons, driven in
-/// the logged-in game as the player drives them (the HUD's buttons, taps and drags on the island).
+/// The island's building jobs: building, moving, turning and storing buildings, speed-ups,
+/// production and farming, trees, the warehouse and buying what is missing, driven in the logged-in
+/// game as the player drives them (the HUD's buttons, taps and drags on the island).
 /// </summary>
 [Collection("Game")]
 public class BuildingTests : IDisposable
@@ -130,7 +130,7 @@ public class BuildingTests : IDisposable
         Assert.False(b.Model.activeSelf);
         CloseCreatePanel();
 
-        // An hour later a tap finishes it.
+        // A minute later a tap finishes it.
         Later(61);
         Tap(Middle(b));
         ClockNow();
