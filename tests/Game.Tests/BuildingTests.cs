@@ -4,6 +4,7 @@ using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 /// <summary>
 /// The island's building jobs: building, moving, turning and storing buildings, speed-ups,
@@ -35,16 +36,6 @@ public class BuildingTests : IDisposable
     private static void ViewBack()
     {
         GameSession.Find("/CameraRig").transform.localPosition = new Vector3(3.75f, 0, -0.15f);
-    }
-
-    /// <summary>The pointer pressed on the world point, held for the seconds, then let go.</summary>
-    private static void Tap(Vector3 world, float hold = 0.05f)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-        Input.PressMouse(0);
-        GameSession.Run(hold);
-        Input.ReleaseMouse(0);
-        GameSession.Run(0.1f);
     }
 
     /// <summary>The middle of the building's collider, where the pointer aims to press it.</summary>
@@ -103,13 +94,6 @@ public class BuildingTests : IDisposable
         GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
     }
 
-    /// <summary>The commands of the code that reached the server, once the batch of queued commands is sent.</summary>
-    private List<JsonObject> Sent(short code)
-    {
-        GameSession.Run(9);
-        return game_.Server.Received(code);
-    }
-
     private static int Num(int type)
     {
         return KnapsackManager.Instance.GetItemNum(type);
@@ -147,7 +131,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(new Vector3(6, 0, 0), b.data.Position);
         Assert.Equal(90, b.Euler);
 
-        List<JsonObject> sent = Sent(21001);
+        List<JsonObject> sent = game_.Sent(21001);
         Assert.Equal(new[] { 1, 4, 2, 5 }, sent.FindAll(c => (int)c["id"] == b.ID).ConvertAll(c => (int)c["operType"]).ToArray());
         KnapsackManager.Instance.Reward(101, 100);
     }
@@ -180,7 +164,7 @@ public class BuildingTests : IDisposable
         CloseCreatePanel();
         Assert.Equal(coins - 20, Num(101));
         Assert.Equal(0, BuildingManager.Instance.GetCollectNumByConfigId(3000));
-        Assert.Contains(Sent(21008), c => (int)c["buildId"] == id);
+        Assert.Contains(game_.Sent(21008), c => (int)c["buildId"] == id);
         KnapsackManager.Instance.Reward(101, 20);
     }
 
@@ -211,7 +195,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(wheat - 2, Num(1001));
         Assert.Equal(1, ((ProductionBuildingData)factory.data).ProduceQueue.Count);
         CloseProduction();
-        Assert.Contains(Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["resource"] == 2001);
+        Assert.Contains(game_.Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["resource"] == 2001);
 
         // Two minutes later the goods are ready, and a tap harvests them.
         Later(121);
@@ -237,7 +221,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(0, site.data.BuildEndTime);
         Tap(Middle(site));
         Assert.True(GameSession.RunUntil(() => site.Model.activeSelf));
-        Assert.Contains(Sent(20005), c => (int)c["type"] == (int)DiamondFinishType.FinishBuilding && (int)c["id"] == 3);
+        Assert.Contains(game_.Sent(20005), c => (int)c["type"] == (int)DiamondFinishType.FinishBuilding && (int)c["id"] == 3);
 
         // Its first goods are bought out of their two minutes by a diamond on the queue's first box.
         Tap(Middle(site));
@@ -251,7 +235,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(diamonds - 2, Num(102));
         Assert.Empty(((ProductionBuildingData)site.data).ProduceQueue);
         CloseProduction();
-        Assert.Contains(Sent(21006), c => (int)c["buildId"] == 3 && (int)c["type"] == 0);
+        Assert.Contains(game_.Sent(21006), c => (int)c["buildId"] == 3 && (int)c["type"] == 0);
         KnapsackManager.Instance.Reward(102, 2);
         KnapsackManager.Instance.Reward(1001, 2);
     }
@@ -280,7 +264,7 @@ public class BuildingTests : IDisposable
         GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(Panel) == null));
         Assert.Equal(coins - 100, Num(101));
-        Assert.Single(Sent(21002));
+        Assert.Single(game_.Sent(21002));
         KnapsackManager.Instance.Reward(101, 100);
     }
 
@@ -303,7 +287,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(0, Num(101));
         Assert.Equal(diamonds - 1, Num(102));
         CloseCreatePanel();
-        Assert.Contains(Sent(21003), c => (int)c["buyInfo"][0]["type"] == 101 && (int)c["buyInfo"][0]["num"] == 5);
+        Assert.Contains(game_.Sent(21003), c => (int)c["buyInfo"][0]["type"] == 101 && (int)c["buyInfo"][0]["num"] == 5);
         KnapsackManager.Instance.Reward(101, coins);
         KnapsackManager.Instance.Reward(102, 1);
     }
@@ -331,7 +315,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(wheat - 4, Num(1001));
         Assert.Equal(2, data.ProduceQueue.Count);
         CloseProduction();
-        Assert.Contains(Sent(21005), c => (int)c["buildId"] == 1);
+        Assert.Contains(game_.Sent(21005), c => (int)c["buildId"] == 1);
 
         // Both are harvested once their time is up.
         Later(241);
@@ -391,7 +375,7 @@ public class BuildingTests : IDisposable
         DragOver(Tool + "DragContainer/ArcGrid", 0, tree);
         Assert.True(GameSession.RunUntil(() => Num(1002) == fruit + 1));
         Assert.Equal(Base.TreesState.Growing, data.Current);
-        List<JsonObject> sent = Sent(21015);
+        List<JsonObject> sent = game_.Sent(21015);
         Assert.Contains(sent, c => (bool)c["isSpeed"] && (int)c["type"] == 0);
         Assert.Contains(sent, c => !(bool)c["isSpeed"] && (int)c["build"][0]["buildId"] == tree.ID);
         KnapsackManager.Instance.Reward(101, 10);
@@ -439,7 +423,7 @@ public class BuildingTests : IDisposable
         Tap(Ground(5, 4));
         Assert.Null(ShownFlash());
         Assert.False(b.data.CreateFlag);
-        Assert.DoesNotContain(Sent(21001), c => (int)c["id"] == b.ID && (int)c["operType"] == 4);
+        Assert.DoesNotContain(game_.Sent(21001), c => (int)c["id"] == b.ID && (int)c["operType"] == 4);
         Assert.DoesNotContain(game_.Server.Received(20005), c => (int)c["id"] == b.ID);
         Assert.Equal(coins - 100, Num(101));
         KnapsackManager.Instance.Reward(101, 100);
@@ -463,7 +447,7 @@ public class BuildingTests : IDisposable
         Tap(Middle(field));
         DragOver(Tool + "DragContainer/ArcGrid", 0, field);
         Assert.Single(data.ProduceQueue);
-        Assert.Contains(Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["buildId"] == field.ID);
+        Assert.Contains(game_.Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["buildId"] == field.ID);
 
         // A minute later its reap icon dragged over it brings the crop in.
         Later(61);
@@ -504,7 +488,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(string.Format(LanguageTool.GetText("warehouse_tip_title"), LanguageTool.GetText("warehouse_title_8000")), GameSession.Text(Tip + "Title"));
         Assert.Equal(wheat, Num(1001));
         Assert.Equal(ProductionState.Finish, ((ProductionBuildingData)field.data).CurrentState);
-        Assert.DoesNotContain(Sent(21004), c => (int)c["type"] == 2 && (int)c["buildIdList"][0] == field.ID);
+        Assert.DoesNotContain(game_.Sent(21004), c => (int)c["type"] == 2 && (int)c["buildIdList"][0] == field.ID);
 
         // Its button leads to the warehouse's upgrade.
         GameSession.Click(Tip + "ConfirmBtn");
@@ -546,7 +530,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(2, GameSession.Find(Tool + "DragContainer/ArcGrid").transform.childCount);
         DragOver(Tool + "DragContainer/ArcGrid", 1, tree);
         Assert.True(data.IsHelp);
-        Assert.Contains(Sent(21019), c => (int)c["buildIdList"][0] == tree.ID);
+        Assert.Contains(game_.Sent(21019), c => (int)c["buildIdList"][0] == tree.ID);
 
         // Then only uprooting is offered: it takes the clearing item and the tree.
         Tap(Middle(tree));

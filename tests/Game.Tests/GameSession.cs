@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using System.Threading;
+using Base;
 using UnityEngine;
 using Xunit;
 
@@ -109,6 +112,49 @@ public class GameSession : Sandbox
     public static void WaitGone(string path)
     {
         Assert.True(RunUntil(() => !Shown(path)), "still shown: " + path);
+    }
+
+    /// <summary>The pointer pressed on the world point, held, and let go.</summary>
+    public static void Tap(Vector3 world, float hold = 0.05f)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+        Input.PressMouse(0);
+        Run(hold);
+        Input.ReleaseMouse(0);
+        Run(0.1f);
+    }
+
+    /// <summary>The pointer pressed on the building's collider and let go.</summary>
+    public static void Tap(Building b)
+    {
+        Tap(b.GetComponent<Collider>().bounds.center);
+    }
+
+    /// <summary>Server messages, as they come with a reply.</summary>
+    public static void Push(string msg)
+    {
+        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[" + msg + "]}");
+    }
+
+    /// <summary>The text of the newest weak tip.</summary>
+    public static string LastTip()
+    {
+        string text = null;
+        foreach (Transform t in Find("/UI Root/Camera").transform)
+        {
+            if (t.name == "WeakTipPanel")
+            {
+                text = t.Find("weaktip_text_label").GetComponent<UILabel>().text;
+            }
+        }
+        return text;
+    }
+
+    /// <summary>The commands of the code that reached the server, once the batch of queued commands is sent.</summary>
+    public List<JsonObject> Sent(short code)
+    {
+        Run(9);
+        return Server.Received(code);
     }
 
     /// <summary>The text of the label at path.</summary>

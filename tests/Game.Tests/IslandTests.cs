@@ -2,6 +2,7 @@ using System;
 using Base;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 /// <summary>
 /// The island's own jobs: the construction centre's orders, the workers and their roles, and the
@@ -21,16 +22,6 @@ public class IslandTests
     {
         game_ = game;
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null && BuildingManager.Instance.GetBuildingByID(14) != null), "the island is not placed");
-    }
-
-    /// <summary>The pointer pressed on the building's collider and let go.</summary>
-    private static void Tap(Building b)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(b.GetComponent<Collider>().bounds.center);
-        Input.PressMouse(0);
-        GameSession.Run(0.05f);
-        Input.ReleaseMouse(0);
-        GameSession.Run(0.1f);
     }
 
     /// <summary>Gives the player count of item type, and hands back what it took to do so.</summary>

@@ -4,6 +4,7 @@ using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 /// <summary>
 /// The island's land: locked areas unlocked for their cost, obstacles cleared, animals and
@@ -22,41 +23,10 @@ public class LandTests
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
     }
 
-    /// <summary>The pointer pressed on the world point and let go.</summary>
-    private static void Tap(Vector3 world)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-        Input.PressMouse(0);
-        GameSession.Run(0.05f);
-        Input.ReleaseMouse(0);
-        GameSession.Run(0.1f);
-    }
-
     private static void TapArea(int areaId)
     {
         Tap(GameSession.Find("/Scene/islandSlide/area" + areaId + "/Land").transform.position);
         GameSession.Run(0.4f);
-    }
-
-    /// <summary>The commands of the code that reached the server, once the batch of queued commands is sent.</summary>
-    private List<JsonObject> Sent(short code)
-    {
-        GameSession.Run(9);
-        return game_.Server.Received(code);
-    }
-
-    /// <summary>The text of the newest weak tip.</summary>
-    private static string LastTip()
-    {
-        string text = null;
-        foreach (Transform t in GameSession.Find("/UI Root/Camera").transform)
-        {
-            if (t.name == "WeakTipPanel")
-            {
-                text = t.Find("weaktip_text_label").GetComponent<UILabel>().text;
-            }
-        }
-        return text;
     }
 
     private static int Coins()
@@ -81,7 +51,7 @@ public class LandTests
         Assert.Equal(develop + 3, EnvManager.Instance.Develop);
         GameSession.Run(0.1f);
         Assert.Null(GameSession.Find("/Scene/islandSlide/area1"));
-        Assert.Equal(1, (int)Sent(21122)[0]["areaId"]);
+        Assert.Equal(1, (int)game_.Sent(21122)[0]["areaId"]);
 
         KnapsackManager.Instance.Reward(101, 200);
         EnvManager.Instance.AddDevelop(-3);
@@ -107,7 +77,7 @@ public class LandTests
         Assert.True(GameSession.RunUntil(() => LackOfResController.Instance == null));
         Assert.False(LandUnlockManager.Instance.IsUnlock(3));
         Assert.Equal(coins, Coins());
-        Assert.DoesNotContain(Sent(21122), c => (int)c["areaId"] != 1);
+        Assert.DoesNotContain(game_.Sent(21122), c => (int)c["areaId"] != 1);
     }
 
     /// <summary>The obstacle of the area with the id (the obstacles of area 2 lie at z 8).</summary>
@@ -274,7 +244,7 @@ public class LandTests
         Assert.Equal(0, GameSession.Find("/Scene/BallPlace").transform.childCount - 1);
         Assert.Null(GameSession.Find(GameSession.Anchor + "MainPanel/HudItem/BallPlace/BallPlace_BallTip"));
         Assert.Null(BallManager.Instance.GetBallInfo("b1"));
-        Assert.Equal("b1", (string)Sent(21200)[0]["id"]);
+        Assert.Equal("b1", (string)game_.Sent(21200)[0]["id"]);
         KnapsackManager.Instance.Cost(101, 5);
     }
 }

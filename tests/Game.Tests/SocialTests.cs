@@ -2,6 +2,7 @@ using System;
 using Base;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 /// <summary>
 /// Chat (world, private, buy orders), mail, friends and visits, Facebook invite and share, ranking
@@ -23,12 +24,6 @@ public class SocialTests
         {
             LSharpHelper.GetLSharp<MainUISingleToolController>(new GameObject("FrontPanel")).Init();
         }
-    }
-
-    /// <summary>A server push, delivered in a reply's "msg" list as the program's receive path gets it.</summary>
-    private static void Push(string msg)
-    {
-        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[" + msg + "]}");
     }
 
     /// <summary>Lets the weak tips still showing go, so the next one is the one Tip reads.</summary>
