@@ -1067,14 +1067,14 @@ public class TradeTests
     public void WorldMap_TheShipToSailIsChosenFromTheProfileAndAShipAboveTheLevelStaysLocked()
     {
         const string Info = GameSession.Anchor + "PlayerInfoPanel/Info/";
-        const string Ships = GameSession.Anchor + "WorldShipPanel/";
+        const string Chooser = GameSession.Anchor + "WorldShipPanel/";
         GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/TL_Icon_Panel/IconPrefab");
         WaitFor(Info + "Ship");
         GameSession.Click(Info + "Ship");
         // The pages turn in to the first, with ships 1 and 2; ship 2 opens at level 3.
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(Ships + "AnimMaskPanel") == null), "the pages did not turn in");
-        Transform left = GameSession.Find(Ships + "C_L/C_L_Anchor/ShipScrpit").transform;
-        Transform right = GameSession.Find(Ships + "C_R/C_R_Anchor/ShipScrpit").transform;
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Chooser + "AnimMaskPanel") == null), "the pages did not turn in");
+        Transform left = GameSession.Find(Chooser + "C_L/C_L_Anchor/ShipScrpit").transform;
+        Transform right = GameSession.Find(Chooser + "C_R/C_R_Anchor/ShipScrpit").transform;
         Assert.Equal("ship_item_1", left.Find("NameLabel").GetComponent<UILabel>().text);
         Assert.Equal("ship_item_2", right.Find("NameLabel").GetComponent<UILabel>().text);
         Assert.False(right.Find("SelectBtn").gameObject.activeSelf);
@@ -1084,7 +1084,7 @@ public class TradeTests
         Click(left.Find("SelectBtn"));
         Assert.True(GameSession.RunUntil(() => game_.Server.Received(21616).Count > sent), "not chosen");
         Assert.Equal(1, (int)game_.Server.Received(21616)[sent]["id"]);
-        WaitGone(Ships + "CloseBtn");
+        WaitGone(Chooser + "CloseBtn");
         Assert.Equal(1, WorldMapManager.Instance.ShipID);
         GameSession.Click(GameSession.Anchor + "PlayerInfoPanel/CloseBtn");
         WaitGone(Info + "Ship");
