@@ -1089,4 +1089,63 @@ public class TradeTests
         GameSession.Click(GameSession.Anchor + "PlayerInfoPanel/CloseBtn");
         WaitGone(Info + "Ship");
     }
+
+    [Fact]
+    public void WorldMap_APirateFoundIsCrusadedByTheCrewChosenFromTheIslandsWorkers()
+    {
+        const string Panel = GameSession.Anchor + "ExplorePiratePanel/";
+        int[] bag = Bag();
+        long now = GameManager.GetInstance().GetCurrentTime();
+        game_.Server.SetReply(21606, new JsonObject
+        {
+            ["exploreInfo"] = new JsonObject { ["eventInfo"] = new JsonObject
+            {
+                ["eventType"] = 4, ["mapType"] = 1, ["posX"] = -40, ["posY"] = -40,
+                ["exploreInfo"] = new JsonObject
+                {
+                    ["id"] = "pirate-1", ["configId"] = 1, ["mapType"] = 1, ["x"] = -40, ["y"] = -40, ["heroList"] = new JsonArray(), ["isWorld"] = 0,
+                    ["invalidTime"] = now + 3600, ["crusadeEndTime"] = 0, ["gpIds"] = new JsonArray(), ["rewardInfo"] = new JsonArray(Item(101, 50))
+                }
+            } }
+        });
+        try
+        {
+            EnterThePacific();
+            GameSession.Click(WorldMap + "ExploreBtn");
+            Assert.True(GameSession.RunUntil(() => WorldMapManager.Instance.Explore.Entity != null), "nothing found");
+            GameObject pirate = WorldMapManager.Instance.Explore.Entity;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(pirate.GetComponent<Collider>().bounds.center);
+            Input.PressMouse(0);
+            GameSession.Run(0.05f);
+            Input.ReleaseMouse(0);
+            WaitFor(Panel + "CrusadeBtn");
+            Assert.Equal("(04:00:00)", GameSession.Text(Panel + "Crusade_Time_Label"));
+            Assert.Equal("X50", GameSession.Text(Panel + "RewardGrid/00/Gray/NumLabel"));
+            // No crew, no crusade.
+            int sent = game_.Server.Received(21613).Count;
+            GameSession.Click(Panel + "CrusadeBtn");
+            GameSession.Run(0.5f);
+            Assert.Equal(sent, game_.Server.Received(21613).Count);
+
+            // The island's worker (building 15) joins the crew and sets out.
+            Click(GameSession.Find(Panel + "RoleGrid/00").transform);
+            GameSession.Run(0.5f);
+            Assert.True(GameSession.Find(Panel + "SelectedRoleGrid/00/Icon_Sprite").activeSelf);
+            // One crew member earns the first reward.
+            Assert.Equal("X50", GameSession.Text(Panel + "RewardGrid/00/Light/NumLabel"));
+            GameSession.Click(Panel + "CrusadeBtn");
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(21613).Count > sent), "no crusade");
+            JsonObject crusade = game_.Server.Received(21613)[sent];
+            Assert.Equal("pirate-1", (string)crusade["id"]);
+            Assert.Equal(15, (int)crusade["heroList"][0]);
+            WaitGone(Panel + "CrusadeBtn");
+            Assert.True(WorldMapManager.Instance.IsRoleInBattle(15));
+        }
+        finally
+        {
+            game_.Server.SetReply(21606, null);
+            GoHome();
+            GiveBack(bag);
+        }
+    }
 }
