@@ -3,6 +3,7 @@ using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 /// <summary>
 /// The trade port and its ship orders, the exchange market, the trade island, the world map and
@@ -23,26 +24,6 @@ public class TradeTests
     {
         game_ = game;
         Assert.True(GameSession.RunUntil(() => CloudAnimationController.Instance == null), "the clouds did not open");
-    }
-
-    private static void WaitFor(string path)
-    {
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(path) != null), "not shown: " + path);
-    }
-
-    private static void WaitGone(string path)
-    {
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(path) == null), "still shown: " + path);
-    }
-
-    /// <summary>The pointer pressed on the building's collider and let go.</summary>
-    private static void Tap(Building b)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(b.GetComponent<Collider>().bounds.center);
-        Input.PressMouse(0);
-        GameSession.Run(0.05f);
-        Input.ReleaseMouse(0);
-        GameSession.Run(0.1f);
     }
 
     /// <summary>As GameSession.Click, for an object found under a list rather than by its path.</summary>
@@ -127,13 +108,6 @@ public class TradeTests
     private static string SlotText(int column, string label)
     {
         return Slot(column).Find(label).GetComponent<UILabel>().text;
-    }
-
-    /// <summary>A server push, delivered in a reply's "msg" list as the program's receive path gets it.</summary>
-    private static void Push(string msg)
-    {
-        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[" + msg + "]}");
-        GameSession.Run(0.1f);
     }
 
     /// <summary>The page of the ship panel that shows the ship, once its flip has ended.</summary>
@@ -346,6 +320,7 @@ public class TradeTests
 
             // The server tells of the sale; the slot offers its coins.
             Push("{\"type\":6,\"columnId\":" + column + "}");
+            GameSession.Run(0.1f);
             Assert.Equal("15", SlotText(column, "Info_Collect/Info_Collect_Label"));
             Click(Slot(column).Find("Info_Btn"));
             Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins + 15), "the coins were not taken");
@@ -567,6 +542,7 @@ public class TradeTests
 
             // The server tells of an order sold to someone else (push 8): it shows sold out.
             Push("{\"type\":8,\"gpId\":\"seller-3\",\"columnId\":3,\"time\":" + (now + 600) + "}");
+            GameSession.Run(0.1f);
             Assert.True(third.Find("Info_SoldOut").gameObject.activeSelf);
             Assert.False(UICamera.Click(third.Find("Info_Btn").gameObject));
 
@@ -625,19 +601,6 @@ public class TradeTests
         }
         GameSession.Click(WorldMap + "BackBtn");
         Assert.True(GameSession.RunUntil(() => MainUIController.Instance != null && CloudAnimationController.Instance == null), "not back home");
-    }
-
-    private static string LastTip()
-    {
-        string text = null;
-        foreach (Transform t in GameSession.Find("/UI Root/Camera").transform)
-        {
-            if (t.name == "WeakTipPanel")
-            {
-                text = t.Find("weaktip_text_label").GetComponent<UILabel>().text;
-            }
-        }
-        return text;
     }
 
     [Fact]
