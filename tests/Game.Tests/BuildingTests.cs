@@ -76,6 +76,17 @@ public class BuildingTests : IDisposable
         return BaseBehavior.GetControllerObj<Building>(MultiTouch.Instance.Reg);
     }
 
+    /// <summary>The card of the build screen's tab dragged to the cell (x, z), confirmed, and the screen closed.</summary>
+    private static Building Place(int tab, int configId, int x, int z)
+    {
+        Building b = Card(tab, configId);
+        Drag(b, x, z);
+        GameSession.Click(Check + "CheckToolsCheck");
+        GameSession.Run(0.2f);
+        CloseCreatePanel();
+        return b;
+    }
+
     private static void CloseCreatePanel()
     {
         GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
@@ -140,11 +151,7 @@ public class BuildingTests : IDisposable
     public void BuildingStoredBackIsPlacedAgainFree()
     {
         int coins = Num(101);
-        Building b = Card(3, 3000);
-        Drag(b, 0, 4);
-        GameSession.Click(Check + "CheckToolsCheck");
-        GameSession.Run(0.2f);
-        CloseCreatePanel();
+        Building b = Place(3, 3000, 0, 4);
         Assert.Equal(coins - 20, Num(101));
 
         // A long press lifts it; the store button sends it back to the warehouse.
@@ -157,11 +164,7 @@ public class BuildingTests : IDisposable
         Assert.Equal(1, BuildingManager.Instance.GetCollectNumByConfigId(3000));
 
         // Its card shows the stored copy, and placing it costs nothing.
-        b = Card(3, 3000);
-        Drag(b, 0, 4);
-        GameSession.Click(Check + "CheckToolsCheck");
-        GameSession.Run(0.2f);
-        CloseCreatePanel();
+        b = Place(3, 3000, 0, 4);
         Assert.Equal(coins - 20, Num(101));
         Assert.Equal(0, BuildingManager.Instance.GetCollectNumByConfigId(3000));
         Assert.Contains(game_.Sent(21008), c => (int)c["buildId"] == id);
@@ -351,11 +354,7 @@ public class BuildingTests : IDisposable
     {
         const string Tool = Main + "BuildingTools/TreeTool/";
         int coins = Num(101), diamonds = Num(102), fruit = Num(1002);
-        Building tree = Card(5, 6000);
-        Drag(tree, 6, 5);
-        GameSession.Click(Check + "CheckToolsCheck");
-        GameSession.Run(0.2f);
-        CloseCreatePanel();
+        Building tree = Place(5, 6000, 6, 5);
         TreeBuildingData data = (TreeBuildingData)tree.data;
         Assert.Equal(coins - 10, Num(101));
         Assert.Equal(Base.TreesState.Growing, data.Current);
@@ -401,11 +400,7 @@ public class BuildingTests : IDisposable
     public void AConstructionTappedBeforeItsTimeShowsItsCountdownAndWithoutDiamondsOnlyOffersToBuySome()
     {
         int coins = Num(101), diamonds = Num(102);
-        Building b = Card(1, 1000);
-        Drag(b, 2, 2);
-        GameSession.Click(Check + "CheckToolsCheck");
-        GameSession.Run(0.2f);
-        CloseCreatePanel();
+        Building b = Place(1, 1000, 2, 2);
 
         // Tapped before its minute is up (and over 50 ms after placing, which would count as a long
         // press), it shows its countdown; without diamonds the speed-up only offers to buy some.
@@ -434,11 +429,7 @@ public class BuildingTests : IDisposable
     {
         const string Tool = Main + "BuildingTools/FarmNewTool/";
         int coins = Num(101), wheat = Num(1001);
-        Building field = Card(5, 2000);
-        Drag(field, 4, 5);
-        GameSession.Click(Check + "CheckToolsCheck");
-        GameSession.Run(0.2f);
-        CloseCreatePanel();
+        Building field = Place(5, 2000, 4, 5);
         ProductionBuildingData data = (ProductionBuildingData)field.data;
         Assert.Equal(coins - 10, Num(101));
 
@@ -466,11 +457,7 @@ public class BuildingTests : IDisposable
     {
         const string Tool = Main + "BuildingTools/FarmNewTool/";
         const string Tip = GameSession.Anchor + "ResListPanel/";
-        Building field = Card(5, 2000);
-        Drag(field, 5, 5);
-        GameSession.Click(Check + "CheckToolsCheck");
-        GameSession.Run(0.2f);
-        CloseCreatePanel();
+        Building field = Place(5, 2000, 5, 5);
         GameSession.Run(1);
         Tap(Middle(field));
         DragOver(Tool + "DragContainer/ArcGrid", 0, field);
@@ -505,11 +492,7 @@ public class BuildingTests : IDisposable
     {
         const string Tool = Main + "BuildingTools/TreeTool/";
         int coins = Num(101), diamonds = Num(102), fruit = Num(1002), wheat = Num(1001);
-        Building tree = Card(5, 6000);
-        Drag(tree, 7, 6);
-        GameSession.Click(Check + "CheckToolsCheck");
-        GameSession.Run(0.2f);
-        CloseCreatePanel();
+        Building tree = Place(5, 6000, 7, 6);
         TreeBuildingData data = (TreeBuildingData)tree.data;
         GameSession.Run(1);
         // Its two harvests, each bought out of its growing time.

@@ -127,7 +127,13 @@ public class GameSession : Sandbox
     /// <summary>The pointer pressed on the building's collider and let go.</summary>
     public static void Tap(Building b)
     {
-        Tap(b.GetComponent<Collider>().bounds.center);
+        Tap(b.gameObject);
+    }
+
+    /// <summary>The pointer pressed on the middle of the object's collider and let go.</summary>
+    public static void Tap(GameObject go)
+    {
+        Tap(go.GetComponent<Collider>().bounds.center);
     }
 
     /// <summary>Server messages, as they come with a reply.</summary>

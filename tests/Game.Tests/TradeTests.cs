@@ -662,10 +662,7 @@ public class TradeTests
     private static void TapIsland()
     {
         GameObject island = GameSession.Find("/OceanPoint/Ocean_Pacific/Island/Island_Trade_1");
-        Input.mousePosition = Camera.main.WorldToScreenPoint(island.GetComponent<Collider>().bounds.center);
-        Input.PressMouse(0);
-        GameSession.Run(0.05f);
-        Input.ReleaseMouse(0);
+        Tap(island);
         WaitFor(Order + "NormalPanel/GetBtn");
     }
 
@@ -910,10 +907,7 @@ public class TradeTests
 
             GameObject find = WorldMapManager.Instance.Explore.Entity;
             Assert.Equal(new Vector3(10, 0, 10), find.transform.localPosition);
-            Input.mousePosition = Camera.main.WorldToScreenPoint(find.GetComponent<Collider>().bounds.center);
-            Input.PressMouse(0);
-            GameSession.Run(0.05f);
-            Input.ReleaseMouse(0);
+            Tap(find);
             Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetExp() == exp + 7), "no reward");
             Assert.True(WorldMapManager.Instance.Explore.IsNull);
             Assert.True(GameSession.RunUntil(() => find == null), "the find stayed");
@@ -955,10 +949,7 @@ public class TradeTests
             Assert.True(GameSession.RunUntil(() => WorldMapManager.Instance.Explore.Entity != null), "nothing found");
             Assert.Equal(ExploreType.Box, WorldMapManager.Instance.Explore.Type);
             GameObject chest = WorldMapManager.Instance.Explore.Entity;
-            Input.mousePosition = Camera.main.WorldToScreenPoint(chest.GetComponent<Collider>().bounds.center);
-            Input.PressMouse(0);
-            GameSession.Run(0.05f);
-            Input.ReleaseMouse(0);
+            Tap(chest);
             WaitFor(Wheel + "Roulette");
             Assert.True(WorldMapManager.Instance.Explore.IsNull);
             // Eight cells: the six prizes, a chest and a pirate.
@@ -1001,10 +992,7 @@ public class TradeTests
             GameSession.Click(WorldMap + "ExploreBtn");
             Assert.True(GameSession.RunUntil(() => WorldMapManager.Instance.Explore.Entity != null), "nothing found");
             GameObject sailor = WorldMapManager.Instance.Explore.Entity;
-            Input.mousePosition = Camera.main.WorldToScreenPoint(sailor.GetComponent<Collider>().bounds.center);
-            Input.PressMouse(0);
-            GameSession.Run(0.05f);
-            Input.ReleaseMouse(0);
+            Tap(sailor);
             WaitFor(Panel + "HelpBtn");
             Assert.True(GameSession.RunUntil(() => GameSession.Text(Panel + "TalkCtrl/Talk_Label") == "explore_help_1"), "the sailor says nothing");
             Assert.Equal("2/2", GameSession.Text(Panel + "Demand_Grid/00/NumLabel"));
@@ -1077,10 +1065,7 @@ public class TradeTests
             GameSession.Click(WorldMap + "ExploreBtn");
             Assert.True(GameSession.RunUntil(() => WorldMapManager.Instance.Explore.Entity != null), "nothing found");
             GameObject pirate = WorldMapManager.Instance.Explore.Entity;
-            Input.mousePosition = Camera.main.WorldToScreenPoint(pirate.GetComponent<Collider>().bounds.center);
-            Input.PressMouse(0);
-            GameSession.Run(0.05f);
-            Input.ReleaseMouse(0);
+            Tap(pirate);
             WaitFor(Panel + "CrusadeBtn");
             Assert.Equal("(04:00:00)", GameSession.Text(Panel + "Crusade_Time_Label"));
             Assert.Equal("X50", GameSession.Text(Panel + "RewardGrid/00/Gray/NumLabel"));
