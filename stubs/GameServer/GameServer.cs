@@ -27,9 +27,11 @@ public class GameServer
     private readonly Dictionary<string, JsonObject> roles_ = new Dictionary<string, JsonObject>();
     private readonly Dictionary<string, List<int>> userAreas_ = new Dictionary<string, List<int>>();
     private int nextId_ = 10000;
-    // code -> fields a test gives its replies; every request's code and fields, in order
+    // code -> fields given its replies (by a test or the console); every request's code and fields, in order
     private readonly Dictionary<short, JsonObject> replies_ = new Dictionary<short, JsonObject>();
     private readonly List<KeyValuePair<short, JsonObject>> received_ = new List<KeyValuePair<short, JsonObject>>();
+    // server messages waiting for the next reply
+    private JsonArray msg_ = new JsonArray();
 
     public int Port { get; private set; }
 
@@ -44,8 +46,8 @@ public class GameServer
     }
 
     /// <summary>
-    /// Gives the replies to code these fields besides sc (null: none again): the data the real
-    /// server would send, for a test that drives the client past the request.
+    /// Gives the replies to code these fields, over the stand-in's own (an object over an object field
+    /// by field; null: none again): the data the real server would send.
     /// </summary>
     public void SetReply(short code, JsonObject fields)
     {
@@ -56,6 +58,15 @@ public class GameServer
             {
                 replies_[code] = fields;
             }
+        }
+    }
+
+    /// <summary>Sends a server message (a "msg" entry) with the next reply to any client.</summary>
+    public void Push(JsonObject msg)
+    {
+        lock (accounts_)
+        {
+            msg_.Add(msg);
         }
     }
 
@@ -120,6 +131,11 @@ public class GameServer
                 lock (accounts_)
                 {
                     reply = Answer(code, JsonNode.Parse(body.Length == 0 ? "{}" : Encoding.UTF8.GetString(body)).AsObject());
+                    if (msg_.Count > 0)
+                    {
+                        reply["msg"] = msg_;
+                        msg_ = new JsonArray();
+                    }
                 }
                 reply["tc"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 // The server's clock is on UTC; its weekday counts from Sunday = 1.
@@ -167,14 +183,6 @@ public class GameServer
     {
         received_.Add(new KeyValuePair<short, JsonObject>(code, (JsonObject)req.DeepClone()));
         JsonObject reply = new JsonObject { ["sc"] = 0 };
-        JsonObject fields;
-        if (replies_.TryGetValue(code, out fields))
-        {
-            foreach (KeyValuePair<string, JsonNode> field in fields)
-            {
-                reply[field.Key] = field.Value == null ? null : field.Value.DeepClone();
-            }
-        }
         switch (code)
         {
             case 304: // version check: the client's own version, so no update is offered
@@ -183,8 +191,8 @@ public class GameServer
                 reply["openSocial"] = 0;
                 reply["force"] = 0;
                 break;
-            case 300: // server list: this server is the one area, and the notices a test gave (none by default)
-                reply["notices"] = reply["notices"] ?? new JsonArray();
+            case 300: // server list: this server is the one area, no notices
+                reply["notices"] = new JsonArray();
                 reply["areaList"] = new JsonArray(new JsonObject
                 {
                     ["areaId"] = AreaId, ["areaName"] = "127.0.0.1", ["status"] = 1, ["host"] = "127.0.0.1", ["port"] = Port
@@ -286,7 +294,28 @@ public class GameServer
                 reply["gameProfile"] = role["gameProfile"].DeepClone();
                 break;
         }
+        JsonObject fields;
+        if (replies_.TryGetValue(code, out fields))
+        {
+            Over(reply, fields);
+        }
         return reply;
+    }
+
+    /// <summary>The fields given stand over the reply's own; an object given over an object, field by field.</summary>
+    private static void Over(JsonObject own, JsonObject fields)
+    {
+        foreach (KeyValuePair<string, JsonNode> field in fields)
+        {
+            if (field.Value is JsonObject given && own[field.Key] is JsonObject under)
+            {
+                Over(under, given);
+            }
+            else
+            {
+                own[field.Key] = field.Value == null ? null : field.Value.DeepClone();
+            }
+        }
     }
 
     /// <summary>

@@ -136,10 +136,18 @@ public class GameSession : Sandbox
         Tap(go.GetComponent<Collider>().bounds.center);
     }
 
-    /// <summary>Server messages, as they come with a reply.</summary>
-    public static void Push(string msg)
+    /// <summary>Server messages (one or more, comma-separated), sent by the server with its next reply: a heartbeat's.</summary>
+    public void Push(string msg)
     {
-        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[" + msg + "]}");
+        foreach (JsonNode one in JsonNode.Parse("[" + msg + "]").AsArray())
+        {
+            Server.Push(one.DeepClone().AsObject());
+        }
+        bool replied = false;
+        SocketNetCommand beat = new SocketNetCommand(NetProtocol.ON_HEARTBEAT, json => replied = true);
+        beat.SetIsBlock(false);
+        SocketManager.GetInstance().Send(beat);
+        Assert.True(RunUntil(() => replied), "no reply brought the message");
     }
 
     /// <summary>The text of the newest weak tip.</summary>

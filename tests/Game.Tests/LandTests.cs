@@ -221,10 +221,9 @@ public class LandTests
     }
 
     /// <summary>A friend's balloon pushed by the server (push 7).</summary>
-    private static void PushBalloon(string id)
+    private void PushBalloon(string id)
     {
-        new SocketNetCommand(20007, json => { }).Response("{\"sc\":0,\"msg\":[{\"type\":7,\"id\":\"" + id
-            + "\",\"gpId\":\"20001\",\"name\":\"Ann\",\"icon\":\"1\"}]}");
+        game_.Push("{\"type\":7,\"id\":\"" + id + "\",\"gpId\":\"20001\",\"name\":\"Ann\",\"icon\":\"1\"}");
         GameSession.Run(0.1f);
     }
 

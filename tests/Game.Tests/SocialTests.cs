@@ -93,7 +93,7 @@ public class SocialTests
     [Fact]
     public void PrivateChatListsAnIncomingLineUnreadThenOpensTheChatAndSendsAReply()
     {
-        Push("{\"type\":3,\"gpId\":\"20001\",\"name\":\"Bob\",\"icon\":\"1\",\"level\":4,\"time\":1700000000000,\"message\":\"" + Base64("hi there") + "\"}");
+        session_.Push("{\"type\":3,\"gpId\":\"20001\",\"name\":\"Bob\",\"icon\":\"1\",\"level\":4,\"time\":1700000000000,\"message\":\"" + Base64("hi there") + "\"}");
         Assert.False(ChatManager.Instance.IsMessageNotifyListEmpty());
         OpenChat();
         GameSession.Click(Chat + "ChatTabPrivateChat");
@@ -157,10 +157,10 @@ public class SocialTests
         GameObject strip = MainChatController.Instance == null ? MainChatController.Create() : null;
         GameSession.Run(0.05f);
         int count = ChatManager.Instance.WorldChatList.Count;
-        Push("{\"type\":2,\"gpId\":\"20001\",\"name\":\"Bob\",\"icon\":\"1\",\"level\":4,\"time\":1700000000000,\"message\":\"" + Base64("hi all") + "\"}");
+        session_.Push("{\"type\":2,\"gpId\":\"20001\",\"name\":\"Bob\",\"icon\":\"1\",\"level\":4,\"time\":1700000000000,\"message\":\"" + Base64("hi all") + "\"}");
         Transform tip = MainChatController.Instance.transform.Find("Info/ChatPanel/ChatItem");
         Assert.Equal("Bob", tip.Find("NameLabel").GetComponent<UILabel>().text);
-        Push("{\"type\":2,\"gpId\":\"" + PlayerInfo.GetInstance().GetGpId() + "\",\"name\":\"me\",\"icon\":\"1\",\"level\":1,\"time\":1700000001000,\"message\":\"" + Base64("mine") + "\"}");
+        session_.Push("{\"type\":2,\"gpId\":\"" + PlayerInfo.GetInstance().GetGpId() + "\",\"name\":\"me\",\"icon\":\"1\",\"level\":1,\"time\":1700000001000,\"message\":\"" + Base64("mine") + "\"}");
         Assert.Equal(count + 1, ChatManager.Instance.WorldChatList.Count);
 
         OpenChat();
@@ -183,7 +183,7 @@ public class SocialTests
     public void MailPushedIsMarkedListedReadAndItsRewardClaimed()
     {
         int coins = KnapsackManager.Instance.GetItemNum(101);
-        Push(Mail("g1", "Gift", 3600, "{\"type\":101,\"num\":50}"));
+        session_.Push(Mail("g1", "Gift", 3600, "{\"type\":101,\"num\":50}"));
         OpenChat();
         Assert.NotNull(GameSession.Find(Chat + "MailMessageNotify"));
         GameSession.Click(Chat + "ChatTabMail");
@@ -257,7 +257,7 @@ public class SocialTests
     public void FriendsGetAFlowerOnlyWhenThePlayerHasOneAndARecommendedPlayerIsAdded()
     {
         const string panel = GameSession.Anchor + "FriendTabPanel/";
-        Push(Friend(1, "20011", "Dan", 1));
+        session_.Push(Friend(1, "20011", "Dan", 1));
         // The island's characters are listed first.
         string friends = panel + "Window_Friend/Window_Friend_Grid/" + FriendManager.Instance.GetNpcCount().ToString("D2") + "/";
         GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/BLGrid/202");
@@ -293,7 +293,7 @@ public class SocialTests
         {
             session_.Server.SetReply(21196, null);
             session_.Server.SetReply(21192, null);
-            Push(Friend(4, "20011", "Dan", 1) + "," + Friend(4, "20012", "Eve", 1));
+            session_.Push(Friend(4, "20011", "Dan", 1) + "," + Friend(4, "20012", "Eve", 1));
             GameSession.Click(panel + "CloseBtn");
             Assert.True(GameSession.RunUntil(() => GameSession.Find(panel) == null));
         }
@@ -366,7 +366,7 @@ public class SocialTests
     {
         const string panel = GameSession.Anchor + "FriendTabPanel/";
         const string visit = GameSession.Anchor + "VisitPanel/FrontPanel/";
-        Push(Friend(1, "20021", "Fay", 1));
+        session_.Push(Friend(1, "20021", "Fay", 1));
         session_.Server.SetReply(20009, Json("{\"userInfo\":{\"gpId\":\"20021\",\"name\":\"Fay\",\"icon\":\"1\",\"playerLevel\":7,\"areaInfo\":[],\"collectInfo\":[],"
             + "\"buildingInfo\":[{\"id\":9,\"configId\":2000,\"position\":{\"x\":2,\"y\":0,\"z\":2},\"euler\":0,\"createFlag\":true,\"buildEndTime\":0,\"info\":{}}]}}"));
         // The player's island, all placed.
@@ -402,7 +402,7 @@ public class SocialTests
         finally
         {
             session_.Server.SetReply(20009, null);
-            Push(Friend(4, "20021", "Fay", 1));
+            session_.Push(Friend(4, "20021", "Fay", 1));
         }
     }
 
@@ -421,13 +421,13 @@ public class SocialTests
         Assert.Equal("20031", (string)session_.Server.Received(21192)[sent]["friendId"]);
         Assert.Equal(1, (int)session_.Server.Received(21192)[sent]["type"]);
 
-        Push(Friend(1, "20031", "Gil", 2));
+        session_.Push(Friend(1, "20031", "Gil", 2));
         FakePlayerController.Create(new FakePlayerInfo(BJFramework.JsonUtility.ToObjectFromJS("{\"gpId\":\"20031\",\"name\":\"Gil\",\"icon\":\"1\",\"level\":5}")));
         GameSession.Run(0.1f);
         Assert.NotNull(GameSession.Find(panel + "IsFriend/VisitBtn1"));
         Assert.Null(GameSession.Find(panel + "IsnotFriend"));
         FakePlayerController.Instance.GetComponent<UIComponent>().End();
-        Push(Friend(4, "20031", "Gil", 2));
+        session_.Push(Friend(4, "20031", "Gil", 2));
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "FakePlayerPanel") == null));
     }
 }

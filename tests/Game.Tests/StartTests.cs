@@ -52,4 +52,17 @@ public class StartTests : Sandbox
         Assert.False(string.IsNullOrEmpty(PlayerInfo.GetInstance().GetGpId()));
         Assert.Equal("Player" + PlayerInfo.GetInstance().GetGpId(), PlayerInfo.GetInstance().GetName());
     }
+
+    [Fact]
+    public void ANewerVersionOnTheServerOffersTheUpdateAndCancelGoesOnToTheLogIn()
+    {
+        Server.SetReply(304, new System.Text.Json.Nodes.JsonObject { ["versionCode"] = PlatformMetaData.Instance.versionCode + 1, ["force"] = 0 });
+        Scenes.Load("SystemStartup");
+        Assert.True(GameSession.RunUntil(() => GameObject.Find("/UI Root/Camera/InfoDlg") != null), "no update prompt");
+        Assert.Equal("A new version is available.", GameObject.Find("/UI Root/Camera/InfoDlg/info_content_label").GetComponent<UILabel>().text);
+        Assert.Null(GameObject.Find(Anchor + "UserLoginPanel"));
+
+        UICamera.Click(GameObject.Find("/UI Root/Camera/InfoDlg/DlgGrid/close_btn"));
+        Assert.True(GameSession.RunUntil(() => GameObject.Find(Anchor + "UserLoginPanel/RegisterBtn") != null), "the log-in did not follow");
+    }
 }

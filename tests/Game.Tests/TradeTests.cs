@@ -319,7 +319,7 @@ public class TradeTests
             Assert.Equal("15", SlotText(column, "Info_Sold/Info_Sold_Price"));
 
             // The server tells of the sale; the slot offers its coins.
-            Push("{\"type\":6,\"columnId\":" + column + "}");
+            game_.Push("{\"type\":6,\"columnId\":" + column + "}");
             GameSession.Run(0.1f);
             Assert.Equal("15", SlotText(column, "Info_Collect/Info_Collect_Label"));
             Click(Slot(column).Find("Info_Btn"));
@@ -541,7 +541,7 @@ public class TradeTests
             Assert.False(UICamera.Click(first.Find("Info_Btn").gameObject));
 
             // The server tells of an order sold to someone else (push 8): it shows sold out.
-            Push("{\"type\":8,\"gpId\":\"seller-3\",\"columnId\":3,\"time\":" + (now + 600) + "}");
+            game_.Push("{\"type\":8,\"gpId\":\"seller-3\",\"columnId\":3,\"time\":" + (now + 600) + "}");
             GameSession.Run(0.1f);
             Assert.True(third.Find("Info_SoldOut").gameObject.activeSelf);
             Assert.False(UICamera.Click(third.Find("Info_Btn").gameObject));
