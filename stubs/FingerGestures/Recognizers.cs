@@ -1,11 +1,12 @@
 // Stands in for FingerGestures' recognisers: components that watch the pointer (the engine's Input),
 // raise FingerGestures.OnGestureEvent and send EventMessageName with the gesture to their object.
+// The pinch watches two fingers of the touch screen (Input's touches).
 using UnityEngine;
 
 public abstract class GestureRecognizer : MonoBehaviour
 {
     // Pixels the pointer may move before a press becomes a drag.
-    protected const float MoveTolerance = 5;
+    protected internal const float MoveTolerance = 5;
     // Seconds a still press takes to become a long press.
     protected const float LongPressTime = 1;
 
@@ -16,10 +17,20 @@ public abstract class GestureRecognizer : MonoBehaviour
     protected Vector2 startPosition, lastPosition;
     protected float startTime;
 
+    // The touch filter is asked each frame: a finger it refuses is up for the recognisers, and one
+    // it lets through again (say, once a dragged NGUI item stops covering it) presses anew there.
     void Update()
     {
         Vector2 position = Input.mousePosition;
-        if (Input.GetMouseButtonDown(0) && FingerGestures.Accepts(0, position))
+        bool held = Input.GetMouseButton(0) && FingerGestures.Accepts(0, position);
+        // A release and a new press in one frame: the release comes first.
+        if (down && (!held || Input.GetMouseButtonUp(0)))
+        {
+            down = false;
+            OnHold(position);
+            OnRelease(position);
+        }
+        if (held && !down)
         {
             down = true;
             startPosition = lastPosition = position;
@@ -27,16 +38,10 @@ public abstract class GestureRecognizer : MonoBehaviour
             raycast = FingerGestures.Raycast(position);
             OnPress();
         }
-        if (!down)
+        if (down)
         {
-            return;
-        }
-        OnHold(position);
-        lastPosition = position;
-        if (Input.GetMouseButtonUp(0))
-        {
-            down = false;
-            OnRelease(position);
+            OnHold(position);
+            lastPosition = position;
         }
     }
 
@@ -154,5 +159,39 @@ public class DragRecognizer : GestureRecognizer
             dragging = false;
             Send(new DragGesture { Phase = ContinuousGesturePhase.Ended }, position);
         }
+    }
+}
+
+// Two fingers moving apart or together: each change of their distance, once past MoveTolerance.
+public class PinchRecognizer : MonoBehaviour
+{
+    public string EventMessageName = "OnPinch";
+
+    bool down, pinching;
+    float startDistance, lastDistance;
+
+    void Update()
+    {
+        bool held = Input.touchCount == 2 && FingerGestures.Accepts(0, Input.GetTouch(0).position) && FingerGestures.Accepts(1, Input.GetTouch(1).position);
+        float distance = held ? Vector2.Distance(Input.GetTouch(0).position, Input.GetTouch(1).position) : 0;
+        if (held && !down)
+        {
+            down = true;
+            pinching = false;
+            startDistance = lastDistance = distance;
+        }
+        if (!held)
+        {
+            down = false;
+            return;
+        }
+        pinching |= Mathf.Abs(distance - startDistance) > GestureRecognizer.MoveTolerance;
+        if (pinching && distance != lastDistance)
+        {
+            PinchGesture gesture = new PinchGesture { Delta = distance - lastDistance };
+            FingerGestures.Raise(gesture);
+            gameObject.SendMessage(EventMessageName, gesture, SendMessageOptions.DontRequireReceiver);
+        }
+        lastDistance = distance;
     }
 }

@@ -1,4 +1,6 @@
-// Stands in for NGUI's UIDragDropItem and UIDragDropRoot: an item that follows a drag, held under the drag root meanwhile.
+// Stands in for NGUI's UIDragDropItem and UIDragDropRoot: an item that follows a drag of the pointer (UICamera's
+// OnDragStart, OnDrag, OnDragEnd), held under the drag root meanwhile with its collider off, so that the
+// pointer finds what lies under it, and dropped on the object under the pointer.
 using UnityEngine;
 
 public class UIDragDropItem : MonoBehaviour
@@ -12,11 +14,15 @@ public class UIDragDropItem : MonoBehaviour
     void Awake() { mTrans = transform; }
 
     protected virtual void OnPress(bool isPressed) { mPressed = isPressed; }
+    void OnDragStart() { if (mPressed) StartDragging(); }
+    void OnDrag(Vector2 delta) { if (mDragging) OnDragDropMove(delta); }
+    void OnDragEnd() { StopDragging(UICamera.hoveredObject); }
 
     public virtual void StartDragging()
     {
         if (!interactable || mDragging) return;
         mDragging = true;
+        SetCollider(false);
         mParent = mTrans.parent;
         if (UIDragDropRoot.root != null) mTrans.parent = UIDragDropRoot.root;
     }
@@ -34,8 +40,15 @@ public class UIDragDropItem : MonoBehaviour
     protected virtual void OnDragDropRelease(GameObject surface)
     {
         mDragging = false;
+        SetCollider(true);
         if (mParent != null) mTrans.parent = mParent;
         OnDragDropEnd();
+    }
+
+    void SetCollider(bool on)
+    {
+        Collider c = GetComponent<Collider>();
+        if (c != null) c.enabled = on;
     }
 
     // Called once a drag is over; for subclasses to extend.

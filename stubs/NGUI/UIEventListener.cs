@@ -8,12 +8,13 @@ public class UIEventListener : MonoBehaviour
 
     public VoidDelegate onClick;
     public BoolDelegate onPress;
-    // Drags are not delivered by this program's pointer (Player clicks only): kept as set.
     public VoidDelegate onDragStart;
     public VoidDelegate onDragOver;
 
     void OnClick() { if (onClick != null) onClick(gameObject); }
     void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
+    void OnDragStart() { if (onDragStart != null) onDragStart(gameObject); }
+    void OnDragOver(GameObject dragged) { if (onDragOver != null) onDragOver(gameObject); }
 
     public void AddClick(EventDelegate.Callback callback) { onClick += go => callback(); }
 
