@@ -28,6 +28,7 @@ namespace Base
 		{
 			Instance = this;
 			EventNotificationCenter.GetInstance().AddListener("build_init_finish", BuildFinish);
+			EventNotificationCenter.GetInstance().AddListener("Guide_Manager_Init2", StartGuide);
 		}
 
 		public void OnChangeScene()
@@ -354,6 +355,7 @@ namespace Base
 		{
 			base.Clear();
 			EventNotificationCenter.GetInstance().RemoveListener("build_init_finish", BuildFinish);
+			EventNotificationCenter.GetInstance().RemoveListener("Guide_Manager_Init2", StartGuide);
 		}
 
 		private void OnProduceFinish(JsonValue json)

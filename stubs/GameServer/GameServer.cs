@@ -27,6 +27,8 @@ public class GameServer
     private readonly Dictionary<string, JsonObject> roles_ = new Dictionary<string, JsonObject>();
     private readonly Dictionary<string, List<int>> userAreas_ = new Dictionary<string, List<int>>();
     private int nextId_ = 10000;
+    // the role whose request is being answered (its gpId, beside the batch)
+    private string gpId_;
     // code -> fields a test gives its replies; every request's code and fields, in order
     private readonly Dictionary<short, JsonObject> replies_ = new Dictionary<short, JsonObject>();
     private readonly List<KeyValuePair<short, JsonObject>> received_ = new List<KeyValuePair<short, JsonObject>>();
@@ -147,6 +149,7 @@ public class GameServer
     /// <summary>Codes from 0 up carry their fields in "root"; a "root" array is a batch.</summary>
     private JsonObject Answer(short code, JsonObject body)
     {
+        gpId_ = Str(body, "gpId");
         JsonNode root = code >= 0 ? body["root"] : body;
         if (root is JsonArray batch)
         {
@@ -285,6 +288,19 @@ public class GameServer
                 reply["token"] = (string)role["token"];
                 reply["gameProfile"] = role["gameProfile"].DeepClone();
                 break;
+            case 20011: // a guide done, kept in the role's profile for its next log-in
+                JsonObject profile = Profile();
+                (profile["guideInfo"] ??= new JsonArray()).AsArray().Add(new JsonObject
+                {
+                    ["guideId"] = Int(req, "guideId"), ["guideStep"] = Int(req, "guideStep"), ["guideIsEnd"] = Int(req, "guideIsEnd")
+                });
+                break;
+            case 20012: // the role's name, unless the reply refuses it
+                if ((int)reply["sc"] == 0)
+                {
+                    Profile()["name"] = Str(req, "name");
+                }
+                break;
         }
         return reply;
     }
@@ -328,6 +344,19 @@ public class GameServer
             reply["loginAccounts"] = new JsonArray(new JsonObject { ["accountType"] = int.Parse(found[2]), ["account"] = account });
         }
         return reply;
+    }
+
+    /// <summary>The profile of the role whose request is answered (a new one, kept nowhere, if none).</summary>
+    private JsonObject Profile()
+    {
+        foreach (JsonObject role in roles_.Values)
+        {
+            if ((string)role["gameProfile"]["gpId"] == gpId_)
+            {
+                return role["gameProfile"].AsObject();
+            }
+        }
+        return new JsonObject();
     }
 
     private void AddArea(string uid, int areaId)

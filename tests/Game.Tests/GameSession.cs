@@ -12,7 +12,7 @@ using Xunit;
 /// <summary>
 /// One logged-in game shared by the job tests of the "Game" collection: the server stand-in runs
 /// in-process, and the first scene is run as Player runs it, through registering a new account and
-/// Start, into MainScene with the new role's profile.
+/// Start, into MainScene with the new role's profile, and through the guide that names it.
 /// </summary>
 public class GameSession : Sandbox
 {
@@ -33,7 +33,17 @@ public class GameSession : Sandbox
         Require(RunUntil(() => Find("/UI Root/LoginPanel/InfoObj/StartGameBtn") != null), "the Start button");
         Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
         Require(RunUntil(() => Find("/UI Root/LoginPanel") == null), "MainScene");
+        // The new role is led by the guide: its greeting, read, goes on to the name panel, whose confirm ends it.
+        Require(RunUntil(() => Find(Guide + "GuideDialog/NPCLeft/NPCLeftDialog") != null), "the guide");
+        Run(2);
+        Click(Guide + "GuideDialog/NPCLeft/NPCLeftDialog");
+        Require(RunUntil(() => Find(Guide + "Guide2DPoint/RoundWrapper/ConfirmBtn") != null), "the name panel");
+        Type("/UI Root/Camera/TestProfileCreatePanel/BG_Name", "Captain");
+        Click(Guide + "Guide2DPoint/RoundWrapper/ConfirmBtn");
+        Require(RunUntil(() => Find("/UI Root/Camera/GuideController") == null), "the guide's end");
     }
+
+    public const string Guide = "/UI Root/Camera/GuideController/";
 
     /// <summary>One good of each type: diamonds (0), coins (1), the week card (2), the month card (3) and the fund (4).</summary>
     public const string Goods = @"{""goods"": [

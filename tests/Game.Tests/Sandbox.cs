@@ -24,7 +24,8 @@ public class Sandbox : IDisposable
         PlatformMetaData.Instance.slbPort = Server.Port;
     }
 
-    public virtual void Dispose()
+    /// <summary>The program quits: its requests in flight, its world and the listeners it added go; the folder and the server stay.</summary>
+    public void Quit()
     {
         ExecutionManager.GetInstance().Clear();
         AsyncExecutionManager.GetInstance().Clear();
@@ -36,6 +37,11 @@ public class Sandbox : IDisposable
         }
         // The guide's event hook, which subscribes once per process, goes with its listeners.
         typeof(Base.GuideEventHandler).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+
+    public virtual void Dispose()
+    {
+        Quit();
         PlatformMetaData.Instance.slbPort = slbPort_;
         Server.Stop();
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", null);

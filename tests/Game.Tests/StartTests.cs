@@ -1,11 +1,13 @@
 using System;
+using System.Text.Json.Nodes;
 using Base;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The start as Player runs it: the first scene, the log-in states against the server stand-in, a
-/// new account registered on the log-in screen, and the role logged into MainScene.
+/// new account registered on the log-in screen, the role logged into MainScene, and the guide that
+/// leads a new role to its name.
 /// </summary>
 [Collection("Engine")]
 public class StartTests : Sandbox
@@ -51,5 +53,84 @@ public class StartTests : Sandbox
         Assert.NotNull(BuildingManager.Instance.GetBuildingConfigByID(8000));
         Assert.False(string.IsNullOrEmpty(PlayerInfo.GetInstance().GetGpId()));
         Assert.Equal("Player" + PlayerInfo.GetInstance().GetGpId(), PlayerInfo.GetInstance().GetName());
+    }
+
+    [Fact]
+    public void ANewRoleIsLedByTheGuideToNameItselfAndOnceTheGuideHasEndedIsNotLedAgain()
+    {
+        const string Start = "/UI Root/LoginPanel/InfoObj/StartGameBtn";
+        const string Greeting = GameSession.Guide + "GuideDialog/NPCLeft/NPCLeftDialog";
+        const string Confirm = GameSession.Guide + "Guide2DPoint/RoundWrapper/ConfirmBtn";
+        const string Name = "/UI Root/Camera/TestProfileCreatePanel/BG_Name";
+        const string Again = "/UI Root/Camera/TestProfileCreatePanel/ConfirmBtn";
+        const string Tip = "/UI Root/Camera/WeakTipPanel/weaktip_text_label";
+        const string Front = Anchor + "MainPanel/FrontPanel/";
+        Scenes.Load("SystemStartup");
+        GameSession.WaitFor(Anchor + "UserLoginPanel/RegisterBtn");
+        GameSession.Click(Anchor + "UserLoginPanel/RegisterBtn");
+        Register("alice", "secret1");
+        GameSession.WaitFor(Start);
+        GameSession.Click(Start);
+
+        // On the island a guide hand greets the captain over the hidden HUD; the first click shows
+        // the whole line, the next goes on to the name panel, under the shade, its confirm lifted
+        // above it with the step's text.
+        GameSession.WaitFor(Greeting);
+        Assert.True(GameSession.Find(Front).GetComponent<UIPanel>().alpha < 0.1f);
+        GameSession.Click(Greeting);
+        Assert.Equal("Welcome to your island, captain!", GameSession.Text(Greeting + "/NPCLeftDialogContent"));
+        Assert.False(GameSession.Shown(Name));
+        GameSession.Click(Greeting);
+        GameSession.WaitFor(Confirm);
+        Assert.True(GameSession.Shown(GameSession.Guide + "BG"));
+        Assert.Equal("Name your captain, then confirm.", GameSession.Text(GameSession.Guide + "Guide2DPoint/Content/ContentDown"));
+        Assert.False(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
+        // The step's camera glides to the task's building, to the middle of the screen; a pinch leaves the zoom.
+        Transform factory = BuildingManager.Instance.GetBuildingsByConfigId(1000)[0].transform;
+        Assert.True(GameSession.RunUntil(() => Vector2.Distance(Camera.main.WorldToScreenPoint(factory.position), new Vector2(Screen.width, Screen.height) / 2) < 1), "the camera did not reach the building");
+        float zoom = MultiTouch.Instance.cameraMove.CurViewSize;
+        MultiTouch.Instance.OnPinch1(new PinchGesture { Delta = 100 });
+        Assert.Equal(zoom, MultiTouch.Instance.cameraMove.CurViewSize);
+
+        // A bad name is refused here, and the confirm, clicked, is back on the panel; a name the
+        // server refused is not sent again.
+        GameSession.Type(Name, "Anna B");
+        GameSession.Click(Confirm);
+        Assert.Equal("Letters and digits only.", GameSession.Text(Tip));
+        Assert.Empty(Server.Received(20012));
+        Server.SetReply(20012, new JsonObject { ["sc"] = 1020 });
+        GameSession.Type(Name, "Anna");
+        GameSession.Click(Again);
+        Assert.True(GameSession.RunUntil(() => GameSession.Shown(Tip) && GameSession.Text(Tip) == "That name is taken."), "no refusal");
+        GameSession.Click(Again);
+        GameSession.Run(0.5f);
+        Assert.Single(Server.Received(20012));
+        Assert.Empty(Server.Received(20011));
+
+        // Another name is the role's, and the guide ends; the HUD is back, takes clicks and shows the name.
+        Server.SetReply(20012, null);
+        GameSession.Type(Name, "Bella");
+        GameSession.Click(Again);
+        GameSession.WaitGone("/UI Root/Camera/GuideController");
+        Assert.Equal("Bella", (string)Server.Received(20012)[^1]["name"]);
+        Assert.Equal(1, (int)Server.Received(20012)[^1]["isGuide"]);
+        Assert.Equal(1, (int)Server.Received(20011)[0]["guideId"]);
+        Assert.Equal(1, (int)Server.Received(20011)[0]["guideIsEnd"]);
+        Assert.False(GameSession.Shown(Name));
+        Assert.Equal(1f, GameSession.Find(Front).GetComponent<UIPanel>().alpha);
+        GameSession.Click(Front + "TL_Icon_Panel/IconPrefab");
+        GameSession.WaitFor(Anchor + "PlayerInfoPanel/Info/Name_Label");
+        Assert.Equal("Bella", GameSession.Text(Anchor + "PlayerInfoPanel/Info/Name_Label"));
+
+        // The program started again on the same folder and server: the role logs in with its name and no guide.
+        Quit();
+        Scenes.Load("SystemStartup");
+        GameSession.WaitFor(Start);
+        GameSession.Click(Start);
+        Assert.True(GameSession.RunUntil(() => !GameSession.Shown("/UI Root/LoginPanel") && CloudAnimationController.Instance == null), "not in MainScene");
+        GameSession.Run(1);
+        Assert.False(GameSession.Shown("/UI Root/Camera/GuideController"));
+        Assert.Equal("Bella", PlayerInfo.GetInstance().GetName());
+        Assert.True(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
     }
 }
