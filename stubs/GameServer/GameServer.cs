@@ -186,6 +186,8 @@ public class GameServer
     {
         received_.Add(new KeyValuePair<short, JsonObject>(code, (JsonObject)req.DeepClone()));
         JsonObject reply = new JsonObject { ["sc"] = 0 };
+        JsonObject fields;
+        replies_.TryGetValue(code, out fields);
         switch (code)
         {
             case 304: // version check: the client's own version, so no update is offered
@@ -303,15 +305,14 @@ public class GameServer
                     ["guideId"] = Int(req, "guideId"), ["guideStep"] = Int(req, "guideStep"), ["guideIsEnd"] = Int(req, "guideIsEnd")
                 });
                 break;
-            case 20012: // the role's name, unless the reply refuses it
-                if ((int)reply["sc"] == 0)
+            case 20012: // the role's name, unless the reply given refuses it
+                if (fields == null || Int(fields, "sc") == 0)
                 {
                     Profile()["name"] = Str(req, "name");
                 }
                 break;
         }
-        JsonObject fields;
-        if (replies_.TryGetValue(code, out fields))
+        if (fields != null)
         {
             Over(reply, fields);
         }
