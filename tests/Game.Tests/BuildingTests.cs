@@ -410,7 +410,7 @@ public class BuildingTests : IDisposable
         Assert.NotNull(ShownFlash());
         UICamera.Click(ShownFlash());
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ResListPanel") != null));
-        Assert.Equal(LanguageTool.GetText("no_enough_money"), GameSession.Text(GameSession.Anchor + "ResListPanel/Title"));
+        Assert.Equal("Not enough diamonds", GameSession.Text(GameSession.Anchor + "ResListPanel/Title"));
         GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ResListPanel") == null));
         KnapsackManager.Instance.Reward(102, diamonds);
@@ -472,7 +472,7 @@ public class BuildingTests : IDisposable
         DragOver(Tool + "DragContainer/ArcGrid", 0, field);
         ClockNow();
         Assert.True(GameSession.RunUntil(() => GameSession.Find(Tip) != null));
-        Assert.Equal(string.Format(LanguageTool.GetText("warehouse_tip_title"), LanguageTool.GetText("warehouse_title_8000")), GameSession.Text(Tip + "Title"));
+        Assert.Equal("Warehouse is full", GameSession.Text(Tip + "Title"));
         Assert.Equal(wheat, Num(1001));
         Assert.Equal(ProductionState.Finish, ((ProductionBuildingData)field.data).CurrentState);
         Assert.DoesNotContain(game_.Sent(21004), c => (int)c["type"] == 2 && (int)c["buildIdList"][0] == field.ID);

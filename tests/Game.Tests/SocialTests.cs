@@ -267,7 +267,7 @@ public class SocialTests
 
         ClearTips();
         GameSession.Click(friends + "FriendType1/FriendType1_FlowerBtn");
-        Assert.Equal("friend_flower_not_enough", Tip());
+        Assert.Equal("You have no roses left.", Tip());
         KnapsackManager.Instance.Reward(BaseKnapsackType.Flower, 1);
         GameSession.Click(friends + "FriendType1/FriendType1_FlowerBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(friends + "FriendType1/FriendType1_FlowerHasBtn") != null));

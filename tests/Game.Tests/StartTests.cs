@@ -35,6 +35,11 @@ public class StartTests : Sandbox
             GameObject.Find("/UI Root/Camera/WeakTipPanel/weaktip_text_label").GetComponent<UILabel>().text);
         Assert.False(SessionManager.GetInstance().HasLoginId());
 
+        // The server refuses a space in the account (1061) and the tip says so.
+        Register("al ice", "secret1");
+        Assert.True(GameSession.RunUntil(() => GameSession.LastTip() == "The account name cannot contain spaces."));
+        Assert.False(SessionManager.GetInstance().HasLoginId());
+
         Register("alice", "secret1");
         Assert.True(GameSession.RunUntil(() => GameObject.Find("/UI Root/LoginPanel/InfoObj/StartGameBtn") != null));
         Assert.Equal("alice", GameObject.Find("/UI Root/LoginPanel/InfoObj/AccountLabel").GetComponent<UILabel>().text);

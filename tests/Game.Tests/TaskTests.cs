@@ -39,20 +39,20 @@ public class TaskTests
         GameSession.Click(list);
         // The line's talk, two lines, then the line is taken.
         WaitFor(talk + "NextBtn");
-        Assert.Equal("task_talk_1", GameSession.Text(talk + "NpcLeft/ContentLabel"));
+        Assert.Equal("Captain, our goods need a home.", GameSession.Text(talk + "NpcLeft/ContentLabel"));
         GameSession.Click(talk + "NextBtn");
-        Assert.Equal("task_talk_2", GameSession.Text(talk + "NpcRight/ContentLabel"));
+        Assert.Equal("A warehouse would keep them safe.", GameSession.Text(talk + "NpcRight/ContentLabel"));
         GameSession.Click(talk + "NextBtn");
         WaitFor(info + "Btn");
         Assert.True(GameSession.RunUntil(() => game_.Server.Received(21305).Count == 1));
-        Assert.Equal("main_task_title_101", GameSession.Text(info + "Title"));
+        Assert.Equal("A place for goods", GameSession.Text(info + "Title"));
         Assert.Equal("1/1", GameSession.Text(info + "UnitGrid/00/PB"));
 
         GameSession.Click(info + "Btn");
         WaitFor(talk + "NextBtn");
         GameSession.Click(talk + "NextBtn");
         // The next group of the line opens in its own detail screen.
-        Assert.True(GameSession.RunUntil(() => Shown(info + "Title") && GameSession.Text(info + "Title") == "main_task_title_102"));
+        Assert.True(GameSession.RunUntil(() => Shown(info + "Title") && GameSession.Text(info + "Title") == "Diamond deal"));
         Assert.Equal(coins + 100, KnapsackManager.Instance.GetCoin());
         Assert.Equal("0/5", GameSession.Text(info + "UnitGrid/00/PB"));
         Assert.True(Shown(info + "ConfirmBtn"));
@@ -70,10 +70,10 @@ public class TaskTests
         // As the task building's tap opens it.
         TaskPanelController.Create();
         WaitFor(daily + "Task_Grid/00/Anim/GetBtn");
-        Assert.Equal("daily_task_1", GameSession.Text(daily + "Task_Grid/00/Anim/Name"));
+        Assert.Equal("Stock up", GameSession.Text(daily + "Task_Grid/00/Anim/Name"));
         Assert.Equal("1", GameSession.Text(daily + "Btn_Notify_Value"));
         // The unfinished task shows its progress and no claim.
-        Assert.Equal("daily_task_2", GameSession.Text(daily + "Task_Grid/01/Anim/Name"));
+        Assert.Equal("Big spender", GameSession.Text(daily + "Task_Grid/01/Anim/Name"));
         Assert.False(Shown(daily + "Task_Grid/01/Anim/GetBtn"));
         Assert.True(Shown(daily + "Task_Grid/01/Anim/ProgressBar"));
 
@@ -111,13 +111,13 @@ public class TaskTests
 
         TaskPanelController.Create();
         WaitFor(ach + "Task_Grid/00/Anim/GetBtn");
-        Assert.Equal("ach_task_1", GameSession.Text(ach + "Task_Grid/00/Anim/Name"));
+        Assert.Equal("New captain", GameSession.Text(ach + "Task_Grid/00/Anim/Name"));
         // The next of the chain waits for this one's claim.
         Assert.False(Shown(ach + "Task_Grid/01"));
         Assert.False(Shown(ach + "TaskPB/TaskPB_End/Effect"));
 
         GameSession.Click(ach + "Task_Grid/00/Anim/GetBtn");
-        Assert.True(GameSession.RunUntil(() => Shown(ach + "Task_Grid/00/Anim/Name") && GameSession.Text(ach + "Task_Grid/00/Anim/Name") == "ach_task_2"));
+        Assert.True(GameSession.RunUntil(() => Shown(ach + "Task_Grid/00/Anim/Name") && GameSession.Text(ach + "Task_Grid/00/Anim/Name") == "Rising captain"));
         Assert.Equal("(1/5)", GameSession.Text(ach + "Task_Grid/00/Anim/ProgressValue"));
         Assert.Equal(diamonds + 2, KnapsackManager.Instance.GetDiamond());
         Assert.Equal(10, KnapsackManager.Instance.GetItemNum(100009));
@@ -132,7 +132,7 @@ public class TaskTests
         Assert.Equal("1", GameSession.Text(GameSession.Anchor + "RewardListPanel/RewardGrid/00/NumLabel"));
         GameSession.Click(GameSession.Anchor + "RewardListPanel/ConfirmBtn");
         Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetDiamond() == diamonds + 3));
-        Assert.Equal("task_step_2", GameSession.Text(ach + "TaskPB/TaskPB_End/NameLabel"));
+        Assert.Equal("30 points", GameSession.Text(ach + "TaskPB/TaskPB_End/NameLabel"));
         GameSession.Click(GameSession.Anchor + "TaskPanel/CloseBtn");
         WaitGone(GameSession.Anchor + "TaskPanel");
     }

@@ -116,7 +116,7 @@ public class TradeTests
         Assert.True(GameSession.RunUntil(() => TradeShipPanelController.Instance.TurnEnable()), "the page did not turn");
         foreach (Transform page in GameSession.Find(Ships + "Pages").transform)
         {
-            if (page.Find("NameLabel").GetComponent<UILabel>().text == "ship_item_" + shipId)
+            if (page.Find("NameLabel").GetComponent<UILabel>().text == GlobalFormat.ShipItemName(shipId))
             {
                 return page;
             }
@@ -136,7 +136,7 @@ public class TradeTests
         {
             Tap(b);
             WaitFor(Buy + "ConfirmBtn");
-            Assert.Equal("open_trade_port", GameSession.Text(Buy + "Title"));
+            Assert.Equal("Open the trade port", GameSession.Text(Buy + "Title"));
             Assert.Equal("200", GameSession.Text(Buy + "ResGrid/00/NumLabel"));
             GameSession.Click(Buy + "ConfirmBtn");
             Assert.True(GameSession.RunUntil(() => port.CurrentState == TradePortState.Free), "the port was not bought");
@@ -154,7 +154,7 @@ public class TradeTests
             // Its ten minutes are paid off in diamonds; the ship comes with three trips and an order.
             Tap(b);
             WaitFor(Buy + "ConfirmBtn");
-            Assert.Equal("trade_ship_create_imme", GameSession.Text(Buy + "Title"));
+            Assert.Equal("Finish the ship now", GameSession.Text(Buy + "Title"));
             int price = int.Parse(GameSession.Text(Buy + "ResGrid/00/NumLabel"));
             GameSession.Click(Buy + "ConfirmBtn");
             Assert.True(GameSession.RunUntil(() => port.CurrentState == TradePortState.Standby), "the ship was not finished");
@@ -202,7 +202,7 @@ public class TradeTests
             GameSession.Click(Trade + "DeliverBtn");
             WaitFor(Buy + "ConfirmBtn");
             // The one crop short, priced in diamonds.
-            Assert.Equal("lack_res_title", GameSession.Text(Buy + "Title"));
+            Assert.Equal("Not enough goods", GameSession.Text(Buy + "Title"));
             Assert.Equal("1", GameSession.Text(Buy + "ResGrid/00/NumLabel"));
             GameSession.Run(2);
             Assert.Equal(TradePortState.Standby, port.CurrentState);
@@ -240,7 +240,7 @@ public class TradeTests
             Assert.Matches("^(01:00:00|00:59:[0-9][0-9])$", GameSession.Text(Trade + "RefreshTimeLabel"));
             GameSession.Click(Trade + "ClearCdBtn");
             WaitFor(Buy + "ConfirmBtn");
-            Assert.Equal("trade_refresh_order", GameSession.Text(Buy + "Title"));
+            Assert.Equal("New order now", GameSession.Text(Buy + "Title"));
             int price = int.Parse(GameSession.Text(Buy + "ResGrid/00/NumLabel"));
             Assert.True(price > 0);
             GameSession.Click(Buy + "ConfirmBtn");
@@ -278,7 +278,7 @@ public class TradeTests
         GameSession.Click(Ships + "L_Btn");
         Click(ShipPage(1).Find("BuildBtn"));
         WaitFor(Dlg + "info_content_label");
-        Assert.Equal("build_ship_cover", GameSession.Text(Dlg + "info_content_label"));
+        Assert.Equal("You already have a ship. Build this one instead?", GameSession.Text(Dlg + "info_content_label"));
         GameSession.Click(Dlg + "info_close_btn");
         WaitGone(Dlg + "info_content_label");
         GameSession.Click(Ships + "CloseBtn");
@@ -301,7 +301,7 @@ public class TradeTests
         {
             Tap(b);
             WaitFor(Exchange + "Info_Sell");
-            Assert.Equal("exchange_free", SlotText(column, "Info_Free/Info_Free_Label"));
+            Assert.Equal("Empty", SlotText(column, "Info_Free/Info_Free_Label"));
             Click(Slot(column).Find("Info_Btn"));
             WaitFor(Putaway + "Info_PutBtn");
             // The crops' tab lists the ten crops held; half of them are offered at the middle price.
@@ -418,7 +418,7 @@ public class TradeTests
             WaitFor(Exchange + "Info_Sell");
             Click(Slot(column).Find("Info_Btn"));
             WaitFor(Buy + "ConfirmBtn");
-            Assert.Equal("exchange_cancel_tip", GameSession.Text(Buy + "Title"));
+            Assert.Equal("Take these goods off sale", GameSession.Text(Buy + "Title"));
             Assert.Equal("1", GameSession.Text(Buy + "ResGrid/00/NumLabel"));
             int sent = game_.Server.Received(21094).Count;
             GameSession.Click(Buy + "ConfirmBtn");
@@ -436,7 +436,7 @@ public class TradeTests
             WaitFor(Buy + "ConfirmBtn");
             GameSession.Click(Buy + "ConfirmBtn");
             WaitFor(Dlg + "info_content_label");
-            Assert.Equal("exchange_buy_sold_out", GameSession.Text(Dlg + "info_content_label"));
+            Assert.Equal("Someone bought it first.", GameSession.Text(Dlg + "info_content_label"));
             Assert.Equal(ExchangeState.SoldOut, market.GetCell(column).State);
             Assert.Equal("4", SlotText(column, "Info_Collect/Info_Collect_Label"));
             Assert.Equal(8, KnapsackManager.Instance.GetItemNum(1001));
@@ -472,7 +472,7 @@ public class TradeTests
             GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
             // Four diamonds: the lack of one is offered, and the column stays locked.
             WaitFor(Buy + "ConfirmBtn");
-            Assert.Equal("no_enough_money", GameSession.Text(Buy + "Title"));
+            Assert.Equal("Not enough diamonds", GameSession.Text(Buy + "Title"));
             Assert.Equal("1", GameSession.Text(Buy + "ResGrid/00/NumLabel"));
             GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
             WaitGone(Buy + "ConfirmBtn");
@@ -529,7 +529,7 @@ public class TradeTests
 
             Click(first.Find("Info_Btn"));
             WaitFor(Buy + "ConfirmBtn");
-            Assert.Equal("exchange_buy_tip", GameSession.Text(Buy + "Title"));
+            Assert.Equal("Buy these goods", GameSession.Text(Buy + "Title"));
             int sent = game_.Server.Received(21097).Count;
             GameSession.Click(Buy + "ConfirmBtn");
             Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins - 8), "not bought");
@@ -552,7 +552,7 @@ public class TradeTests
             WaitFor(Buy + "ConfirmBtn");
             GameSession.Click(Buy + "ConfirmBtn");
             WaitFor(Dlg + "info_content_label");
-            Assert.Equal("exchange_buy_sold_out", GameSession.Text(Dlg + "info_content_label"));
+            Assert.Equal("Someone bought it first.", GameSession.Text(Dlg + "info_content_label"));
             Assert.True(second.Find("Info_SoldOut").gameObject.activeSelf);
             Assert.Equal(coins - 8, KnapsackManager.Instance.GetCoin());
             GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
@@ -644,9 +644,9 @@ public class TradeTests
             GameSession.Click(WorldMap + "WorldMapSelectBtn");
             WaitFor(Select + "CloseBtn");
             GameSession.Click(Select + "ClipPanel/AtlanticBtn");
-            Assert.Equal("ocean_not_open", LastTip());
+            Assert.Equal("This ocean is not open yet.", LastTip());
             GameSession.Click(Select + "ClipPanel/PacificBtn");
-            Assert.Equal("is_cur_open", LastTip());
+            Assert.Equal("You are in this ocean.", LastTip());
             GameSession.Click(Select + "CloseBtn");
             WaitGone(Select + "CloseBtn");
             Assert.NotNull(OceanController.Instance);
@@ -747,7 +747,7 @@ public class TradeTests
             const string Small = GameSession.Anchor + "SmallMapPanel/Pacific/";
             GameSession.Click(WorldMap + "SmallMapBtn");
             WaitFor(Small + "Trade_1_TL/Trade_TL/NameLabel");
-            Assert.Equal("trade_island_1", GameSession.Text(Small + "Trade_1_TL/Trade_TL/NameLabel"));
+            Assert.Equal("Palm Island", GameSession.Text(Small + "Trade_1_TL/Trade_TL/NameLabel"));
             Assert.True(GameSession.Find(Small + "Trade_1_TL/Trade_TL/ResList/00/CD").GetComponent<UISprite>().fillAmount > 0.9f);
             Assert.NotNull(GameSession.Find(Small + "Ship"));
             GameSession.Click(GameSession.Anchor + "SmallMapPanel/CloseBtn");
@@ -864,7 +864,7 @@ public class TradeTests
             int restarts = game_.Server.Received(21455).Count;
             GameSession.Click(Air + "Info_Middle_Panel/Info_Middle_RestartBtn");
             WaitFor(Dlg + "info_content_label");
-            Assert.Equal("airship_tips_restart", GameSession.Text(Dlg + "info_content_label"));
+            Assert.Equal("Start the challenge again?", GameSession.Text(Dlg + "info_content_label"));
             GameSession.Click(Dlg + "DlgGrid/info_confirm_btn");
             WaitFor(GameSession.Anchor + "AirShipStartPanel/Info_StartBtn");
             Assert.Equal(restarts + 1, game_.Server.Received(21455).Count);
@@ -903,7 +903,7 @@ public class TradeTests
             // Another exploration waits for this find.
             GameManager.GetInstance().SetCurrentTime(GameManager.GetInstance().GetCurrentTime() + 3);
             GameSession.Click(WorldMap + "ExploreBtn");
-            Assert.Equal("explore_is_working", LastTip());
+            Assert.Equal("The ship is exploring.", LastTip());
 
             GameObject find = WorldMapManager.Instance.Explore.Entity;
             Assert.Equal(new Vector3(10, 0, 10), find.transform.localPosition);
@@ -994,7 +994,7 @@ public class TradeTests
             GameObject sailor = WorldMapManager.Instance.Explore.Entity;
             Tap(sailor);
             WaitFor(Panel + "HelpBtn");
-            Assert.True(GameSession.RunUntil(() => GameSession.Text(Panel + "TalkCtrl/Talk_Label") == "explore_help_1"), "the sailor says nothing");
+            Assert.True(GameSession.RunUntil(() => GameSession.Text(Panel + "TalkCtrl/Talk_Label") == "Captain, can you lend a hand?"), "the sailor says nothing");
             Assert.Equal("2/2", GameSession.Text(Panel + "Demand_Grid/00/NumLabel"));
             Assert.Equal("X20", GameSession.Text(Panel + "Reward_Grid/00/NumLabel"));
             int sent = game_.Server.Received(21607).Count;
@@ -1026,8 +1026,8 @@ public class TradeTests
         Assert.True(GameSession.RunUntil(() => GameSession.Find(Chooser + "AnimMaskPanel") == null), "the pages did not turn in");
         Transform left = GameSession.Find(Chooser + "C_L/C_L_Anchor/ShipScrpit").transform;
         Transform right = GameSession.Find(Chooser + "C_R/C_R_Anchor/ShipScrpit").transform;
-        Assert.Equal("ship_item_1", left.Find("NameLabel").GetComponent<UILabel>().text);
-        Assert.Equal("ship_item_2", right.Find("NameLabel").GetComponent<UILabel>().text);
+        Assert.Equal("Sloop", left.Find("NameLabel").GetComponent<UILabel>().text);
+        Assert.Equal("Schooner", right.Find("NameLabel").GetComponent<UILabel>().text);
         Assert.False(right.Find("SelectBtn").gameObject.activeSelf);
         Assert.True(right.Find("LockBtn").gameObject.activeSelf);
 
