@@ -123,7 +123,7 @@ class Program
     }
 
     // drag TARGET [SECONDS] -> TARGET: pressed over the first (held SECONDS first: a long press lifts a building),
-    // moved over frames to the second, let go there.
+    // moved over frames (4 pixels at most a frame, as a finger) to the second, let go there.
     static void Drag(string rest)
     {
         int arrow = rest.IndexOf("->");
@@ -137,12 +137,13 @@ class Program
         Vector3 start = Input.mousePosition;
         Input.PressMouse(0);
         Wait(hold);
-        for (int i = 1; i <= 10; i++)
+        int steps = Math.Max(10, (int)(Vector2.Distance(start, end) / 4));
+        for (int i = 1; i <= steps; i++)
         {
-            Input.mousePosition = Vector3.Lerp(start, end, i / 10f);
-            if (i == 10) UICamera.PointAt(over);
+            Input.mousePosition = Vector3.Lerp(start, end, (float)i / steps);
             Frame();
         }
+        UICamera.PointAt(over);
         Input.ReleaseMouse(0);
         Wait(0.1f);
     }

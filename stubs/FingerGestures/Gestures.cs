@@ -25,10 +25,12 @@ public abstract class Gesture
 
     internal GameObject StartObject;
 
-    // The object under the gesture's start point (null when the ray hit nothing).
+    // The object under the gesture's start point (null when the ray hit nothing). A gesture that starts over
+    // nothing but a mesh (the island's ground), as a drag out of an NGUI item does, selects the object under its
+    // current point instead, one after another as it comes over them.
     public GameObject Selection
     {
-        get { return StartObject; }
+        get { return StartObject == null || StartObject.GetComponent<Collider>() is MeshCollider ? Raycast.GameObject : StartObject; }
     }
 }
 

@@ -162,7 +162,7 @@ public class DragRecognizer : GestureRecognizer
     }
 }
 
-// Two fingers moving apart or together: each change of their distance, once past MoveTolerance.
+// Two fingers moving apart or together: each change of their distance, once it is past MoveTolerance.
 public class PinchRecognizer : MonoBehaviour
 {
     public string EventMessageName = "OnPinch";
@@ -189,9 +189,9 @@ public class PinchRecognizer : MonoBehaviour
         if (pinching && distance != lastDistance)
         {
             PinchGesture gesture = new PinchGesture { Delta = distance - lastDistance };
+            lastDistance = distance;
             FingerGestures.Raise(gesture);
             gameObject.SendMessage(EventMessageName, gesture, SendMessageOptions.DontRequireReceiver);
         }
-        lastDistance = distance;
     }
 }

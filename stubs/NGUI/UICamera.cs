@@ -81,14 +81,15 @@ public class UICamera : MonoBehaviour
     // Host side: the UI object the pointer is over, among those that share its place (null: none).
     public static void PointAt(GameObject go) { pointedAt = go; }
 
-    // The nearest collider on the ray through the screen point, or the one pointed at among the nearest.
+    // The nearest collider on the ray through the screen point, or the one pointed at among the nearest (within a
+    // unit: the screens stand 100 apart).
     static GameObject Raycast(Vector3 pos)
     {
         Camera cam = mainCamera;
         RaycastHit[] hits = cam == null ? new RaycastHit[0] : Physics.RaycastAll(cam.ScreenPointToRay(pos));
         if (hits.Length == 0) return null;
         foreach (RaycastHit hit in hits)
-            if (hit.distance <= hits[0].distance + 0.01f && hit.collider.gameObject == pointedAt) return pointedAt;
+            if (hit.distance <= hits[0].distance + 1f && hit.collider.gameObject == pointedAt) return pointedAt;
         return hits[0].collider.gameObject;
     }
 

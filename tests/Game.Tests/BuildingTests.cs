@@ -53,17 +53,7 @@ public class BuildingTests : IDisposable
     /// <summary>The pointer pressed on the building (held for a long press first when asked), dragged to the cell and let go.</summary>
     private static void Drag(Building b, int x, int z, bool longPress = false)
     {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(b));
-        Input.PressMouse(0);
-        GameSession.Run(longPress ? 1.6f : 0.05f);
-        Vector3 from = Input.mousePosition, to = Camera.main.WorldToScreenPoint(Ground(x, z));
-        for (int i = 1; i <= 5; i++)
-        {
-            Input.mousePosition = Vector3.Lerp(from, to, i / 5f);
-            Frames.Step(0.05f);
-        }
-        Input.ReleaseMouse(0);
-        GameSession.Run(0.1f);
+        GameSession.Drag(Camera.main.WorldToScreenPoint(Middle(b)), () => Camera.main.WorldToScreenPoint(Ground(x, z)), longPress ? 1.6f : 0.05f);
     }
 
     /// <summary>The HUD's build button, the tab and the card: the new building waits in the middle of the view to be placed.</summary>
@@ -174,10 +164,8 @@ public class BuildingTests : IDisposable
     /// <summary>The material dragged from the production screen and dropped on the queue's box.</summary>
     private static void DropMaterial(int box)
     {
-        UIDragDropItemListener material = GameSession.Find(Production + "Info_MaterialGrid/MaterialItem/ResSpr").GetComponent<UIDragDropItemListener>();
-        material.StartDragging();
-        material.StopDragging(GameSession.Find(Production + "Info_QueueGrid/Touch_Box" + box));
-        GameSession.Run(0.2f);
+        GameSession.Drag(GameSession.Find(Production + "Info_MaterialGrid/MaterialItem/ResSpr"), GameSession.Find(Production + "Info_QueueGrid/Touch_Box" + box));
+        GameSession.Run(0.1f);
     }
 
     private static void CloseProduction()
@@ -336,17 +324,7 @@ public class BuildingTests : IDisposable
     /// <summary>The tool's icon at the index dragged out and over the building, then dropped.</summary>
     private static void DragOver(string grid, int index, Building b)
     {
-        UIDragDropItemListener icon = GameSession.Find(grid).transform.GetChild(index).GetComponentInChildren<UIDragDropItemListener>();
-        icon.StartDragging();
-        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(b));
-        Input.PressMouse(0);
-        for (int i = 1; i <= 3; i++)
-        {
-            GameSession.Run(0.05f);
-            Input.mousePosition += new Vector3(4, 4, 0);
-        }
-        Input.ReleaseMouse(0);
-        icon.StopDragging(null);
+        GameSession.DragOver(GameSession.Find(grid).transform.GetChild(index).GetComponentInChildren<UIDragDropItemListener>().gameObject, b.gameObject);
     }
 
     [Fact]

@@ -128,6 +128,7 @@ public class GameSession : Sandbox
     public static void Tap(Vector3 world, float hold = 0.05f)
     {
         Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+        UICamera.PointAt(null);
         Input.PressMouse(0);
         Run(hold);
         Input.ReleaseMouse(0);
@@ -144,6 +145,62 @@ public class GameSession : Sandbox
     public static void Tap(GameObject go)
     {
         Tap(go.GetComponent<Collider>().bounds.center);
+    }
+
+    /// <summary>As Player aims at an object: a UI object where the UI camera shows it, a world object at the middle of its collider.</summary>
+    public static Vector3 OnScreen(GameObject go)
+    {
+        Collider c = go.GetComponent<Collider>();
+        Camera cam = go.GetComponentInParent<UIRoot>() != null ? UICamera.mainCamera : Camera.main;
+        return cam.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position);
+    }
+
+    /// <summary>
+    /// As Player's drag: the pointer pressed at the screen point from (over the UI object fromUI), held, moved
+    /// over frames (4 pixels at most a frame) to where to is on the screen and let go there (over the UI object toUI).
+    /// </summary>
+    public static void Drag(Vector3 from, Func<Vector3> to, float hold = 0.05f, GameObject fromUI = null, GameObject toUI = null)
+    {
+        Input.mousePosition = from;
+        UICamera.PointAt(fromUI);
+        Input.PressMouse(0);
+        Run(hold);
+        Vector3 end = to();
+        int steps = Math.Max(10, (int)(Vector2.Distance(from, end) / 4));
+        for (int i = 1; i <= steps; i++)
+        {
+            Input.mousePosition = Vector3.Lerp(from, end, (float)i / steps);
+            Frames.Step(0.05f);
+        }
+        UICamera.PointAt(toUI);
+        Input.ReleaseMouse(0);
+        Run(0.1f);
+    }
+
+    /// <summary>The object from dragged to the object to (each where Player aims at it).</summary>
+    public static void Drag(GameObject from, GameObject to)
+    {
+        Drag(OnScreen(from), () => OnScreen(to), 0.05f, from, to);
+    }
+
+    /// <summary>A tool's icon dragged down over the world object, to 4 pixels past its middle.</summary>
+    public static void DragOver(GameObject icon, GameObject target)
+    {
+        Drag(OnScreen(icon), () => OnScreen(target) + new Vector3(0, -4, 0), 0.05f, icon);
+    }
+
+    /// <summary>As Player's pinch: two fingers about the middle of the screen moved the pixels apart over frames, then lifted.</summary>
+    public static void Pinch(float pixels)
+    {
+        Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        for (int i = 0; i <= 5; i++)
+        {
+            Vector2 half = new Vector2(0, (200 + Math.Max(0, -pixels) + pixels * i / 5f) / 2);
+            Input.SetTouches(middle - half, middle + half);
+            Frames.Step(0.05f);
+        }
+        Input.SetTouches();
+        Frames.Step(0.05f);
     }
 
     /// <summary>Server messages (one or more, comma-separated), sent by the server with its next reply: a heartbeat's.</summary>

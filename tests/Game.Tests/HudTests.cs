@@ -201,14 +201,14 @@ public class HudTests
         Quaternion tilt = touch.transform.rotation;
         float start = view.localPosition.z;
         // 4 cm apart moves the view 2 units nearer; the drag slows with it and the marks grow.
-        touch.OnPinch1(new PinchGesture { Delta = 4 / 2.54f * 96 });
+        GameSession.Pinch(4 / 2.54f * 96);
         Assert.Equal(start + 2, view.localPosition.z, 3);
         Assert.Equal(35 + 2.75f * (30 - start - 2), touch.cameraMove.DragSensitive, 3);
         Assert.Equal(0.8f + 0.4f * (start + 2 - 10) / 20, mid.localScale.x, 3);
-        touch.OnPinch1(new PinchGesture { Delta = 100 / 2.54f * 96 });
+        GameSession.Pinch(100 / 2.54f * 96);
         Assert.Equal(touch.ViewSizeMax, view.localPosition.z);
         Assert.Equal(1.2f, mid.localScale.x, 3);
-        touch.OnPinch1(new PinchGesture { Delta = (start - touch.ViewSizeMax) * 2 / 2.54f * 96 });
+        GameSession.Pinch((start - touch.ViewSizeMax) * 2 / 2.54f * 96);
         Assert.Equal(start, view.localPosition.z, 3);
         touch.transform.rotation = tilt;
         touch.cameraMove.IsPinch = false;

@@ -97,18 +97,14 @@ public class LandTests
     /// <summary>The obstacle tapped, its tool's cost shown, and the tool's coin dragged onto it.</summary>
     private static string TapAndDragOnto(Obstacle o)
     {
+        Transform plane = MultiTouch.Instance.cameraMove.planeTrans;
+        Vector3 view = plane.localPosition;
         Tap(o.transform.position);
         string cost = GameSession.Text(Clear + "ClearObstacle_Res/NumLabel");
-        Input.mousePosition = Camera.main.WorldToScreenPoint(o.transform.position);
-        Input.PressMouse(0);
-        GameSession.Run(0.05f);
-        for (int i = 0; i < 5; i++)
-        {
-            Input.mousePosition += new Vector3(3, 0, 0);
-            Frames.Step(0.05f);
-        }
-        Input.ReleaseMouse(0);
-        GameSession.Run(0.2f);
+        GameSession.DragOver(GameSession.Find(Clear + "ClearObstacle_Res/Icon"), o.gameObject);
+        GameSession.Run(0.1f);
+        // The finger that goes on once the coin is let go pans the island: the view is put back for the tests after.
+        plane.localPosition = view;
         return cost;
     }
 

@@ -107,7 +107,7 @@ public class StartTests : Sandbox
         Transform factory = BuildingManager.Instance.GetBuildingsByConfigId(1000)[0].transform;
         Assert.True(GameSession.RunUntil(() => Vector2.Distance(Camera.main.WorldToScreenPoint(factory.position), new Vector2(Screen.width, Screen.height) / 2) < 1), "the camera did not reach the building");
         float zoom = MultiTouch.Instance.cameraMove.CurViewSize;
-        MultiTouch.Instance.OnPinch1(new PinchGesture { Delta = 100 });
+        GameSession.Pinch(100);
         Assert.Equal(zoom, MultiTouch.Instance.cameraMove.CurViewSize);
 
         // A bad name is refused here, and the confirm, clicked, is back on the panel; a name the
