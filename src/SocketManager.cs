@@ -293,6 +293,14 @@ public class SocketManager : MonoBehaviour
 
     private void ClearCommands()
     {
+        // A blocking command dropped here takes back the mask its Send added.
+        foreach (SocketNetCommand cc in commands)
+        {
+            if (cc.IsBlock())
+            {
+                LoadingMaskLayerController.LoadingMaskReduce();
+            }
+        }
         commands.Clear();
     }
 

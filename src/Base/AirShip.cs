@@ -531,8 +531,8 @@ namespace Base
 		}
 
 		/// <summary>
-		/// Rebuilds the empty state: timer stopped, islands and boxes removed, start panel shown
-		/// again.
+		/// Rebuilds the empty state: timer stopped, islands, boxes and an open box window removed,
+		/// start panel shown again.
 		/// </summary>
 		private void OnRestart(int times)
 		{
@@ -555,6 +555,7 @@ namespace Base
 			challengeItemList.Clear();
 			NGUITools.DestroyChildren(boxGrid.transform);
 			midPanel.gameObject.SetActive(false);
+			CloseBoxInfo();
 
 			ctrl = AirShipStartPanelController.Create(this.StartNextChallenge, this.End);
 		}

@@ -71,9 +71,6 @@ namespace Base
 
         public void End()
         {
-            // Detached before Destroy so the parent's layout no longer counts it during the rest
-            // of this frame.
-            this.transform.parent = null;
             GameObject.Destroy(this.gameObject);
         }
     }

@@ -16,7 +16,7 @@ public class MedalData
         {
             // A null or missing shop payload leaves the refresh count at 0 and the goods list
             // empty.
-            RefreshTimes = shopJson.Get("freshTimes").GetInt();
+            RefreshTimes = shopJson.Get("refreshTimes").GetInt();
             LoadShopData (shopJson.Get ("shopGoods"));
         }
 

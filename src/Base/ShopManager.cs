@@ -205,11 +205,13 @@ namespace Base
             }else if(shop == null)
             {
                 isPaying = false;
+                buyCallBack.Dequeue();
                 BJDebug.LogCG("Buy Fail: Error Order Id..");
             }
             else
             {
                 isPaying = false;
+                buyCallBack.Dequeue();
                 BJDebug.LogCG("Buy STOP: NO Third SDK Status..");
             }
             

@@ -14,6 +14,7 @@ public class ActivityTests
     private const string Active = GameSession.Anchor + "ActivePanel/";
     private const string Festival = Active + "Info/Info_Panel_5/";
     private const string Exchange = GameSession.Anchor + "FestivalExchangePanel/";
+    private const string Shop = GameSession.Anchor + "ShopPanel/";
     private readonly GameSession game_;
 
     public ActivityTests(GameSession game)
@@ -171,6 +172,14 @@ public class ActivityTests
         Assert.True(GameSession.RunUntil(() => { ShopManager.Instance.GetGoodInfo(4, goods => loaded = true); return loaded; }), "no goods");
         try
         {
+            // An order of diamonds first, which billing answers unpaid.
+            GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/TR_Diamond_Add");
+            WaitFor(Shop + "BuyDiamond/BuyDiamond_ScrollView/BuyDiamond_Grid/00");
+            GameSession.Click(Shop + "BuyDiamond/BuyDiamond_ScrollView/BuyDiamond_Grid/00");
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(302).Count > orders && !ShopManager.Instance.isPaying), "the diamonds' order did not end");
+            orders++;
+            Close(Shop);
+
             ActivePanelController.Create(1);
             GameSession.Click(Active + "Info/Info_BtnGrid/2");
             WaitFor(Rows + "5/FundGetGrayBtn");
@@ -186,8 +195,15 @@ public class ActivityTests
             Assert.True(GameSession.RunUntil(() => !ShopManager.Instance.isPaying), "the order did not end");
             Assert.True(Shown(Fund + "Info_Panel_2_BuyBtn"));
 
-            // As a paid order's success records it: the reached level pays once, the next waits.
-            FundManager.Instance.BuySucess(2);
+            // Ordered through a store's SDK and paid (the server's message 16), the fund is recorded by its
+            // own order's success, not by one an unpaid order left: the reached level pays once, the next waits.
+            PlatformMetaData.Instance.IsThirdSdk = true;
+            GameSession.Click(Fund + "Info_Panel_2_BuyBtn");
+            Assert.True(GameSession.RunUntil(() => game_.Server.Received(302).Count > orders + 1), "no paid order");
+            GameSession.Run(1);
+            Push("{\"type\":16,\"goodId\":5}");
+            Assert.False(Shown(Fund + "Info_Panel_2_BuyBtn"));
+            Assert.Null(GameSession.Find(GameSession.Anchor + "ShopBuySuccessPanel"));
             GameSession.Click(Rows + "1/FundGetBtn");
             Assert.Equal(diamonds + 10, KnapsackManager.Instance.GetDiamond());
             Assert.False(Shown(Rows + "1/FundGetBtn"));
@@ -198,7 +214,13 @@ public class ActivityTests
         }
         finally
         {
+            PlatformMetaData.Instance.IsThirdSdk = false;
+            if (ShopManager.Instance.isPaying)
+            {
+                ShopManager.Instance.CanelPay();
+            }
             KnapsackManager.Instance.Cost(102, KnapsackManager.Instance.GetDiamond() - diamonds);
+            Close(Shop);
             Close(Active);
         }
     }

@@ -89,6 +89,8 @@ public class HudTests
         GameSession.Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find("/UI Root/LoginPanel") == null && CloudAnimationController.Instance == null), "not back in MainScene");
         Assert.NotNull(GameSession.Find(Front + "TR_Coin_Number"));
+        // The second start's config sync clears the first run's commands, its own with its mask.
+        Assert.True(GameSession.RunUntil(() => LoadingMaskLayerController.Instance == null), "the loading mask stayed");
     }
 
     [Fact]

@@ -392,6 +392,26 @@ public class ShopTests
     }
 
     [Fact]
+    public void MedalShop_TheRefreshPriceCountsTheRefreshesTheProfileGives()
+    {
+        const string Dlg = "/UI Root/Camera/InfoDlg/";
+        // The shop as MedalManager makes it from a log-in's profile: two refreshes made today.
+        JsonObject shopInfo = new JsonObject { ["refreshTimes"] = 2, ["shopGoods"] = MedalGoods() };
+        MedalData shop = new MedalData(BJFramework.JsonUtility.ToObject(shopInfo.ToJsonString()));
+        try
+        {
+            MedalShopPanelController.Create(shop);
+            GameSession.Click(Medal + "Info_Top_Refresh_Btn");
+            Assert.Equal("Refresh the goods for 3 medals?", GameSession.Text(Dlg + "info_content_label"));
+            GameSession.Click(Dlg + "info_close_btn");
+        }
+        finally
+        {
+            Close(Medal);
+        }
+    }
+
+    [Fact]
     public void PrizeClaw_AClawSpendsAShellAndPutsOutThePrize()
     {
         const string Claw = Active + "Info/Info_Panel_3/";

@@ -870,6 +870,8 @@ public class TradeTests
             Assert.Equal(restarts + 1, game_.Server.Received(21455).Count);
             Assert.Equal(0, ship.CurrentChallenge);
             Assert.Equal(2, ship.ResumeTimes);
+            // The box's window, left open over the restart, went with the boxes.
+            Assert.False(Shown(BoxInfo + "PutBtn"));
             // Leaving the start closes the airship.
             GameSession.Click(GameSession.Anchor + "AirShipStartPanel/CloseBtn");
             WaitGone(Air + "CloseBtn");
