@@ -66,4 +66,36 @@ public class NetTests : Sandbox
         Assert.True(GameSession.RunUntil(HasServer));
         Assert.Equal(new[] { -2000, -2000, -2000, -2000, 0, 0 }, scs_);
     }
+
+    [Fact]
+    public void TestConnectsSceneAsksTheStandInForTheServerListAndLogsTheAnswerAfterTheFailuresDialog()
+    {
+        List<string> logs = new List<string>();
+        Application.LogCallback log = (text, stack, type) => logs.Add(text);
+        Application.logMessageReceived += log;
+        try
+        {
+            int port = Server.Port;
+            Server.Stop();
+            Scenes.Load("TestConnect");
+            TestConnect test = UnityEngine.Object.FindObjectOfType<TestConnect>();
+            // The stand-in's address and port, which this test's own server takes the place of.
+            Assert.Equal("127.0.0.1", test.host);
+            Assert.Equal(GameServer.DefaultPort, test.port);
+            test.port = port;
+
+            // Stopped: the first try and three retries fail, then the dialog offers a resend.
+            Assert.True(GameSession.RunUntil(() => GameObject.Find("info_confirm_btn") != null));
+            Assert.Equal(new[] { -2000, -2000, -2000, -2000 }, scs_);
+
+            Server.Start(port);
+            Assert.True(UICamera.Click(GameObject.Find("info_confirm_btn")));
+            Assert.True(GameSession.RunUntil(() => logs.Contains("success ")));
+            Assert.Equal(0, (int)Server.Received(300)[0]["areaId"]);
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+    }
 }
