@@ -201,7 +201,7 @@ public class ActivityTests
             GameSession.Click(Fund + "Info_Panel_2_BuyBtn");
             Assert.True(GameSession.RunUntil(() => game_.Server.Received(302).Count > orders + 1), "no paid order");
             GameSession.Run(1);
-            Push("{\"type\":16,\"goodId\":5}");
+            game_.Push("{\"type\":16,\"goodId\":5}");
             Assert.False(Shown(Fund + "Info_Panel_2_BuyBtn"));
             Assert.Null(GameSession.Find(GameSession.Anchor + "ShopBuySuccessPanel"));
             GameSession.Click(Rows + "1/FundGetBtn");

@@ -37,6 +37,11 @@ public class StartTests : Sandbox
             GameObject.Find("/UI Root/Camera/WeakTipPanel/weaktip_text_label").GetComponent<UILabel>().text);
         Assert.False(SessionManager.GetInstance().HasLoginId());
 
+        // The server refuses a space in the account (1061) and the tip says so.
+        Register("al ice", "secret1");
+        Assert.True(GameSession.RunUntil(() => GameSession.LastTip() == "The account name cannot contain spaces."));
+        Assert.False(SessionManager.GetInstance().HasLoginId());
+
         Register("alice", "secret1");
         Assert.True(GameSession.RunUntil(() => GameObject.Find("/UI Root/LoginPanel/InfoObj/StartGameBtn") != null));
         Assert.Equal("alice", GameObject.Find("/UI Root/LoginPanel/InfoObj/AccountLabel").GetComponent<UILabel>().text);
@@ -53,6 +58,19 @@ public class StartTests : Sandbox
         Assert.NotNull(BuildingManager.Instance.GetBuildingConfigByID(8000));
         Assert.False(string.IsNullOrEmpty(PlayerInfo.GetInstance().GetGpId()));
         Assert.Equal("Player" + PlayerInfo.GetInstance().GetGpId(), PlayerInfo.GetInstance().GetName());
+    }
+
+    [Fact]
+    public void ANewerVersionOnTheServerOffersTheUpdateAndCancelGoesOnToTheLogIn()
+    {
+        Server.SetReply(304, new System.Text.Json.Nodes.JsonObject { ["versionCode"] = PlatformMetaData.Instance.versionCode + 1, ["force"] = 0 });
+        Scenes.Load("SystemStartup");
+        Assert.True(GameSession.RunUntil(() => GameObject.Find("/UI Root/Camera/InfoDlg") != null), "no update prompt");
+        Assert.Equal("A new version is available.", GameObject.Find("/UI Root/Camera/InfoDlg/info_content_label").GetComponent<UILabel>().text);
+        Assert.Null(GameObject.Find(Anchor + "UserLoginPanel"));
+
+        UICamera.Click(GameObject.Find("/UI Root/Camera/InfoDlg/DlgGrid/close_btn"));
+        Assert.True(GameSession.RunUntil(() => GameObject.Find(Anchor + "UserLoginPanel/RegisterBtn") != null), "the log-in did not follow");
     }
 
     [Fact]
