@@ -264,12 +264,13 @@ class Program
     }
 
     // screen [PATH]: the active objects under the UI Root (or PATH, as Scene/Building), one a line, indented by depth,
-    // with their labels' text.
+    // with their labels' text and their sliders' and bars' values.
     static void Print(GameObject go, int depth)
     {
         if (go == null || !go.activeSelf) return;
         UILabel label = go.GetComponent<UILabel>();
-        Console.WriteLine(new string(' ', depth * 2) + go.name + (label != null ? ": " + label.text : ""));
+        UIProgressBar bar = go.GetComponent<UIProgressBar>();
+        Console.WriteLine(new string(' ', depth * 2) + go.name + (label != null ? ": " + label.text : bar != null ? ": " + bar.value.ToString("0.00", CultureInfo.InvariantCulture) : ""));
         foreach (Transform child in go.transform) Print(child.gameObject, depth + 1);
     }
 }

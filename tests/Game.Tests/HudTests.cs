@@ -60,10 +60,13 @@ public class HudTests
         Assert.StartsWith("Island time: ", GameSession.Text(Info + "Setting/curTime"));
         // The server's weekday (Sunday = 1) named from Monday = week_day_1.
         Assert.EndsWith(" " + DateTime.UtcNow.DayOfWeek, GameSession.Text(Info + "Setting/curTime"));
+        // The music slider (300 wide) pressed in its middle and dragged a quarter of its length left.
         float music = AudioSourceManager.Instance.MusicVolume;
-        GameSession.Find(Info + "Setting/BGM_Slider").GetComponent<UISlider>().value = 0.25f;
-        Assert.Equal(0.25f, AudioSourceManager.Instance.MusicVolume);
-        GameSession.Find(Info + "Setting/BGM_Slider").GetComponent<UISlider>().value = music;
+        GameObject slider = GameSession.Find(Info + "Setting/BGM_Slider");
+        Vector3 middle = GameSession.OnScreen(slider);
+        GameSession.Drag(middle, () => middle + new Vector3(-75, 0, 0), 0.05f, slider);
+        Assert.Equal(0.25f, AudioSourceManager.Instance.MusicVolume, 3);
+        GameSession.Drag(middle, () => middle + new Vector3((music - 0.5f) * 300, 0, 0), 0.05f, slider);
         // Close goes back from the settings to the profile.
         GameSession.Click(Info + "CloseBtn");
         Assert.NotNull(GameSession.Find(Info + "Info/LanguageBtn"));
