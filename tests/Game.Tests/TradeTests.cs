@@ -169,6 +169,16 @@ public class TradeTests
             WaitFor(Trade + "DeliverBtn");
             Assert.Equal("3", GameSession.Text(Trade + "Transport_Num_Value"));
             Assert.Equal(first.GetNum() + "/" + first.GetNum(), GameSession.Text(Trade + "Cost_Grid/00/NumLabel"));
+            // Two ships stand by: the window pages to the other port's order and back.
+            Building other;
+            KnapsackItem its = Port(12, out other).TradeInfo.Cost.GetItems()[0];
+            GameSession.Click(Trade + "R_Btn");
+            WaitFor(Trade + "L_Btn");
+            Assert.Null(GameSession.Find(Trade + "R_Btn"));
+            Assert.True(GameSession.RunUntil(() => GameSession.Text(Trade + "Cost_Grid/00/NumLabel") == KnapsackManager.Instance.GetItemNum(its.GetItemType()) + "/" + its.GetNum()), "not paged");
+            GameSession.Click(Trade + "L_Btn");
+            WaitFor(Trade + "R_Btn");
+            Assert.True(GameSession.RunUntil(() => GameSession.Text(Trade + "Cost_Grid/00/NumLabel") == first.GetNum() + "/" + first.GetNum()), "not paged back");
             GameSession.Click(Trade + "DeliverBtn");
             Assert.True(GameSession.RunUntil(() => port.CurrentState == TradePortState.Trading), "the ship did not set out");
             WaitGone(Trade + "DeliverBtn");
