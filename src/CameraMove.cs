@@ -252,11 +252,12 @@ public class CameraMove : MonoBehaviour
     public void CloseUp(Vector3 modelPosition, Vector3 uiPosition, float duration, int rotateValue, float focusViewSize)
     {
         // Vector3.zero marks that no position is saved. Only the first CloseUp before a CloseUpEnd
-        // records the plane position.
+        // records the plane position and the view size that CloseUpEnd restores.
         if (lastCloseUpPosition == Vector3.zero)
         {
             //防止在没有UI又CloseUp的情况下改变透视效果
             lastCloseUpPosition = planeTrans.localPosition;
+            _lastViewSize = viewSizeTrans.localPosition.z;
         }
 
         StopCameraMove();
@@ -267,9 +268,6 @@ public class CameraMove : MonoBehaviour
             _CloseUpRotation.PlayForward();
         }
 
-        // Saved so that CloseUpEnd can restore it. A second CloseUp before CloseUpEnd overwrites
-        // it with the zoomed value.
-        _lastViewSize = viewSizeTrans.localPosition.z;
         MoveWrap(focusViewSize, duration);
         MoveTo(modelPosition, uiPosition, duration);
 

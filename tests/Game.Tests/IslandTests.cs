@@ -205,11 +205,10 @@ public class IslandTests
         Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
         Assert.Equal("2", GameSession.Text(Up + "Level"));
         Assert.Equal("60", GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
-        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "RoleUpgradePanel") == null));
-        // The upgrade closes the role's panel without its close-up's way back: the camera is taken
-        // back as that would have.
-        MultiTouch.Instance.cameraMove.CloseUpEnd(0.75f, 0);
+        // The upgrade's panel takes the close-up over from the role's (1.5 s): closing it takes the
+        // camera back.
+        GameSession.Run(1.5f);
+        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
         Closed(GameSession.Anchor + "RoleUpgradePanel");
 
         Open(Role);
