@@ -47,6 +47,12 @@ public class HudTests
         GameSession.Click(GameSession.Anchor + "ShopPanel/CloseBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ShopPanel") == null));
         Assert.True(GameSession.Find(Front + "TR_Coin_Add").GetComponent<BoxCollider>().enabled);
+
+        // The fertilizer's "+" opens the window that tells what it is, which its button closes.
+        GameSession.Click(Front + "TR_Fertilizer_Add");
+        GameSession.WaitFor(GameSession.Anchor + "FertilizerInfoPanel/C_Btn");
+        GameSession.Click(GameSession.Anchor + "FertilizerInfoPanel/C_Btn");
+        GameSession.WaitGone(GameSession.Anchor + "FertilizerInfoPanel");
     }
 
     [Fact]
