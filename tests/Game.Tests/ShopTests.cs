@@ -46,7 +46,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void RealMoneyShop_AnOrderReachesTheSdkPayAndNothingIsCreditedUnpaid()
+    public void RealMoneyShop_AnOrderReachesTheSdkPayAndIsCreditedOnlyOncePaid()
     {
         FieldInfo sdkField = typeof(MobileSDK).GetField("sdk_", BindingFlags.NonPublic | BindingFlags.Static);
         MobileSDKInterface sdk = (MobileSDKInterface)sdkField.GetValue(null);
@@ -85,6 +85,16 @@ public class ShopTests
             GameSession.Run(0.5f);
             Assert.Equal(orders + 1, session_.Server.Received(302).Count);
             Assert.Single(recorder.Pays);
+
+            // Paid (the store's word, pushed here by the test), the pack's 60 and 6 diamonds are
+            // credited and shown.
+            GameSession.Push("{\"type\":16,\"goodId\":1}");
+            GameSession.WaitFor(GameSession.Anchor + "ShopBuySuccessPanel/RewardItem/NumLabel");
+            Assert.Equal("X66", GameSession.Text(GameSession.Anchor + "ShopBuySuccessPanel/RewardItem/NumLabel"));
+            Assert.Equal(diamonds + 66, KnapsackManager.Instance.GetDiamond());
+            Assert.Equal(recharged + 60, RechargeRewardManager.Instance.RechargeTotalMoney);
+            GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+            GameSession.WaitGone(GameSession.Anchor + "ShopBuySuccessPanel");
         }
         finally
         {
@@ -94,6 +104,8 @@ public class ShopTests
             }
             PlatformMetaData.Instance.IsThirdSdk = false;
             sdkField.SetValue(null, sdk);
+            KnapsackManager.Instance.Reward(102, diamonds - KnapsackManager.Instance.GetDiamond());
+            RechargeRewardManager.Instance.AddRecharge(recharged - RechargeRewardManager.Instance.RechargeTotalMoney);
             session_.Server.SetReply(302, null);
             Close(Shop);
         }
