@@ -439,15 +439,20 @@ public class BuildingTests : IDisposable
         DragOver(Tool + "DragContainer/ArcGrid", 0, field);
         Assert.Single(data.ProduceQueue);
         Assert.Contains(game_.Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["buildId"] == field.ID);
+        // The sown crop grows on the field.
+        Assert.NotNull(field.Model.transform.Find("res_1001_0"));
 
-        // A minute later its reap icon dragged over it brings the crop in.
+        // A minute later the crop is ripe, and its reap icon dragged over it brings it in.
         Later(61);
         GameSession.Run(1.1f);
+        Assert.NotNull(field.Model.transform.Find("res_1001_2"));
         Tap(Middle(field));
         DragOver(Tool + "DragContainer/ArcGrid", 0, field);
+        Assert.NotNull(GameSession.Find("/farm_effectRoot/farm_effect"));
         ClockNow();
         Assert.True(GameSession.RunUntil(() => Num(1001) == wheat + 2));
         Assert.Equal(ProductionState.Idle, data.CurrentState);
+        Assert.Null(field.Model.transform.Find("res_1001_2"));
         KnapsackManager.Instance.Reward(101, 10);
         KnapsackManager.Instance.Cost(1001, 2);
     }
