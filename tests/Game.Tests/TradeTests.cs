@@ -582,11 +582,11 @@ public class TradeTests
     private const string Island = GameSession.Anchor + "TradeIslandPanel/";
     private const string Order = Island + "OrderList/00/";
 
-    /// <summary>The HUD's world-map button, then the Pacific: the sea is loaded with the ship and the islands.</summary>
-    private void EnterThePacific()
+    /// <summary>The HUD's world-map button, then the Pacific: the sea is loaded with the ship, the islands and the rivals given.</summary>
+    private void EnterThePacific(params JsonObject[] rivals)
     {
         game_.Server.SetReply(21615, new JsonObject { ["boxInfo"] = new JsonArray(), ["pirateInfo"] = new JsonArray() });
-        game_.Server.SetReply(21617, new JsonObject { ["fakePlayerInfo"] = new JsonArray() });
+        game_.Server.SetReply(21617, new JsonObject { ["fakePlayerInfo"] = new JsonArray(rivals) });
         GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/LGrid/203");
         WaitFor(GameSession.Anchor + "WorldMapSelectPanel/CloseBtn");
         GameSession.Click(GameSession.Anchor + "WorldMapSelectPanel/ClipPanel/PacificBtn");
@@ -637,6 +637,26 @@ public class TradeTests
             Assert.False(WorldMapManager.Instance.InWorldMap);
             Assert.Null(GameSession.Find(GameSession.Anchor + "WorldMapPanel"));
             Assert.NotNull(GameSession.Find(GameSession.Anchor + "MainPanel/FrontPanel/LGrid/203"));
+        }
+        finally
+        {
+            GoHome();
+        }
+    }
+
+    [Fact]
+    public void WorldMap_ARivalsShipSailsTheSeaAndItsTagOpensTheRivalsPanel()
+    {
+        const string Tag = GameSession.Anchor + "WorldMapPanel/MidPanel/HudItem/HudPanel/FakeShip0/FakeShip0_FakePlayerTip";
+        try
+        {
+            EnterThePacific(new JsonObject { ["gpId"] = "20031", ["name"] = "Gil", ["icon"] = "1", ["level"] = 5, ["shipId"] = 1 });
+            WaitFor("/FakeShip/ModelPos/ship_model/model_anchor/ship_1");
+            Assert.Equal(new Vector3(10, 0, 10), GameSession.Find("/FakeShip").transform.position);
+            Assert.Equal("Gil", GameSession.Text(Tag + "/Name_Label"));
+            GameSession.Click(Tag);
+            WaitFor(GameSession.Anchor + "FakePlayerPanel/Name_Label");
+            Assert.Equal("Gil", GameSession.Text(GameSession.Anchor + "FakePlayerPanel/Name_Label"));
         }
         finally
         {
