@@ -1072,7 +1072,7 @@ public class TradeTests
     }
 
     [Fact]
-    public void WorldMap_APirateFoundIsCrusadedByTheCrewChosenFromTheIslandsWorkers()
+    public void WorldMap_APirateFoundIsCrusadedByTheCrewChosenFromTheIslandsWorkersForItsReward()
     {
         const string Panel = GameSession.Anchor + "ExplorePiratePanel/";
         int[] bag = Bag();
@@ -1118,6 +1118,20 @@ public class TradeTests
             Assert.Equal(15, (int)crusade["heroList"][0]);
             WaitGone(Panel + "CrusadeBtn");
             Assert.True(WorldMapManager.Instance.IsRoleInBattle(15));
+
+            // Its four hours are cut short for diamonds: the crew's reward comes in, tapped to
+            // collect, and the pirate is gone.
+            const string Reward = GameSession.Anchor + "ClickRewardPanel/RewardGrid/00";
+            int coins = KnapsackManager.Instance.GetCoin();
+            Tap(pirate);
+            WaitFor(Buy + "ConfirmBtn");
+            GameSession.Click(Buy + "ConfirmBtn");
+            WaitFor(Reward);
+            Assert.Equal("X50", GameSession.Text(Reward + "/NumLabel"));
+            Assert.Equal(coins + 50, KnapsackManager.Instance.GetCoin());
+            GameSession.Click(Reward);
+            WaitGone(GameSession.Anchor + "ClickRewardPanel");
+            Assert.True(GameSession.RunUntil(() => pirate == null), "the pirate stayed");
         }
         finally
         {
