@@ -362,13 +362,15 @@ public class SocialTests
     }
 
     [Fact]
-    public void AFriendsIslandIsVisitedFromTheFriendListAndTheGoHomeButtonBringsThePlayerBack()
+    public void AFriendsIslandIsVisitedFromTheFriendListItsAirshipShownAndTheGoHomeButtonBringsThePlayerBack()
     {
         const string panel = GameSession.Anchor + "FriendTabPanel/";
         const string visit = GameSession.Anchor + "VisitPanel/FrontPanel/";
         Push(Friend(1, "20021", "Fay", 1));
         session_.Server.SetReply(20009, Json("{\"userInfo\":{\"gpId\":\"20021\",\"name\":\"Fay\",\"icon\":\"1\",\"playerLevel\":7,\"areaInfo\":[],\"collectInfo\":[],"
-            + "\"buildingInfo\":[{\"id\":9,\"configId\":2000,\"position\":{\"x\":2,\"y\":0,\"z\":2},\"euler\":0,\"createFlag\":true,\"buildEndTime\":0,\"info\":{}}]}}"));
+            + "\"buildingInfo\":[{\"id\":9,\"configId\":2000,\"position\":{\"x\":2,\"y\":0,\"z\":2},\"euler\":0,\"createFlag\":true,\"buildEndTime\":0,\"info\":{}},"
+            + "{\"id\":17,\"configId\":13000,\"position\":{\"x\":16,\"y\":0,\"z\":4},\"euler\":0,\"createFlag\":true,\"buildEndTime\":0,"
+            + "\"info\":{\"resumeTimes\":3,\"superReward\":[],\"challenge\":[]}}]}}"));
         // The player's island, all placed.
         Assert.True(GameSession.RunUntil(() => BuildingManager.Instance.WidgetInfoList.Count == 0 && CloudAnimationController.Instance == null));
         var own = new System.Collections.Generic.List<int>(BuildingManager.Instance.GetBuildingDict().Keys);
@@ -388,8 +390,15 @@ public class SocialTests
             Assert.Equal("7", GameSession.Text(visit + "TL_Level_Value"));
             Assert.NotNull(GameSession.Find(visit + "TL_FlowerBtn"));
             Assert.Null(GameSession.Find(visit + "TL_AddBtn"));
-            Assert.Equal(new[] { 9 }, BuildingManager.Instance.GetBuildingDict().Keys);
+            Assert.Equal(new[] { 9, 17 }, BuildingManager.Instance.GetBuildingDict().Keys);
             Assert.Null(GameSession.Find(GameSession.Anchor + "MainPanel"));
+
+            // The friend's airship shows its challenge, no star won yet.
+            Tap(BuildingManager.Instance.GetBuildingByID(17));
+            GameSession.WaitFor(GameSession.Anchor + "AirShipVisitPanel/CloseBtn");
+            Assert.Equal("0", GameSession.Text(GameSession.Anchor + "AirShipVisitPanel/Info_Front_Panel/Info_Front_Reward_Label"));
+            GameSession.Click(GameSession.Anchor + "AirShipVisitPanel/CloseBtn");
+            GameSession.WaitGone(GameSession.Anchor + "AirShipVisitPanel");
 
             GameSession.Click(visit + "BLGrid/1000");
             Assert.True(GameSession.RunUntil(() => MainUIController.Instance != null && CloudAnimationController.Instance == null), "not back home");
