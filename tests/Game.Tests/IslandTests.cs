@@ -56,6 +56,37 @@ public class IslandTests
         return (ConstrCentreBuildingData)b.data;
     }
 
+    /// <summary>How many of the windows open are named so.</summary>
+    private static int Windows(string name)
+    {
+        int n = 0;
+        foreach (Transform t in GameSession.Find(GameSession.Anchor).transform)
+        {
+            n += t.name == name ? 1 : 0;
+        }
+        return n;
+    }
+
+    [Fact]
+    public void AWindowOverTheIslandTakesATapOnTheIslandUnderIt()
+    {
+        // The centre's close-up: the tap lands on its backdrop, which closes it, and opens no
+        // second one.
+        OpenCentre();
+        Tap(BuildingManager.Instance.GetBuildingByID(14));
+        Closed(GameSession.Anchor + "ConstrCentrePanel");
+
+        // The exchange's window: the tap does nothing.
+        Building market = BuildingManager.Instance.GetBuildingByID(11);
+        Tap(market);
+        GameSession.WaitFor(GameSession.Anchor + "ExchangePanel/CloseBtn");
+        Tap(market);
+        GameSession.Run(0.5f);
+        Assert.Equal(1, Windows("ExchangePanel"));
+        GameSession.Click(GameSession.Anchor + "ExchangePanel/CloseBtn");
+        GameSession.WaitGone(GameSession.Anchor + "ExchangePanel");
+    }
+
     [Fact]
     public void AConstructionCentreOrderPaidWithItsCropsGivesItsRewardAndANewOrder()
     {
