@@ -76,7 +76,8 @@ public class IslandTests
         Tap(BuildingManager.Instance.GetBuildingByID(14));
         Closed(GameSession.Anchor + "ConstrCentrePanel");
 
-        // The exchange's window: the tap does nothing.
+        // The exchange's window, the view back over it (the close-ups move it): the tap does nothing.
+        GameSession.Find("/CameraRig").transform.localPosition = new Vector3(3.75f, 0, -0.15f);
         Building market = BuildingManager.Instance.GetBuildingByID(11);
         Tap(market);
         GameSession.WaitFor(GameSession.Anchor + "ExchangePanel/CloseBtn");

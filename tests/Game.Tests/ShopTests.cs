@@ -88,7 +88,7 @@ public class ShopTests
 
             // Paid (the store's word, pushed here by the test), the pack's 60 and 6 diamonds are
             // credited and shown.
-            GameSession.Push("{\"type\":16,\"goodId\":1}");
+            session_.Push("{\"type\":16,\"goodId\":1}");
             GameSession.WaitFor(GameSession.Anchor + "ShopBuySuccessPanel/RewardItem/NumLabel");
             Assert.Equal("X66", GameSession.Text(GameSession.Anchor + "ShopBuySuccessPanel/RewardItem/NumLabel"));
             Assert.Equal(diamonds + 66, KnapsackManager.Instance.GetDiamond());
