@@ -604,7 +604,8 @@ public class TradeTests
         }
         foreach (Transform t in GameSession.Find(GameSession.Anchor).transform)
         {
-            if (t.name != "WorldMapPanel")
+            // The windows but the sea's own (a window's mask goes with it).
+            if (t.name != "WorldMapPanel" && t.GetComponent<UIComponent>() != null)
             {
                 t.GetComponent<UIComponent>().End();
             }
