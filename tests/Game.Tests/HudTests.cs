@@ -50,6 +50,7 @@ public class HudTests
         // The fertilizer's "+" opens the window that tells what it is, which its button closes.
         GameSession.Click(Front + "TR_Fertilizer_Add");
         GameSession.WaitFor(GameSession.Anchor + "FertilizerInfoPanel/C_Btn");
+        Assert.Equal("Fertilizer", GameSession.Text(GameSession.Anchor + "FertilizerInfoPanel/C_Title"));
         GameSession.Click(GameSession.Anchor + "FertilizerInfoPanel/C_Btn");
         GameSession.WaitGone(GameSession.Anchor + "FertilizerInfoPanel");
     }
