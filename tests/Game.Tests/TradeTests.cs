@@ -169,6 +169,16 @@ public class TradeTests
             WaitFor(Trade + "DeliverBtn");
             Assert.Equal("3", GameSession.Text(Trade + "Transport_Num_Value"));
             Assert.Equal(first.GetNum() + "/" + first.GetNum(), GameSession.Text(Trade + "Cost_Grid/00/NumLabel"));
+            // Two ships stand by: the window pages to the other port's order and back.
+            Building other;
+            KnapsackItem its = Port(12, out other).TradeInfo.Cost.GetItems()[0];
+            GameSession.Click(Trade + "R_Btn");
+            WaitFor(Trade + "L_Btn");
+            Assert.Null(GameSession.Find(Trade + "R_Btn"));
+            Assert.True(GameSession.RunUntil(() => GameSession.Text(Trade + "Cost_Grid/00/NumLabel") == KnapsackManager.Instance.GetItemNum(its.GetItemType()) + "/" + its.GetNum()), "not paged");
+            GameSession.Click(Trade + "L_Btn");
+            WaitFor(Trade + "R_Btn");
+            Assert.True(GameSession.RunUntil(() => GameSession.Text(Trade + "Cost_Grid/00/NumLabel") == first.GetNum() + "/" + first.GetNum()), "not paged back");
             GameSession.Click(Trade + "DeliverBtn");
             Assert.True(GameSession.RunUntil(() => port.CurrentState == TradePortState.Trading), "the ship did not set out");
             WaitGone(Trade + "DeliverBtn");
@@ -572,11 +582,11 @@ public class TradeTests
     private const string Island = GameSession.Anchor + "TradeIslandPanel/";
     private const string Order = Island + "OrderList/00/";
 
-    /// <summary>The HUD's world-map button, then the Pacific: the sea is loaded with the ship and the islands.</summary>
-    private void EnterThePacific()
+    /// <summary>The HUD's world-map button, then the Pacific: the sea is loaded with the ship, the islands and the rivals given.</summary>
+    private void EnterThePacific(params JsonObject[] rivals)
     {
         game_.Server.SetReply(21615, new JsonObject { ["boxInfo"] = new JsonArray(), ["pirateInfo"] = new JsonArray() });
-        game_.Server.SetReply(21617, new JsonObject { ["fakePlayerInfo"] = new JsonArray() });
+        game_.Server.SetReply(21617, new JsonObject { ["fakePlayerInfo"] = new JsonArray(rivals) });
         GameSession.Click(GameSession.Anchor + "MainPanel/FrontPanel/LGrid/203");
         WaitFor(GameSession.Anchor + "WorldMapSelectPanel/CloseBtn");
         GameSession.Click(GameSession.Anchor + "WorldMapSelectPanel/ClipPanel/PacificBtn");
@@ -594,7 +604,8 @@ public class TradeTests
         }
         foreach (Transform t in GameSession.Find(GameSession.Anchor).transform)
         {
-            if (t.name != "WorldMapPanel")
+            // The windows but the sea's own (a window's mask goes with it).
+            if (t.name != "WorldMapPanel" && t.GetComponent<UIComponent>() != null)
             {
                 t.GetComponent<UIComponent>().End();
             }
@@ -627,6 +638,26 @@ public class TradeTests
             Assert.False(WorldMapManager.Instance.InWorldMap);
             Assert.Null(GameSession.Find(GameSession.Anchor + "WorldMapPanel"));
             Assert.NotNull(GameSession.Find(GameSession.Anchor + "MainPanel/FrontPanel/LGrid/203"));
+        }
+        finally
+        {
+            GoHome();
+        }
+    }
+
+    [Fact]
+    public void WorldMap_ARivalsShipSailsTheSeaAndItsTagOpensTheRivalsPanel()
+    {
+        const string Tag = GameSession.Anchor + "WorldMapPanel/MidPanel/HudItem/HudPanel/FakeShip0/FakeShip0_FakePlayerTip";
+        try
+        {
+            EnterThePacific(new JsonObject { ["gpId"] = "20031", ["name"] = "Gil", ["icon"] = "1", ["level"] = 5, ["shipId"] = 1 });
+            WaitFor("/FakeShip/ModelPos/ship_model/model_anchor/ship_1");
+            Assert.Equal(new Vector3(10, 0, 10), GameSession.Find("/FakeShip").transform.position);
+            Assert.Equal("Gil", GameSession.Text(Tag + "/Name_Label"));
+            GameSession.Click(Tag);
+            WaitFor(GameSession.Anchor + "FakePlayerPanel/Name_Label");
+            Assert.Equal("Gil", GameSession.Text(GameSession.Anchor + "FakePlayerPanel/Name_Label"));
         }
         finally
         {
@@ -1044,7 +1075,7 @@ public class TradeTests
     }
 
     [Fact]
-    public void WorldMap_APirateFoundIsCrusadedByTheCrewChosenFromTheIslandsWorkers()
+    public void WorldMap_APirateFoundIsCrusadedByTheCrewChosenFromTheIslandsWorkersForItsReward()
     {
         const string Panel = GameSession.Anchor + "ExplorePiratePanel/";
         int[] bag = Bag();
@@ -1090,6 +1121,20 @@ public class TradeTests
             Assert.Equal(15, (int)crusade["heroList"][0]);
             WaitGone(Panel + "CrusadeBtn");
             Assert.True(WorldMapManager.Instance.IsRoleInBattle(15));
+
+            // Its four hours are cut short for diamonds: the crew's reward comes in, tapped to
+            // collect, and the pirate is gone.
+            const string Reward = GameSession.Anchor + "ClickRewardPanel/RewardGrid/00";
+            int coins = KnapsackManager.Instance.GetCoin();
+            Tap(pirate);
+            WaitFor(Buy + "ConfirmBtn");
+            GameSession.Click(Buy + "ConfirmBtn");
+            WaitFor(Reward);
+            Assert.Equal("X50", GameSession.Text(Reward + "/NumLabel"));
+            Assert.Equal(coins + 50, KnapsackManager.Instance.GetCoin());
+            GameSession.Click(Reward);
+            WaitGone(GameSession.Anchor + "ClickRewardPanel");
+            Assert.True(GameSession.RunUntil(() => pirate == null), "the pirate stayed");
         }
         finally
         {
