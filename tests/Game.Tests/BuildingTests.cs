@@ -148,6 +148,35 @@ public class BuildingTests : IDisposable
     }
 
     [Fact]
+    public void EachCardTheBuildScreenOffersPutsItsBuildingInTheView()
+    {
+        const string Grid = Create + "Info_CardScrollView/Info_CardScrollView_Grid/";
+        GameSession.Click(Main + "FrontPanel/BRGrid/101");
+        for (int tab = 1; tab <= 5; tab++)
+        {
+            GameSession.Click(Create + "Info_Btn" + tab);
+            List<string> cards = new List<string>();
+            foreach (Transform card in GameSession.Find(Grid).transform)
+            {
+                if (card.Find("BCI_Normal").gameObject.activeInHierarchy)
+                {
+                    cards.Add(card.name);
+                }
+            }
+            foreach (string card in cards)
+            {
+                GameSession.Click(Grid + card);
+                GameSession.Run(0.2f);
+                Assert.True(MultiTouch.Instance.Reg != null, "card " + card + " put no building in the view");
+                Assert.Equal(int.Parse(card), BaseBehavior.GetControllerObj<Building>(MultiTouch.Instance.Reg).config.Id);
+                GameSession.Click(Check + "CheckToolsCancel");
+                Assert.True(GameSession.RunUntil(() => MultiTouch.Instance.Reg == null));
+            }
+        }
+        CloseCreatePanel();
+    }
+
+    [Fact]
     public void BuildingStoredBackIsPlacedAgainFree()
     {
         int coins = Num(101);
