@@ -173,7 +173,7 @@ public class IslandTests
     }
 
     [Fact]
-    public void AWorkerIsRaisedALevelOnlyForItsCostAndGetsTwiceTheLevelsRewardAndItsNextJob()
+    public void AWorkerIsRaisedALevelOnlyForItsCostAndGetsTwiceTheLevelsRewardAndItsNextJobUpToTheLast()
     {
         int[] bag = { KnapsackManager.Instance.GetCoin(), KnapsackManager.Instance.GetExp() };
         int env = EnvManager.Instance.EnvResult;
@@ -214,11 +214,24 @@ public class IslandTests
 
         Open(Role);
         Assert.True(Job(1).Find("ActionBtn").gameObject.activeInHierarchy);
+
+        // Level 3, the last: its reward shown, and a job of its own.
+        Hold(101, 200);
+        GameSession.Click(Role + "Info_UpgradeBtn");
+        GameSession.Click(Role + "Info_Upgrade/Info_Upgrade_Btn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
+        Assert.Equal("3", GameSession.Text(Up + "Level"));
+        Assert.Equal("100", GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        MultiTouch.Instance.cameraMove.CloseUpEnd(0.75f, 0);
+        Closed(GameSession.Anchor + "RoleUpgradePanel");
+        Open(Role);
+        Assert.True(Job(2).Find("ActionBtn").gameObject.activeInHierarchy);
         GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
         Closed(GameSession.Anchor + "RolePanel");
         Hold(101, bag[0]);
         Hold(100003, bag[1]);
-        EnvManager.Instance.AddEnvironment(-1);
+        EnvManager.Instance.AddEnvironment(-2);
     }
 
     /// <summary>The clock moved on by seconds, as the server's time sets it.</summary>
