@@ -235,13 +235,14 @@ public class ShopTests
     }
 
     [Fact]
-    public void GiftPack_ContentsScaleWithTheCountUpToTheDefaultCapAndTheCostTurnsRed()
+    public void GiftPack_ContentsScaleWithTheCountUpToItsLimitAndTheCostTurnsRed()
     {
         try
         {
             OpenShop();
             GameSession.Click(Shop + "BtnGrid/03");
-            // A pack without a buy limit.
+            // A pack of five a day.
+            Assert.Equal("0/5", GameSession.Text(Shop + "Limit/Limit_ScrollView/Limit_Grid/00/InfoGrid/InfoItem/Info_Num"));
             GameSession.Click(Shop + "Limit/Limit_ScrollView/Limit_Grid/00");
             Assert.Equal("300", GameSession.Text(Gift + "ResGrid/ResItem/NumLabel"));
             Assert.False(GameSession.Find(Gift + "ReduceBtn").GetComponent<Collider>().enabled);
