@@ -161,7 +161,9 @@ namespace Base
                 if (bTrans == null) {
                     return;
                 }
-                StoreItem sitem = LSharpHelper.GetLSharp<StoreItem>(bTrans.gameObject);
+                // Only a store item's counter holds a StoreItem; the coin, exp, diamond and task counters hold none.
+                BaseBehavior beh = bTrans.GetComponent<BaseBehavior>();
+                StoreItem sitem = beh == null ? null : beh.controllerInst_ as StoreItem;
                 if (sitem != null) {
                     ResourcesConfig resCfg = ResourcesManager.Instance.GetResourcesConfigById(knap.GetItemType());
                     if (resCfg != null && resCfg.IsCanStore) {
