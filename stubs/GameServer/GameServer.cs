@@ -29,9 +29,11 @@ public class GameServer
     private int nextId_ = 10000;
     // the role whose request is being answered (its gpId, beside the batch)
     private string gpId_;
-    // code -> fields a test gives its replies; every request's code and fields, in order
+    // code -> fields given its replies (by a test or the console); every request's code and fields, in order
     private readonly Dictionary<short, JsonObject> replies_ = new Dictionary<short, JsonObject>();
     private readonly List<KeyValuePair<short, JsonObject>> received_ = new List<KeyValuePair<short, JsonObject>>();
+    // server messages waiting for the next reply
+    private JsonArray msg_ = new JsonArray();
 
     public int Port { get; private set; }
 
@@ -46,8 +48,8 @@ public class GameServer
     }
 
     /// <summary>
-    /// Gives the replies to code these fields besides sc (null: none again): the data the real
-    /// server would send, for a test that drives the client past the request.
+    /// Gives the replies to code these fields, over the stand-in's own (an object over an object field
+    /// by field; null: none again): the data the real server would send.
     /// </summary>
     public void SetReply(short code, JsonObject fields)
     {
@@ -58,6 +60,15 @@ public class GameServer
             {
                 replies_[code] = fields;
             }
+        }
+    }
+
+    /// <summary>Sends a server message (a "msg" entry) with the next reply to any client.</summary>
+    public void Push(JsonObject msg)
+    {
+        lock (accounts_)
+        {
+            msg_.Add(msg);
         }
     }
 
@@ -122,6 +133,11 @@ public class GameServer
                 lock (accounts_)
                 {
                     reply = Answer(code, JsonNode.Parse(body.Length == 0 ? "{}" : Encoding.UTF8.GetString(body)).AsObject());
+                    if (msg_.Count > 0)
+                    {
+                        reply["msg"] = msg_;
+                        msg_ = new JsonArray();
+                    }
                 }
                 reply["tc"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 // The server's clock is on UTC; its weekday counts from Sunday = 1.
@@ -171,13 +187,7 @@ public class GameServer
         received_.Add(new KeyValuePair<short, JsonObject>(code, (JsonObject)req.DeepClone()));
         JsonObject reply = new JsonObject { ["sc"] = 0 };
         JsonObject fields;
-        if (replies_.TryGetValue(code, out fields))
-        {
-            foreach (KeyValuePair<string, JsonNode> field in fields)
-            {
-                reply[field.Key] = field.Value == null ? null : field.Value.DeepClone();
-            }
-        }
+        replies_.TryGetValue(code, out fields);
         switch (code)
         {
             case 304: // version check: the client's own version, so no update is offered
@@ -186,8 +196,8 @@ public class GameServer
                 reply["openSocial"] = 0;
                 reply["force"] = 0;
                 break;
-            case 300: // server list: this server is the one area, and the notices a test gave (none by default)
-                reply["notices"] = reply["notices"] ?? new JsonArray();
+            case 300: // server list: this server is the one area, no notices
+                reply["notices"] = new JsonArray();
                 reply["areaList"] = new JsonArray(new JsonObject
                 {
                     ["areaId"] = AreaId, ["areaName"] = "127.0.0.1", ["status"] = 1, ["host"] = "127.0.0.1", ["port"] = Port
@@ -295,14 +305,34 @@ public class GameServer
                     ["guideId"] = Int(req, "guideId"), ["guideStep"] = Int(req, "guideStep"), ["guideIsEnd"] = Int(req, "guideIsEnd")
                 });
                 break;
-            case 20012: // the role's name, unless the reply refuses it
-                if ((int)reply["sc"] == 0)
+            case 20012: // the role's name, unless the reply given refuses it
+                if (fields == null || Int(fields, "sc") == 0)
                 {
                     Profile()["name"] = Str(req, "name");
                 }
                 break;
         }
+        if (fields != null)
+        {
+            Over(reply, fields);
+        }
         return reply;
+    }
+
+    /// <summary>The fields given stand over the reply's own; an object given over an object, field by field.</summary>
+    private static void Over(JsonObject own, JsonObject fields)
+    {
+        foreach (KeyValuePair<string, JsonNode> field in fields)
+        {
+            if (field.Value is JsonObject given && own[field.Key] is JsonObject under)
+            {
+                Over(under, given);
+            }
+            else
+            {
+                own[field.Key] = field.Value == null ? null : field.Value.DeepClone();
+            }
+        }
     }
 
     /// <summary>

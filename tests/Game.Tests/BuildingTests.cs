@@ -53,17 +53,7 @@ public class BuildingTests : IDisposable
     /// <summary>The pointer pressed on the building (held for a long press first when asked), dragged to the cell and let go.</summary>
     private static void Drag(Building b, int x, int z, bool longPress = false)
     {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(b));
-        Input.PressMouse(0);
-        GameSession.Run(longPress ? 1.6f : 0.05f);
-        Vector3 from = Input.mousePosition, to = Camera.main.WorldToScreenPoint(Ground(x, z));
-        for (int i = 1; i <= 5; i++)
-        {
-            Input.mousePosition = Vector3.Lerp(from, to, i / 5f);
-            Frames.Step(0.05f);
-        }
-        Input.ReleaseMouse(0);
-        GameSession.Run(0.1f);
+        GameSession.Drag(Camera.main.WorldToScreenPoint(Middle(b)), () => Camera.main.WorldToScreenPoint(Ground(x, z)), longPress ? 1.6f : 0.05f);
     }
 
     /// <summary>The HUD's build button, the tab and the card: the new building waits in the middle of the view to be placed.</summary>
@@ -203,10 +193,8 @@ public class BuildingTests : IDisposable
     /// <summary>The material dragged from the production screen and dropped on the queue's box.</summary>
     private static void DropMaterial(int box)
     {
-        UIDragDropItemListener material = GameSession.Find(Production + "Info_MaterialGrid/MaterialItem/ResSpr").GetComponent<UIDragDropItemListener>();
-        material.StartDragging();
-        material.StopDragging(GameSession.Find(Production + "Info_QueueGrid/Touch_Box" + box));
-        GameSession.Run(0.2f);
+        GameSession.Drag(GameSession.Find(Production + "Info_MaterialGrid/MaterialItem/ResSpr"), GameSession.Find(Production + "Info_QueueGrid/Touch_Box" + box));
+        GameSession.Run(0.1f);
     }
 
     private static void CloseProduction()
@@ -337,6 +325,20 @@ public class BuildingTests : IDisposable
         DropMaterial(1);
         Assert.Equal(wheat - 2, Num(1001));
         Assert.Single(data.ProduceQueue);
+        // The refusal's tip over the factory plays and ends, following the factory to its last frame.
+        string errors = string.Empty;
+        Application.LogCallback log = (text, stack, type) => errors += type == LogType.Exception ? text + stack : string.Empty;
+        Application.logMessageReceived += log;
+        try
+        {
+            WaitFor("/UI Root/Camera/BoiTipPanel");
+            WaitGone("/UI Root/Camera/BoiTipPanel");
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+        Assert.Empty(errors);
 
         // The next place costs 5 diamonds; bought, it takes the second goods.
         GameSession.Click(Production + "Info_QueueGrid/Touch_Box1");
@@ -365,17 +367,7 @@ public class BuildingTests : IDisposable
     /// <summary>The tool's icon at the index dragged out and over the building, then dropped.</summary>
     private static void DragOver(string grid, int index, Building b)
     {
-        UIDragDropItemListener icon = GameSession.Find(grid).transform.GetChild(index).GetComponentInChildren<UIDragDropItemListener>();
-        icon.StartDragging();
-        Input.mousePosition = Camera.main.WorldToScreenPoint(Middle(b));
-        Input.PressMouse(0);
-        for (int i = 1; i <= 3; i++)
-        {
-            GameSession.Run(0.05f);
-            Input.mousePosition += new Vector3(4, 4, 0);
-        }
-        Input.ReleaseMouse(0);
-        icon.StopDragging(null);
+        GameSession.DragOver(GameSession.Find(grid).transform.GetChild(index).GetComponentInChildren<UIDragDropItemListener>().gameObject, b.gameObject);
     }
 
     [Fact]
@@ -439,7 +431,7 @@ public class BuildingTests : IDisposable
         Assert.NotNull(ShownFlash());
         UICamera.Click(ShownFlash());
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ResListPanel") != null));
-        Assert.Equal(LanguageTool.GetText("no_enough_money"), GameSession.Text(GameSession.Anchor + "ResListPanel/Title"));
+        Assert.Equal("Not enough diamonds", GameSession.Text(GameSession.Anchor + "ResListPanel/Title"));
         GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ResListPanel") == null));
         KnapsackManager.Instance.Reward(102, diamonds);
@@ -501,7 +493,7 @@ public class BuildingTests : IDisposable
         DragOver(Tool + "DragContainer/ArcGrid", 0, field);
         ClockNow();
         Assert.True(GameSession.RunUntil(() => GameSession.Find(Tip) != null));
-        Assert.Equal(string.Format(LanguageTool.GetText("warehouse_tip_title"), LanguageTool.GetText("warehouse_title_8000")), GameSession.Text(Tip + "Title"));
+        Assert.Equal("Warehouse is full", GameSession.Text(Tip + "Title"));
         Assert.Equal(wheat, Num(1001));
         Assert.Equal(ProductionState.Finish, ((ProductionBuildingData)field.data).CurrentState);
         Assert.DoesNotContain(game_.Sent(21004), c => (int)c["type"] == 2 && (int)c["buildIdList"][0] == field.ID);
