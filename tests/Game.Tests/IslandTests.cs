@@ -253,8 +253,8 @@ public class IslandTests
         Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
         Assert.Equal("3", GameSession.Text(Up + "Level"));
         Assert.Equal("100", GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
-        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
-        MultiTouch.Instance.cameraMove.CloseUpEnd(0.75f, 0);
+        GameSession.Run(1.5f);
+        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
         Closed(GameSession.Anchor + "RoleUpgradePanel");
         Open(Role);
         Assert.True(Job(2).Find("ActionBtn").gameObject.activeInHierarchy);
