@@ -27,12 +27,15 @@ namespace Base
         //检查开启
         private void CheckActive(int type, bool state)
         {
-            if (type != activeId || type == 0)
+            // The first running festival is taken anew at each notice; with none the tip hides.
+            activeId = FestivalManager.Instance.GetFirstFestivalId();
+            if (type != activeId && activeId != 0)
             {
                 return;
             }
 
             // The badge hides the whole button, and the animation plays only when it turns on.
+            state = state && activeId != 0;
             gameObject.SetActive(state);
             if(state)
             {

@@ -274,6 +274,10 @@ public class GameServer
                             }) }),
                             Building(15, 4005, 10, 20, new JsonObject { ["roleLevel"] = 1, ["taskInfo"] = new JsonArray() }),
                             Building(16, 4008, 18, 20, new JsonObject()),
+                            // the rankings, the activity centre and the task board
+                            Building(19, 15000, 6, 15, new JsonObject()),
+                            Building(20, 16000, 2, 12, new JsonObject()),
+                            Building(21, 17000, 5, 12, new JsonObject()),
                             // two airships, no challenge started, three restarts left
                             Building(17, 13000, 16, 4, new JsonObject { ["resumeTimes"] = 3, ["superReward"] = new JsonArray(), ["challenge"] = new JsonArray() }),
                             Building(18, 13000, 16, 8, new JsonObject { ["resumeTimes"] = 3, ["superReward"] = new JsonArray(), ["challenge"] = new JsonArray() })),
