@@ -6,7 +6,7 @@ using static GameSession;
 
 /// <summary>
 /// The activities in the logged-in game: the festival, the fund, the log-in rewards and the online
-/// gift. The activity screen opens as the activity building's tap opens it.
+/// gift. The activity screen opens from the activity centre's tap and the HUD's tips.
 /// </summary>
 [Collection("Game")]
 public class ActivityTests
@@ -77,7 +77,7 @@ public class ActivityTests
         PushFestival(-3600, 86400 + 3 * 3600 + 4 * 60 + 30);
         try
         {
-            ActivePanelController.Create(1);
+            GameSession.Tap(BuildingType.Active);
             GameSession.Click(Active + "Info/Info_BtnGrid/101");
             WaitFor(Festival + "Info_Panel_right/Info_Panel_5_GetBtn");
             Assert.Equal("Ribbon", Good(0, "ResName").GetComponent<UILabel>().text);
@@ -130,20 +130,22 @@ public class ActivityTests
     [Fact]
     public void FestivalShowsOnlyInItsTimeAndAGoodIsRefusedWithTooFewTokens()
     {
+        const string Tip = GameSession.Anchor + "MainPanel/FrontPanel/TLGrid/2";
         try
         {
-            // Not begun: no festival tab.
+            // Not begun: no festival tip on the HUD, no festival tab.
             PushFestival(3600, 7200);
-            ActivePanelController.Create(1);
+            Assert.False(Shown(Tip));
+            GameSession.Tap(BuildingType.Active);
             WaitFor(Active + "Info/Info_BtnGrid/1");
             Assert.False(Shown(Active + "Info/Info_BtnGrid/101"));
             Close(Active);
 
-            // Running, with one token where the bell costs three: the shortfall is offered, no bell bought.
+            // Running, with one token where the bell costs three: the HUD's tip opens the festival,
+            // whose bell offers the shortfall and is not bought.
             PushFestival(-60, 3600);
             KnapsackManager.Instance.Reward(7002, 1);
-            ActivePanelController.Create(1);
-            GameSession.Click(Active + "Info/Info_BtnGrid/101");
+            GameSession.Click(Tip);
             WaitFor(Festival + "Info_Panel_right/Info_Panel_5_GetBtn");
             Assert.True(UICamera.Click(Good(1, "Btn")));
             WaitFor(GameSession.Anchor + "ResListPanel/ConfirmBtn");
@@ -157,6 +159,7 @@ public class ActivityTests
             Close(GameSession.Anchor + "ResListPanel/");
             Close(Active);
             PushFestival(-7200, -3600);
+            Assert.False(Shown(Tip));
         }
     }
 
@@ -171,7 +174,7 @@ public class ActivityTests
         Assert.True(GameSession.RunUntil(() => { ShopManager.Instance.GetGoodInfo(4, goods => loaded = true); return loaded; }), "no goods");
         try
         {
-            ActivePanelController.Create(1);
+            GameSession.Tap(BuildingType.Active);
             GameSession.Click(Active + "Info/Info_BtnGrid/2");
             WaitFor(Rows + "5/FundGetGrayBtn");
             Assert.Equal("30 diamonds back in all", GameSession.Text(Fund + "Info_Panel_2_Title2"));
@@ -212,8 +215,8 @@ public class ActivityTests
         Assert.True(Shown(Tip));
         try
         {
-            // The log-in week is the screen's first page.
-            ActivePanelController.Create(1);
+            // The log-in tip opens the screen on its first page, the log-in week.
+            GameSession.Click(Tip);
             WaitFor(Rows);
             Transform rows = GameSession.Find(Rows).transform;
             Assert.Equal("Log in 3 days for rewards", GameSession.Text(Active + "Info/Info_Panel_1/Info_Panel_1_Title"));

@@ -140,6 +140,12 @@ public class GameSession : Sandbox
         Tap(b.gameObject);
     }
 
+    /// <summary>The pointer pressed on the island's (first) building of the type and let go.</summary>
+    public static void Tap(BuildingType type)
+    {
+        Tap(BuildingManager.Instance.GetBuildingsByType((int)type)[0]);
+    }
+
     /// <summary>The pointer pressed on the middle of the object's collider and let go.</summary>
     public static void Tap(GameObject go)
     {

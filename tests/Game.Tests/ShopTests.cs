@@ -283,8 +283,8 @@ public class ShopTests
         try
         {
             WaitForGoods();
-            // As the activity building's tap, then the cards' tab.
-            ActivePanelController.Create(1);
+            // The activity centre tapped, then the cards' tab.
+            GameSession.Tap(BuildingType.Active);
             GameSession.Click(Active + "Info/Info_BtnGrid/4");
             Assert.True(GameSession.RunUntil(() => GameSession.Find(Cards) != null), "the cards did not open");
             GameObject week = GameSession.Find(Cards).transform.GetChild(0).gameObject;
@@ -400,8 +400,8 @@ public class ShopTests
         int coins = KnapsackManager.Instance.GetCoin();
         try
         {
-            // As the activity building's tap; the claw's tab shows its badge once the shells have come.
-            ActivePanelController.Create(1);
+            // The activity centre tapped: the claw's tab shows its badge once the shells have come.
+            GameSession.Tap(BuildingType.Active);
             Assert.True(GameSession.RunUntil(() => GameSession.Find(Active + "Info/Info_BtnGrid/3/Info_Notify") != null), "no badge");
             GameSession.Click(Active + "Info/Info_BtnGrid/3");
             Assert.Equal("3/1", GameSession.Text(Claw + "Info_Panel_3_Table/Info_Panel_3_NumLabel"));
@@ -432,7 +432,7 @@ public class ShopTests
         int claws = session_.Server.Received(21965).Count;
         try
         {
-            ActivePanelController.Create(1);
+            GameSession.Tap(BuildingType.Active);
             GameSession.Click(Active + "Info/Info_BtnGrid/3");
             Assert.True(GameSession.RunUntil(() => GameSession.Find(Claw + "Info_Panel_3_Btn") != null), "the claw did not open");
             Assert.Null(GameSession.Find(Active + "Info/Info_BtnGrid/3/Info_Notify"));

@@ -220,7 +220,7 @@ public class SocialTests
         try
         {
             int asked = session_.Server.Received(21911).Count;
-            RankPanelController.Create();
+            Tap(BuildingType.Rank);
             const string rank = GameSession.Anchor + "RankPanel/";
             Transform grid = null;
             Assert.True(GameSession.RunUntil(() => (grid = GameSession.Find(rank + "RankScrollView/RankGrid").transform).childCount == 2));
@@ -319,7 +319,7 @@ public class SocialTests
         // The ranking's broadcast: a picture of the screen to share.
         const string rank = GameSession.Anchor + "RankPanel/";
         const string share = GameSession.Anchor + "FriendSharePanel/";
-        RankPanelController.Create();
+        Tap(BuildingType.Rank);
         Assert.True(GameSession.RunUntil(() => RankPanelController.Instance != null));
         GameSession.Click(rank + "BroadcastBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(share + "ShareBtn") != null));

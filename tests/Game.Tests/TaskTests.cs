@@ -67,8 +67,7 @@ public class TaskTests
         int coins = KnapsackManager.Instance.GetCoin();
         int exp = KnapsackManager.Instance.GetExp();
 
-        // As the task building's tap opens it.
-        TaskPanelController.Create();
+        Tap(BuildingType.Task);
         WaitFor(daily + "Task_Grid/00/Anim/GetBtn");
         Assert.Equal("Stock up", GameSession.Text(daily + "Task_Grid/00/Anim/Name"));
         Assert.Equal("1", GameSession.Text(daily + "Btn_Notify_Value"));
@@ -109,7 +108,7 @@ public class TaskTests
         const string ach = GameSession.Anchor + "TaskPanel/AchTask/";
         int diamonds = KnapsackManager.Instance.GetDiamond();
 
-        TaskPanelController.Create();
+        Tap(BuildingType.Task);
         WaitFor(ach + "Task_Grid/00/Anim/GetBtn");
         Assert.Equal("New captain", GameSession.Text(ach + "Task_Grid/00/Anim/Name"));
         // The next of the chain waits for this one's claim.
