@@ -138,6 +138,35 @@ public class BuildingTests : IDisposable
     }
 
     [Fact]
+    public void EachCardTheBuildScreenOffersPutsItsBuildingInTheView()
+    {
+        const string Grid = Create + "Info_CardScrollView/Info_CardScrollView_Grid/";
+        GameSession.Click(Main + "FrontPanel/BRGrid/101");
+        for (int tab = 1; tab <= 5; tab++)
+        {
+            GameSession.Click(Create + "Info_Btn" + tab);
+            List<string> cards = new List<string>();
+            foreach (Transform card in GameSession.Find(Grid).transform)
+            {
+                if (card.Find("BCI_Normal").gameObject.activeInHierarchy)
+                {
+                    cards.Add(card.name);
+                }
+            }
+            foreach (string card in cards)
+            {
+                GameSession.Click(Grid + card);
+                GameSession.Run(0.2f);
+                Assert.True(MultiTouch.Instance.Reg != null, "card " + card + " put no building in the view");
+                Assert.Equal(int.Parse(card), BaseBehavior.GetControllerObj<Building>(MultiTouch.Instance.Reg).config.Id);
+                GameSession.Click(Check + "CheckToolsCancel");
+                Assert.True(GameSession.RunUntil(() => MultiTouch.Instance.Reg == null));
+            }
+        }
+        CloseCreatePanel();
+    }
+
+    [Fact]
     public void BuildingStoredBackIsPlacedAgainFree()
     {
         int coins = Num(101);
@@ -431,15 +460,20 @@ public class BuildingTests : IDisposable
         DragOver(Tool + "DragContainer/ArcGrid", 0, field);
         Assert.Single(data.ProduceQueue);
         Assert.Contains(game_.Sent(21004), c => (int)c["type"] == 1 && (int)c["resProduce"][0]["buildId"] == field.ID);
+        // The sown crop grows on the field.
+        Assert.NotNull(field.Model.transform.Find("res_1001_0"));
 
-        // A minute later its reap icon dragged over it brings the crop in.
+        // A minute later the crop is ripe, and its reap icon dragged over it brings it in.
         Later(61);
         GameSession.Run(1.1f);
+        Assert.NotNull(field.Model.transform.Find("res_1001_2"));
         Tap(Middle(field));
         DragOver(Tool + "DragContainer/ArcGrid", 0, field);
+        Assert.NotNull(GameSession.Find("/farm_effectRoot/farm_effect"));
         ClockNow();
         Assert.True(GameSession.RunUntil(() => Num(1001) == wheat + 2));
         Assert.Equal(ProductionState.Idle, data.CurrentState);
+        Assert.Null(field.Model.transform.Find("res_1001_2"));
         KnapsackManager.Instance.Reward(101, 10);
         KnapsackManager.Instance.Cost(1001, 2);
     }

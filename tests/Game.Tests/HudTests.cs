@@ -46,6 +46,13 @@ public class HudTests
         GameSession.Click(GameSession.Anchor + "ShopPanel/CloseBtn");
         Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "ShopPanel") == null));
         Assert.True(GameSession.Find(Front + "TR_Coin_Add").GetComponent<BoxCollider>().enabled);
+
+        // The fertilizer's "+" opens the window that tells what it is, which its button closes.
+        GameSession.Click(Front + "TR_Fertilizer_Add");
+        GameSession.WaitFor(GameSession.Anchor + "FertilizerInfoPanel/C_Btn");
+        Assert.Equal("Fertilizer", GameSession.Text(GameSession.Anchor + "FertilizerInfoPanel/C_Title"));
+        GameSession.Click(GameSession.Anchor + "FertilizerInfoPanel/C_Btn");
+        GameSession.WaitGone(GameSession.Anchor + "FertilizerInfoPanel");
     }
 
     [Fact]
@@ -60,10 +67,13 @@ public class HudTests
         Assert.StartsWith("Island time: ", GameSession.Text(Info + "Setting/curTime"));
         // The server's weekday (Sunday = 1) named from Monday = week_day_1.
         Assert.EndsWith(" " + DateTime.UtcNow.DayOfWeek, GameSession.Text(Info + "Setting/curTime"));
+        // The music slider (300 wide) pressed in its middle and dragged a quarter of its length left.
         float music = AudioSourceManager.Instance.MusicVolume;
-        GameSession.Find(Info + "Setting/BGM_Slider").GetComponent<UISlider>().value = 0.25f;
-        Assert.Equal(0.25f, AudioSourceManager.Instance.MusicVolume);
-        GameSession.Find(Info + "Setting/BGM_Slider").GetComponent<UISlider>().value = music;
+        GameObject slider = GameSession.Find(Info + "Setting/BGM_Slider");
+        Vector3 middle = GameSession.OnScreen(slider);
+        GameSession.Drag(middle, () => middle + new Vector3(-75, 0, 0), 0.05f, slider);
+        Assert.Equal(0.25f, AudioSourceManager.Instance.MusicVolume, 3);
+        GameSession.Drag(middle, () => middle + new Vector3((music - 0.5f) * 300, 0, 0), 0.05f, slider);
         // Close goes back from the settings to the profile.
         GameSession.Click(Info + "CloseBtn");
         Assert.NotNull(GameSession.Find(Info + "Info/LanguageBtn"));

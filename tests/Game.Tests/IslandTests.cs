@@ -56,6 +56,38 @@ public class IslandTests
         return (ConstrCentreBuildingData)b.data;
     }
 
+    /// <summary>How many of the windows open are named so.</summary>
+    private static int Windows(string name)
+    {
+        int n = 0;
+        foreach (Transform t in GameSession.Find(GameSession.Anchor).transform)
+        {
+            n += t.name == name ? 1 : 0;
+        }
+        return n;
+    }
+
+    [Fact]
+    public void AWindowOverTheIslandTakesATapOnTheIslandUnderIt()
+    {
+        // The centre's close-up: the tap lands on its backdrop, which closes it, and opens no
+        // second one.
+        OpenCentre();
+        Tap(BuildingManager.Instance.GetBuildingByID(14));
+        Closed(GameSession.Anchor + "ConstrCentrePanel");
+
+        // The exchange's window, the view back over it (the close-ups move it): the tap does nothing.
+        GameSession.Find("/CameraRig").transform.localPosition = new Vector3(3.75f, 0, -0.15f);
+        Building market = BuildingManager.Instance.GetBuildingByID(11);
+        Tap(market);
+        GameSession.WaitFor(GameSession.Anchor + "ExchangePanel/CloseBtn");
+        Tap(market);
+        GameSession.Run(0.5f);
+        Assert.Equal(1, Windows("ExchangePanel"));
+        GameSession.Click(GameSession.Anchor + "ExchangePanel/CloseBtn");
+        GameSession.WaitGone(GameSession.Anchor + "ExchangePanel");
+    }
+
     [Fact]
     public void AConstructionCentreOrderPaidWithItsCropsGivesItsRewardAndANewOrder()
     {
@@ -173,7 +205,7 @@ public class IslandTests
     }
 
     [Fact]
-    public void AWorkerIsRaisedALevelOnlyForItsCostAndGetsTwiceTheLevelsRewardAndItsNextJob()
+    public void AWorkerIsRaisedALevelOnlyForItsCostAndGetsTwiceTheLevelsRewardAndItsNextJobUpToTheLast()
     {
         int[] bag = { KnapsackManager.Instance.GetCoin(), KnapsackManager.Instance.GetExp() };
         int env = EnvManager.Instance.EnvResult;
@@ -205,20 +237,32 @@ public class IslandTests
         Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
         Assert.Equal("2", GameSession.Text(Up + "Level"));
         Assert.Equal("60", GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
-        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(GameSession.Anchor + "RoleUpgradePanel") == null));
-        // The upgrade closes the role's panel without its close-up's way back: the camera is taken
-        // back as that would have.
-        MultiTouch.Instance.cameraMove.CloseUpEnd(0.75f, 0);
+        // The upgrade's panel takes the close-up over from the role's (1.5 s): closing it takes the
+        // camera back.
+        GameSession.Run(1.5f);
+        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
         Closed(GameSession.Anchor + "RoleUpgradePanel");
 
         Open(Role);
         Assert.True(Job(1).Find("ActionBtn").gameObject.activeInHierarchy);
+
+        // Level 3, the last: its reward shown, and a job of its own.
+        Hold(101, 200);
+        GameSession.Click(Role + "Info_UpgradeBtn");
+        GameSession.Click(Role + "Info_Upgrade/Info_Upgrade_Btn");
+        Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
+        Assert.Equal("3", GameSession.Text(Up + "Level"));
+        Assert.Equal("100", GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
+        GameSession.Click(GameSession.Anchor + "MaskPanel/Mask");
+        MultiTouch.Instance.cameraMove.CloseUpEnd(0.75f, 0);
+        Closed(GameSession.Anchor + "RoleUpgradePanel");
+        Open(Role);
+        Assert.True(Job(2).Find("ActionBtn").gameObject.activeInHierarchy);
         GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
         Closed(GameSession.Anchor + "RolePanel");
         Hold(101, bag[0]);
         Hold(100003, bag[1]);
-        EnvManager.Instance.AddEnvironment(-1);
+        EnvManager.Instance.AddEnvironment(-2);
     }
 
     /// <summary>The clock moved on by seconds, as the server's time sets it.</summary>
