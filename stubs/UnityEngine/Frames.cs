@@ -60,11 +60,12 @@ namespace UnityEngine
             Each("LateUpdate");
             RunRoutines(true);
 
-            foreach (Doomed d in doomed.ToArray())
+            // What an OnDestroy destroys in turn goes in the same frame.
+            Doomed due;
+            while ((due = doomed.Find(d => d.time <= Time.time)) != null)
             {
-                if (d.time > Time.time) continue;
-                doomed.Remove(d);
-                if (d.target) d.target.DestroyNow();
+                doomed.Remove(due);
+                if (due.target) due.target.DestroyNow();
             }
             Input.EndFrame();
         }
