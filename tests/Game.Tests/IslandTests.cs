@@ -233,30 +233,27 @@ public class IslandTests
         Assert.Equal(2, chef.Level);
         Assert.Equal(60, KnapsackManager.Instance.GetCoin());
         Assert.Equal(env + 1, EnvManager.Instance.EnvResult);
+        // The upgrade's panel shows the level and its reward, and takes the close-up over from the
+        // role's (1.5 s): closing it takes the camera back.
         const string Up = GameSession.Anchor + "RoleUpgradePanel/";
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
-        Assert.Equal("2", GameSession.Text(Up + "Level"));
-        Assert.Equal("60", GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
-        // The upgrade's panel takes the close-up over from the role's (1.5 s): closing it takes the
-        // camera back.
-        GameSession.Run(1.5f);
-        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
-        Closed(GameSession.Anchor + "RoleUpgradePanel");
-
-        Open(Role);
+        Action<string, string> upgraded = (level, reward) =>
+        {
+            Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
+            Assert.Equal(level, GameSession.Text(Up + "Level"));
+            Assert.Equal(reward, GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
+            GameSession.Run(1.5f);
+            GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
+            Closed(GameSession.Anchor + "RoleUpgradePanel");
+            Open(Role);
+        };
+        upgraded("2", "60");
         Assert.True(Job(1).Find("ActionBtn").gameObject.activeInHierarchy);
 
         // Level 3, the last: its reward shown, and a job of its own.
         Hold(101, 200);
         GameSession.Click(Role + "Info_UpgradeBtn");
         GameSession.Click(Role + "Info_Upgrade/Info_Upgrade_Btn");
-        Assert.True(GameSession.RunUntil(() => GameSession.Find(Up + "Level") != null));
-        Assert.Equal("3", GameSession.Text(Up + "Level"));
-        Assert.Equal("100", GameSession.Find(Up + "Info_SV/Info_Grid").transform.GetChild(0).Find("NumLabel").GetComponent<UILabel>().text);
-        GameSession.Run(1.5f);
-        GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
-        Closed(GameSession.Anchor + "RoleUpgradePanel");
-        Open(Role);
+        upgraded("3", "100");
         Assert.True(Job(2).Find("ActionBtn").gameObject.activeInHierarchy);
         GameSession.Click(GameSession.Anchor + "CloseUpMaskPanel/Box");
         Closed(GameSession.Anchor + "RolePanel");
