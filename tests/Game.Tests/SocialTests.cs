@@ -139,14 +139,62 @@ public class SocialTests
             Assert.Equal("200%", GameSession.Text(grid + "01/Chat_FriendItem/RatioValue"));
 
             ClearTips();
+            GameSession.Click(grid + "01/Chat_FriendItem/BG");
+            Assert.Equal("Trading in chat opens at a higher level.", Tip());
+            Assert.Null(GameSession.Find(GameSession.Anchor + "BusinessConfirmDlg"));
+            ClearTips();
             GameSession.Click(Chat + "BusinessPanel/BP_PublishBuyInfo_Btn");
-            Assert.Equal("Opens at level 5", Tip());
+            Assert.Equal("Opens at level 3", Tip());
             Assert.Null(GameSession.Find(Chat + "BusinessPanel/BP_BuyPanelInfo"));
             CloseChat();
         }
         finally
         {
             session_.Server.SetReply(21248, null);
+        }
+    }
+
+    [Fact]
+    public void AnotherPlayersOrderFilledShowsTheCoinsGainedAndTheCropPaidAndItsConfirmSellsTheCrop()
+    {
+        // The role at level 3, where orders are filled (the last level: no level-up screens).
+        int level = PlayerLevelManager.Instance.mCurrentLevel;
+        PlayerLevelManager.Instance.mCurrentLevel = 3;
+        int coins = KnapsackManager.Instance.GetCoin();
+        int crops = KnapsackManager.Instance.GetItemNum(1001);
+        session_.Server.SetReply(21248, Json("{\"buyList\":[{\"orderId\":\"o7\",\"gpId\":\"20002\",\"name\":\"Ann\",\"icon\":\"1\",\"level\":6,"
+            + "\"rewardType\":1001,\"num\":5,\"allPrice\":50,\"expiredTime\":4102444800,\"status\":0}]}"));
+        session_.Server.SetReply(21246, Json("{\"rewardInfo\":[{\"type\":101,\"num\":50}],\"costInfo\":[{\"type\":1001,\"num\":5}]}"));
+        const string dlg = GameSession.Anchor + "BusinessConfirmDlg/";
+        const string row = Chat + "BusinessPanel/BusinessScrollView/Item_Grid/00/Chat_FriendItem/";
+        try
+        {
+            int sent = session_.Server.Received(21246).Count;
+            OpenChat();
+            GameSession.Click(Chat + "ChatTabWantBuy");
+            GameSession.WaitFor(row + "BG");
+            GameSession.Click(row + "BG");
+            GameSession.WaitFor(dlg + "ConfirmBtn");
+            Assert.Equal("+50 ", GameSession.Text(dlg + "ResItem/NumLabel"));
+            Assert.Equal("-5 ", GameSession.Text(dlg + "CostItem/NumLabel"));
+            Assert.Equal("Sell these goods to the buyer?", GameSession.Text(dlg + "Detail"));
+
+            GameSession.Click(dlg + "ConfirmBtn");
+            GameSession.WaitGone(dlg);
+            Assert.True(GameSession.RunUntil(() => KnapsackManager.Instance.GetCoin() == coins + 50));
+            Assert.Equal("o7", (string)session_.Server.Received(21246)[sent]["orderId"]);
+            Assert.Equal("20002", (string)session_.Server.Received(21246)[sent]["buyUserId"]);
+            Assert.Equal(crops - 5, KnapsackManager.Instance.GetItemNum(1001));
+            Assert.Null(GameSession.Find(row));
+            CloseChat();
+        }
+        finally
+        {
+            session_.Server.SetReply(21248, null);
+            session_.Server.SetReply(21246, null);
+            PlayerLevelManager.Instance.mCurrentLevel = level;
+            KnapsackManager.Instance.Cost(101, KnapsackManager.Instance.GetCoin() - coins);
+            KnapsackManager.Instance.Reward(1001, crops - KnapsackManager.Instance.GetItemNum(1001));
         }
     }
 
