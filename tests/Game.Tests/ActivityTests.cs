@@ -45,10 +45,17 @@ public class ActivityTests
         }, frames);
     }
 
-    /// <summary>The pointer pressed on the building and let go, the clock the given seconds ahead.</summary>
+    /// <summary>Where the building's top is on the screen: a small one's middle may stand behind a bigger one.</summary>
+    private static Vector3 Top(Building b)
+    {
+        Bounds bounds = b.GetComponent<Collider>().bounds;
+        return Camera.main.WorldToScreenPoint(bounds.center + new Vector3(0, bounds.extents.y, 0));
+    }
+
+    /// <summary>The pointer pressed on the building's top and let go, the clock the given seconds ahead.</summary>
     private static void Tap(Building b, long ahead = 0)
     {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(b.GetComponent<Collider>().bounds.center);
+        Input.mousePosition = Top(b);
         Input.PressMouse(0);
         Ahead(ahead, () => false, 1);
         Input.ReleaseMouse(0);
@@ -323,7 +330,8 @@ public class ActivityTests
             GameSession.Click(Tip + "MidPanel_Res");
             Assert.Equal(coins + 30, KnapsackManager.Instance.GetCoin());
             Assert.True(GameSession.RunUntil(() => Shown(Tip + "Time")));
-            Assert.Equal("1:00:00", GameSession.Text(Tip + "Time"));
+            // The hour counts down from the claim (a second may have gone by when it shows).
+            Assert.Matches("^(1:00:00|0:59:5[0-9])$", GameSession.Text(Tip + "Time"));
 
             // Within the hour a tap pays nothing; an hour on it pays again.
             Tap(house, 1800);
@@ -337,7 +345,7 @@ public class ActivityTests
         {
             GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             // Back to store: a long press, the edit tool, then the store button.
-            Input.mousePosition = Camera.main.WorldToScreenPoint(house.GetComponent<Collider>().bounds.center);
+            Input.mousePosition = Top(house);
             Input.PressMouse(0);
             GameSession.Run(1.3f);
             Input.ReleaseMouse(0);
