@@ -53,7 +53,7 @@ public class BuildingTests : IDisposable
     /// <summary>The pointer pressed on the building (held for a long press first when asked), dragged to the cell and let go.</summary>
     private static void Drag(Building b, int x, int z, bool longPress = false)
     {
-        GameSession.Drag(Camera.main.WorldToScreenPoint(Middle(b)), () => Camera.main.WorldToScreenPoint(Ground(x, z)), longPress ? 1.6f : 0.05f);
+        GameSession.Drag(Camera.main.WorldToScreenPoint(Middle(b)), Camera.main.WorldToScreenPoint(Ground(x, z)), longPress ? 1.6f : 0.05f);
     }
 
     /// <summary>The HUD's build button, the tab and the card: the new building waits in the middle of the view to be placed.</summary>

@@ -163,19 +163,18 @@ public class GameSession : Sandbox
 
     /// <summary>
     /// As Player's drag: the pointer pressed at the screen point from (over the UI object fromUI), held, moved
-    /// over frames (4 pixels at most a frame) to where to is on the screen and let go there (over the UI object toUI).
+    /// over frames (4 pixels at most a frame) to the screen point to and let go there (over the UI object toUI).
     /// </summary>
-    public static void Drag(Vector3 from, Func<Vector3> to, float hold = 0.05f, GameObject fromUI = null, GameObject toUI = null)
+    public static void Drag(Vector3 from, Vector3 to, float hold = 0.05f, GameObject fromUI = null, GameObject toUI = null)
     {
         Input.mousePosition = from;
         UICamera.PointAt(fromUI);
         Input.PressMouse(0);
         Run(hold);
-        Vector3 end = to();
-        int steps = Math.Max(10, (int)(Vector2.Distance(from, end) / 4));
+        int steps = Math.Max(10, (int)(Vector2.Distance(from, to) / 4));
         for (int i = 1; i <= steps; i++)
         {
-            Input.mousePosition = Vector3.Lerp(from, end, (float)i / steps);
+            Input.mousePosition = Vector3.Lerp(from, to, (float)i / steps);
             Frames.Step(0.05f);
         }
         UICamera.PointAt(toUI);
@@ -186,13 +185,13 @@ public class GameSession : Sandbox
     /// <summary>The object from dragged to the object to (each where Player aims at it).</summary>
     public static void Drag(GameObject from, GameObject to)
     {
-        Drag(OnScreen(from), () => OnScreen(to), 0.05f, from, to);
+        Drag(OnScreen(from), OnScreen(to), 0.05f, from, to);
     }
 
     /// <summary>A tool's icon dragged down over the world object, to 4 pixels past its middle.</summary>
     public static void DragOver(GameObject icon, GameObject target)
     {
-        Drag(OnScreen(icon), () => OnScreen(target) + new Vector3(0, -4, 0), 0.05f, icon);
+        Drag(OnScreen(icon), OnScreen(target) + new Vector3(0, -4, 0), 0.05f, icon);
     }
 
     /// <summary>As Player's pinch: two fingers about the middle of the screen moved the pixels apart over frames, then lifted.</summary>

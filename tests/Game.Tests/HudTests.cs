@@ -71,9 +71,9 @@ public class HudTests
         float music = AudioSourceManager.Instance.MusicVolume;
         GameObject slider = GameSession.Find(Info + "Setting/BGM_Slider");
         Vector3 middle = GameSession.OnScreen(slider);
-        GameSession.Drag(middle, () => middle + new Vector3(-75, 0, 0), 0.05f, slider);
+        GameSession.Drag(middle, middle + new Vector3(-75, 0, 0), 0.05f, slider);
         Assert.Equal(0.25f, AudioSourceManager.Instance.MusicVolume, 3);
-        GameSession.Drag(middle, () => middle + new Vector3((music - 0.5f) * 300, 0, 0), 0.05f, slider);
+        GameSession.Drag(middle, middle + new Vector3((music - 0.5f) * 300, 0, 0), 0.05f, slider);
         // Close goes back from the settings to the profile.
         GameSession.Click(Info + "CloseBtn");
         Assert.NotNull(GameSession.Find(Info + "Info/LanguageBtn"));
