@@ -178,6 +178,9 @@ namespace Base
             if (CanBeDrag(gesture))
             {
                 BuildingManager.Instance.OnDragBuild(false);
+                // Its own too, which the manager does not hold before it is placed (a building from
+                // its card): the drag's ray must reach the ground. OnDragEnd turns it back on.
+                boxCollider.enabled = false;
                 CheckTools.Instance.Hide();
                 simObject.Alignment = false;
                 // Unparents the model while dragging so it can follow the finger on its own as

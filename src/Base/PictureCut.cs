@@ -28,7 +28,8 @@ namespace Base
 
         private void Start()
         {
-            if (jo == null)
+            // The plugin is there on Android only, as OnPhoto and OnAlbumClick check.
+            if (jo == null && Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaClass jc = new AndroidJavaClass("com.galrotra.boi.PluginPicCut");
                 // The argument order must match the plugin's getInstance: object name, crop

@@ -295,6 +295,12 @@ public class GameServer
                             ["taskInfo"] = new JsonArray(new JsonObject { ["coin"] = 30, ["exp"] = 4, ["refreshTime"] = 0, ["costInfo"] = new JsonArray(Item(1001, 2)) })
                         }),
                         ["collectInfo"] = new JsonArray(),
+                        // nothing bought or recharged yet
+                        ["mallInfo"] = new JsonObject
+                        {
+                            ["limitBuy"] = new JsonArray(), ["dayLimitBuy"] = new JsonObject { ["limitInfo"] = new JsonArray() },
+                            ["rechargeTotalMoney"] = 0, ["rechargeReward"] = new JsonArray()
+                        },
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1, 2) })
                     }
                 };
@@ -308,6 +314,9 @@ public class GameServer
                 {
                     ["guideId"] = Int(req, "guideId"), ["guideStep"] = Int(req, "guideStep"), ["guideIsEnd"] = Int(req, "guideIsEnd")
                 });
+                break;
+            case 20010: // the role's icon, kept for its next log-in
+                Profile()["icon"] = Str(req, "icon");
                 break;
             case 20012: // the role's name, unless the reply given refuses it
                 if (fields == null || Int(fields, "sc") == 0)

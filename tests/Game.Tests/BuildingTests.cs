@@ -105,12 +105,13 @@ public class BuildingTests : IDisposable
     {
         int coins = Num(101);
         Building b = Card(1, 1000);
-        Drag(b, 6, 3);
+        // A cell its own raised collider stands in front of, on the way from the view to the ground.
+        Drag(b, 6, 7);
         GameSession.Click(Check + "CheckToolsCheck");
         GameSession.Run(0.2f);
         Assert.NotEqual(0, b.ID);
         Assert.Equal(coins - 100, Num(101));
-        Assert.Equal(new Vector3(6, 0, 3), b.data.Position);
+        Assert.Equal(new Vector3(6, 0, 7), b.data.Position);
         Assert.False(b.data.CreateFlag);
         Assert.False(b.Model.activeSelf);
         CloseCreatePanel();

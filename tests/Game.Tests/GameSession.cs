@@ -41,6 +41,9 @@ public class GameSession : Sandbox
         Type("/UI Root/Camera/TestProfileCreatePanel/BG_Name", "Captain");
         Click(Guide + "Guide2DPoint/RoundWrapper/ConfirmBtn");
         Require(RunUntil(() => Find("/UI Root/Camera/GuideController") == null), "the guide's end");
+        // The view glides on after the guide: a test aims at the screen once it is still.
+        Vector3 was = Vector3.one * 1e6f;
+        Require(RunUntil(() => was == (was = Find("/CameraRig").transform.position)), "the view at rest");
     }
 
     public const string Guide = "/UI Root/Camera/GuideController/";

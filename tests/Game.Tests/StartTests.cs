@@ -48,10 +48,15 @@ public class StartTests : Sandbox
         string uid = SessionManager.GetInstance().GetLoginId();
         Assert.False(string.IsNullOrEmpty(uid));
 
-        // Start: config sync, the role created on the area server, then MainScene with its profile.
+        // Start: config sync, the role created on the area server, then MainScene with its profile (all it reads, no warning).
+        string warnings = string.Empty;
+        Application.LogCallback log = (text, stack, type) => warnings += type == LogType.Warning ? text + "\n" : string.Empty;
+        Application.logMessageReceived += log;
         UICamera.Click(GameObject.Find("/UI Root/LoginPanel/InfoObj/StartGameBtn"));
         // The log-in panel goes once MainScene's SceneController has placed the island.
         Assert.True(GameSession.RunUntil(() => GameObject.Find("/UI Root/LoginPanel") == null));
+        Application.logMessageReceived -= log;
+        Assert.Empty(warnings);
         Assert.NotNull(SceneController.Instance);
         Assert.Null(SysLoginManager.GetInstance());
         Assert.True(HTSceneManager.GetInstance().IsScene(HTSceneManager.GetInstance().sceneMain));
@@ -125,12 +130,14 @@ public class StartTests : Sandbox
         Assert.Single(Server.Received(20012));
         Assert.Empty(Server.Received(20011));
 
-        // Another name is the role's, and the guide ends; the HUD is back, takes clicks and shows the name.
+        // A random name from the language's table is the role's, and the guide ends; the HUD is back, takes clicks and shows the name.
         Server.SetReply(20012, null);
-        GameSession.Type(Name, "Bella");
+        GameSession.Click("/UI Root/Camera/TestProfileCreatePanel/RandomBtn");
+        string name = GameSession.Find(Name).GetComponent<UIInput>().value;
+        Assert.NotEmpty(name);
         GameSession.Click(Again);
         GameSession.WaitGone("/UI Root/Camera/GuideController");
-        Assert.Equal("Bella", (string)Server.Received(20012)[^1]["name"]);
+        Assert.Equal(name, (string)Server.Received(20012)[^1]["name"]);
         Assert.Equal(1, (int)Server.Received(20012)[^1]["isGuide"]);
         Assert.Equal(1, (int)Server.Received(20011)[0]["guideId"]);
         Assert.Equal(1, (int)Server.Received(20011)[0]["guideIsEnd"]);
@@ -138,9 +145,16 @@ public class StartTests : Sandbox
         Assert.Equal(1f, GameSession.Find(Front).GetComponent<UIPanel>().alpha);
         GameSession.Click(Front + "TL_Icon_Panel/IconPrefab");
         GameSession.WaitFor(Anchor + "PlayerInfoPanel/Info/Name_Label");
-        Assert.Equal("Bella", GameSession.Text(Anchor + "PlayerInfoPanel/Info/Name_Label"));
+        Assert.Equal(name, GameSession.Text(Anchor + "PlayerInfoPanel/Info/Name_Label"));
+        // An icon is chosen there.
+        GameSession.Click(Anchor + "PlayerInfoPanel/Info/IconSetting");
+        GameSession.WaitFor(Anchor + "BtnGridPanel/Point/BtnGrid/00");
+        GameSession.Click(Anchor + "BtnGridPanel/Point/BtnGrid/00");
+        GameSession.WaitFor(Anchor + "SystemIconPanel/ResGrid/01/Icon");
+        GameSession.Click(Anchor + "SystemIconPanel/ResGrid/01/Icon");
+        GameSession.WaitGone(Anchor + "SystemIconPanel");
 
-        // The program started again on the same folder and server: the role logs in with its name and no guide.
+        // The program started again on the same folder and server: the role logs in with its name and icon, and no guide.
         Quit();
         Scenes.Load("SystemStartup");
         GameSession.WaitFor(Start);
@@ -148,7 +162,8 @@ public class StartTests : Sandbox
         Assert.True(GameSession.RunUntil(() => !GameSession.Shown("/UI Root/LoginPanel") && CloudAnimationController.Instance == null), "not in MainScene");
         GameSession.Run(1);
         Assert.False(GameSession.Shown("/UI Root/Camera/GuideController"));
-        Assert.Equal("Bella", PlayerInfo.GetInstance().GetName());
+        Assert.Equal(name, PlayerInfo.GetInstance().GetName());
+        Assert.Equal("1", PlayerInfo.GetInstance().GetIcon());
         Assert.True(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
     }
 }
