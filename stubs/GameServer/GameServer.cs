@@ -304,6 +304,11 @@ public class GameServer
                         ["areaInfo"] = new JsonArray(new JsonObject { ["areaId"] = 2, ["obstacleArray"] = new JsonArray(1, 2) })
                     }
                 };
+                // the profile's fields given (the console's reply 20003) are the role's own from then on
+                if (fields != null && fields["gameProfile"] is JsonObject given)
+                {
+                    Over(role["gameProfile"].AsObject(), given);
+                }
                 roles_[loginId + ":" + Int(req, "areaId")] = role;
                 reply["token"] = (string)role["token"];
                 reply["gameProfile"] = role["gameProfile"].DeepClone();
