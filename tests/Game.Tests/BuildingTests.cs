@@ -327,19 +327,11 @@ public class BuildingTests : IDisposable
         Assert.Equal(wheat - 2, Num(1001));
         Assert.Single(data.ProduceQueue);
         // The refusal's tip over the factory plays and ends, following the factory to its last frame.
-        string errors = string.Empty;
-        Application.LogCallback log = (text, stack, type) => errors += type == LogType.Exception ? text + stack : string.Empty;
-        Application.logMessageReceived += log;
-        try
+        Assert.Empty(LogsDuring(() =>
         {
             WaitFor("/UI Root/Camera/BoiTipPanel");
             WaitGone("/UI Root/Camera/BoiTipPanel");
-        }
-        finally
-        {
-            Application.logMessageReceived -= log;
-        }
-        Assert.Empty(errors);
+        }, LogType.Exception));
 
         // The next place costs 5 diamonds; bought, it takes the second goods.
         GameSession.Click(Production + "Info_QueueGrid/Touch_Box1");

@@ -48,6 +48,23 @@ public class GameSession : Sandbox
 
     public const string Guide = "/UI Root/Camera/GuideController/";
 
+    /// <summary>What the game logs of the given types while act runs, a line each with its stack.</summary>
+    public static string LogsDuring(Action act, params LogType[] types)
+    {
+        System.Text.StringBuilder logs = new System.Text.StringBuilder();
+        Application.LogCallback log = (text, stack, type) => { if (Array.IndexOf(types, type) >= 0) logs.AppendLine(text + stack); };
+        Application.logMessageReceived += log;
+        try
+        {
+            act();
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+        return logs.ToString();
+    }
+
     /// <summary>One good of each type: diamonds (0), coins (1), the week card (2), the month card (3) and the fund (4).</summary>
     public const string Goods = @"{""goods"": [
         {""id"": 1, ""type"": 1, ""goodType"": 0, ""price"": 0.99, ""money"": 60, ""moneyGift"": 6, ""icon"": ""diamond_1"", ""name"": ""diamond_1"", ""iapId"": ""diamond_60"", ""adjustToken"": ""d60""},

@@ -229,7 +229,7 @@ public class HudTests
     /// <summary>A press at from, moves of step each frame, and a release after the last; none raises an error.</summary>
     private static void Drag(Vector3 from, Vector3 step, int moves)
     {
-        Assert.Equal(string.Empty, ErrorsDuring(() =>
+        Assert.Equal(string.Empty, GameSession.LogsDuring(() =>
         {
             Input.mousePosition = from;
             Input.PressMouse(0);
@@ -241,24 +241,7 @@ public class HudTests
             }
             Input.ReleaseMouse(0);
             GameSession.Run(0.05f);
-        }));
-    }
-
-    /// <summary>The errors and exceptions the game logs while act runs.</summary>
-    private static string ErrorsDuring(Action act)
-    {
-        System.Text.StringBuilder errors = new System.Text.StringBuilder();
-        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.AppendLine(text + stack); };
-        Application.logMessageReceived += log;
-        try
-        {
-            act();
-        }
-        finally
-        {
-            Application.logMessageReceived -= log;
-        }
-        return errors.ToString();
+        }, LogType.Exception, LogType.Error));
     }
 
     // The HUD's productivity, whose float this runtime prints to the last digit (120.00001%).

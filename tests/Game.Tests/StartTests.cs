@@ -49,14 +49,12 @@ public class StartTests : Sandbox
         Assert.False(string.IsNullOrEmpty(uid));
 
         // Start: config sync, the role created on the area server, then MainScene with its profile (all it reads, no warning).
-        string warnings = string.Empty;
-        Application.LogCallback log = (text, stack, type) => warnings += type == LogType.Warning ? text + "\n" : string.Empty;
-        Application.logMessageReceived += log;
-        UICamera.Click(GameObject.Find("/UI Root/LoginPanel/InfoObj/StartGameBtn"));
-        // The log-in panel goes once MainScene's SceneController has placed the island.
-        Assert.True(GameSession.RunUntil(() => GameObject.Find("/UI Root/LoginPanel") == null));
-        Application.logMessageReceived -= log;
-        Assert.Empty(warnings);
+        Assert.Empty(GameSession.LogsDuring(() =>
+        {
+            UICamera.Click(GameObject.Find("/UI Root/LoginPanel/InfoObj/StartGameBtn"));
+            // The log-in panel goes once MainScene's SceneController has placed the island.
+            Assert.True(GameSession.RunUntil(() => GameObject.Find("/UI Root/LoginPanel") == null));
+        }, LogType.Warning));
         Assert.NotNull(SceneController.Instance);
         Assert.Null(SysLoginManager.GetInstance());
         Assert.True(HTSceneManager.GetInstance().IsScene(HTSceneManager.GetInstance().sceneMain));
