@@ -330,8 +330,8 @@ public class ActivityTests
             GameSession.Click(Tip + "MidPanel_Res");
             Assert.Equal(coins + 30, KnapsackManager.Instance.GetCoin());
             Assert.True(GameSession.RunUntil(() => Shown(Tip + "Time")));
-            // The hour counts down from the claim (a second may have gone by when it shows).
-            Assert.Matches("^(1:00:00|0:59:5[0-9])$", GameSession.Text(Tip + "Time"));
+            // The hour counts down from the claim (some seconds may have gone by when it shows, and under the hour it reads m:ss).
+            Assert.Matches("^(1:00:00|59:[0-5][0-9])$", GameSession.Text(Tip + "Time"));
 
             // Within the hour a tap pays nothing; an hour on it pays again.
             Tap(house, 1800);

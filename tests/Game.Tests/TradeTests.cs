@@ -197,6 +197,19 @@ public class TradeTests
     }
 
     [Fact]
+    public void TradePort_EveryOrderANewRoleDrawsPaysCoinsAndExperience()
+    {
+        Building b;
+        TradePortBuildingData port = Port(12, out b);
+        // The delivery reads the order's experience: an order that pays none cannot be delivered.
+        for (int i = 0; i < 500; i++)
+        {
+            LitJson.JsonValue order = TradeShipOrderManager.Instance.NewOrderJson(port, 0);
+            Assert.True(order.Get("gainMoney").GetInt() > 0 && order.Get("gainExp").GetInt() > 0, BJFramework.JsonUtility.ToString(order));
+        }
+    }
+
+    [Fact]
     public void TradePort_ADeliveryShortOfCropsOffersThemForDiamondsAndTheShipStays()
     {
         Building b;
