@@ -189,6 +189,9 @@ public class AssetBundleLoad : MonoBehaviour
 					path = ResourcesPath (Application.dataPath + "/Res/", nameWithExt);
 					this.mPathCache [nameWithExt] = path;
 				}
+#if UNITY_EDITOR
+				asset = UnityEditor.AssetDatabase.LoadAssetAtPath<T> (path);
+#endif
 			}
 			if (typeof(T).Equals (typeof(GameObject)) && asset != null) {
 				GameObject go = (GameObject)System.Convert.ChangeType (asset, typeof(GameObject));
@@ -293,6 +296,12 @@ public class AssetBundleLoad : MonoBehaviour
 				path = ResourcesPath(Application.dataPath + "/Res/", nameWithExt);
 				this.mPathCache[nameWithExt] = path;
 			}
+#if UNITY_EDITOR
+			GameObject loaded = UnityEditor.AssetDatabase.LoadAssetAtPath<GameObject>(path);
+			if (loaded != null) {
+				AddToCache (assetName, loaded);
+			}
+#endif
 			yield return 0;
 
 		} else {
