@@ -58,7 +58,7 @@ public class AudioSourceManager : MonoBehaviour
                 AudioSource[] audios = base.gameObject.GetComponentsInChildren<AudioSource>();
                 foreach (AudioSource source in audios)
                 {
-                    if (!source.isPlaying)
+                    if (!source.isPlaying && !musicDic.ContainsValue(source))
                     {
                         audio = source;
                         break;
@@ -177,6 +177,13 @@ public class AudioSourceManager : MonoBehaviour
             }
             SetVolume(audio, SoundVolume, isSoundOn);
         }
+        foreach (AudioSource audio in base.gameObject.GetComponentsInChildren<AudioSource>())
+        {
+            if (!musicDic.ContainsValue(audio))
+            {
+                SetVolume(audio, SoundVolume, isSoundOn);
+            }
+        }
     }
 
     public void PlayMusic (string musicName, GameObject sourceObj = null)
@@ -186,7 +193,7 @@ public class AudioSourceManager : MonoBehaviour
             return;
         }
         var audio = GetAudioSource(sourceObj, false);
-        if (audio.name == GetSoundName(musicName))
+        if (audio.isPlaying && audio.clip != null && audio.clip.name == GetSoundName(musicName))
         {
             return;
         }
@@ -198,6 +205,15 @@ public class AudioSourceManager : MonoBehaviour
     {
         AudioSource audio = sourceObj.GetComponent<AudioSource>();
         if (audio != null)
+        {
+            audio.Stop();
+        }
+        int id = sourceObj.GetInstanceID();
+        if (musicDic.TryGetValue(id, out audio) && audio != null)
+        {
+            audio.Stop();
+        }
+        if (soundDic.TryGetValue(id, out audio) && audio != null)
         {
             audio.Stop();
         }
