@@ -126,6 +126,8 @@ public class BJLabel : MonoBehaviour
 			// Reset also sets alpha_ and color_, so any alpha or color set before a new text is
 			// not kept in those fields.
 			Reset();
+			if(TEMP_LB == null) { AddTempLb(); }
+			if(CLAMP_LB == null) { AddClampLb(); }
 			
 			content = value;
 			text_ = value;
@@ -449,6 +451,7 @@ public class BJLabel : MonoBehaviour
 				curLineCount_++;
 				lb.lineCount = curLineCount_;
 				curLineLength_ += lb.length;
+				curUsedLineLength_ = lb.length;
 				list_.Add(lb);
 			}
 		}
