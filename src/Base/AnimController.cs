@@ -259,8 +259,8 @@ namespace Base
             {
                 // Picks a random idle each round and waits until it stops; the loop ends only when
                 // the coroutine is stopped.
-                curAnim = idleList[UnityEngine.Random.Range(0, idleList.Count)];
-                anim.Play(curAnim);
+                var idleName = idleList[UnityEngine.Random.Range(0, idleList.Count)];
+                anim.Play(idleName);
                 while (anim.isPlaying)
                 {
                     yield return null;
