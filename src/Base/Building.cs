@@ -338,7 +338,7 @@ namespace Base
 				// Records when edit mode was left, which the tap and long-press timing compare
 				// against.
 				lastEditorStatusTime = DateTime.Now.Ticks;
-				SetAsOccupy (false);
+				SetAsOccupy (true);
 			}
 				
 			editorStatus = status;
