@@ -76,9 +76,9 @@ namespace Base
 
             buildConfig = config;
 
-            // The effect row is shown only if Environment or Develop is non-zero. Only positive
-            // values fill it, so a negative-only config shows the row with its old contents.
-            var showEffect = (buildConfig.Environment == 0 && buildConfig.Develop == 0) == false;
+            // The effect row is shown only if Environment or Develop is positive. Only positive
+            // values fill it, so a negative-only config hides the row.
+            var showEffect = buildConfig.Environment > 0 || buildConfig.Develop > 0;
 			effectTable.gameObject.SetActive(showEffect);
 
             if (buildConfig.Environment > 0)
