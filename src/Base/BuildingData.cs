@@ -490,8 +490,9 @@ namespace Base
         public override void Clear()
         {
             base.Clear();
-            // The help listener added in the constructor is not removed here.
+            // The help listener added in the constructor is removed here.
             KnapsackManager.Instance.changeNumEvent -= OnChange;
+            MessageManager.Instance.RemoveListener(12, OnHelp);
         }
 
         public void Fly()
