@@ -226,13 +226,12 @@ namespace Base {
 			mCollectInfoDict.Add (configId, num + changeNum);
 		}
 		/// <summary>
-		/// Toggles colliders on every building while one is dragged; when exceptObj is given,
-		/// gesture must not be null.
+		/// Toggles colliders on every building while one is dragged, except exceptObj when given.
 		/// </summary>
 		public void OnDragBuild (bool colliderStatus, GameObject exceptObj = null, Gesture gesture = null)
 		{
 			foreach (Building building in mBuildingDict.Values) {
-				if (exceptObj != null && gesture.Selection.gameObject == exceptObj)
+				if (exceptObj != null && building.gameObject == exceptObj)
 					continue;
 				building.gameObject.GetComponent<BoxCollider>().enabled = colliderStatus;
 			}
@@ -413,6 +412,7 @@ namespace Base {
 		private void ClearPlayerInfo()
 		{
 			mBuildingDict.Clear ();
+			WidgetInfoList.Clear ();
 			mCollectInfoDict.Clear ();
 		}
 
