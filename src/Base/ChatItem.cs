@@ -18,6 +18,8 @@ namespace Base
         /// </summary>
         private int bgOffset;
 
+        private string defaultBgSpriteName;
+
         private UIButton iconBtn;
 
         private ChatInfo mCurrentInfo; 
@@ -38,6 +40,7 @@ namespace Base
             levelLabel = mBehavior.GetLabel("Icon_Level");
             contentMixLabel = mBehavior.GetCtrl("ContentMixLabel").GetComponent<UIMixLabel>();
             bgSpr = mBehavior.GetSprite("ContentMixLabel_BG");
+            defaultBgSpriteName = bgSpr.spriteName;
             // Fixed padding of the background over the scaled content sprite, e.g. a 120 high
             // background over a 50 sprite at scale 2 leaves 20.
             bgOffset =(int)(bgSpr.height - contentMixLabel.BaseSprite.height * contentMixLabel.BaseSprite.transform.localScale.x);
@@ -95,6 +98,12 @@ namespace Base
                 contentMixLabel.SetType(ChatInfoType.system); 
                 bgSpr.spriteName = "chat_system";
             }
+            else
+            {
+                levelSpr.gameObject.SetActive(true);
+                levelLabel.gameObject.SetActive(true);
+                bgSpr.spriteName = defaultBgSpriteName;
+            }
             contentMixLabel.Text = info.Message;
 
             // The background only ever grows to fit taller content, so its height is never reduced
@@ -103,6 +112,7 @@ namespace Base
             {
                 bgSpr.height = bgOffset + contentMixLabel.GetTotalHeight();
             }
+            dayTimeLabel.enabled = false;
             if (showDayTime && type == ChatType.OneOne)
             {
                 dayTimeLabel.enabled = true;   
