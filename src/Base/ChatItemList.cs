@@ -45,7 +45,7 @@ namespace Base
                 }
                 else if (infoList[i].Time.Day != infoList[i - 1].Time.Day&&type == ChatType.OneOne)
                 {   //1对1频道日期检测
-                    show = false;
+                    show = true;
                 }
                 // Viewing the one-to-one channel marks its messages as read.
                 if (type == ChatType.OneOne)
@@ -53,6 +53,7 @@ namespace Base
                     infoList[i].IsNew = false;
                 }
 
+                itemList[i].gameObject.name = i.ToString("D2");
                 itemList[i].gameObject.SetActive(true);
                 // The row shows either its self or its friend layout, depending on who sent the
                 // message.
