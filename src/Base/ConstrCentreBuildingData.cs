@@ -367,8 +367,7 @@ public class ConstrCentreBuildingData : BuildingData
         var net = new SocketNetCommand( ( short )NetProtocol.ON_CONSTR_CENTRE_REFRESH_TASK, json =>
         {
             info.Init( json.Get( "taskInfo" ) );
-            // Once refreshed, the order leaves the wait list so the coroutine does not request it
-            // again.
+            // The order left the wait list when the request was sent; removing it again is harmless.
             this.refreshOrderList.Remove( info );
             CheckStatus();
         }, OnSendError );
@@ -505,7 +504,9 @@ public class ConstrCentreBuildingData : BuildingData
                     this.refreshOrderList[index].RemainingTime = (long)Mathf.Max( 0f, this.refreshOrderList[index].RefreshTime - GameManager.GetInstance().GetCurrentTime() );
                     if ( this.refreshOrderList[index].RemainingTime <= 0 )
                     {
-                        this.RefreshTask( this.refreshOrderList[index] );
+                        var order = this.refreshOrderList[index];
+                        this.refreshOrderList.RemoveAt( index );
+                        this.RefreshTask( order );
                         break;
                     }
                 }
