@@ -79,7 +79,7 @@ namespace Base
             mCardGrid.DestroyChildren();
             mCardGrid.Resize(_configLis.Count, false);
             Notify();
-            MultiTouch.Instance.CanTap = active;
+            MultiTouch.Instance.CanTap = !active;
         }
 
         void Notify()
