@@ -82,6 +82,7 @@ namespace Base
             {
                 costItem = KnapsackItem.Create(100012, 1);
                 int nextTime = (int)(cell.endTime - GameConfigValuesManager.Instance.GetIntValue("fertilizerReduceTime") * 60);
+                dTime = Mathf.Min(dTime, GameConfigValuesManager.Instance.GetIntValue("fertilizerReduceTime") * 60);
                 jRes.Add("endTime", Mathf.Max(0, nextTime));
             }
             else
