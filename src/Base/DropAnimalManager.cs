@@ -34,6 +34,7 @@ namespace Base
 
         public Dictionary<string, DropAnimalInfo> animalInfoDict = new Dictionary<string, DropAnimalInfo>();
         private static int countTime = MIN_UPDATE;
+        private int refreshGeneration;
 
         private void InitConfig()
         {
@@ -109,7 +110,8 @@ namespace Base
                 }
             }
 
-            CreateTimeTask(0f, countTime, Refresh).Start();
+            int generation = ++refreshGeneration;
+            CreateTimeTask(0f, countTime, () => generation == refreshGeneration && Refresh()).Start();
             // countTime is static and must be reset after each use. Otherwise the shortest wait
             // found once would cap every later schedule.
             countTime = MIN_UPDATE;
