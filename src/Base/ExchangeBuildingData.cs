@@ -187,8 +187,8 @@ public class ExchangeBuildingData : BuildingData
         // Sorting by ColumnId makes the last entry the highest column, where the next locked slot
         // is added.
         cellList.Sort( ( x, y ) => x.ColumnId.CompareTo( y.ColumnId ) );
-        // With only one slot, no locked slot is appended here.
-        Cell last = cellList.Count > 1 ? cellList[cellList.Count - 1] : null;
+        // With no slot at all, no locked slot is appended here.
+        Cell last = cellList.Count > 0 ? cellList[cellList.Count - 1] : null;
         // Shows one locked slot after the highest unlocked one, up to MaxQueue, with its unlock
         // price.
         if ( last != null && last.ColumnId < build.config.MaxQueue && last.State != ExchangeState.Lock )
