@@ -227,7 +227,8 @@ namespace Base
         {
             // Stops a running drop-in tween, so its completion callback cannot reset the scroll
             // view after the new list is shown.
-            HOTween.Kill(BuyGrid.transform);
+            if (HOTween.Kill(BuyGrid.transform) > 0)
+                BuyGrid.transform.localPosition = buyGridPos;
             master.Title = GlobalFormat.ResourcesTypeName(resType);
             List<ExchangeBuildingData.Order> orderList = new List<ExchangeBuildingData.Order>();
             // Filters the full cached list by resource type, so switching tabs never contacts the

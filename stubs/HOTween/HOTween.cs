@@ -40,19 +40,22 @@ namespace Holoville.HOTween
             return tweener;
         }
 
-        // Kills the given tween, or every tween (also inside sequences) whose target is the given object.
-        public static void Kill(object targetOrTween)
+        // Kills the given tween, or every tween (also inside sequences) whose target is the given object;
+        // returns how many were killed.
+        public static int Kill(object targetOrTween)
         {
             Tween tween = targetOrTween as Tween;
             if (tween != null)
             {
                 tween.Kill();
-                return;
+                return 1;
             }
+            int killed = 0;
             foreach (Tween t in running.ToArray())
             {
-                t.KillTarget(targetOrTween);
+                killed += t.KillTarget(targetOrTween);
             }
+            return killed;
         }
 
         internal static void Add(Tween tween)

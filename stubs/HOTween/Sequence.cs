@@ -110,15 +110,17 @@ namespace Holoville.HOTween
             }
         }
 
-        internal override void KillTarget(object target)
+        internal override int KillTarget(object target)
         {
+            int killed = 0;
             foreach (Tween step in steps)
             {
                 if (step != null)
                 {
-                    step.KillTarget(target);
+                    killed += step.KillTarget(target);
                 }
             }
+            return killed;
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Holoville.HOTween
             completedLoops = 0;
         }
 
-        internal abstract void KillTarget(object target);
+        internal abstract int KillTarget(object target);
 
         // Ends one loop; returns true when the last loop is done (and OnComplete was called).
         protected bool EndLoop()

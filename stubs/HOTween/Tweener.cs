@@ -192,12 +192,14 @@ namespace Holoville.HOTween
             delayLeft = delay;
         }
 
-        internal override void KillTarget(object target)
+        internal override int KillTarget(object target)
         {
             if (Equals(this.target, target))
             {
                 Kill();
+                return 1;
             }
+            return 0;
         }
     }
 }
