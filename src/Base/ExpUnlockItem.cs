@@ -14,6 +14,7 @@ namespace Base
         private UILabel nameLabel;
         private int id;
         private bool isBuild;
+        private Vector3 cellScale;
 
         public ExpUnlockItem(LSharpBehavior behavior) : base(behavior)
         {
@@ -21,6 +22,7 @@ namespace Base
             buildIcon = behavior.GetSprite("BuildIcon");
             nameLabel = behavior.GetLabel("NameLabel");
             newObj = behavior.GetCtrl("New");
+            cellScale = transform.GetChild(0).localScale;
             UIEventListener.Get(gameObject).onPress =OnIconPress;
         }
 
@@ -34,6 +36,7 @@ namespace Base
                 return;
             }
 
+            transform.GetChild(0).localScale = cellScale;
             isBuild = true;
             buildIcon.gameObject.SetActive(true);
             resIcon.gameObject.SetActive(false);
@@ -74,11 +77,13 @@ namespace Base
         }
 
         /// <summary>
-        /// isBuild is not reset here, so a cell reused after SetBuild still opens building details.
+        /// isBuild is reset here, so a cell reused after SetBuild opens resource details.
         /// </summary>
         public void SetRes(int resId)
         {
             id = resId;
+            isBuild = false;
+            transform.GetChild(0).localScale = cellScale;
             buildIcon.gameObject.SetActive(false);
             resIcon.gameObject.SetActive(true);
             resIcon.spriteName = GlobalFormat.KnapsackItemFormat(id);
