@@ -51,6 +51,7 @@ namespace Base
         {
             infoList.Clear();
             checkTimes = 0;
+            List<string> uids = new List<string>();
             JsonValue json = JsonUtility.ToObjectFromJS(val);
             for (int i = 0, max = json.GetLength(); i < max; i++)
             {
@@ -60,7 +61,11 @@ namespace Base
 
                 infoList.Add(FacebookFriendInfo.Create(name, imageUrl, uid));
                 BJDebug.LogCG(this,string.Format("uid:{0},name:{1}",uid,name));
-                GetUIDByAccount(uid);
+                uids.Add(uid);
+            }
+            for (int i = 0; i < uids.Count; i++)
+            {
+                GetUIDByAccount(uids[i]);
             }
         }
 
