@@ -641,9 +641,9 @@ namespace Base
                     // callbacks see the updated balance.
                     RewardManager.Instance.ProcessCurrency(json);
 
-                    // Assumes giveList has already been loaded by GetGiveList; it is null until
-                    // the first 21199 reply.
-                    if (!giveList.Contains(friendId))
+                    // giveList is null until the first 21199 reply; it is updated only once
+                    // loaded.
+                    if (giveList != null && !giveList.Contains(friendId))
                     {
                         giveList.Add(friendId);
                     }
