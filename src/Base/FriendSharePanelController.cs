@@ -89,15 +89,16 @@ namespace Base
             // Waits one second after saving before starting the upload.
             yield return new WaitForSeconds(1);
 
+            string shareText = label.text;
+            string shareUrl = GlobalFormat.GetDownloadUrl(file);
             PicUpload.Instance.UploadFile(PicFileOper.GetFileFullName(file), GlobalFormat.GetUploadUrl(file), () =>
             {
                 DelSuccess();
+                // Shares the download link only once the upload has finished.
+                MobileSDK.Share(shareText, shareUrl);
             });
 
             BJDebug.Log("----PicUpload upload:" + GlobalFormat.GetDownloadUrl(file));
-
-            // Shares the download link without waiting for the upload to finish.
-            MobileSDK.Share(label.text, GlobalFormat.GetDownloadUrl(file));
         }
 
         private void DelSuccess()
