@@ -403,14 +403,18 @@ namespace Base
         }
 
         /// <summary>
-        /// Every id in DailySatisfyList must exist in the daily config, or this throws.
+        /// Ids in DailySatisfyList that are missing from the daily config add no points.
         /// </summary>
         private void CalcDailyPoint()
         {
             int point = 0;
             for (int i = 0; i < DailySatisfyList.Count; i++)
             {
-                point += GetDailyTaskConfig(DailySatisfyList[i]).DailyPoint;
+                DailyTaskConfig config = GetDailyTaskConfig(DailySatisfyList[i]);
+                if (config != null)
+                {
+                    point += config.DailyPoint;
+                }
             }
             DailyPoint = point;
         }
