@@ -81,6 +81,8 @@ namespace Base
                 return;
             }
             gameObject.SetActive(true);
+            if (exchangeCell != null && exchangeCell != cell)
+                exchangeCell.onChange -= OnCellChange;
             exchangeCell = cell;
             Refresh(new ExchangeBuildingData.Order(cell, gpId));
             // Only attaches when no handler is present yet, so a cell shown by two items notifies
@@ -93,6 +95,8 @@ namespace Base
 
         public void Refresh(ExchangeBuildingData.Order order)
         {
+            if (exchangeOrder != null && exchangeOrder != order)
+                exchangeOrder.onChange -= OnOrderChange;
             exchangeOrder = order;
             // Hides the previous state view before choosing the new one, so only one is ever
             // active.
