@@ -57,7 +57,13 @@ namespace Base
         {
             if (cell != null)
             {
+                if (exCell != null && exCell != cell)
+                {
+                    exCell.onChange -= OnChange;
+                    exCell.onTakeCoin -= OnTakeCoin;
+                }
                 exCell = cell;
+                gameObject.SetActive(true);
                 if (mCurrentCell != null)
                 {
                     mCurrentCell.gameObject.SetActive(false);
