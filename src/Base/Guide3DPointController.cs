@@ -82,6 +82,8 @@ namespace Base
         public void Init(GuideStepData stepData)
         {
             mStepData = stepData;
+            list = null;
+            model = null;
 
             // Lets the guide manager close this pointer when the current task ends; OnDestroy
             // unhooks it again.
