@@ -344,7 +344,7 @@ namespace Base
 				return;
 			}
 			// Starts at once; TaskDataNow is overwritten even if another task was running.
-			mMatchTaskDict.Add(mWaitTaskDict[type]);
+			mMatchTaskDict.Insert(0, mWaitTaskDict[type]);
 			TaskDataNow = mWaitTaskDict[type];
 			mWaitTaskDict.Remove(type);
 			EventNotificationCenter.GetInstance().RemoveListener<string>(type, TriggerGuide);
