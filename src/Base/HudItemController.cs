@@ -154,6 +154,7 @@ namespace Base
             }
             else
             {
+                mEditorTool.SetActive(true);
                 editorToolX.SetActive(true);
                 callback();
             }
