@@ -93,9 +93,9 @@ namespace Base
         private void OnChatSuccess(ChatTipsType type, JsonValue json)
         {
             Init(json, type, false);
-            // A new message toggles the strip, but only when no other main tool is open and the
-            // chat window is closed.
-            if (!MainUISingleToolController.Instance.isToolActive && ChatController.Instance == null)
+            // A new message opens the strip if it is hidden, but only when no other main tool is
+            // open and the chat window is closed.
+            if (!isEnable && !MainUISingleToolController.Instance.isToolActive && ChatController.Instance == null)
             {
                 OnItemClick();
             }
@@ -103,8 +103,7 @@ namespace Base
 
         private void OnItemClick()
         {
-            // Flips isEnable, so a call from OnChatSuccess can also hide a strip that was already
-            // showing.
+            // Flips isEnable; OnChatSuccess only calls this while the strip is hidden.
             isEnable = !isEnable;
             Refresh();
         }
