@@ -275,12 +275,9 @@ public class MainTaskController : LMonoBehaviour, IMainUISingleTool
         {
             hitAnim.transform.localScale = Vector3.zero;
         }
-        if (!isActlve)
-        {
-            hitAnim.transform.localScale = Vector3.one;
-        }
         else if (!isActlve)
         {
+            hitAnim.transform.localScale = Vector3.one;
             hitAnim.PlayForward();
         }
     }
