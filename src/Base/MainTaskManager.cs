@@ -311,8 +311,9 @@ namespace Base
 			{
 				var reward = RuleInfo<RewardInfo>.Create(json);
 				// Refresh is paused while the line moves to its next group and the reward plays,
-				// then resumed. The handler assumes the task panel is open.
-				MainTaskController.Instance.SetRefresuPause(true);
+				// then resumed. Panel calls are skipped when the task panel is closed.
+				if (MainTaskController.Instance != null)
+					MainTaskController.Instance.SetRefresuPause(true);
 
 				// After NextGroup, a null Config means the line has no groups left; it moves to
 				// finishLineList and leaves infoDic.
@@ -329,12 +330,14 @@ namespace Base
 
 				RewardManager.Instance.ProcessCurrency(reward, null, null);
 				
-				MainTaskController.Instance.CompleteAnim(info.LineID,reward);
+				if (MainTaskController.Instance != null)
+					MainTaskController.Instance.CompleteAnim(info.LineID,reward);
 
 				if (info.Config != null)
 					DelayCreateInfoPanel(info.LineID);
 
-				MainTaskController.Instance.SetRefresuPause(false);
+				if (MainTaskController.Instance != null)
+					MainTaskController.Instance.SetRefresuPause(false);
 
 			}), (SystemDelegate.NetDelegate)(json =>
 			{
