@@ -80,7 +80,7 @@ namespace Base
 		private UIGridEx ExpGrid;
 
 		private int exp_;
-		private int tempExp;
+		private int tempExp = -1;
 
 		public MainUIController (LSharpBehavior behavior) : base (behavior)
 		{
@@ -155,7 +155,7 @@ namespace Base
 			envTips = LSharpHelper.GetLSharp<MainUIEnvTips>(mBehavior.GetCtrl("TL_Env_Tips"));
 			EventDelegate.Add(envBtn.onClick, OnEnvBtnClick);
 
-			// RefreshExp runs while tempExp is still 0, so no experience reward is granted for the
+			// RefreshExp runs while tempExp is still -1, so no experience reward is granted for the
 			// starting balance.
 			RefreshExp();
 			RefreshVip();
@@ -327,10 +327,10 @@ namespace Base
 		{
 			exp_ = KnapsackManager.Instance.GetExp ();
 
-			// tempExp > 0 skips the first call, so rewards are granted only for gains seen after
+			// tempExp >= 0 skips the first call, so rewards are granted only for gains seen after
 			// startup; each reward whose Exp threshold lies between the old and new totals is
 			// merged into one payout.
-			if(exp_ > tempExp && tempExp > 0)
+			if(exp_ > tempExp && tempExp >= 0)
 			{
 				List<PlayerExpConfig> listReward = PlayerExpRewardManager.Instance.GetCurRewardList(tempExp);
 				RewardInfo finReward = new RewardInfo();
@@ -499,9 +499,11 @@ namespace Base
 		{
 			// The UI is hidden before capture so it is not in the screenshot; the callback shows
 			// it again.
-			SetPanelActive(false);
 			if(CaptureScreen.Instance != null)
+			{
+				SetPanelActive(false);
 				CaptureScreen.Instance.Capture(CaptureScreenCallback, Guid.NewGuid().ToString("N") + ".jpg");
+			}
 		}
 
 		private void CaptureScreenCallback(Texture2D tex, string file)
@@ -594,6 +596,7 @@ namespace Base
 			{
 				// Disabling saves the array; enabling walks that same array and turns every entry
 				// back on, skipping destroyed ones.
+				boxColliderStatus.Clear();
 				colliderList = this.gameObject.GetComponentsInChildren<BoxCollider>(true);
 				foreach(BoxCollider item in colliderList)
 				{
