@@ -231,8 +231,11 @@ namespace Base
                 int id = limitJson[i]["id"].GetInt();
 
                 // The server gives product ids, which are mapped back to mall ids here. Find
-                // returns null when no config has that product, and reading .ID then throws.
-                id = mallConfigDic.Values.ToList().Find(m => m.ProductId == id).ID;
+                // returns null when no config has that product, and that record is skipped.
+                MallConfig mallConfig = mallConfigDic.Values.ToList().Find(m => m.ProductId == id);
+                if (mallConfig == null)
+                    continue;
+                id = mallConfig.ID;
 
                 // Add throws if the same mall id is in both limitBuy and dayLimitBuy, or if this
                 // runs twice without ClearPlayerInfo.
