@@ -103,7 +103,9 @@ namespace Base
 					i++;
 				}
 				// The current page index is kept across a rebuild. If the new list has fewer
-				// pages, page can point past the end.
+				// pages, page is moved back to the last page.
+				if (page > pageList.Count - 1)
+					page = Math.Max (0, pageList.Count - 1);
 				infoGrid.Reposition ();
 				RefreshBtnState ();
 			}
