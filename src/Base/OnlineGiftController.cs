@@ -58,14 +58,22 @@ namespace Base
 		public void Init()
 		{
 			curData = OnlineGiftManager.Instance.GetOnlineGiftData();
-			// If no gift is left, nextId is -1 and the config lookup below gets -1.
+			// If no gift is left, nextId is -1; the config lookup below then finds nothing and no reward is shown.
 			curId = curData.GetRewardId();
 
 
 			// Starts the countdown before the grid sizing; _CD shows the gray button until
 			// nextRewardTime is reached.
 			RefreshDst();
-			sumReward = OnlineGiftManager.Instance.GetGiftConfigById(curId).Reward;
+			var config = OnlineGiftManager.Instance.GetGiftConfigById(curId);
+			sumReward = new RewardInfo();
+			if (config != null && config.Reward != null)
+			{
+				for (int i = 0; i < config.Reward.GetItems().Count; i++)
+				{
+					sumReward.AddItem(config.Reward.GetItems()[i]);
+				}
+			}
 			rewardGrid.Resize(sumReward.GetItems().Count, false, false);
 		}
 
@@ -98,8 +106,7 @@ namespace Base
 		{
 			for (int i = 0; i < rewardList.GetItems().Count; i++)
 			{
-				// Items are added to the config's own RewardInfo, since sumReward holds that
-				// reference.
+				// Items are added to the panel's own RewardInfo, a copy of the config's rewards.
 				sumReward.AddItem(rewardList.GetItems()[i]);
 			}
 			rewardGrid.Resize(sumReward.GetItems().Count, false, false);
