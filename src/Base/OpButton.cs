@@ -141,9 +141,16 @@ namespace Base
             if (mNavData.level <= cur)
             {
                 gameObject.SetActive(true);
-                // On level-up only a UIGrid parent is repositioned, unlike Init, which also allows
-                // a UITable.
-                transform.parent.GetComponent<UIGrid>().Reposition();
+                // On level-up the parent's UITable or UIGrid is repositioned, as in Init.
+                UITable table = transform.parent.GetComponent<UITable>();
+                if (table == null)
+                {
+                    transform.parent.GetComponent<UIGrid>().Reposition();
+                }
+                else
+                {
+                    table.Reposition();
+                }
 
                 EventNotificationCenter.GetInstance().RemoveListener<int, int>("player_level_up", OnLevelUp);
                 addLevelUpListener = false;
