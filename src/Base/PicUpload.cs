@@ -28,9 +28,28 @@ namespace Base
 
         private Queue<string> fileQueue = new Queue<string>();
 
+        private readonly Queue<Action> mainThreadActions = new Queue<Action>();
+
         void Awake()
         {
             Instance = this;
+        }
+
+        void Update()
+        {
+            while (true)
+            {
+                Action action;
+                lock (mainThreadActions)
+                {
+                    if (mainThreadActions.Count == 0)
+                    {
+                        break;
+                    }
+                    action = mainThreadActions.Dequeue();
+                }
+                action();
+            }
         }
 
         public void UploadFile(String filename, String ftpPath, SystemDelegate.VoidDelegate OnSuessFun = null)
@@ -82,16 +101,31 @@ namespace Base
         private void EndGetResponseCallBack(IAsyncResult ar)
         {
             FtpWebRequest reqFtp = (FtpWebRequest)ar.AsyncState;
-            // EndGetResponse throws on an FTP error status, so reaching this line means the server
-            // accepted the transfer.
-            FtpWebResponse response = (FtpWebResponse)reqFtp.EndGetResponse(ar);
-            if (ar.IsCompleted && OnUploadSuess != null)
+            // EndGetResponse throws on an FTP error status; that is reported as a failure.
+            bool success;
+            try
             {
-                OnUploadSuess();
+                FtpWebResponse response = (FtpWebResponse)reqFtp.EndGetResponse(ar);
+                success = true;
             }
-            else
+            catch (WebException)
             {
-                WeakTipController.Create(LanguageTool.GetText("upload_fail"));
+                success = false;
+            }
+            SystemDelegate.VoidDelegate callback = OnUploadSuess;
+            lock (mainThreadActions)
+            {
+                if (success)
+                {
+                    if (callback != null)
+                    {
+                        mainThreadActions.Enqueue(() => callback());
+                    }
+                }
+                else
+                {
+                    mainThreadActions.Enqueue(() => WeakTipController.Create(LanguageTool.GetText("upload_fail")));
+                }
             }
         }
     }
