@@ -21,6 +21,7 @@ namespace Base {
 		List<PlayerIconController> fbctrList=new List<PlayerIconController>();
 
 		Queue<string> urldownloadQueue=new Queue<string>();
+		Dictionary<string,PlayerIconType> urlToType=new Dictionary<string,PlayerIconType>();
 
 		public string Link="http://203.0.113.10:8080/upload/";
 
@@ -110,7 +111,7 @@ namespace Base {
 				iconCtr.SetTex(urlToTex[iconCtr.IconStr]);
 			}
 
-			else if(!urldownloadQueue.Contains(iconCtr.GpID)&&!PlayerIconController.IsInt(iconCtr.IconStr)&&CheckDownLoad(iconCtr.IconStr))
+			else if(!urldownloadQueue.Contains(iconCtr.IconStr)&&!PlayerIconController.IsInt(iconCtr.IconStr)&&CheckDownLoad(iconCtr.IconStr))
 			{
 				StartDownload(iconCtr.IconStr,type);
 			}
@@ -142,8 +143,10 @@ namespace Base {
 		void StartDownload(string url,PlayerIconType type)
 		{
 			urldownloadQueue.Enqueue(url);
+			urlToType[url]=type;
 			if(!downloading)
 			{
+				downloading=true;
 				downloadTask=StartCoroutine(_DownloadIconByUrl(type));
 			}
 		}
@@ -168,10 +171,12 @@ namespace Base {
 				if(urldownloadQueue.Count<=0)
 				{
 					urldownloading=false;
+					downloading=false;
 					yield break;
 				}
 				urldownloading=true;
 				string iconStr=urldownloadQueue.Dequeue();
+				type=urlToType[iconStr];
 				string url=GetDownloadUrl(iconStr,type);
 				WWW download=new WWW(url);
 				float timeSpend=0;
