@@ -37,7 +37,7 @@ namespace Base
             // clip's length so an excluded default clip finishes first.
             foreach (var item in mAnimation)
             {
-                if (((AnimationState)item).name == mAnimation.clip.name)
+                if (mAnimation.clip != null && ((AnimationState)item).name == mAnimation.clip.name)
                 {
                     clipTime = ((AnimationState)item).length;
                 }
@@ -53,7 +53,7 @@ namespace Base
                 }
             }
 
-            if (mDefaultAni == mAnimation.clip.name)
+            if (mAnimation.clip == null || mDefaultAni == mAnimation.clip.name)
             {
                 mAnimation.Play(mDefaultAni);
             }
