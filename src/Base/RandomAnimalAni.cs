@@ -30,7 +30,7 @@ namespace Base
             // qualify.
             foreach (var item in mAnimation)
             {
-                if (((AnimationState)item).name == mAnimation.clip.name)
+                if (mAnimation.clip != null && ((AnimationState)item).name == mAnimation.clip.name)
                 {
                     clipTime = ((AnimationState)item).length;
                 }
