@@ -146,13 +146,20 @@ namespace Base
             SocketNetCommand reqCMD = new SocketNetCommand(21911, (json) => {
                 JsonValue listJson = json.Get("rankList");
         
+                if (typeToList.ContainsKey(type))
+                {
+                    return;
+                }
                 typeToList.Add(type, new List<RankInfo>());
                 for (int i = 0; i < listJson.GetLength(); i++)
                 {
                     RankInfo rank = new RankInfo(i + 1, listJson.Get(i));
                     typeToList[type].Add(rank);
                 }
-                RefreshRank();
+                if (CurRankType == type)
+                {
+                    RefreshRank();
+                }
             }, null);
             reqCMD.AddField("type", (int)type);
             SocketManager.GetInstance().Send(reqCMD);
