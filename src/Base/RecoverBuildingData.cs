@@ -118,10 +118,13 @@ namespace Base
             build.StopAnimation();
             build.PlayLoopAnimation("idle");
             yield return new WaitForSeconds(UnityEngine.Random.Range(RecoverManager.Instance.RecoverShowTimeMin, RecoverManager.Instance.RecoverShowTimeMax));
-            // If the buyback ended during the wait, this yields no further action and leaves the
-            // model standing with its tip shown.
+            // If the buyback ended during the wait, the trader leaves instead of cycling.
             if(RecoverManager.Instance.IsNull)
             {
+                if(this.status == RecoverBuildingStatus.Idle)
+                {
+                    this.HideNpc();
+                }
                 yield break;
             }
             build.tipCtrl.Hide(false);
