@@ -120,6 +120,10 @@ namespace Base
             {
                 RequestRecover();
             }
+            else
+            {
+                StartWait();
+            }
         }
 
         private void OnLevelUp(int pre, int cur)
@@ -172,7 +176,7 @@ namespace Base
             CostInfo info = InitCostInfo();
             if (info == null || info.GetItems().Count == 0)
             {
-                NextTime += DELAY_TIME;
+                NextTime = Math.Max(NextTime, GameManager.GetInstance().GetCurrentTime()) + DELAY_TIME;
                 StartWait();
                 return;
             }
