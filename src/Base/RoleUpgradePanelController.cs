@@ -39,15 +39,14 @@ namespace Base
 			levelLabel.text = level + string.Empty;
 			KnapsackItemController ctrl = null;
 			reward = RoleRewardManager.Instance.GetRewardInfo(roleId, level);
-			// Every level above 1 doubles each reward amount. SetNum changes the item object
-			// itself, which comes from RoleRewardManager's stored RewardInfo.
+			// Every level above 1 doubles each shown reward amount; RoleRewardManager's stored
+			// RewardInfo is left unchanged.
 			bool doubleAmount = level > 1;
 			foreach (KnapsackItem item in reward.GetItems())
 			{
 				ctrl = LSharpHelper.GetLSharp<KnapsackItemController>(NGUITools.AddChild(grid.gameObject, knapObj));
 				ctrl.gameObject.SetActive(true);
-				item.SetNum(item.GetNum() * (doubleAmount ? 2 : 1));
-				ctrl.Refresh(item, true);
+				ctrl.Refresh(item.GetItemType(), item.GetNum() * (doubleAmount ? 2 : 1), true);
 			}
 			grid.Reposition();
 			sv.ResetPosition();
