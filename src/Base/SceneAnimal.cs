@@ -189,7 +189,7 @@ namespace Base
                 animCtrl.PlayLoopImmediate(datas[index].animName);
                 tweener.Play();
             }
-            else
+            else if (datas.Count > 0)
             {
                 NextStepCountDown(datas[index]);
             }
