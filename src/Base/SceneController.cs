@@ -91,7 +91,7 @@ namespace Base
             // Walks backwards so that RemoveAt(i) leaves the indices still to be visited
             // unchanged. Entries placed here are taken out of WidgetInfoList, so later passes only
             // see the rest.
-            for (int i = BuildingManager.Instance.WidgetInfoList.Count - 1; i > 0; i--)
+            for (int i = BuildingManager.Instance.WidgetInfoList.Count - 1; i >= 0; i--)
             {
                 MapWidgetInfo info = BuildingManager.Instance.WidgetInfoList[i];
                 int configId = info.ConfigId;
