@@ -171,8 +171,10 @@ namespace Base
         public void Hide()
         {
             gameObject.SetActive(false);
-            // Only the reference is dropped. The model stays under the anchor, and ShipId is kept,
-            // so CreateShip with the same id will not rebuild it.
+            // The model and its effects are removed and ShipId is reset, so the next CreateShip
+            // rebuilds it.
+            DestroyOld();
+            ShipId = 0;
             ActiveShip = null;
         }
     }
