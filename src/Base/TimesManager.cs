@@ -34,8 +34,8 @@ namespace Base
         // 当前次数
         public int CurTimes()
         {
-            // Held energy items count toward the total, but refill only stops once the free part
-            // alone reaches Max.
+            // Held energy items count toward the total, and refill stops once the total reaches
+            // Max.
             var possessNum = KnapsackManager.Instance.GetItemNum(ResId);
             if (lastTimes < Max - possessNum)
             {
@@ -45,7 +45,7 @@ namespace Base
                 {
                     lastTimes++;
                     NextUpdateTime += RefreshCostTime;
-                    if (lastTimes >= Max)
+                    if (lastTimes + possessNum >= Max)
                         break;
                 }
             }
