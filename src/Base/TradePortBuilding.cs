@@ -62,6 +62,10 @@ namespace Base
         /// only if it was added.
         /// </summary>
         private bool addLevelUpListener;
+        /// <summary>
+        /// Set while a build countdown runs, so only one runs.
+        /// </summary>
+        private bool createCountDownRunning;
         public override void Clear()
         {
             base.Clear();
@@ -169,7 +173,11 @@ namespace Base
                     // countdown itself reads BuildEndTime.
                     int createTime = TradeShipManager.Instance.GetConfig(ShipInfo.ShipId).CreateTime;
                     ShipInfo.CreateSpendTime = createTime;
-                    build.StartCoroutine(_StartCountDown());
+                    if (!createCountDownRunning)
+                    {
+                        createCountDownRunning = true;
+                        build.StartCoroutine(_StartCountDown());
+                    }
                     CurrentState = TradePortState.CreateShip;
                 }
                 else if (TradeInfo.Cost == null || TradeInfo.Cost.GetItems().Count == 0)
@@ -222,6 +230,7 @@ namespace Base
                 yield return new WaitForSeconds(0.1f);
             } while (ShipInfo.RemainingTime > 0);
 
+            createCountDownRunning = false;
             // Skipped if the ship was completed meanwhile, for example by the diamond path.
             if (!ShipInfo.IsCreate)
             {
@@ -256,12 +265,14 @@ namespace Base
         }
 
         /// <summary>
-        /// On failure the ship reverts to not created, and RefreshState starts the countdown again.
+        /// On failure the ship reverts to not created, and the next RefreshState starts the countdown again.
         /// </summary>
         private void OnShipCompletedError(JsonValue json)
         {
             ShipInfo.IsCreate = false;
+            createCountDownRunning = true;
             RefreshState();
+            createCountDownRunning = false;
         }
 
         //钻石造船
