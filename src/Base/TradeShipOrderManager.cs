@@ -117,8 +117,11 @@ namespace Base
             var shipConfig = TradeShipManager.Instance.GetConfig(data.ShipInfo.ShipId);
 			json.Add("gainMoney", Mathf.FloorToInt(Random.Range(reward.CoinMin * shipRewardMin, reward.CoinMax * shipRewardMax) * (1 + shipConfig.CoinProfit/100f)));
 			json.Add("gainExp", Mathf.FloorToInt(Random.Range(reward.ExpMin * shipRewardMin, reward.ExpMax * shipRewardMax) * (1 + shipConfig.ExpProfit/100f)));
-			json.Add("gainTool",config2.Item.GetItemType());
-			json.Add ("gainToolNum", config2.Item.GetNum());
+			if(config2!=null)
+			{
+				json.Add("gainTool",config2.Item.GetItemType());
+				json.Add ("gainToolNum", config2.Item.GetNum());
+			}
             return json;
         }
     }
