@@ -69,6 +69,7 @@ namespace Base
             RewardTweenTransController.Instance.RecordCount();
             // Build items are placed first in itemList, so indices below buildCount are buildings.
             this.buildCount = reward.GetBuildItems().Count;
+            model.buildCount = this.buildCount;
             model.root = go;
             model.itemList = new List<KnapsackItem>();
             model.itemList.AddRange(reward.GetBuildItems());
@@ -76,7 +77,7 @@ namespace Base
             // onEnd fires only from the tween whose end flag is true, that is the last icon
             // spawned.
             if (callback != null) {
-                model.onEnd += new EventNotificationCenter.Callback(Callback);
+                model.onEnd += new EventNotificationCenter.Callback(() => callback());
             }
             // Targets are resolved once up front and used as the fallback if a counter disappears
             // mid-flight.
@@ -97,11 +98,17 @@ namespace Base
         /// </summary>
         private IEnumerator WaitForCreate(TweenPanelModel model)
         {
+            int lastIcon = -1;
+            for (int i = model.buildCount; i < model.itemList.Count; i++) {
+                if (model.itemList[i].GetNum() > 0) {
+                    lastIcon = i;
+                }
+            }
             while (model.index < model.itemList.Count) {
                 if (model.root == null || knapCtrl.gameObject == null) {
                     yield break;
                 }
-                if (model.index >= buildCount) {
+                if (model.index >= model.buildCount) {
                     // Counts above 2 fly as one icon showing the total; counts of 1 or 2 fly one
                     // icon per unit. For example 5 coins make one icon, 2 coins make two.
                     if (model.itemList[model.index].GetNum() > 2) {
@@ -109,19 +116,19 @@ namespace Base
                         obj.SetActive(true);
                         LSharpHelper.GetLSharp<KnapsackItemController>(obj).Refresh(model.itemList[model.index], false);
                         LSharpHelper.GetLSharp<KnapsackItemController>(obj).icon.MakePixelPerfect();
-                        bool end = model.index + 1 >= model.itemList.Count;
+                        bool end = model.index == lastIcon;
                         this.AddTween(obj, model.itemList[model.index], end, model, model.targetPosList[model.index]);
                         model.index += 1;
                     } else {
-                        // A count of 0 adds no icon and only advances the index; if that was the
-                        // last item, no tween carries end and onEnd never runs.
+                        // A count of 0 adds no icon and only advances the index; end is carried by
+                        // the last item that spawns icons.
                         if (model.count < model.itemList[model.index].GetNum()) {
                             GameObject obj = NGUITools.AddChild(model.root, knapCtrl.gameObject);
                             obj.SetActive(true);
                             LSharpHelper.GetLSharp<KnapsackItemController>(obj).Refresh(model.itemList[model.index].GetItemType(), 1);
                             LSharpHelper.GetLSharp<KnapsackItemController>(obj).icon.MakePixelPerfect();
-                            // End is set only on the final unit of the final item.
-                            bool end = model.count + 1 >= model.itemList[model.index].GetNum() && !(model.index + 1 < model.itemList.Count);
+                            // End is set only on the final unit of the last item that spawns icons.
+                            bool end = model.count + 1 >= model.itemList[model.index].GetNum() && model.index == lastIcon;
                             this.AddTween(obj, model.itemList[model.index], end, model, model.targetPosList[model.index]);
                             model.count++;
                         }
@@ -136,6 +143,12 @@ namespace Base
                     model.index += 1;
                 }
                 yield return new WaitForSeconds(Interval);
+            }
+            if (lastIcon < 0 && model.root != null) {
+                GameObject.DestroyImmediate(model.root);
+                if (model.onEnd != null) {
+                    model.onEnd();
+                }
             }
         }
 
@@ -226,6 +239,7 @@ namespace Base
         {
             public int index;
             public int count;
+            public int buildCount;
             public GameObject root;
             public List<KnapsackItem> itemList;
             public List<Vector3> targetPosList = new List<Vector3>();
