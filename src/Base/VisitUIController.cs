@@ -218,6 +218,7 @@ namespace Base
             // destroyed since.
             if (!status)
             {
+                boxColliderStatus.Clear();
                 colliderList = gameObject.GetComponentsInChildren<BoxCollider>(true);
                 foreach (BoxCollider box in colliderList)
                 {
@@ -430,6 +431,11 @@ namespace Base
             {
                 Clear();
                 FriendManager.Instance.onChange -= RefreshFriendBtn;
+            }
+
+            if (MultiTouch.Instance != null)
+            {
+                MultiTouch.Instance.OnCameraViewSizeEvent -= OnCameraViewSize;
             }
 
             if (ChatManager.Instance != null)
