@@ -39,10 +39,10 @@ namespace Base
 
         public int CurrentCapacity { get { return Config.Value; } }
         /// <summary>
-        /// Reads configDic directly, so it depends on Config having filled it already, and it
+        /// Fills configDic through Config before reading it, and it
         /// throws at max level.
         /// </summary>
-        public int NextCapacity { get { return configDic[CurrentLevel+1].Value; } }
+        public int NextCapacity { get { var current = Config; return configDic[CurrentLevel+1].Value; } }
 
         public bool IsMaxLevel()
         {
