@@ -241,6 +241,7 @@ namespace Base
             // then retries once the server answers.
             if (ocean != LastOcean)
             {
+                enterOcean = ocean;
                 SetShipPos(Vector3.zero, delegate
                 {
                     EnterOcean(ocean);
@@ -294,6 +295,13 @@ namespace Base
                     }
                 }
 
+                foreach (ExplorePirateInfo oldInfo in pirateList)
+                {
+                    foreach (int roleId in oldInfo.RoleList)
+                    {
+                        workingRoleList.Remove(roleId);
+                    }
+                }
                 pirateList = new List<ExplorePirateInfo>();
                 JsonValue pirateJson = json.Get("pirateInfo");
                 for (int i = 0; i < pirateJson.GetLength(); ++i)
@@ -302,8 +310,8 @@ namespace Base
                     if (info.ActiveEnable())
                     {
                         pirateList.Add(info);
-                        // Crews of active pirates are appended to workingRoleList. IsRoleInBattle
-                        // only tests membership, so a role added twice still reads as busy.
+                        // Crews of active pirates are marked busy; the previous list's crews were
+                        // released above.
                         AddRoleList(info.RoleList);
                     }
                 }
