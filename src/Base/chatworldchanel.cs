@@ -89,7 +89,9 @@ namespace Base
 
                 // Price is recomputed on every tick, so the skip gets cheaper as the remaining
                 // time drops.
-                cdClearCost.Refresh(TimeCostManager.Instance.GetCostByTime(TimeCostType.WorldChatCD, (int)cd).GetItems()[0]);
+                CostInfo cdCost = TimeCostManager.Instance.GetCostByTime(TimeCostType.WorldChatCD, (int)cd);
+                if (cdCost.GetItems().Count > 0)
+                    cdClearCost.Refresh(cdCost.GetItems()[0]);
                 // A tenth of a second keeps the label and price near real time.
                 yield return new WaitForSeconds(0.1f);
                 cd = ChatManager.Instance.NextWorldChatTime - GameManager.GetInstance().GetCurrentTime();
