@@ -56,7 +56,7 @@ namespace Base
             if (playerInfo != null && playerInfo.GpId.Equals(gpId))
             {
                 RefreshChatList();
-                if (gameObject.activeInHierarchy)
+                if (!gameObject.activeInHierarchy)
                         ChatController.Instance.SetPrivateNotify(true);
 
             }
