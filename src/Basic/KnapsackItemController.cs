@@ -149,13 +149,14 @@ namespace Basic
         {
             Init(type, cost, effect);
             int num = KnapsackManager.Instance.GetItemNum(ResType);
-            if (string.IsNullOrEmpty(format))
+            string fmt = format;
+            if (string.IsNullOrEmpty(fmt))
             {
-                // This default is kept in the field and applies to later calls too.
-                format = "{0}/{1}";
+                // This default applies to this call only.
+                fmt = "{0}/{1}";
             }
             // Shows held/cost, for example "30/50".
-            numTxt.text = string.Format(format, num, cost);
+            numTxt.text = string.Format(fmt, num, cost);
             if (num < cost)
             {
                 UIHelper.FullStatus(numTxt, fullColor);
@@ -186,9 +187,13 @@ namespace Basic
                 iconLock.enabled = (cfg == null ? 0 : cfg.OpenLevel) > PlayerLevelManager.Instance.GetCurrentLevel();
                 if (iconLock.enabled)
                 {
-                    // The count is hidden while locked but is never shown again here, even after a
-                    // later unlocked refresh.
+                    // The count is hidden while locked and shown again on a later unlocked
+                    // refresh.
                     numTxt.gameObject.SetActive(false);
+                }
+                else
+                {
+                    numTxt.gameObject.SetActive(true);
                 }
             }
 
