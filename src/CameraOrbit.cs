@@ -34,8 +34,8 @@ public class CameraOrbit : MonoBehaviour
     void Start()
     {
         Vector3 angles = transform.eulerAngles;
-        targetX = x = angles.x;
-        targetY = y =  ClampAngle(angles.y, yMinLimit, yMaxLimit); 
+        targetX = x = angles.y;
+        targetY = y =  ClampAngle(angles.x, yMinLimit, yMaxLimit); 
         targetDistance = distance;
         StartCoroutine(EnterSceneCameraMove());
     }
@@ -77,7 +77,7 @@ public class CameraOrbit : MonoBehaviour
 			y = targetY;
 		}
 
-		Quaternion rotation = Quaternion.Euler(x, y, 0);
+		Quaternion rotation = Quaternion.Euler(y, x, 0);
         distance = Mathf.SmoothDamp(distance, targetDistance, ref zoomVelocity, 1.5f);
 		Vector3 position = rotation*new Vector3(0,0,-distance) + target.transform.position + pivotOffset;
 
