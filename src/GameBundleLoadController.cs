@@ -50,7 +50,7 @@ public class GameBundleLoadController : MonoBehaviour
                     yield return 0;
                 }
                 SysLoginManager.GetInstance().EnableProgress(false);
-                StartCoroutine(LoadRes());
+                yield return StartCoroutine(LoadRes());
             }
             else
             {
@@ -59,7 +59,7 @@ public class GameBundleLoadController : MonoBehaviour
                 BJDebug.LogCR("************load local res ");
                 ioo.resourceManager.LoadLocalResConfig();
                 BJDebug.LogCR("the ab version is " + ioo.resourceManager.LocalResConfig.versionConfig.version);
-                StartCoroutine(LoadRes());
+                yield return StartCoroutine(LoadRes());
                 mIsDone = true;
             }
         }
