@@ -95,6 +95,7 @@ public class KnapsackManager : MonoBehaviour
     /// </summary>
     public KnapsackItem GetItem(int typeId)
     {
+        typeId = GetTrueType(typeId);
         KnapsackItem item;
         data_.TryGetValue(typeId, out item);
         if (null == item)
@@ -116,6 +117,7 @@ public class KnapsackManager : MonoBehaviour
     /// </summary>
     public void Cost(int type, int val)
     {
+        type = GetTrueType(type);
         KnapsackItem item;
         data_.TryGetValue(type, out item);
         if (null == item)
@@ -127,6 +129,7 @@ public class KnapsackManager : MonoBehaviour
 
     public void Reward(int type, int val)
     {
+        type = GetTrueType(type);
         if (!data_.ContainsKey(type))
         {
             data_.Add(type, KnapsackItem.Create(type, 0));
@@ -136,6 +139,7 @@ public class KnapsackManager : MonoBehaviour
 
     public void ClearItem(int type)
     {
+        type = GetTrueType(type);
         KnapsackItem item;
         data_.TryGetValue(type, out item);
         if (null == item)
@@ -160,6 +164,7 @@ public class KnapsackManager : MonoBehaviour
     /// </summary>
     public int GetItemNum(int typeId)
     {
+        typeId = GetTrueType(typeId);
         KnapsackItem item;
         if (data_.TryGetValue(typeId, out item))
         {
