@@ -449,7 +449,7 @@ public class MapNodeManager : MonoBehaviour
 
         foreach (MapNodeItem nodeItem in mNodeDic.Values)
         {
-            Vector3 nodeLocalPosition = nodeItem.NodePos;
+            Vector3 nodeLocalPosition = new Vector3(nodeItem.NodePos.x, 0, nodeItem.NodePos.y);
             tempCamera.transform.localPosition = new Vector3(nodeLocalPosition.x, tempCameraHeight, nodeLocalPosition.z);
 
             Vector3 pos = new Vector3(nodeLocalPosition.x, 3.9f, nodeLocalPosition.z);
