@@ -57,6 +57,8 @@ public class OceanCameraMove : MonoBehaviour
         // Following is stopped so the close-up pan is not overwritten each frame; CloseUpEnd turns
         // it back on.
         _follow = false;
+        HOTween.Kill(transform);
+        HOTween.Kill(MoveCamera.transform);
 
         HOTween.To(MoveCamera.transform, duration, new TweenParms().Prop("localPosition", closeUpViewPos).Ease(EaseType.EaseOutQuad));
 
