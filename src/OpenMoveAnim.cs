@@ -6,14 +6,44 @@ public class OpenMoveAnim : UIAniAction
 {
 	public List<OpenMoveData> items = new List<OpenMoveData>();
 	
+	private int pendingMoves;
+	private SystemDelegate.VoidDelegate finishCallback;
+	
 	public override void PlayAnim(SystemDelegate.VoidDelegate onFinish = null)
 	{
-		// The base call only creates the mask. onFinish is not passed on and is never called here.
+		// The base call only creates the mask. onFinish is called here once every slide has completed.
 		base.PlayAnim();
+		
+		finishCallback = onFinish;
+		pendingMoves = 0;
+		foreach (OpenMoveData item in items)
+		{
+		    pendingMoves += item.moveItems.Count;
+		}
+		
+		if (pendingMoves == 0)
+		{
+		    OnMoveComplete();
+		    return;
+		}
 		
 		foreach (OpenMoveData item in items)
 		{
 		    PlayOpenMoveItem(item);
+		}
+	}
+	
+	private void OnMoveComplete()
+	{
+		if (pendingMoves > 0)
+		{
+			pendingMoves--;
+		}
+		if (pendingMoves == 0 && finishCallback != null)
+		{
+			SystemDelegate.VoidDelegate callback = finishCallback;
+			finishCallback = null;
+			callback();
 		}
 	}
 	
@@ -36,6 +66,7 @@ public class OpenMoveAnim : UIAniAction
 			{
 				_item.PlayAnim();
 			}
+			OnMoveComplete();
 		}));
 	}
 	
