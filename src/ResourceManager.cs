@@ -303,7 +303,7 @@ public class ResourceManager : MonoBehaviour
                 continue;
             assetbundleConfig remoteABConfig = null;
             RemoteResConfig.GetConfigMap().TryGetValue(item, out remoteABConfig);
-            if (remoteABConfig != null)
+            if (remoteABConfig != null && !downloadList.Contains(remoteABConfig.path))
             {
                 assetbundleConfig oldAssetConfig;
                 LocalResConfig.GetConfigMap().TryGetValue(item, out oldAssetConfig);
