@@ -196,10 +196,12 @@ public abstract class RuleInfo
         {
             if (buildItems[i].GetNum() > 0)
             {
-                // This adds 200000 to the stored item itself, so a second ToJson call adds it
-                // again: 15 becomes 200015, then 400015.
-                buildItems[i].SetType(buildItems[i].GetItemType() + 200000);
+                // This adds 200000 to the stored item for writing, then restores its type:
+                // 15 is written as 200015 and stays 15.
+                int trueType = buildItems[i].GetItemType();
+                buildItems[i].SetType(trueType + 200000);
                 ruleJson.Add(buildItems[i].ToJson());
+                buildItems[i].SetType(trueType);
             }
         }
 
