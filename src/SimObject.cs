@@ -174,7 +174,8 @@ public class SimObject : MonoBehaviour
 	{
         if (_transform)
         {
-            Position = _transform.localPosition;
+            Vector3 local = _transform.localPosition - Shift(Vector3.zero);
+            Position = new Vector3(local.x / mRatio, local.y / mHRatio, local.z / mRatio);
         }
 	}
 }
