@@ -34,6 +34,8 @@ public class SocketManager : MonoBehaviour
 
     private bool isConfigRequest_ = false;
 
+    private bool isStatusHandlerInited_ = false;
+
     private Queue<SocketNetCommand> commands = new Queue<SocketNetCommand>();
 
     public Dictionary<int, LanguageErrorKey> globalHandlerList = new Dictionary<int, LanguageErrorKey>();
@@ -281,8 +283,8 @@ public class SocketManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Registering the handlers again adds the same keys to globalHandlerList a second time, which
-    /// throws, so this must run only once per instance.
+    /// The global status handlers are registered only on the first call per instance; later calls
+    /// skip that step.
     /// </summary>
     public void Init()
 	{
@@ -365,6 +367,11 @@ public class SocketManager : MonoBehaviour
     /// </summary>
     private void InitGlobalStatusHandler()
     {
+        if (isStatusHandlerInited_)
+        {
+            return;
+        }
+        isStatusHandlerInited_ = true;
         globalHandlerList.Add(-2, LanguageErrorKey.net_param_error);
         globalHandlerList.Add(-3, LanguageErrorKey.login_in_other_place);
         globalHandlerList.Add(-4, LanguageErrorKey.force_relogin);
