@@ -68,6 +68,7 @@ public class Timer : MonoBehaviour
         // Resetting the baseline here keeps the first tick from reporting time that passed before
         // the start.
         m_lastInterval = Time.realtimeSinceStartup;
+        StopTimer();
         // InvokeRepeating finds the method by its string name, so renaming OnTimeElapse stops the
         // ticks without any compile error.
         InvokeRepeating("OnTimeElapse", waitTime, repeatRate);
