@@ -60,10 +60,10 @@ public class UIEndlessList : MonoBehaviour
 			RepositionNow();
 			return;
 		}
-		// Indices run from 0 down to -(count-1), and OnInitItem negates them back. For example, 50
-		// items give -49..0.
-		moreContainer.minIndex = -(realCount_ - 1);
-		moreContainer.maxIndex = 0;
+		// Vertical indices run from 0 down to -(count-1), and OnInitItem negates them back. For example, 50
+		// items give -49..0. Horizontal indices run from 0 up to count-1.
+		moreContainer.minIndex = isHorizontal_ ? 0 : -(realCount_ - 1);
+		moreContainer.maxIndex = isHorizontal_ ? realCount_ - 1 : 0;
 		moreContainer.SortAlphabetically();
 		moreContainer.WrapContent();
 	}
@@ -75,8 +75,8 @@ public class UIEndlessList : MonoBehaviour
 		if (realCount_ > buildCount)
 		{
 			CreateWrapItems();
-			moreContainer.minIndex = -(realCount_ - 1);
-			moreContainer.maxIndex = 0;
+			moreContainer.minIndex = isHorizontal_ ? 0 : -(realCount_ - 1);
+			moreContainer.maxIndex = isHorizontal_ ? realCount_ - 1 : 0;
 			fewContainer.enabled = false;
 			moreContainer.enabled = true;
 			moreContainer.onInitializeItem = OnInitItem;
@@ -156,8 +156,8 @@ public class UIEndlessList : MonoBehaviour
 	{
 		if (onInitItemImpl_ != null)
 		{
-			// Negates the wrap index back to a 0-based item index.
-			onInitItemImpl_(go, -realIndex);
+			// Negates a vertical wrap index back to a 0-based item index; horizontal indices are already 0-based.
+			onInitItemImpl_(go, isHorizontal_ ? realIndex : -realIndex);
 		}
 	}
 }
