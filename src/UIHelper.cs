@@ -27,7 +27,7 @@ using System.Collections;
 
             // Ratio of the box before MakePixelPerfect overwrites the size with the sprite's
             // native one.
-            float ratio_max = sprite.aspectRatio;
+            float ratio_max = (float)maxWidth / maxHeight;
             sprite.MakePixelPerfect();
             // A native image wider than the box is bound by width, otherwise by height.
             if (sprite.aspectRatio > ratio_max)
@@ -154,8 +154,8 @@ using System.Collections;
                 BJDebug.LogCR("IList<T> is ReadOnly array");
                 return;
             }
-            // IndexOf gives the first equal element, so duplicate values map to the same index.
-            var list = source.Where(d => filter(d)).Select(d => source.IndexOf(d)).ToList();
+            // Positions are taken while enumerating, so duplicate values keep their own indices.
+            var list = source.Select((d, idx) => new { d, idx }).Where(p => filter(p.d)).Select(p => p.idx).ToList();
             list.Sort();
             for (var i = list.Count - 1; i >= 0; i--)
             {
