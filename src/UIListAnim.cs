@@ -58,7 +58,9 @@ public class UIListAnim : MonoBehaviour
             // Stops at the first inactive child, so children after it are not reset.
             if (!child.gameObject.activeInHierarchy)
                 return;
-            child.GetComponentInChildren<Animation>().Stop();
+            Animation childAnim = child.GetComponentInChildren<Animation>();
+            if (childAnim != null)
+                childAnim.Stop();
             Transform anim = child.Find(animPoint.name);
             anim.localPosition = startPos;
             anim.localScale = startScale;
