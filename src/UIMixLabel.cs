@@ -133,8 +133,7 @@ public class UIMixLabel : MonoBehaviour
 
         int surplusLen = ContentLength - lineedLen;
         T type = valObj.GetComponent<T>();
-        // Label width is scaled by the template's x scale here, but CreateLabelSwitchLine compares
-        // unscaled widths.
+        // Label width is scaled by the template's x scale here, as in CreateLabelSwitchLine.
         if ((type is UISprite && surplusLen < GetSpriteWidth()) || (type is UILabel && surplusLen < valedLen * BaseLabel.transform.localScale.x))
         {
             if (type is UILabel)
@@ -165,7 +164,7 @@ public class UIMixLabel : MonoBehaviour
         int surplusLen = ContentLength - lineLen;
         int valedLen = GetLengthInLabel(val);
 
-        if (valedLen <= surplusLen)
+        if (valedLen * BaseLabel.transform.localScale.x <= surplusLen)
         {
             this.Create<T>(valObj, val);
             return;
@@ -176,7 +175,7 @@ public class UIMixLabel : MonoBehaviour
         {
             // Grows the prefix one character at a time until it overflows, so the cost is one
             // label measure per character.
-            if (GetLengthInLabel(val.Substring(0, i + 1)) > surplusLen)
+            if (GetLengthInLabel(val.Substring(0, i + 1)) * BaseLabel.transform.localScale.x > surplusLen)
             {
                 // When i is 0, not even one character fits; Create ignores the empty string, so
                 // only the line advances.
@@ -290,6 +289,10 @@ public class UIMixLabel : MonoBehaviour
         }
 
         childObj.transform.localScale = valScale;
+        if (!IsAllowMultiLine && mLine > 0)
+        {
+            create.gameObject.SetActive(false);
+        }
         mValStack.Push(create);
         AddContent(mLine, create);
         ResetPos(mLine);
@@ -476,8 +479,11 @@ public class UIMixLabel : MonoBehaviour
         List<string> matchList = new List<string>();
         if (string.IsNullOrEmpty(content) || !regex.IsMatch(content))
         {
-            // Empty or bracket-free input is returned as a single element, which may be null.
-            matchList.Add(content);
+            // Empty or bracket-free input is returned as a single element; null gives an empty list.
+            if (content != null)
+            {
+                matchList.Add(content);
+            }
             return matchList;
         }
         else
