@@ -39,7 +39,7 @@ public class UIPageHandler : MonoBehaviour
         float row = NGUIUtility.GetListRowCount(container);
         int targetPage = (int)(curPage) + 1;
         // Last reachable page. With 10 rows of 100 in a 400 view this is 2, which starts at 800.
-        int MaxPage = (int)(row * itemSize_ / moveHelper_.GetScrollViewSize());
+        int MaxPage = Mathf.CeilToInt(row / pageItemCount_) - 1;
         if (targetPage > MaxPage)
             return;
         MoveToPage(targetPage);
