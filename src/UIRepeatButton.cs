@@ -15,6 +15,8 @@ public class UIRepeatButton : MonoBehaviour
 {
     private float _lastPress;                        //最近按下时间
 
+    private bool _dragStarted;                       //本次按下是否开始了拖动
+
     public static UIRepeatButton current;    //当前按下的button
 
     public List<EventDelegate> onClick = new List<EventDelegate>();
@@ -80,10 +82,11 @@ public class UIRepeatButton : MonoBehaviour
         if (pressed)
         {
             _lastPress = Time.realtimeSinceStartup;
+            _dragStarted = false;
         }
         else
         {
-            if (Time.realtimeSinceStartup - _lastPress > _longPressDuration && onLongPressFinish != null)
+            if (!_dragStarted && Time.realtimeSinceStartup - _lastPress > _longPressDuration && onLongPressFinish != null)
             {
                 onLongPressFinish();
             }
@@ -96,6 +99,7 @@ public class UIRepeatButton : MonoBehaviour
     /// </summary>
     void OnDragStart()
     {
+        _dragStarted = Time.realtimeSinceStartup - _lastPress <= _longPressDuration;
         _lastPress = 0;
     }
 
