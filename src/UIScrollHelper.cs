@@ -24,7 +24,7 @@ public class UIScrollHelper : MonoBehaviour
 	}
 
 	/// <summary>
-	/// bounds holds min x, max x, min y, max y allowed for the panel's local position; empty or
+	/// bounds holds max x, min x, min y, max y allowed for the panel's local position; empty or
 	/// flat content leaves the old value.
 	/// </summary>
 	public void CalculateListBounds()
@@ -137,8 +137,8 @@ public class UIScrollHelper : MonoBehaviour
 		CalculateListBounds();
 		Vector2 cur = panel.cachedTransform.localPosition;
 		Vector4 ret = new Vector4(
-			cur.x - bounds.x,
-			bounds.y - cur.x,
+			cur.x - bounds.y,
+			bounds.x - cur.x,
 			cur.y - bounds.z,
 			bounds.w - cur.y
 		);
