@@ -28,9 +28,8 @@ public class UIScrollViewMoveHelper : MonoBehaviour
             Debug.Log(panel.clipOffset.x + "clip offset is " + panel.clipOffset.y);
             if (scrollView.movement == UIScrollView.Movement.Horizontal)
             {
-                // The clip offset moves opposite to the content, so it is negated here to give a
-                // positive scroll distance.
-                return -panel.clipOffset.x;
+                // Scrolling forward moves the content left, so clipOffset.x is already positive.
+                return panel.clipOffset.x;
             }
             return -panel.clipOffset.y;
         }
@@ -42,13 +41,10 @@ public class UIScrollViewMoveHelper : MonoBehaviour
             Vector3 newPos;
             newPos = new Vector3();
             if (scrollView.movement == UIScrollView.Movement.Horizontal)
-                newPos.x = value;
+                newPos.x = -value;
             else if (scrollView.movement == UIScrollView.Movement.Vertical)
                 newPos.y = value;
             
-            // x is cleared even for horizontal movement, so only vertical offsets reach the
-            // transform.
-            newPos.x = 0;
             newPos.z = 0;
             scrollView.transform.localPosition = newPos;
             //To Move Target Box To New Pos;
