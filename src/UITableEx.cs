@@ -387,7 +387,12 @@ public class UITableEx : MonoBehaviour
             var go = it.gameObject;
             DestroyImmediate(go);
         }
-        // Pooled items still in the queue are not destroyed here, only forgotten.
+        // Pooled items still in the queue are destroyed as well.
+        foreach (var it in reusableItems)
+        {
+            if (it != null)
+                DestroyImmediate(it.gameObject);
+        }
         reusableItems.Clear();
         children.Clear();
     }
