@@ -7,10 +7,12 @@ namespace Base
 	{
 		int id;
 		bool isBuild;
+		Vector3 cellScale;
 		
 		public LevelUpUnlockItemController(LSharpBehavior behavior) : base(behavior)
 		{
 			InitCom();
+			cellScale = transform.GetChild(0).localScale;
 			UIEventListener.Get(gameObject).onPress = OnIconPress;
 		}
 
@@ -23,6 +25,7 @@ namespace Base
 				transform.GetChild(0).localScale = Vector3.zero;
 				return;
 			}
+			transform.GetChild(0).localScale = cellScale;
 			isBuild = true;
 			buildIcon.gameObject.SetActive (true);
 			resIcon.gameObject.SetActive (false);
@@ -60,12 +63,14 @@ namespace Base
 		}
 
 		/// <summary>
-		/// isBuild is not cleared here, so a reused cell that last held a building still opens the
-		/// building tooltip.
+		/// isBuild is cleared here, so a reused cell that last held a building opens the resource
+		/// tooltip.
 		/// </summary>
 		public void SetRes(int resId)
 		{
 			id = resId;
+			isBuild = false;
+			transform.GetChild(0).localScale = cellScale;
 			buildIcon.gameObject.SetActive (false);
 			resIcon.gameObject.SetActive (true);
 			resIcon.spriteName = GlobalFormat.KnapsackItemFormat(id);
