@@ -261,6 +261,8 @@ public class CameraMove : MonoBehaviour
         }
 
         StopCameraMove();
+        HOTween.Kill(transform);
+        HOTween.Kill(planeTrans);
         if (rotateValue > 0)
         {
             _CloseUpRotation.duration = duration;
