@@ -114,7 +114,11 @@ namespace Base
         {
             // Only the first cost item is shown, so the clear cost is taken to be a single
             // currency.
-            clearCost.RefreshCost(TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeIslandTreasure, remaining).GetItems()[0]);
+            CostInfo cost = TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeIslandTreasure, remaining);
+            if (cost.GetItems().Count > 0)
+            {
+                clearCost.RefreshCost(cost.GetItems()[0]);
+            }
         }
 
         #endregion
