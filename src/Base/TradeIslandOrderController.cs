@@ -91,8 +91,12 @@ namespace Base
 
         protected override void RefreshClearCost(int remaining)
         {
-            // Only the first cost item is shown; the cost must have at least one item.
-            clearCost.RefreshCost(TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeIslandOrder, remaining).GetItems()[0], false);
+            // Only the first cost item is shown; a time outside every cost band shows none.
+            CostInfo cost = TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeIslandOrder, remaining);
+            if (cost.GetItems().Count > 0)
+            {
+                clearCost.RefreshCost(cost.GetItems()[0], false);
+            }
         }
 
         protected override void RefreshNormal()
