@@ -55,7 +55,11 @@ namespace Base
 
         protected override void RefreshClearCost(int remaining)
         {
-            clearCost.RefreshCost(TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeIslandRes, remaining).GetItems()[0], false);
+            CostInfo cost = TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeIslandRes, remaining);
+            if (cost.GetItems().Count > 0)
+            {
+                clearCost.RefreshCost(cost.GetItems()[0], false);
+            }
         }
 
         private void OnBuyBtnClick()
