@@ -325,8 +325,12 @@ namespace Base
                 {
                     _refreshRemainingTime = curData.ShipInfo.RefreshTime - GameManager.GetInstance().GetCurrentTime();
                     refreshTimeLabel.text = Timer.GetFormatTime((long)Mathf.Max(0, _refreshRemainingTime), false);
-                    clearCdCost.Refresh(TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeOrderRefresh,
-                                            (int)_refreshRemainingTime).GetItem((int)BaseKnapsackType.Diamond), false);
+                    KnapsackItem cdItem = TimeCostManager.Instance.GetCostByTime(TimeCostType.TradeOrderRefresh,
+                                            (int)_refreshRemainingTime).GetItem((int)BaseKnapsackType.Diamond);
+                    if (cdItem != null)
+                    {
+                        clearCdCost.Refresh(cdItem, false);
+                    }
                 }
 
                 if (lastStatus != curData.CurrentState)
