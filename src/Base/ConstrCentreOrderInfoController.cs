@@ -135,7 +135,8 @@ namespace Base
                     // The diamond price to skip the wait shrinks with the remaining time, so it is
                     // recalculated on each tick.
                     refreshCost = TimeCostManager.Instance.GetCostByTime(TimeCostType.CentreOrder, (int)OrderInfo.RemainingTime);
-                    refreshDiamondLabel.text = refreshCost.GetItem((int)BaseKnapsackType.Diamond).GetNum().ToString();
+                    KnapsackItem diamond = refreshCost.GetItem((int)BaseKnapsackType.Diamond);
+                    refreshDiamondLabel.text = diamond == null ? "0" : diamond.GetNum().ToString();
                 }
             }
 
