@@ -33,7 +33,7 @@ namespace Base
         #endregion
 
         private int exp_;
-        private int tempExp;
+        private int tempExp = -1;
         private EnergyTimes exploreTimes;
         private List<float> PosList = new List<float>();
         private long lastExploreClickTime;
@@ -82,7 +82,7 @@ namespace Base
 
             EventDelegate.Add(mBehavior.GetBtn("BackBtn").onClick, OnBackClick);
 
-            // tempExp is still 0 here, so this first refresh only draws the ring and grants no
+            // tempExp is still -1 here, so this first refresh only draws the ring and grants no
             // rewards.
             RefreshExp();
 
@@ -203,9 +203,9 @@ namespace Base
         void RefreshExp()
         {
             exp_ = KnapsackManager.Instance.GetExp();
-            // Grants the milestone rewards crossed since the last refresh. tempExp > 0 skips this
+            // Grants the milestone rewards crossed since the last refresh. tempExp >= 0 skips this
             // on the very first refresh.
-            if(exp_ > tempExp && tempExp > 0)
+            if(exp_ > tempExp && tempExp >= 0)
             {
                 List<PlayerExpConfig> rewardList = PlayerExpRewardManager.Instance.GetCurRewardList(tempExp);
                 RewardInfo totalReward = new RewardInfo();
