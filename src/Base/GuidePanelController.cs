@@ -300,7 +300,7 @@ namespace Base
             {
                 GuideManager.Instance.AddNetEventListener(TaskDataNow);
             }
-            if (TaskDataNow.arriveStep == 0 && TaskDataNow.conditionType == "mainTaskGuide" && MainTaskController.Instance.isActlve)
+            if (TaskDataNow.arriveStep == 0 && TaskDataNow.conditionType == "mainTaskGuide" && MainTaskController.Instance != null && MainTaskController.Instance.isActlve)
             {
                 TaskDataNow.arriveStep++;
             }
