@@ -164,4 +164,29 @@ public class StartTests : Sandbox
         Assert.Equal("1", PlayerInfo.GetInstance().GetIcon());
         Assert.True(GameSession.Find(Front + "TL_Env").GetComponent<BoxCollider>().enabled);
     }
+
+    [Fact]
+    public void AReturningRoleWithNothingForTheTraderAndAShipThatNeverSailedLogsInAndSailsToThePacific()
+    {
+        // Its guide done, its trader gone long ago (nextTime 0) and no crops to sell, its ship on no ocean yet.
+        Server.SetReply(20003, (JsonObject)JsonNode.Parse(@"{""gameProfile"":{""guideInfo"":[{""guideId"":1,""guideStep"":1,""guideIsEnd"":1}],
+            ""bag"":[{""type"":101,""num"":500}],""recoverInfo"":{""status"":0,""nextTime"":0},""shipInfo"":{""shipId"":1,""shipPosX"":0,""shipPosY"":0,""shipMapType"":0}}}"));
+        Scenes.Load("SystemStartup");
+        GameSession.WaitFor(Anchor + "UserLoginPanel/RegisterBtn");
+        GameSession.Click(Anchor + "UserLoginPanel/RegisterBtn");
+        Register("bob", "secret1");
+        GameSession.WaitFor("/UI Root/LoginPanel/InfoObj/StartGameBtn");
+        GameSession.Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
+        Assert.True(GameSession.RunUntil(() => !GameSession.Shown("/UI Root/LoginPanel") && CloudAnimationController.Instance == null), "not in MainScene");
+        // The trader asks again a minute later, not at once over and over.
+        Assert.Empty(Server.Received(22101));
+        Assert.InRange(RecoverManager.Instance.NextTime - GameManager.GetInstance().GetCurrentTime(), 55, 60);
+
+        // The ship is placed in the Pacific once, and the sea opens.
+        GameSession.Click(Anchor + "MainPanel/FrontPanel/LGrid/203");
+        GameSession.WaitFor(Anchor + "WorldMapSelectPanel/CloseBtn");
+        GameSession.Click(Anchor + "WorldMapSelectPanel/ClipPanel/PacificBtn");
+        Assert.True(GameSession.RunUntil(() => OceanController.Instance != null && CloudAnimationController.Instance == null), "not at sea");
+        Assert.Equal(1, (int)Assert.Single(Server.Received(21601))["shipMapType"]);
+    }
 }

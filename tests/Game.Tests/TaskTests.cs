@@ -189,4 +189,30 @@ public class TaskTests
             PlayerLevelManager.Instance.mCurrentLevel = level;
         }
     }
+
+    [Fact]
+    public void FromNoExperienceAsANewRoleHasTheFirstGainPaysTheRewardItCrosses()
+    {
+        const string expReward = GameSession.Anchor + "ExpRewardPanel/";
+        int exp = KnapsackManager.Instance.GetExp();
+        int level = PlayerLevelManager.Instance.mCurrentLevel;
+        KnapsackManager.Instance.Cost(100003, exp);
+        int coins = KnapsackManager.Instance.GetCoin();
+        try
+        {
+            // 30 at once from 0 passes the first reward (25 exp, 10 coins), not level 2 (50 exp).
+            RewardManager.Instance.ProcessCurrency(Exp(30));
+            WaitFor(expReward + "btn_confirm");
+            Assert.Equal("X10", GameSession.Text(expReward + "RewardGrid/00/NumLabel"));
+            Assert.Equal(coins + 10, KnapsackManager.Instance.GetCoin());
+            GameSession.Click(expReward + "btn_confirm");
+            WaitGone(expReward);
+        }
+        finally
+        {
+            KnapsackManager.Instance.Cost(100003, KnapsackManager.Instance.GetExp());
+            KnapsackManager.Instance.Reward(100003, exp);
+            PlayerLevelManager.Instance.mCurrentLevel = level;
+        }
+    }
 }
