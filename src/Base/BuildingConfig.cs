@@ -67,8 +67,8 @@ namespace Base
                 JsonValue levelRes = otherJson.Get("unlock");
                 for (int i = 0, max = levelRes.GetLength(); i < max; i++)
                 {
-                    // Queue slot 1 is free, so the unlock prices are keyed from 2. For example,
-                    // three prices give keys 2, 3 and 4 and a MaxQueue of 4.
+                    // Queue slot 1 is free and a price is looked up by the number of slots already
+                    // open, so three prices give keys 1, 2 and 3 and a MaxQueue of 4.
                     diamondCostDic.Add(i + 1, levelRes.Get(i).GetInt());
                 }
                 MaxQueue = 1 + diamondCostDic.Count;                

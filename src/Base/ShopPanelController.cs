@@ -70,8 +70,7 @@ namespace Base
         {
             if (shopType == ShopType.BuyCoin || shopType == ShopType.BuyDiamond)
             {
-                // Server good type is 1 for coins and 0 for diamonds, which is not the ShopType
-                // value; the branch below passes the ShopType value as a good type instead.
+                // Server good type is 1 for coins and 0 for diamonds, the ShopType values.
                 int type = shopType == ShopType.BuyCoin ? 1 : 0;
                 // The panel is created inside the callback, so nothing opens when goods are not
                 // loaded yet.
