@@ -22,8 +22,9 @@ public class BJABLoadASync : BJABLoadStrategy
 	public override void LoadAssetbundle(string subPath)
 	{
 		float time = Time.realtimeSinceStartup;
-		// A null result means not finished, as read by IsFinish.
+		// A null result that has not failed means not finished, as read by IsFinish.
 		mResult = null;
+		mIsFailed = false;
 		this.mMono.StartCoroutine(LoadAssetbundleImpl(subPath));
 	}
 
@@ -55,7 +56,8 @@ public class BJABLoadASync : BJABLoadStrategy
 				byte[] buff = asset.bytes;
 				acr = AssetBundle.LoadFromMemoryAsync(buff);
 			} else {
-				// When neither exists, mResult stays null, so IsFinish never turns true.
+				// When neither exists, the load fails with a null result.
+				mIsFailed = true;
 				yield break;
 			}
 		}
@@ -75,6 +77,7 @@ public class BJABLoadASync : BJABLoadStrategy
 		if (this.mResult == null )
 		{
 			Debug.Log("Failed to load AssetBundle!");
+			mIsFailed = true;
 			yield break;
 		}
 	}

@@ -7,6 +7,8 @@ public abstract class BJABLoadStrategy
 {
 	// 结果值
 	protected AssetBundle mResult;
+	// Set when a load ends without a bundle.
+	protected bool mIsFailed;
 	/// <summary>
 	/// 派生类都要实现的(派生类需保存是否成功)
 	/// </summary>
@@ -36,9 +38,8 @@ public abstract class BJABLoadStrategy
 	/// <returns>The is finish.</returns>
 	public bool IsFinish()
 	{
-		// Finished only means the result is non-null, so a failed load looks the same as one still
-		// pending.
-		return this.mResult != null;
+		// A failed load is finished too, with a null result.
+		return this.mResult != null || this.mIsFailed;
 	}
 
 	public string GetLocalResourcePath(string subPath)

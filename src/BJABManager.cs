@@ -134,7 +134,11 @@ public class BJABManager : MonoBehaviour
         {
             yield return null;
         }
-        refs_[Key(name)] = new AssetBundleRef { config = config, bundle = loader.GetResultBundle() };
+        // A failed load caches nothing, as in the synchronous load.
+        if (loader.GetResultBundle() != null)
+        {
+            refs_[Key(name)] = new AssetBundleRef { config = config, bundle = loader.GetResultBundle() };
+        }
     }
 
     public void UnloadByKey(string key, bool unloadAllLoadedObjects)

@@ -461,6 +461,7 @@ public class ResourceManager : MonoBehaviour
             }
             String suffix_name = assetName + extension;
             String new_path = AssetBundleLoad.Instance.ResourcesPath(Application.dataPath + "/Resources/Res/", suffix_name);
+            return !string.IsNullOrEmpty(new_path);
         }
 
         if (LocalResConfig == null)

@@ -52,6 +52,7 @@ public class UIAlbumItem : MonoBehaviour
 				{
 					index = Index + 1;
 				}
+				index = Mathf.Clamp(index, 0, AlbumContainer.ItemList.Count - 1);
 				
 				if (AlbumContainer.Force)
 				{

@@ -265,15 +265,14 @@ using System.Collections;
                     }
 
                     // Renderers are gathered from the whole tree for each panel and moved only
-                    // when their nearest panel is that one, so each gets its owning panel's order
-                    // added once.
+                    // when their nearest panel is that one, so each is moved by the offset once.
                     var rendrer_list = panel.GetComponentsInChildren<Renderer>(true);
                     foreach (var render in rendrer_list)
                     {
                         if (render.GetComponentInParent<UIPanel>() != item)
                             continue;
 
-                        render.sortingOrder += item.sortingOrder;
+                        render.sortingOrder += sortingOrder;
                     }
                 }
             }

@@ -116,7 +116,7 @@ public class ClickRewardController : LMonoBehaviour
         }
         else
         {
-            ctrl.Init(buildRewardInfo.GetItems()[index - currencyNum]);
+            ctrl.InitBuild(buildRewardInfo.GetItems()[index - currencyNum]);
         }
 
         // Items are added in the order the grid initialises them. This is the order used for

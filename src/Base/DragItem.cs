@@ -116,6 +116,7 @@ namespace Base
 
         public void Refresh(KnapsackItem costItem)
         {
+            resId = costItem.GetItemType();
             knapCtrl.RefreshCost(costItem, false);
             ResetIcon();
         }

@@ -20,6 +20,12 @@ namespace Base {
             numLabel = mBehavior.GetLabel("Num");
             EventDelegate.Add(btn.onClick, OnClick);
             LongPressListener.Get(gameObject).onLongPress += OnLongPress;
+            KnapsackManager.Instance.changeNumEvent += OnChange;
+        }
+
+        public override void OnDestroy() {
+            KnapsackManager.Instance.changeNumEvent -= OnChange;
+            base.OnDestroy();
         }
 
         public static ExchangeResItem Create(GameObject parent,KnapsackItem knap) {

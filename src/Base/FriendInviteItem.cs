@@ -35,8 +35,9 @@ namespace Base
             get { return toggle != null && toggle.value; }
             set
             {
-                // The setter only updates keys already in the dictionary and never adds one.
-                if (mControl!=null&& mControl.checkInviteDic!=null && mControl.checkInviteDic.ContainsKey( inviteInfo))
+                // The setter only updates keys already in the dictionary and never adds one, and a
+                // hidden cell, which may still hold an earlier friend, updates none.
+                if (Avtive && mControl!=null&& mControl.checkInviteDic!=null && mControl.checkInviteDic.ContainsKey( inviteInfo))
                 {
                     mControl.checkInviteDic[inviteInfo] = value;
                 }

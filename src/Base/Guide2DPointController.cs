@@ -142,6 +142,9 @@ namespace Base
                 if (navPoint == null && mStepData.type != Rect)
                 {
                     BJDebug.LogCR("NavPoint ID : " + stepData.targetId + " is NULL.");
+                    // The slot is cleared so that a later Create can build the next overlay.
+                    GuidePanelController.Instance.guide2DPoint = null;
+                    GameObject.DestroyImmediate(gameObject);
                     return;
                 }
                 // The handle is kept so that onTrigger can stop the coroutine before it destroys
@@ -164,6 +167,14 @@ namespace Base
         /// </summary>
         System.Collections.IEnumerator Start2DGuide()
         {
+            if (navPoint == null)
+            {
+                // A rect step without a nav point shows only its rectangle, which its click ends.
+                SetRect(mStepData.pos, mStepData.size);
+                GuidePanelController.Instance.ShowBG();
+                ShowColider();
+                yield break;
+            }
             while (true)
             {
                 yield return new WaitForSeconds(0.1f);
@@ -289,6 +300,7 @@ namespace Base
                                     navPoint.Obj.transform.parent = parentTemp;
                                     NGUITools.MarkParentAsChanged(navPoint.Obj);
                                 }
+                                RemoveListener();
                                 End2DGuide();
                                 yield break;
                             }
@@ -451,12 +463,12 @@ namespace Base
         {
             // If the original parent is gone, the target has no place to return to and is
             // destroyed.
-            if (parentTemp == null)
+            if (parentTemp == null && navPoint != null)
             {
                 Object.DestroyImmediate(navPoint.Obj);
                 return;
             }
-            if (resetParent)
+            if (resetParent && navPoint != null)
             {
                 navPoint.Obj.transform.parent = parentTemp;
                 NGUITools.MarkParentAsChanged(navPoint.Obj);
@@ -503,7 +515,10 @@ namespace Base
             }
 
             ItemDetailController.Hide();
-            navPoint.Obj.transform.localScale = Vector3.one;
+            if (navPoint != null)
+            {
+                navPoint.Obj.transform.localScale = Vector3.one;
+            }
             if (mAnchor.transform.GetComponent<Follow2DTarget>() != null)
             {
                 Object.Destroy(mAnchor.transform.GetComponent<Follow2DTarget>());
@@ -511,7 +526,7 @@ namespace Base
 
             // Drag and fixation targets only hide the overlay here, because TryNextGuide finishes
             // them after the drop.
-            if (navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_farmseed || navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_buildproduce)
+            if (navPoint != null && (navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_farmseed || navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_buildproduce))
             {
                 Object.Destroy(mAnchor);
                 GuidePanelController.Instance.HideBG();
@@ -606,7 +621,7 @@ namespace Base
 
         public void RemoveListener()
         {
-            if (navPoint.Obj == null)
+            if (navPoint == null || navPoint.Obj == null)
             {
                 return;
             }
@@ -718,7 +733,7 @@ namespace Base
 			   || type  == "mainTaskGuide" || type == "visitfuncguide"  ||type == "farmSpeed")
             {
                 // Main-screen nav points do not chain into the next step automatically.
-                return !(navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_normal);
+                return navPoint == null || !(navPoint.PointType == (int)GuideNavPoint.PointNavType.Point_normal);
             }
             return false;
 

@@ -230,15 +230,15 @@ namespace Base
         #region 网络指令
         public void GetRewardCommand( int activeID, int configID )
         {
-            // On success the callback checks group completion, attaches the locally configured
-            // reward, hands the currency to RewardManager, records the claim and then recomputes
+            // On success the callback records the claim, checks group completion, attaches the
+            // locally configured reward, hands the currency to RewardManager and then recomputes
             // the tip. An unknown configID throws at the loginDic lookup.
             SocketNetCommand command = new SocketNetCommand( 21962, ( json ) =>
              {
+                 AddLoginInfo( activeID, configID );
                  CheckUpdate( loginDic[configID].GroupId, loginDic[configID].Day, activeID );
                  json.Add("rewardInfo", loginDic[configID].Reward.ToJson());
                  GetSuccess( json );
-                 AddLoginInfo( activeID, configID );
                  Refresh();
              }, null );
             command.AddField( "id", configID );

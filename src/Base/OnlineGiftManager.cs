@@ -80,9 +80,9 @@ namespace Base
             // 300 gives nextRewardTime 1300.
             json.Add("nextRewardTime", GameManager.GetInstance().GetCurrentTime() + cfg.Cd);
 
-            onlineGiftData.Load(json);
             SessionManager.GetInstance().SetOnlineTime(0);
             SessionManager.GetInstance().Save();
+            onlineGiftData.Load(json);
 
             if (OnlineGiftItem.Instance != null)
             {

@@ -17,7 +17,7 @@ namespace Base
         private const int SIZE = 104;
 
         private AndroidJavaObject jo;
-        private String SAVEPATH = Application.persistentDataPath + "/PlayerIcon/";
+        private String SAVEPATH;
         private String iconTex;
         private String CONTENTTYPE = "image/jpeg";
 
@@ -28,6 +28,8 @@ namespace Base
 
         private void Start()
         {
+            // The engine allows no persistentDataPath while the component is being constructed.
+            SAVEPATH = Application.persistentDataPath + "/PlayerIcon/";
             // The plugin is there on Android only, as OnPhoto and OnAlbumClick check.
             if (jo == null && Application.platform == RuntimePlatform.Android)
             {

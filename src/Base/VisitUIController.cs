@@ -282,7 +282,7 @@ namespace Base
 
         void RefreshExp()
         {
-            exp_ = KnapsackManager.Instance.GetExp();
+            exp_ = FriendManager.Instance.BaseVisitInfo.Exp;
             int level = FriendManager.Instance.BaseVisitInfo.Level;
             mLevel.text = level.ToString();
             // At max level the ring is shown full; the next level's exp would be looked up past
