@@ -534,9 +534,18 @@ public class BuildingTests : IDisposable
         Assert.True(data.IsHelp);
         Assert.Contains(game_.Sent(21019), c => (int)c["buildIdList"][0] == tree.ID);
 
-        // Then only uprooting is offered: it takes the clearing item and the tree.
+        // Then only uprooting is offered: a press on it tells of the clearing item, which it takes with the tree.
         Tap(Middle(tree));
         Assert.Equal(1, GameSession.Find(Tool + "DragContainer/ArcGrid").transform.childCount);
+        GameObject uproot = GameSession.Find(Tool + "DragContainer/ArcGrid").transform.GetChild(0).GetComponentInChildren<UIDragDropItemListener>().gameObject;
+        Input.mousePosition = GameSession.OnScreen(uproot);
+        UICamera.PointAt(uproot);
+        Input.PressMouse(0);
+        GameSession.Run(0.1f);
+        Assert.Equal("Wheat", GameSession.Text("/UI Root/Camera/ItemDetail/Title"));
+        Input.ReleaseMouse(0);
+        GameSession.Run(0.1f);
+        Assert.False(GameSession.Shown("/UI Root/Camera/ItemDetail"));
         DragOver(Tool + "DragContainer/ArcGrid", 0, tree);
         Assert.True(GameSession.RunUntil(() => tree.Behavior == null));
         Assert.Null(BuildingManager.Instance.GetBuildingByID(data.Id));

@@ -415,7 +415,7 @@ public class SocialTests
         const string panel = GameSession.Anchor + "FriendTabPanel/";
         const string visit = GameSession.Anchor + "VisitPanel/FrontPanel/";
         session_.Push(Friend(1, "20021", "Fay", 1));
-        session_.Server.SetReply(20009, Json("{\"userInfo\":{\"gpId\":\"20021\",\"name\":\"Fay\",\"icon\":\"1\",\"playerLevel\":7,\"areaInfo\":[],\"collectInfo\":[],"
+        session_.Server.SetReply(20009, Json("{\"userInfo\":{\"gpId\":\"20021\",\"name\":\"Fay\",\"icon\":\"1\",\"playerLevel\":2,\"exp\":75,\"areaInfo\":[],\"collectInfo\":[],"
             + "\"buildingInfo\":[{\"id\":9,\"configId\":2000,\"position\":{\"x\":2,\"y\":0,\"z\":2},\"euler\":0,\"createFlag\":true,\"buildEndTime\":0,\"info\":{}},"
             + "{\"id\":17,\"configId\":13000,\"position\":{\"x\":16,\"y\":0,\"z\":4},\"euler\":0,\"createFlag\":true,\"buildEndTime\":0,"
             + "\"info\":{\"resumeTimes\":3,\"superReward\":[],\"challenge\":[]}}]}}"));
@@ -435,7 +435,9 @@ public class SocialTests
             Assert.Equal("20021", (string)session_.Server.Received(20009)[sent]["friendId"]);
             Assert.True(GlobalConfig.isVisitModel);
             Assert.Equal("Fay's island", GameSession.Text(visit + "TL_Name"));
-            Assert.Equal("7", GameSession.Text(visit + "TL_Level_Value"));
+            Assert.Equal("2", GameSession.Text(visit + "TL_Level_Value"));
+            // Her experience ring: 75 of level 2's 50 to 150.
+            Assert.Equal(0.25f, GameSession.Find(visit + "TL_EXP_Image").GetComponent<UISprite>().fillAmount);
             Assert.NotNull(GameSession.Find(visit + "TL_FlowerBtn"));
             Assert.Null(GameSession.Find(visit + "TL_AddBtn"));
             Assert.Equal(new[] { 9, 17 }, BuildingManager.Instance.GetBuildingDict().Keys);

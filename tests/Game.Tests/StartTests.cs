@@ -189,4 +189,47 @@ public class StartTests : Sandbox
         Assert.True(GameSession.RunUntil(() => OceanController.Instance != null && CloudAnimationController.Instance == null), "not at sea");
         Assert.Equal(1, (int)Assert.Single(Server.Received(21601))["shipMapType"]);
     }
+
+    [Fact]
+    public void ARoleOnItsThirdDayClaimsTheWeeksLastRewardAndIsOfferedTheNextWeekAndTheDaysChangeGivesTheOnlineGiftItsWholeWait()
+    {
+        const string Rows = Anchor + "ActivePanel/Info/Info_Panel_1/Info_Panel_1_SV/Info_Panel_1_Grid";
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        Server.SetReply(20003, (JsonObject)JsonNode.Parse(@"{""gameProfile"":{""guideInfo"":[{""guideId"":1,""guideStep"":1,""guideIsEnd"":1}],
+            ""activeInfo"":{""loginInfo"":[{""activeId"":1,""weekLoginDay"":3,""data"":[1,2],""groupId"":1}]},""nextResetTime"":" + (now + 200) + "}}"));
+        Scenes.Load("SystemStartup");
+        GameSession.WaitFor(Anchor + "UserLoginPanel/RegisterBtn");
+        GameSession.Click(Anchor + "UserLoginPanel/RegisterBtn");
+        Register("cai", "secret1");
+        GameSession.WaitFor("/UI Root/LoginPanel/InfoObj/StartGameBtn");
+        GameSession.Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
+        Assert.True(GameSession.RunUntil(() => !GameSession.Shown("/UI Root/LoginPanel") && CloudAnimationController.Instance == null), "not in MainScene");
+
+        GameSession.Click(Anchor + "MainPanel/FrontPanel/TLGrid/1");
+        GameSession.WaitFor(Rows);
+        foreach (Transform row in GameSession.Find(Rows).transform)
+        {
+            if (row.gameObject.FindChildDeep("LoginGetBtn").activeSelf)
+            {
+                Assert.True(UICamera.Click(row.gameObject.FindChildDeep("LoginGetBtn")));
+                break;
+            }
+        }
+        GameSession.Run(0.1f);
+        Assert.Equal(3, GameSession.Find(Rows).transform.childCount);
+        foreach (Transform row in GameSession.Find(Rows).transform)
+        {
+            Assert.True(row.gameObject.FindChildDeep("LoginGetBtn").activeSelf);
+        }
+        GameSession.Click(Anchor + "ActivePanel/CloseBtn");
+
+        // Ten seconds online, a hundred seconds on the clock; then the day changes.
+        Func<long, Func<bool>, bool> ahead = (seconds, done) => GameSession.RunUntil(() =>
+        {
+            GameManager.GetInstance().SetCurrentTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + seconds);
+            return done();
+        });
+        Assert.True(ahead(100, () => SessionManager.GetInstance().GetOnlineTime() >= 100), "the online time is not kept");
+        Assert.True(ahead(200, () => OnlineGiftManager.Instance.GetOnlineGiftData().GetRewardTime() - GameManager.GetInstance().GetCurrentTime() > 290), "the gift does not wait its five minutes");
+    }
 }

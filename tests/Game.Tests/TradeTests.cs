@@ -406,6 +406,14 @@ public class TradeTests
             Assert.Equal("1", GameSession.Text(Putaway + "Info_Res_Price_Label"));
             Assert.False(UICamera.Click(GameSession.Find(Putaway + "Info_Res_Price_ReduceBtn")));
 
+            // Crops spent meanwhile: the listed count follows, and the last one spent takes the crop off the list.
+            Transform crop = GameSession.Find(Putaway + "Info_ScrollView/Info_Grid").transform.GetChild(0);
+            KnapsackManager.Instance.Cost(1001, 4);
+            Assert.Equal("x6", crop.Find("Num").GetComponent<UILabel>().text);
+            KnapsackManager.Instance.Cost(1001, 6);
+            Assert.False(crop.gameObject.activeSelf);
+            KnapsackManager.Instance.Reward(1001, 10);
+
             GameSession.Click(Putaway + "CloseBtn");
             WaitGone(Putaway + "Info_PutBtn");
             Assert.Equal(ExchangeState.Free, market.GetCell(column).State);
