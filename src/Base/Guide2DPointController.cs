@@ -89,7 +89,8 @@ namespace Base
                 return;
             }
             // Only one overlay exists at a time; while GuidePanelController still holds one,
-            // further calls are ignored until End2DGuide or onTrigger clears the slot.
+            // further calls are ignored until End2DGuide, onTrigger or a missing nav point clears
+            // the slot.
             var obj = AssetBundleLoad.Instance.CreateGameObject(GUI_PATH);
             obj.transform.parent = GuidePanelController.Instance.transform;
             obj.transform.localScale = Vector3.one;
