@@ -22,6 +22,18 @@ public class StartTests : Sandbox
         UICamera.Click(GameObject.Find(Anchor + "TestRegisterPanel/RegisterBtn"));
     }
 
+    /// <summary>A new account registered on the log-in screen, its role started into MainScene.</summary>
+    private static void LogInNewAccount(string account)
+    {
+        Scenes.Load("SystemStartup");
+        GameSession.WaitFor(Anchor + "UserLoginPanel/RegisterBtn");
+        GameSession.Click(Anchor + "UserLoginPanel/RegisterBtn");
+        Register(account, "secret1");
+        GameSession.WaitFor("/UI Root/LoginPanel/InfoObj/StartGameBtn");
+        GameSession.Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
+        Assert.True(GameSession.RunUntil(() => !GameSession.Shown("/UI Root/LoginPanel") && CloudAnimationController.Instance == null), "not in MainScene");
+    }
+
     [Fact]
     public void ANewAccountRegisteredOnTheLogInScreenLogsItsNewRoleIntoMainScene()
     {
@@ -171,13 +183,7 @@ public class StartTests : Sandbox
         // Its guide done, its trader gone long ago (nextTime 0) and no crops to sell, its ship on no ocean yet.
         Server.SetReply(20003, (JsonObject)JsonNode.Parse(@"{""gameProfile"":{""guideInfo"":[{""guideId"":1,""guideStep"":1,""guideIsEnd"":1}],
             ""bag"":[{""type"":101,""num"":500}],""recoverInfo"":{""status"":0,""nextTime"":0},""shipInfo"":{""shipId"":1,""shipPosX"":0,""shipPosY"":0,""shipMapType"":0}}}"));
-        Scenes.Load("SystemStartup");
-        GameSession.WaitFor(Anchor + "UserLoginPanel/RegisterBtn");
-        GameSession.Click(Anchor + "UserLoginPanel/RegisterBtn");
-        Register("bob", "secret1");
-        GameSession.WaitFor("/UI Root/LoginPanel/InfoObj/StartGameBtn");
-        GameSession.Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
-        Assert.True(GameSession.RunUntil(() => !GameSession.Shown("/UI Root/LoginPanel") && CloudAnimationController.Instance == null), "not in MainScene");
+        LogInNewAccount("bob");
         // The trader asks again a minute later, not at once over and over.
         Assert.Empty(Server.Received(22101));
         Assert.InRange(RecoverManager.Instance.NextTime - GameManager.GetInstance().GetCurrentTime(), 55, 60);
@@ -197,13 +203,7 @@ public class StartTests : Sandbox
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         Server.SetReply(20003, (JsonObject)JsonNode.Parse(@"{""gameProfile"":{""guideInfo"":[{""guideId"":1,""guideStep"":1,""guideIsEnd"":1}],
             ""activeInfo"":{""loginInfo"":[{""activeId"":1,""weekLoginDay"":3,""data"":[1,2],""groupId"":1}]},""nextResetTime"":" + (now + 200) + "}}"));
-        Scenes.Load("SystemStartup");
-        GameSession.WaitFor(Anchor + "UserLoginPanel/RegisterBtn");
-        GameSession.Click(Anchor + "UserLoginPanel/RegisterBtn");
-        Register("cai", "secret1");
-        GameSession.WaitFor("/UI Root/LoginPanel/InfoObj/StartGameBtn");
-        GameSession.Click("/UI Root/LoginPanel/InfoObj/StartGameBtn");
-        Assert.True(GameSession.RunUntil(() => !GameSession.Shown("/UI Root/LoginPanel") && CloudAnimationController.Instance == null), "not in MainScene");
+        LogInNewAccount("cai");
 
         GameSession.Click(Anchor + "MainPanel/FrontPanel/TLGrid/1");
         GameSession.WaitFor(Rows);
